@@ -1,0 +1,7 @@
+namespace PrinoNo.AssFramework.App.Screens.ScreensManager
+{
+    public class DefaultScreensManager : BaseScreensManager
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelviVio.Activities.Model.Enumerations
+{
+	/// <summary>
+	/// Kind of activity.
+	/// </summary>
+	public enum ActivityKind { Default, Presentation }
+}

@@ -1,0 +1,6 @@
+namespace SelviVio.Activities.Modules.Flipchart
+{
+  public class FlipchartModule : BaseActivitiesModule<FlipchartModule>
+  {
+  }
+}

@@ -1,0 +1,6 @@
+namespace SelviVio.Activities.Modules.Gathering
+{
+  public class GatheringModule : BaseActivitiesModule<GatheringModule>
+  {
+  }
+}

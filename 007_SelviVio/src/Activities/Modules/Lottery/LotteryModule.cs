@@ -1,0 +1,6 @@
+namespace SelviVio.Activities.Modules.Lottery
+{
+  public class LotteryModule : BaseActivitiesModule<LotteryModule>
+  {
+  }
+}

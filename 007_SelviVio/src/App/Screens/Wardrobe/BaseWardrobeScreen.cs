@@ -1,0 +1,10 @@
+using SelviVio.App.Apps;
+using SelviVio.App.Screens.Common;
+
+namespace SelviVio.App.Screens.Wardrobe
+{
+    public abstract class BaseWardrobeScreen : BaseSelviVioScreen<WardrobeApp>
+    {
+
+    }
+}

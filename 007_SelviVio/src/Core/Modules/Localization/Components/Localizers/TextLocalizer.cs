@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SelviVio.Core.Modules.Localization.Components.Localizers
+{
+    [RequireComponent(typeof(Text))]
+    public class TextLocalizer : BaseTextLocalizer<Text>
+    {
+        /// <summary>
+        /// Writes the text for the current language, using the label's own text as the id when none
+        /// was set.
+        /// </summary>
+        protected override void UpdateText() => 
+            Text.text = GetLocalized();
+        
+        protected override void ResetTextImpl() => 
+            Text.text = string.Empty;
+
+        protected override string GetLabelText() =>
+            Text.text;
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelviVio.Core.Systems.Triggering.Components
+{
+    /// <summary>
+    /// Has no behaviour of its own.
+    /// </summary>
+    public class LegacyTargetGazeTrigger : LegacyBaseGazeTrigger
+    {}
+}

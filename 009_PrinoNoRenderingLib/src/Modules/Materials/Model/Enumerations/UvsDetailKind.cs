@@ -1,0 +1,15 @@
+namespace PrinoNo.RenderingLib.Modules.Materials.Model.Enumerations
+{
+    using JetBrains.Annotations;
+
+    /// <summary>
+    /// Values are stored as numbers in a material property, so they must not be renumbered.
+    /// </summary>
+    [PublicAPI]
+    public enum UvsDetailKind
+    {
+        Uv1 = 0,
+
+        Uv2 = 1
+    }
+}
