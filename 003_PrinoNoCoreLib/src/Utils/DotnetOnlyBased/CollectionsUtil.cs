@@ -47,13 +47,19 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             return dictionary[key];
         }
         
-        public static TValue GetOrAddNew<TKey, TValue>(TKey key, Dictionary<TKey, TValue> dictionary) 
+        public static TValue GetOrAddNew<TKey, TValue>(this TKey key, Dictionary<TKey, TValue> dictionary) 
             where TValue : class, new()
         {
             if (!dictionary.ContainsKey(key)) 
                 dictionary[key] = new TValue();
             
             return dictionary[key];
+        }
+        
+        public static TValue GetOrAddNew<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key) 
+            where TValue : class, new()
+        {
+            return GetOrAddNew(key, dictionary);
         }
         
         /// <summary>
@@ -68,24 +74,34 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             return dictionary[key];
         }
 
-        public static TValue GetOrNull<TKey, TValue>(TKey key, IReadOnlyDictionary<TKey, TValue> dictionary) where TValue : class
+        public static TValue GetOrNull<TKey, TValue>(this TKey key, IReadOnlyDictionary<TKey, TValue> dictionary) where TValue : class
         {
             return dictionary.ContainsKey(key) ?
                    dictionary[key] : 
                    null;
         }
         
-        public static TValue GetOrDefault<TKey, TValue>(TKey key, IReadOnlyDictionary<TKey, TValue> dictionary)
+        public static TValue GetOrDefault<TKey, TValue>(this TKey key, IReadOnlyDictionary<TKey, TValue> dictionary)
         {
             return dictionary.ContainsKey(key) ?
                    dictionary[key] : 
                    default;
         }
         
+        public static TValue GetOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key) where TValue : class
+        {
+            return GetOrNull(key, dictionary);
+        }
+        
+        public static TValue GetOrDefault<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key)
+        {
+            return GetOrDefault(key, dictionary);
+        }
+        
         /// <summary>
         /// Throws on an empty list, since Count - 1 is -1.
         /// </summary>
-        public static T GetLast<T>(IReadOnlyList<T> collection)
+        public static T GetLast<T>(this IReadOnlyList<T> collection)
         {
             return collection[collection.Count - 1];
         }
@@ -97,7 +113,7 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
                    null;
         }
         
-        public static T GetOrDefault<T>(IReadOnlyList<T> collection, int index)
+        public static T GetOrDefault<T>(this IReadOnlyList<T> collection, int index)
         {
             // A null list or an out-of-range index gives default instead of throwing.
             return collection != null && 
@@ -106,7 +122,7 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
                    default;
         }
 
-        public static void AddIfNotContains<T>(ICollection<T> source, T item)
+        public static void AddIfNotContains<T>(this ICollection<T> source, T item)
         {
             if (!source.Contains(item)) 
                 source.Add(item);
@@ -120,7 +136,7 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             return RemoveAndGet(collection, collection.Count - 1);
         }
 
-        public static T RemoveAndGet<T>(IList<T> collection, int index)
+        public static T RemoveAndGet<T>(this IList<T> collection, int index)
         {
             var result = collection[index];
             

@@ -12,7 +12,7 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
         
         private const string ConditionalLineDelimiterTranslated = @" \ n ";
         
-        public static List<string[]> ParseTsv(string source)
+        public static List<string[]> ParseTsv(this string source)
         {
             // Lines split on '\n' only, so a CRLF source leaves '\r' on the last column of each
             // line.

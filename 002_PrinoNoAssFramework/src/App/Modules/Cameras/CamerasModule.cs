@@ -68,6 +68,12 @@ namespace PrinoNo.AssFramework.App.Modules.Cameras
                 : Camera.main;
         }
 
+        public static bool TryGetMainCamera(out Camera camera)
+        {
+            camera = GetMainCamera();
+            return camera != null;
+        }
+
         public static CameraData GetCameraData(CameraKind kind)
         {
             TryGetCameraData(kind, out CameraData cameraData);

@@ -8,5 +8,10 @@ namespace PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations
     {
         Main,
         Second,
+        My,
+        Watcher,
+        Rig,
+        BlackWhite,
+        Map,
     }
 }

@@ -1,0 +1,9 @@
+namespace PrinoNo.CoreLib.Enumerations
+{
+    public enum BuildKind
+    {
+        Dev,
+        PreProd,
+        Prod,
+    }
+}

@@ -1,0 +1,208 @@
+// Stand-in for Unity's Graphics, Display, RenderSettings, QualitySettings, SystemInfo, DynamicGI,
+// Caching and Resources: holders that keep what is set. Graphics.Blit and CopyTexture copy real
+// pixels between textures that keep them (Texture2D, RenderTexture); nothing is drawn.
+using System;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, Vector2.one, Vector2.zero);
+
+        /// <summary>The material's shader is not run: the source is copied as it is.</summary>
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => Blit(source, dest);
+
+        /// <summary>To the screen, which keeps no pixels.</summary>
+        public static void Blit(Texture source, Material mat, int pass = -1) => RenderTexture.active = null;
+
+        /// <summary>Fills dest with the source sampled at uv * scale + offset; dest becomes RenderTexture.active.</summary>
+        public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset)
+        {
+            RenderTexture.active = dest;
+            if (source == null || dest == null) return;
+            var from = source.PixelData;
+            if (from == null) return;
+            if (ReferenceEquals(source, dest)) from = (Color32[])from.Clone();
+
+            int sw = source.width, sh = source.height, dw = dest.width, dh = dest.height;
+            var to = dest.PixelData;
+            var point = source.filterMode == FilterMode.Point;
+            var repeat = source.wrapMode == TextureWrapMode.Repeat;
+            for (var y = 0; y < dh; y++)
+            for (var x = 0; x < dw; x++)
+            {
+                var u = (x + 0.5f) / dw * scale.x + offset.x;
+                var v = (y + 0.5f) / dh * scale.y + offset.y;
+                to[y * dw + x] = point
+                    ? Texel(from, sw, sh, (int)Math.Floor(u * sw), (int)Math.Floor(v * sh), repeat)
+                    : Bilinear(from, sw, sh, u * sw - 0.5f, v * sh - 0.5f, repeat);
+            }
+        }
+
+        private static Color32 Texel(Color32[] pixels, int w, int h, int x, int y, bool repeat)
+        {
+            x = repeat ? ((x % w) + w) % w : Math.Clamp(x, 0, w - 1);
+            y = repeat ? ((y % h) + h) % h : Math.Clamp(y, 0, h - 1);
+            return pixels[y * w + x];
+        }
+
+        private static Color32 Bilinear(Color32[] pixels, int w, int h, float tx, float ty, bool repeat)
+        {
+            int x0 = (int)Math.Floor(tx), y0 = (int)Math.Floor(ty);
+            float fx = tx - x0, fy = ty - y0;
+            Color bottom = Color.Lerp(Texel(pixels, w, h, x0, y0, repeat), Texel(pixels, w, h, x0 + 1, y0, repeat), fx);
+            Color top = Color.Lerp(Texel(pixels, w, h, x0, y0 + 1, repeat), Texel(pixels, w, h, x0 + 1, y0 + 1, repeat), fx);
+            return Color.Lerp(bottom, top, fy);
+        }
+
+        /// <summary>Copies the pixels where both textures keep pixels; the sizes must match, as in Unity.</summary>
+        public static void CopyTexture(Texture src, Texture dst)
+        {
+            var from = src?.PixelData;
+            if (from == null || dst == null || dst.PixelData == null) return;
+            if (src.width != dst.width || src.height != dst.height)
+            {
+                Debug.LogError("Graphics.CopyTexture called with mismatching texture sizes");
+                return;
+            }
+            dst.PixelData = (Color32[])from.Clone();
+        }
+    }
+
+    public class Display
+    {
+        public static Display main { get; } = new Display();
+
+        public static Display[] displays { get; } = { main };
+
+        public bool active => true;
+        public bool requiresSrgbBlitToBackbuffer => false;
+        public bool requiresBlitToBackbuffer => false;
+        public int renderingWidth => Screen.width;
+        public int renderingHeight => Screen.height;
+        public int systemWidth => Screen.width;
+        public int systemHeight => Screen.height;
+
+        public void Activate()
+        {
+        }
+    }
+
+    public static class RenderSettings
+    {
+        public static Material skybox { get; set; }
+        public static Light sun { get; set; }
+        public static float ambientIntensity { get; set; } = 1f;
+        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
+        public static float reflectionIntensity { get; set; } = 1f;
+        public static int reflectionBounces { get; set; } = 1;
+        public static Rendering.DefaultReflectionMode defaultReflectionMode { get; set; } = Rendering.DefaultReflectionMode.Skybox;
+        public static int defaultReflectionResolution { get; set; } = 128;
+        public static Texture customReflection { get; set; }
+        public static bool fog { get; set; }
+        public static Color fogColor { get; set; } = Color.gray;
+        public static float fogDensity { get; set; } = 0.01f;
+    }
+
+    public enum ColorSpace
+    {
+        Uninitialized = -1,
+        Gamma = 0,
+        Linear = 1,
+    }
+
+    /// <summary>Partial so that the rendering stand-in can add renderPipeline (a RenderPipelineAsset).</summary>
+    public static partial class QualitySettings
+    {
+        private static int _level = 5;
+
+        /// <summary>Unity's six default levels; the last (Ultra) is the default for a desktop player.</summary>
+        public static string[] names { get; set; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+
+        public static int GetQualityLevel() => _level;
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) =>
+            _level = Mathf.Clamp(index, 0, names.Length - 1);
+
+        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(_level + 1);
+
+        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(_level - 1);
+
+        public static int antiAliasing { get; set; }
+        public static ColorSpace activeColorSpace => ColorSpace.Linear;
+        public static int vSyncCount { get; set; } = 1;
+        public static float lodBias { get; set; } = 2f;
+        public static float shadowDistance { get; set; } = 150f;
+    }
+
+    public enum OperatingSystemFamily
+    {
+        Other,
+        MacOSX,
+        Windows,
+        Linux,
+    }
+
+    public enum DeviceType
+    {
+        Unknown,
+        Handheld,
+        Console,
+        Desktop,
+    }
+
+    /// <summary>This machine as a desktop player sees it. Partial so that the rendering stand-in can add graphicsDeviceType and copyTextureSupport.</summary>
+    public static partial class SystemInfo
+    {
+        public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : string.Empty);
+
+        public static OperatingSystemFamily operatingSystemFamily =>
+            OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows
+            : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX
+            : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux
+            : OperatingSystemFamily.Other;
+
+        public static DeviceType deviceType => DeviceType.Desktop;
+        public static string deviceModel => "Stand-in PC";
+        public static string deviceName => Environment.MachineName;
+        public static string deviceUniqueIdentifier => "00000000000000000000000000000000";
+        public static int processorCount => Environment.ProcessorCount;
+        public static int systemMemorySize => 16384;
+        public static string graphicsDeviceName => "Stand-in Graphics";
+        public static int graphicsMemorySize => 4096;
+        public static bool usesReversedZBuffer => true;
+        public static bool supportsMultisampleAutoResolve => false;
+        public static bool supportsComputeShaders => true;
+        public static bool supportsAsyncGPUReadback => true;
+    }
+
+    public static class DynamicGI
+    {
+        /// <summary>There is no lighting to update.</summary>
+        public static void UpdateEnvironment()
+        {
+        }
+    }
+
+    public static class Caching
+    {
+        public static bool ready => true;
+
+        /// <summary>The stand-in caches no downloads, so there is always nothing left to clear.</summary>
+        public static bool ClearCache() => true;
+
+        public static bool ClearCache(int expiration) => true;
+    }
+
+    public static class Resources
+    {
+        /// <summary>Memory is the .NET runtime's; the operation is done at once.</summary>
+        public static AsyncOperation UnloadUnusedAssets() => new DoneOperation();
+
+        private sealed class DoneOperation : AsyncOperation
+        {
+            public DoneOperation() => Complete();
+        }
+    }
+}
