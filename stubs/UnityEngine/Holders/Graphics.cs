@@ -72,6 +72,10 @@ namespace UnityEngine
 
     public class Display
     {
+        private Display()
+        {
+        }
+
         public static Display main { get; } = new Display();
 
         public static Display[] displays { get; } = { main };

@@ -3,7 +3,6 @@
 // ordinary 8-bit non-interlaced PNGs (grey, grey+alpha, RGB, RGBA, palette). Rows are flipped,
 // as a PNG starts at the top and a Unity texture at the bottom.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;

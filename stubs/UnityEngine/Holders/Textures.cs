@@ -30,6 +30,8 @@ namespace UnityEngine
     {
         private static readonly List<RenderTexture> FreeTemporaries = new List<RenderTexture>();
         private Color32[] _pixels;
+        // As in Texture2D: a member-by-member copy takes its own pixels before the first access.
+        private object _owner;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
         {
@@ -63,9 +65,15 @@ namespace UnityEngine
             get
             {
                 if (_pixels == null || _pixels.Length != width * height) _pixels = new Color32[Math.Max(0, width * height)];
+                else if (!ReferenceEquals(_owner, this)) _pixels = (Color32[])_pixels.Clone();
+                _owner = this;
                 return _pixels;
             }
-            set => _pixels = value;
+            set
+            {
+                _pixels = value;
+                _owner = this;
+            }
         }
 
         public bool Create()
