@@ -23,6 +23,7 @@ namespace PrinoNo.RenderingLib.Constants
         public const string AlphaTest = "_PRINONO_ALPHA_TEST";
         public const string Transparent = "_PRINONO_TRANSPARENT";
         public const string TransparentBlur = "_PRINONO_TRANSPARENT_BLUR";
+        public const string Head = "_PRINONO_HEAD";
 
         public const string UseVertexColor = "_PRINONO_USE_VERTEX_COLOR";
         public const string UseTexture = "_PRINONO_USE_TEXTURE";

@@ -13,11 +13,11 @@ namespace PrinoNo.RenderingLib.Modules.Culling.Model.DataHolders
       public static readonly Comparison<CullingZoneData> Comparison = (lhs, rhs) => lhs._kind.CompareTo(rhs._kind);
       
       /// <summary>
-      /// Write-depth and visibility-state ranges overlap at OccludedBox, so that kind both writes
+      /// Write-depth and visibility-state ranges overlap at BlockerCanBeBlocked, so that kind both writes
       /// depth and receives a visibility state.
       /// </summary>
-      public static readonly Func<CullingZoneData, bool> UsedForWriteDepth = d => d._kind <= CullingZoneKind.OccludedBox;
-      public static readonly Func<CullingZoneData, bool> UsedForVisibilityStates = d => d._kind is >= CullingZoneKind.OccludedBox and <= CullingZoneKind.OccludedObject;
+      public static readonly Func<CullingZoneData, bool> UsedForWriteDepth = d => d._kind <= CullingZoneKind.BlockerCanBeBlocked;
+      public static readonly Func<CullingZoneData, bool> UsedForVisibilityStates = d => d._kind is >= CullingZoneKind.BlockerCanBeBlocked and <= CullingZoneKind.CanBeBlocked;
       public static readonly Func<CullingZoneData, bool> UsedForWriteDepthTransparent = d => d._kind == CullingZoneKind.TransparentBlocker;
       public static readonly Func<CullingZoneData, bool> UsedForRenderingLayerToggle = d => d._kind == CullingZoneKind.RenderingLayerToggle;
 

@@ -13,6 +13,11 @@ namespace PrinoNo.RenderingLib.Modules.Materials.Model.Enumerations
 
         Single,
 
-        Multi
+        Multi,
+
+        /// <summary>
+        /// The head's main material: its three colour slots are skin, lips and eyes.
+        /// </summary>
+        HeadMain1
     }
 }

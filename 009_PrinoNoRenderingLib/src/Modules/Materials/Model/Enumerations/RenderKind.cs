@@ -37,6 +37,11 @@ namespace PrinoNo.RenderingLib.Modules.Materials.Model.Enumerations
         ///     Transparent blur mode.
         ///     This mode uses alpha blending combined with application of a blurring effect, often when working with effects like glass or soft lighting.
         /// </summary>
-        TransparentBlur = 4
+        TransparentBlur = 4,
+
+        /// <summary>
+        ///     Head overlay mode, used by the brows and lashes material drawn over the head.
+        /// </summary>
+        Head = 5
     }
 }
