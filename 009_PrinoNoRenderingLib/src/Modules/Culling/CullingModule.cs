@@ -106,6 +106,7 @@ namespace PrinoNo.RenderingLib.Modules.Culling
       {
          AddSwitcherIfNeed(data);
          Zones.Add(data);
+         UpdateValues();
          _zonesChanged = true;
       }
 
@@ -114,6 +115,7 @@ namespace PrinoNo.RenderingLib.Modules.Culling
          SwitchToDefaultIfCan(data);
          RemoveSwitcherIfNeed(data);
          Zones.Remove(data);
+         UpdateValues();
          _zonesChanged = true;
       }
 
