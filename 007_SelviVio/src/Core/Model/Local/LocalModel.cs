@@ -21,6 +21,11 @@ namespace SelviVio.Core.Model.Local
         private static readonly EventBus<LocalSerializedData> EventBus = new EventBus<LocalSerializedData>();
         private static readonly Dictionary<string, LocalSerializedData> DataByKey = new Dictionary<string, LocalSerializedData>();
         private static readonly LocalKeysData LocalKeys = new LocalKeysData();
+        private static readonly Dictionary<Type, int> DataIdByType = new Dictionary<Type, int>
+        {
+            { typeof(GameSettingsData), LocalDataKinds.GameSettings },
+            { typeof(SpecialValuesData), LocalDataKinds.SpecialValues },
+        };
 
         /// <summary>
         /// Fires only from SaveAndDispatch; Save alone writes without notifying anyone.
@@ -35,6 +40,15 @@ namespace SelviVio.Core.Model.Local
             where TData : LocalSerializedData, new()
         {
             return GetOrInit<TData>(LocalKeys.GetKey(dataId));
+        }
+
+        /// <summary>
+        /// Under the id that each kind of local data is kept with.
+        /// </summary>
+        public static TData GetOrInit<TData>()
+            where TData : LocalSerializedData, new()
+        {
+            return GetOrInit<TData>(DataIdByType[typeof(TData)]);
         }
 
         public static void Save(LocalSerializedData data)

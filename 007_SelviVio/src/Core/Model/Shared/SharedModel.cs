@@ -64,6 +64,12 @@ namespace SelviVio.Core.Model.Shared
 
 		public static TData GetOrInitServer<TData>(int dataId) where TData : ServerSharedData, new()
 			=> DataContainerServer.GetOrInit<TData>(dataId);
+
+		/// <summary>
+		/// Under the id that the data type sets for itself.
+		/// </summary>
+		public static TData GetOrInitServer<TData>() where TData : ServerSharedData, new()
+			=> GetOrInitServer<TData>(new TData().DataId);
 		
 		public static TData GetOrInitSession<TData>(int dataId) where TData : SessionSharedData, new()
 			=> DataContainerSession.GetOrInit<TData>(dataId);

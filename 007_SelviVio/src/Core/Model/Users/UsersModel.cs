@@ -101,6 +101,12 @@ namespace SelviVio.Core.Model.Users
 			return data;
 		}
 
+		/// <summary>
+		/// Under the id that the data type sets for itself.
+		/// </summary>
+		public static TData GetOrInitServer<TData>(int userId) where TData : ServerUserData, new()
+			=> GetOrInitServer<TData>(userId, new TData().DataId);
+
 		public static TData GetOrInitSession<TData>(int userId, int dataId) where TData : SessionUserData, new()
 		{
 			TData data = DataContainersMapSession.GetOrInit<TData>(userId, dataId);

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SelviVio.Core.Constants.Values;
+using SelviVio.Core.Constants;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
 using SelviVio.Core.Model.Shared.Data;
@@ -75,7 +75,7 @@ namespace SelviVio.Core.Services.Server
       ProcessTask(CreateEmailPassword(email, password), onSuccess, onAnyFail, onFail);
     }
     
-    public static void SendEmailVerification(System.Action onSuccess, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
+    public static void SendEmailVerification(System.Action onSuccess = null, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
     {
       ProcessTask(SendEmailVerification(), onSuccess, onAnyFail, onFail);
     }
@@ -158,7 +158,7 @@ namespace SelviVio.Core.Services.Server
     /// </summary>
     public static string GetAddPhotoFromFbUrl(string userName, bool useEn)
     {
-      var projectId = AppOptions.ProjectId;
+      var projectId = Values.AppOptions.ProjectId;
       var lang = useEn ? En : Ua;
       var name = UnityWebRequest.EscapeURL(userName);
       return string.Format(UrlFormat, AuthUserId, projectId, lang, name);
@@ -208,7 +208,7 @@ namespace SelviVio.Core.Services.Server
         onAnyFail, onFail);
     }
 
-    public static void UpdateAccount(System.Action onSuccess, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
+    public static void UpdateAccount(System.Action onSuccess = null, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
     {
       ProcessTask(UpdateAccount(Account), onSuccess, onAnyFail, onFail);
     }
@@ -317,7 +317,7 @@ namespace SelviVio.Core.Services.Server
     /// </summary>
     public static void Init()
     {
-      _firebaseApp = FirebaseApp.Create(AppOptions.AppOptions, "selviVio");
+      _firebaseApp = FirebaseApp.Create(Values.AppOptions, "selviVio");
       _firebaseAuth = FirebaseAuth.GetAuth(_firebaseApp);
       _firebaseFirestore = FirebaseFirestore.GetInstance(_firebaseApp);
       _firebaseStorage = FirebaseStorage.GetInstance(_firebaseApp);
@@ -392,7 +392,7 @@ namespace SelviVio.Core.Services.Server
       ProcessTask(RequestShared<TResult>(eventId, dataId),  onSuccess, onAnyFail, onFail);
     }
     
-    public static void UpdateShared(int eventId, SharedStoredData data, System.Action onSuccess, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
+    public static void UpdateShared(int eventId, SharedStoredData data, System.Action onSuccess = null, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
     {
       ProcessTask(UpdateShared(eventId, data), onSuccess, onAnyFail, onFail);
     }

@@ -38,7 +38,7 @@ namespace SelviVio.App.Screens.Game.Admin.Components
             
             // Users without session data show their numeric id and a placeholder text instead of a
             // badge.
-            if (UsersModel.HasSessionData(userId))
+            if (UsersModel.ContainsBadge(userId))
             {
                 BadgeUtil.Set(userId, _textName, _textInfo, false, _loadingHelper);
                 return;
