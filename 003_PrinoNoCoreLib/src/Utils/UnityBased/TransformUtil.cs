@@ -38,5 +38,13 @@ namespace PrinoNo.CoreLib.Utils.UnityBased
         {
             return Quaternion.Inverse(transform.rotation) * (worldPosition - transform.position);
         }
+
+        /// <summary>
+        /// Takes the inverse rotation, so a caller that keeps it cached does not invert it again.
+        /// </summary>
+        public static Vector3 ToLocalUnscaled(this Vector3 position, Quaternion rotationInv, Vector3 worldPosition)
+        {
+            return rotationInv * (worldPosition - position);
+        }
     }
 }

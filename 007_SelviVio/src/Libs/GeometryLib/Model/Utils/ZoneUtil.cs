@@ -32,7 +32,7 @@ namespace SelviVio.Libs.GeometryLib.Model.Utils
             return new Pose(GetPosition(data, normalized), data.Rotation);
         }
 
-        public static bool IsInZone(ZoneData data, Vector3 p)
+        public static bool IsInZone(this ZoneData data, Vector3 p)
         {
             UpdateValuesIfNeed(data);
 

@@ -1,4 +1,3 @@
-using SelviVio.Libs.CoreLib.Scripts.Models.Repositories;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components.Addition;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components.Part;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;

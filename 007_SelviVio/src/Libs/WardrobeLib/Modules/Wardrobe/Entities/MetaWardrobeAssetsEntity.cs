@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelviVio.Libs.CoreLib.Scripts.Models.Repositories;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components.Addition;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components.Part;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
@@ -43,7 +42,7 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Entities
             _data._haircuts = GetComponentsInChildren<HaircutItem>().Select(i => i._data).ToList();
             _data._details = GetComponentsInChildren<DetailItem>().Select(i => i._data).ToList();
             _data._eyes = GetComponentsInChildren<EyesItem>().Select(i => i._data).ToList();
-            _data._browsLashes = GetComponentsInChildren<BrowsLashesItem>().Select(i => i._data).ToList();
+            _data._browsLashes = GetComponentsInChildren<TexturesOverrideItem>().Select(i => i._data).ToList();
             _data._noses = GetComponentsInChildren<NoseItem>().Select(i => i._data).ToList();
             _data._lips = GetComponentsInChildren<LipsItem>().Select(i => i._data).ToList();
             _data._heads = GetComponentsInChildren<HeadItem>().Select(i => i._data).ToList();

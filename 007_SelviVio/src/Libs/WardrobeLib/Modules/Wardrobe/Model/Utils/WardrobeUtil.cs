@@ -62,11 +62,11 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
     #endregion
 
     #region Colores por encima del detalle
-    public static bool IsCustom(DetailApplyingKind kind) {
+    public static bool IsCustom(this DetailApplyingKind kind) {
       return kind >= DetailApplyingKind.Custom1 && kind <= DetailApplyingKind.Custom3;
     }
 
-    public static bool IsSpecial(DetailApplyingKind kind) {
+    public static bool IsSpecial(this DetailApplyingKind kind) {
       return kind > DetailApplyingKind.Custom3;
     }
 
@@ -99,9 +99,9 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
       if (albedo == null) {
         return ExtendedDetailKind.None;
       } else if (material._normal != null || material._universal != null) {
-        return ExtendedDetailKind.All;
+        return ExtendedDetailKind.AllMaps;
       } else {
-        return ExtendedDetailKind.Albedo;
+        return ExtendedDetailKind.OnlyAlbedo;
       }
     }
     #endregion
@@ -179,7 +179,7 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
     private static void ApplyTexturesFor(Material material, AvatarVisualizationData data, MainMaterialData materialData) {
       var textures                              = materialData._textures;
       var overriden                             = CollectionsUtil.GetOrNull(materialData._texturesOverrideKind, data.TexturesOverrideByKind);
-      var textureKey                            = GetTextureKey(textures, overriden, TextureKind.Base)?.RuntimeKey;
+      var textureKey                            = GetTextureKey(textures, overriden, TextureKind.Albedo)?.RuntimeKey;
       var normalKey                             = GetTextureKey(textures, overriden, TextureKind.Normal)?.RuntimeKey;
       var universalKey                          = GetTextureKey(textures, overriden, TextureKind.Universal)?.RuntimeKey;
       
@@ -372,7 +372,7 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
     /// null original with no override adds nothing.
     /// </summary>
     public static void AddTextureKeys(ICollection<object> keys, TexturesData original, TexturesData overriden = null) {
-      var albedo                                = GetTextureKey(original, overriden, TextureKind.Base)?.RuntimeKey;
+      var albedo                                = GetTextureKey(original, overriden, TextureKind.Albedo)?.RuntimeKey;
       var normal                                = GetTextureKey(original, overriden, TextureKind.Normal)?.RuntimeKey;
       var universal                             = GetTextureKey(original, overriden, TextureKind.Universal)?.RuntimeKey;
 
@@ -401,7 +401,7 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
     
     public static AssetReferenceTexture2D GetTextureKey(TexturesData original, TexturesData overriden, TextureKind kind) {
       return kind switch {
-        TextureKind.Base                        => overriden?._albedo ?? original?._albedo,
+        TextureKind.Albedo                      => overriden?._albedo ?? original?._albedo,
         TextureKind.Normal                      => overriden?._normal ?? original?._normal,
         TextureKind.Universal                   => overriden?._universal ?? original?._universal,
         _                                       => null
