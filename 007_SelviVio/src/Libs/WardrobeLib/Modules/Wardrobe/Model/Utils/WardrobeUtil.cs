@@ -62,11 +62,11 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Utils {
     #endregion
 
     #region Colores por encima del detalle
-    public static bool IsCustom(DetailApplyingKind kind) {
+    public static bool IsCustom(this DetailApplyingKind kind) {
       return kind >= DetailApplyingKind.Custom1 && kind <= DetailApplyingKind.Custom3;
     }
 
-    public static bool IsSpecial(DetailApplyingKind kind) {
+    public static bool IsSpecial(this DetailApplyingKind kind) {
       return kind > DetailApplyingKind.Custom3;
     }
 
