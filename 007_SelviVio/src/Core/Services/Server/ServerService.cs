@@ -394,7 +394,7 @@ namespace SelviVio.Core.Services.Server
     
     public static void UpdateShared(int eventId, SharedStoredData data, System.Action onSuccess = null, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
     {
-      ProcessTask(UpdateShared(eventId, data), onSuccess, onAnyFail, onFail);
+      ProcessTask(UpdateShared(eventId, (StoredSerializedData)data), onSuccess, onAnyFail, onFail);
     }
     
     private static async Task<TResult> RequestShared<TResult>(int eventId, int dataId) where TResult : SharedStoredData

@@ -2,7 +2,6 @@ using Firebase.Firestore;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
 using SelviVio.Libs.SerializationLib.Model.Interfaces;
-using PrinoNo.AssFramework.Core.Extensions;
 
 namespace SelviVio.Core.Services.Chat.Model.Data.Messages
 {
