@@ -1,5 +1,5 @@
 using SelviVio.App.Screens.Common.Popups;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.Core.Services.Content;
 using PrinoNo.AssFramework.App;

@@ -1,7 +1,7 @@
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Launcher;
 using SelviVio.App.Modules.World;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Chat;
@@ -133,7 +133,7 @@ namespace SelviVio.App.Apps
                 }
                 else
                 {
-                    CamerasModule.ChangeCurrentMode(CameraMode.DRONE);
+                    CamerasModule.ChangeCurrentMode(CameraMode.Drone);
                     HideGameScreens();
                 }
             }

@@ -1,6 +1,6 @@
 using System;
 using SelviVio.App.Screens.Common.Popups;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
@@ -227,7 +227,7 @@ namespace SelviVio.App.Apps
 
         private static void ApplyGameSettings()
         {
-            CameraMode cameraMode = GameSettings.UseThirdPersonCamera ? CameraMode.THIRD_PERSON : CameraMode.FIRST_PERSON;
+            CameraMode cameraMode = GameSettings.UseThirdPersonCamera ? CameraMode.ThirdPerson : CameraMode.FirstPerson;
             InputModule.ChangeRotateSensitivity(GameSettings.RotateSensitivity);
             CamerasModule.ChangeDefaultMode(cameraMode);
         }
@@ -241,7 +241,7 @@ namespace SelviVio.App.Apps
         private void InitDebugger()
         {
             SetDebugLevel();
-            DebugModule.AddShortcutAction(DebugModule.ShowHideDebugViews, DebugLevel.BASIC, KeyCode.D, KeyCode.Alpha7);
+            DebugModule.AddShortcutAction(DebugModule.ShowHideDebugViews, DebugLevel.Low, KeyCode.D, KeyCode.Alpha7);
         }
     }
 }

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Wardrobe.Wardrobe;
 using PrinoNo.AssFramework.App;
 using PrinoNo.AssFramework.App.Screens.ScreensManager;

@@ -3,7 +3,7 @@ using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Enumerations;
 using SelviVio.Activities.Model.EnumAttributes;
 using SelviVio.Activities.Model.Interfaces;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Entities;
 using SelviVio.Core.Model.Activities;
 using SelviVio.Core.Services.Chat;

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using UnityEngine;
 using PrinoNo.CoreLib.Components.Activators;
 using PrinoNo.CoreLib.Components.Conditions;

@@ -16,7 +16,7 @@ namespace SelviVio.Activities.Entities.Triggered
         {
             // Anchor must be set before switching mode so the camera never uses a stale anchor.
             CamerasModule.ChangeExtraAnchor(_transformCameraReference, _maxEyeOffset);
-            CamerasModule.ChangeCurrentMode(CameraMode.ExtraAnchor);
+            CamerasModule.ChangeCurrentMode(CameraMode.Eye);
             // Blocks spinning the character while the eye view is active.
             InputModule.RegisterSpinCharacterBlocker(SpinCharacterBlocker.Eye);
         }

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Model.Users.EnumAttributes;

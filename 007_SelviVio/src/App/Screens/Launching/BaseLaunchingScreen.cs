@@ -2,7 +2,7 @@ using System;
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Launcher;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Launching.EditInfo;
 using SelviVio.App.Screens.Launching.Events;
 using SelviVio.App.Screens.Launching.LogIn;

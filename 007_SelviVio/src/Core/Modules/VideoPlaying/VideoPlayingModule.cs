@@ -78,5 +78,12 @@ namespace SelviVio.Core.Modules.VideoPlaying
         private class VideoPlayerUmp : IVideoPlayer
         {
         }
+
+        /// <summary>
+        /// What the module's players have in common; they share no members.
+        /// </summary>
+        private interface IVideoPlayer
+        {
+        }
     }
 }

@@ -6,7 +6,7 @@ using SelviVio.Activities.Modules.Contacts.Model;
 using SelviVio.Activities.Modules.Contacts.Model.Data;
 using SelviVio.Activities.Modules.Contacts.Model.Interfaces;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Constants;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Users;

@@ -1,6 +1,6 @@
 using SelviVio.Activities.Modules.Lottery.Components;
 using SelviVio.Activities.Modules.Lottery.Model.Data;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Entities;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;

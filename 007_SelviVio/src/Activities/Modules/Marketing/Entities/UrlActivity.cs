@@ -1,7 +1,7 @@
 using SelviVio.Activities.Entities.Activity;
 using SelviVio.Activities.Entities.Triggered;
 using SelviVio.Activities.Modules.Marketing.Model.Data;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using UnityEngine;
 
 namespace SelviVio.Activities.Modules.Marketing.Entities

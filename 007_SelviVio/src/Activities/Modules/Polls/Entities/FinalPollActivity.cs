@@ -3,7 +3,7 @@ using SelviVio.Activities.Entities.Activity;
 using SelviVio.Activities.Model.Utils;
 using SelviVio.Activities.Modules.Polls.Model.Data.Common;
 using SelviVio.Activities.Modules.Polls.Model.DataHolders;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Model.Users;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
 using UnityEngine;

@@ -5,7 +5,7 @@ using SelviVio.Activities.Modules.Polls.Model.Data.Volatile;
 using SelviVio.Activities.Modules.Polls.Model.DataHolders;
 using SelviVio.Activities.Modules.Polls.Utils;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Services.Chat;

@@ -3,7 +3,7 @@ using SelviVio.Activities.Modules.Polls.Components.Items.Common;
 using SelviVio.Activities.Modules.Polls.Model.Data.Common;
 using SelviVio.Activities.Modules.Polls.Model.Data.Volatile;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Services.Chat;

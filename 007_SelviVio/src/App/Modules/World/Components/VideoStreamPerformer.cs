@@ -277,7 +277,7 @@ namespace SelviVio.App.Modules.World.Components
 
         private void PrepareAndStartVideo()
         {
-            DebugModule.Log("VideoStreamPerformer :: PrepareAndStartVideo", DebugLevel.Info);
+            DebugModule.Log("VideoStreamPerformer :: PrepareAndStartVideo", DebugLevel.Medium);
 
             _state = State.Preparing;
             PlayUrl(GetDirectUrl(_lastVideoStream));

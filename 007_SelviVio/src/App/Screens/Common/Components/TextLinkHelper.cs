@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

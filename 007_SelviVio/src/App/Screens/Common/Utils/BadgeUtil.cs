@@ -4,7 +4,6 @@ using SelviVio.Core.Model.Users.Configs;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Modules.Loadings.Components;
 using SelviVio.Core.Services.Chat.Model.Data;
-using SelviVio.Core.Services.Chat.Utils;
 using TMPro;
 using UnityEngine;
 using PrinoNo.AssFramework.App.Modules.Config;
@@ -23,19 +22,19 @@ namespace SelviVio.App.Screens.Common.Utils
         /// <summary>
         /// Clears both texts and hides every helper's photo; null texts are skipped.
         /// </summary>
-        public static void Reset(TMP_Text textName, TMP_Text textInfo, params BaseLoadingHelper[] helpers)
+        public static void Reset(TMP_Text textName, TMP_Text textInfo = null, params BaseLoadingHelper[] loadingHelpers)
         {
             SetIfExist(textName, string.Empty);
             SetIfExist(textInfo, string.Empty);
 
             // An empty helpers array does nothing; a null element would throw.
-            Array.ForEach(helpers, l => l.HidePhoto());
+            Array.ForEach(loadingHelpers, l => l.HidePhoto());
         }
 
         /// <summary>
         /// Fills the badge for a user; with useInitials, "Ann Lee" becomes "A.L.".
         /// </summary>
-        public static void Set(int userId, TMP_Text textName, TMP_Text textInfo, bool useInitials, params BaseLoadingHelper[] helpers)
+        public static void Set(int userId, TMP_Text textName, TMP_Text textInfo = null, bool useInitials = false, params BaseLoadingHelper[] loadingHelpers)
         {
             var badge = UsersModel.GetBadge(userId);
             var name = useInitials ? GetInitials(badge.Name) : badge.Name;
@@ -43,7 +42,7 @@ namespace SelviVio.App.Screens.Common.Utils
             SetIfExist(textName, name);
             SetIfExist(textInfo, badge.GetInfo());
 
-            Array.ForEach(helpers, l =>
+            Array.ForEach(loadingHelpers, l =>
             {
                 // Hides the old photo first so the previous user's photo is not shown while the
                 // new one loads.

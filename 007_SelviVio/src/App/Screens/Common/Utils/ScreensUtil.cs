@@ -22,7 +22,7 @@ namespace SelviVio.App.Screens.Common.Utils
             return Validate(inputField, "EmptyPass", MinPassLength);
         }
         
-        public static bool ValidateName(TMP_InputField inputField)
+        public static bool ValidateName(this TMP_InputField inputField)
         {
             return Validate(inputField, "EmptyName");
         }
@@ -30,12 +30,12 @@ namespace SelviVio.App.Screens.Common.Utils
         /// <summary>
         /// Index 0 is the placeholder entry, so a valid selection has value 1 or more.
         /// </summary>
-        public static bool ValidateCompanyCategory(TMP_Dropdown dropdown)
+        public static bool ValidateCompanyCategory(this TMP_Dropdown dropdown)
         {
             return Validate(dropdown, "bdg.SelectCompanyCategory");
         }
 
-        public static bool ValidatePrivacyPolicy(Toggle toggle)
+        public static bool ValidatePrivacyPolicy(this Toggle toggle)
         {
             return Validate(toggle, "EmptyPrivacyPolicy");
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using PrinoNo.CoreLib.Utils.UnityBased;
 using SelviVio.App.Modules.Character;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Screens.Game.Chat.Subviews;
 using SelviVio.Core.Services.Chat;

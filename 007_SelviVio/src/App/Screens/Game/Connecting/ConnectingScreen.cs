@@ -1,5 +1,5 @@
 using SelviVio.App.Apps;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Systems.Gameplay;
 using SelviVio.Core.Systems.Communication;

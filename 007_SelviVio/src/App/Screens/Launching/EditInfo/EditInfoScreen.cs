@@ -1,4 +1,3 @@
-using SelviVio.Libs.NavigationLib.Extensions;
 
 namespace SelviVio.App.Screens.Launching.EditInfo
 {

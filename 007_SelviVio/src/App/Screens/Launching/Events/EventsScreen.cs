@@ -1,6 +1,6 @@
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Launcher;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Launching.Events.Components;
 using SelviVio.App.Screens.Launching.Events.Subviews;
 using SelviVio.App.Screens.Launching.Profile;

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Launching.EditInfo;
 using SelviVio.App.Screens.Launching.Events;
 using SelviVio.App.Screens.Launching.Profile.Subviews;

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Services.Server;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Utils;
 using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Services.Server;

@@ -1,5 +1,5 @@
 using SelviVio.App.Modules.Launcher;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.Core.Modules.Localization;

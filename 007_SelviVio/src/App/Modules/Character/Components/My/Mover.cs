@@ -1,5 +1,4 @@
 using System;
-using SelviVio.Libs.EnumLib.Enumerations;
 using SelviVio.Libs.InputLib.Modules.Input;
 using PrinoNo.CoreLib.Utils.UnityBased;
 using UnityEngine;

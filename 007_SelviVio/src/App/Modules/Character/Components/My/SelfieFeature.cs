@@ -5,7 +5,6 @@ using SelviVio.Libs.InputLib.Modules.Input.Model.Enumerations;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using UnityEngine;
-using PrinoNo.AssFramework.App.Modules.Config.Utils;
 using Object = UnityEngine.Object;
 
 namespace SelviVio.App.Modules.Character.Components.My

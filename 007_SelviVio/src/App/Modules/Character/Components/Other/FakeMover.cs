@@ -1,5 +1,4 @@
 using System;
-using SelviVio.App.Modules.Character.Components.Common.Move;
 using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Modules.Navigation.Model.DataHolders;
 using PrinoNo.AssFramework.App.Modules.PlayerLoop;

@@ -16,6 +16,15 @@ namespace SelviVio.App.Modules.Character.Model.Enumerations
 		DancingC = 8,
 		DancingD = 9,
 		DancingE = 10,
-		HandUp = 11
+		HandUp = 11,
+		/// <summary>
+		/// The first of the reaction states, which follow it in the order of the reactions.
+		/// </summary>
+		CustomStateA = 12,
+		/// <summary>
+		/// The first of the dances numbered up to Dancing10.
+		/// </summary>
+		DancingMike = 13,
+		Dancing10 = DancingMike + 10,
 	}
 }

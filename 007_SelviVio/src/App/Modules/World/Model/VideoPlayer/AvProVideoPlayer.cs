@@ -50,7 +50,7 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
                     OnVideoStarted?.Invoke();
                     break;
                 case MediaPlayerEvent.EventType.Error:
-                    DebugModule.Log($"{_loggerName}AvPro internal error. Code: {errorCode}", DebugLevel.Error);
+                    DebugModule.Log($"{_loggerName}AvPro internal error. Code: {errorCode}", DebugLevel.Low);
                     break;
                 case MediaPlayerEvent.EventType.ResolutionChanged:
                     UpdateTexture();

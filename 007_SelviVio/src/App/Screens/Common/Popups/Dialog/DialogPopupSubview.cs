@@ -27,7 +27,7 @@ namespace SelviVio.App.Screens.Common.Popups.Dialog
 		private Action<int> _onSelected;
 		private Action _onHide;
 
-		public void Show(string messageId, IEnumerable<string> buttonsIds, Action<int> onSelected, Action onHide, params object[] forFormat)
+		public void Show(string messageId, IEnumerable<string> buttonsIds, Action<int> onSelected, Action onHide = null, params object[] forFormat)
 		{
 			_onSelected = onSelected;
 			_onHide = onHide;

@@ -57,7 +57,7 @@ namespace SelviVio.App.Screens.Common.Popups.Loading
                          Func<float> getProgressFunc,
                          Func<bool> isCompletedFunc = null,
                          Action onHide = null,
-                         float progressHelperDuration = 5f,
+                         float waitingTime = 5f,
                          Mode mode = Mode.Full)
         {
             _opaqueBackground.SetActive(mode == Mode.Full);
@@ -70,7 +70,7 @@ namespace SelviVio.App.Screens.Common.Popups.Loading
             _realProgress = 0f;
             _shownProgress = 0f;
 
-            _progressHelper.SetDuration(progressHelperDuration);
+            _progressHelper.SetDuration(waitingTime);
             _textContent.ChangeId(localizationId);
             _getProgressFunc = getProgressFunc;
             _isCompletedFunc = isCompletedFunc;
@@ -79,9 +79,9 @@ namespace SelviVio.App.Screens.Common.Popups.Loading
             gameObject.SetActive(true);
         }
 
-        public void Show(string localizationId, float progressHelperDuration = 5f, Mode mode = Mode.Full)
+        public void Show(string localizationId, float waitingTime = 5f, Mode mode = Mode.Full)
         {
-            Show(localizationId, null, null, null, progressHelperDuration, mode);
+            Show(localizationId, null, null, null, waitingTime, mode);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace SelviVio.App.Screens.Game.Admin.Subviews
 
             // Awake seeds the version from StartEventData; Show overwrites it with the shared
             // value each time the panel opens.
-            _inputFieldEventVersion.text = StartEventData._eventVersion.ToString();
+            _inputFieldEventVersion.text = SharedModel.StartEventData._eventVersion.ToString();
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using SelviVio.App.Screens.Game.Chat.Utils;
 using SelviVio.Core.Modules.Loadings.Components;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Services.Chat.Model.Data;
+using SelviVio.Core.Services.Chat.Model.Data.Messages;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

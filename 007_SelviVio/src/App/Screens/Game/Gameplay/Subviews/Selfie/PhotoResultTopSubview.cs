@@ -1,6 +1,6 @@
 using SelviVio.App.Constants;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Modules.PhotoRecording;
 using UnityEngine;
 using UnityEngine.UI;

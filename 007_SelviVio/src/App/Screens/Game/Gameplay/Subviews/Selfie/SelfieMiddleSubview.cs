@@ -1,9 +1,9 @@
 using SelviVio.App.Constants;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Model.Enumerations;
-using SelviVio.App.Modules.Character.Components.My.SelfieFeature;
+using static SelviVio.App.Modules.Character.Components.My.SelfieFeature;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.Core.Modules.PhotoRecording;
 using SelviVio.Core.Modules.VideoRecording;
 using UnityEngine;

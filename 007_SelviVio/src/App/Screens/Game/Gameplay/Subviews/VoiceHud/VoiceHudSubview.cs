@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SelviVio.App.Modules.World;
 using SelviVio.App.Screens.Common;
-using SelviVio.App.Screens.Common.Popups.BasicPopups;
+using static SelviVio.App.Screens.Common.Popups.BasicPopups;
 using SelviVio.App.Screens.Common.Utils;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
@@ -19,7 +19,6 @@ using PrinoNo.AssFramework.App.Modules.PlayerLoop;
 using PrinoNo.AssFramework.App.Modules.PlayerLoop.Model.Interfaces;
 using PrinoNo.CoreLib.Patterns.Pool;
 using PrinoNo.CoreLib.Utils.UnityBased;
-using PrinoNo.MultiplayerClient.CoreModel;
 using PrinoNo.UILib.Components.Helpers;
 using Input = UnityEngine.Input;
 

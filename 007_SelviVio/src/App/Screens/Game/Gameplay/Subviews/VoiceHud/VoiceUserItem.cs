@@ -13,7 +13,6 @@ using UnityEngine.UI;
 using PrinoNo.AssFramework.App.Modules.PlayerLoop;
 using PrinoNo.AssFramework.App.Modules.PlayerLoop.Model.Interfaces;
 using PrinoNo.CoreLib.Patterns.Listing;
-using PrinoNo.MultiplayerClient.CoreModel;
 using PrinoNo.UILib.Components.Graphics;
 
 
