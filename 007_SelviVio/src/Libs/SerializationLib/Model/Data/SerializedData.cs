@@ -103,6 +103,8 @@ namespace SelviVio.Libs.SerializationLib.Model.Data
         return node.GetValue<string>();
       if (type.IsEnum)
         return Enum.ToObject(type, node.GetValue<long>());
+      if (type == typeof(bool))
+        return node.GetValue<bool>();
       if (type.IsPrimitive)
         return Convert.ChangeType(node.GetValue<double>(), type, CultureInfo.InvariantCulture);
       if (type.IsArray)
