@@ -14,7 +14,6 @@ using PrinoNo.CoreLib.Utils.UnityBased;
 using System;
 using SelviVio.Core.Model.Users;
 using UnityEngine;
-using Logger = PrinoNo.CoreLib.Utils.Debug.Logger;
 
 namespace SelviVio.App.Modules.Character.Entities
 {
