@@ -25,6 +25,6 @@ namespace SelviVio.Activities.Components.Providers
         /// <summary>
         /// The lookup is done lazily on first access, using the state set in the inspector.
         /// </summary>
-        public override int ActivityId => _activityId ??= ActivitiesUtil.FindActivityId<T>(_activityState);
+        public override int ActivityId => (_activityId ??= ActivitiesUtil.FindActivityId<T>(_activityState)) ?? 0;
     }
 }

@@ -3,7 +3,6 @@ using SelviVio.Activities.Model;
 using SelviVio.Activities.Modules.Skirmish.Entities;
 using SelviVio.Activities.Modules.Skirmish.Model;
 using SelviVio.Activities.Modules.Skirmish.Model.Data;
-using SelviVio.Activities.Modules.Skirmish.Model.Utils;
 using SelviVio.Core;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Services.Chat;

@@ -1,4 +1,5 @@
 using SelviVio.Activities.Model;
+using SelviVio.Activities.Model.Enumerations;
 using SelviVio.Activities.Modules.Gathering.Model.Data;
 using System;
 using PrinoNo.CoreLib.Components.Conditions;
@@ -7,12 +8,6 @@ using UnityEngine;
 
 namespace SelviVio.Activities.Modules.Gathering.Entities
 {
-  public interface IGatheringEntity
-  {
-    void InitWith(int activityId, SpawnGroup spawnGroup);
-    event Action<SpawnGroup, int> OnGathered;
-  }
-
   public class GatheringEntity : BaseConditionsHandler, IGatheringEntity
   {
     [SerializeField] private GameObject _gameObjectDestroyerByTrigger;
@@ -46,10 +41,10 @@ namespace SelviVio.Activities.Modules.Gathering.Entities
     protected void OnDisable() =>
       ActivitiesStatesModel.OnActivityStateChanged -= ActivityStateChangedHandler;
     
-    private void ActivityStateChangedHandler(int activityId, Enumerations.ActivityState oldState,
-      Enumerations.ActivityState newState)
+    private void ActivityStateChangedHandler(int activityId, ActivityState oldState,
+      ActivityState newState)
     {
-      if (activityId == _activityId && newState != Enumerations.ActivityState.Running)  
+      if (activityId == _activityId && newState != ActivityState.Running)  
         _gameObjectDestroyerByGameFinished.ChangeStateIfNeed(true);
     }
   }

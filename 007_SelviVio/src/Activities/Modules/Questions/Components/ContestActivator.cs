@@ -1,7 +1,6 @@
 using SelviVio.Activities.Components;
 using SelviVio.Activities.Modules.Questions.Model;
 using SelviVio.Activities.Modules.Questions.Model.DataHolders;
-using SelviVio.Core.Model.Reactive;
 using UnityEngine;
 using PrinoNo.CoreLib.Utils.UnityBased;
 

@@ -84,7 +84,7 @@ namespace SelviVio.Activities.Modules.Skirmish.Components.Performers {
                 return;
             }
             
-            LayerMask mask = Constants.Layers.Activities[0];
+            LayerMask mask = Core.Constants.Layers.Activities[0];
             bool isRaycastHit = Physics.Raycast(origin, direction, out RaycastHit hit, distance, mask);
             
             if (isRaycastHit) {

@@ -1,7 +1,5 @@
-using SelviVio.Activities.Modules.Allocation.Definitions;
 using SelviVio.Activities.Modules.Polls.Entities;
 using SelviVio.Activities.Modules.Polls.Model.Data.Settings;
-using SelviVio.Core.Model.Allocation;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.EnumAttributes;
 using SelviVio.Core.Modules.Localization.Components.Localizers;

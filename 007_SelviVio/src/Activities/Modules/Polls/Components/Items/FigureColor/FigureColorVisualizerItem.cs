@@ -1,4 +1,3 @@
-using SelviVio.Activities.Modules.Allocation.Definitions;
 using SelviVio.Activities.Modules.Polls.Entities;
 using SelviVio.Activities.Modules.Polls.Model.Data.Settings;
 using SelviVio.Core.Model.Users;
