@@ -60,7 +60,7 @@ namespace UnityEngine
         {
             var text = message?.ToString() ?? "Null";
             if (type == LogType.Log) Console.Out.WriteLine(text);
-            else Console.Error.WriteLine($"[{type}] {text}");
+            else Console.Error.WriteLine(string.IsNullOrEmpty(stackTrace) ? $"[{type}] {text}" : $"[{type}] {text}\n{stackTrace}");
             Application.RaiseLog(text, stackTrace, type);
         }
     }

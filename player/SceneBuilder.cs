@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace SelviVio.Player
+{
+    /// <summary>
+    /// Plays the part of the scene files: creates an object with its component and fills each
+    /// serialized reference that the scene would set with the object it names (a child object
+    /// with that component) or a blank placeholder asset. References set beforehand are kept.
+    /// </summary>
+    public static class SceneBuilder
+    {
+        private const int MaxDepth = 4;
+        private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        private static readonly Type[] GameTypes = typeof(SelviVio.App.Apps.ParentApp).Assembly.GetTypes();
+        private static readonly Type[] UnityTypes = typeof(Object).Assembly.GetTypes();
+
+        public static T Add<T>(Transform parent, bool active = true, string name = null) where T : Component =>
+            (T)Add(typeof(T), parent, active, name);
+
+        public static Component Add(Type type, Transform parent, bool active = true, string name = null)
+        {
+            var go = new GameObject(name ?? type.Name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            var component = go.AddComponent(type);
+            Fill(component, 0);
+            if (!active) go.SetActive(false);
+            return component;
+        }
+
+        public static T Prefab<T>(string name = null) where T : Component => Host.MakePrefab(Add<T>(null, true, name));
+
+        public static void Fill(Component component, int depth)
+        {
+            for (var type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+                foreach (var field in type.GetFields(Flags).Where(IsSerialized))
+                    FillField(component, field, depth);
+        }
+
+        private static bool IsSerialized(FieldInfo f) =>
+            !f.IsStatic && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+
+        private static void FillField(Component owner, FieldInfo field, int depth)
+        {
+            var current = field.GetValue(owner);
+            if (current is Object existing && existing != null) return;
+            if (current != null && !(current is Object)) return;
+            var value = Create(field.FieldType, field.Name, owner.transform, depth);
+            if (value != null) field.SetValue(owner, value);
+        }
+
+        private static object Create(Type type, string name, Transform parent, int depth)
+        {
+            if (type == typeof(string)) return string.Empty;
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(GameObject)) return Child(name, parent).gameObject;
+            if (type == typeof(Transform)) return Child(name, parent);
+            if (type == typeof(RectTransform)) return Child(name, parent).gameObject.AddComponent<RectTransform>();
+            if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+            if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(4, 4);
+            if (type == typeof(Material)) return new Material(Shader.Find("Standard"));
+            if (type == typeof(Mesh)) return new Mesh();
+            if (type == typeof(TextAsset)) return new TextAsset(string.Empty);
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && Concrete(type) is Type so)
+                return ScriptableObject.CreateInstance(so);
+            if (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type) || depth >= MaxDepth)
+                return null;
+            if (!(Concrete(type) is Type concrete)) return null;
+
+            var isPrefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            var go = new GameObject(name.TrimStart('_'));
+            if (!isPrefab) go.transform.SetParent(parent, false);
+            var component = go.AddComponent(concrete);
+            Fill(component, depth + 1);
+            if (isPrefab) Host.MakePrefab(go);
+            else if (StartsHidden(concrete)) go.SetActive(false);
+            return component;
+        }
+
+        /// <summary>Popups and top subviews wait hidden until the game shows them.</summary>
+        private static bool StartsHidden(Type type) =>
+            typeof(SelviVio.App.Screens.Common.BasePopupSubview).IsAssignableFrom(type) ||
+            typeof(SelviVio.App.Screens.Common.BaseTopSubview).IsAssignableFrom(type);
+
+        private static Transform Child(string name, Transform parent)
+        {
+            var child = new GameObject(name.TrimStart('_')).transform;
+            child.SetParent(parent, false);
+            return child;
+        }
+
+        /// <summary>The type itself, or for an abstract one its first concrete subclass by name.</summary>
+        private static Type Concrete(Type type)
+        {
+            if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
+            return GameTypes.Concat(UnityTypes)
+                .Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                .OrderBy(t => t.Name, StringComparer.Ordinal)
+                .FirstOrDefault();
+        }
+    }
+}

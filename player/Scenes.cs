@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using SelviVio.App.Apps;
+using SelviVio.App.Screens.Common.Popups;
+using SelviVio.App.Screens.Launching.EditInfo;
+using SelviVio.App.Screens.Launching.Events;
+using SelviVio.App.Screens.Launching.LogIn;
+using SelviVio.App.Screens.Launching.Profile;
+using SelviVio.App.Screens.Launching.SelectLanguage;
+using SelviVio.App.Screens.Launching.SignUp;
+using SelviVio.App.Screens.Launching.Start;
+using SelviVio.App.Screens.Launching.Welcome;
+using SelviVio.Core.Modules.Localization;
+using PrinoNo.AssFramework.App;
+using PrinoNo.AssFramework.App.Screens.ScreensManager;
+using SelviVio.App.Screens.Game.Admin;
+using SelviVio.App.Screens.Game.Chat;
+using SelviVio.App.Screens.Game.Connecting;
+using SelviVio.App.Screens.Game.Gameplay;
+using SelviVio.App.Screens.Preparing.Badge;
+using SelviVio.App.Screens.Wardrobe.Popups;
+using SelviVio.App.Screens.Wardrobe.Wardrobe;
+using SelviVio.Core.Services.Content.Model.Data;
+using SelviVio.Core.Services.Content.Model.Enumerations;
+using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
+using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
+using PrinoNo.AddressablesLib.Model.Data;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+
+namespace SelviVio.Player
+{
+    /// <summary>
+    /// The scenes' root objects, as the scene files hold them.
+    /// </summary>
+    public static class Scenes
+    {
+        /// <summary>The address that the events' documents name for their content steps.</summary>
+        private const string ContentSteps = "Content/Steps";
+        private const string WardrobeAssets = "Content/Wardrobe";
+        private const string PreparingScene = "Scenes/Preparing";
+        private const string WardrobeScene = "Scenes/Wardrobe";
+        private const string GameScene = "Scenes/Game";
+
+        private static readonly Type[] LaunchingScreens =
+        {
+            typeof(StartScreen), typeof(SelectLanguageScreen), typeof(WelcomeScreen), typeof(LogInScreen),
+            typeof(SignUpEmailPassScreen), typeof(SignUpConfirmEmailScreen), typeof(SignUpUserInfoScreen),
+            typeof(EditInfoScreen), typeof(ProfilePhotoScreen), typeof(EventsScreen),
+        };
+
+        /// <summary>
+        /// The first scene: the parent app with the inactive launching app, the basic popups and
+        /// the localization module with its table.
+        /// </summary>
+        public static void BuildFirst(string dataFolder)
+        {
+            Host.Build(() =>
+            {
+                var localization = new GameObject(nameof(LocalizationModule)).AddComponent<LocalizationModule>();
+                var table = TextAsset.FromBytes("localization", File.ReadAllBytes(Path.Combine(dataFolder, "localization.tsv")));
+                localization.Set("_textAssetsLocalizations", new System.Collections.Generic.List<TextAsset> { table });
+
+                SceneBuilder.Add<BasicPopups>(null);
+
+                var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
+                launchingApp.gameObject.SetActive(false);
+                App<ParentApp>(parentApp => parentApp.Set("_launchingApp", launchingApp));
+            });
+        }
+
+        /// <summary>
+        /// The later scenes, which ContentService loads through Addressables in the order of the
+        /// event's content steps: badge, the wardrobe catalogue, wardrobe, game.
+        /// </summary>
+        public static void RegisterLater()
+        {
+            Addressables.RegisterScene(PreparingScene, () => App<PreparingApp>(null, typeof(BadgeScreen)));
+            Addressables.RegisterScene(WardrobeScene, () =>
+            {
+                App<WardrobeApp>(null, typeof(WardrobeScreen));
+                SceneBuilder.Add<WardrobePopups>(null);
+            });
+            Addressables.RegisterScene(GameScene, () => App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen)));
+
+            var wardrobe = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
+            wardrobe._data._customAvatarPrefabs = new[] { Avatar("Avatar A"), Avatar("Avatar B") };
+            Addressables.RegisterAsset(WardrobeAssets, wardrobe);
+
+            var steps = ScriptableObject.CreateInstance<ContentStepsObject>();
+            steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(PreparingScene) });
+            steps._steps.Add(new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>(WardrobeAssets) });
+            steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(WardrobeScene) });
+            steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(GameScene) });
+            Addressables.RegisterAsset(ContentSteps, steps);
+        }
+
+        /// <summary>An avatar prefab of the wardrobe catalogue, with its preview sprite.</summary>
+        private static AvatarPrefabHolder Avatar(string name)
+        {
+            var holder = SceneBuilder.Prefab<AvatarPrefabHolder>(name);
+            var sprite = name + "/Sprite";
+            Addressables.RegisterAsset(sprite, Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f));
+            holder._data._spriteReference = new AssetReferenceSprite(sprite);
+            return holder;
+        }
+
+        /// <summary>An app with its screens manager and its screens, hidden until shown.</summary>
+        private static T App<T>(Action<T> configure, params Type[] screens) where T : BaseApp
+        {
+            var app = new GameObject(typeof(T).Name).AddComponent<T>();
+            configure?.Invoke(app);
+            var manager = SceneBuilder.Add<DefaultScreensManager>(app.transform);
+            foreach (var screen in screens)
+                SceneBuilder.Add(screen, manager.transform, false);
+            SceneBuilder.Fill(app, 0);
+            return app;
+        }
+
+        private static T Set<T>(this T target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (info == null) continue;
+                info.SetValue(target, value);
+                break;
+            }
+            return target;
+        }
+    }
+}
