@@ -1,4 +1,15 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Photon.Voice.Unity;
+using SelviVio.App.Modules.Character.Entities;
+using SelviVio.App.Modules.World;
+using SelviVio.App.Screens.Game.Popups.Game;
+using SelviVio.App.Screens.Game.Popups.Voice;
+using SelviVio.Core.Modules.Navigation.Model.DataHolders;
+using SelviVio.Core.Services.Network;
+using SelviVio.Core.Services.Voice;
 using System.IO;
 using SelviVio.App.Apps;
 using SelviVio.App.Screens.Common.Popups;
@@ -12,6 +23,8 @@ using SelviVio.App.Screens.Launching.Start;
 using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Modules.Localization;
 using PrinoNo.AssFramework.App;
+using PrinoNo.AssFramework.App.Modules.Cameras.Model.DataHolders;
+using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.App.Screens.ScreensManager;
 using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Chat;
@@ -81,7 +94,7 @@ namespace SelviVio.Player
                 App<WardrobeApp>(null, typeof(WardrobeScreen));
                 SceneBuilder.Add<WardrobePopups>(null);
             });
-            Addressables.RegisterScene(GameScene, () => App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen)));
+            Addressables.RegisterScene(GameScene, BuildGame);
 
             var wardrobe = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
             wardrobe._data._customAvatarPrefabs = new[] { Avatar("Avatar A"), Avatar("Avatar B") };
@@ -95,10 +108,58 @@ namespace SelviVio.Player
             Addressables.RegisterAsset(ContentSteps, steps);
         }
 
+        /// <summary>
+        /// The game scene: the game app and its screens, the services with their characters'
+        /// prefabs and voice objects, the world and the game's popups.
+        /// </summary>
+        private static void BuildGame()
+        {
+            App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen));
+
+            var network = new GameObject(nameof(NetworkService)).AddComponent<NetworkService>();
+            var pairType = typeof(NetworkService).GetNestedType("PrefabIdPair", BindingFlags.NonPublic);
+            var pairs = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(pairType));
+            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.NetworkCharacter, SceneBuilder.Prefab<NetworkCharacterEntity>().gameObject));
+            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.MyLocalCharacter, SceneBuilder.Prefab<MyLocalCharacterEntity>().gameObject));
+            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.OtherLocalCharacter, SceneBuilder.Prefab<OtherLocalCharacterEntity>().gameObject));
+            network.Set("_prefabIdPairs", pairs);
+
+            var voice = new GameObject(nameof(VoiceService)).AddComponent<VoiceService>();
+            var voicePure = new GameObject("VoicePure");
+            voicePure.transform.SetParent(voice.transform);
+            voicePure.AddComponent<Recorder>();
+            voice.Set("_gameObjectVoicePure", voicePure);
+            SceneBuilder.Fill(voice, 0);
+
+            var hall = SceneBuilder.Add<LocationHolder>(null, false, "Hall");
+            hall._data._zone._transform = hall.transform;
+            hall._data._zone._bounds = new Bounds(Vector3.zero, new Vector3(20, 0, 20));
+            hall.gameObject.SetActive(true);
+            foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
+            {
+                var camera = new GameObject(kind + "Camera").AddComponent<Camera>();
+                camera.gameObject.AddComponent<CameraHolder>()._data = new CameraData { _cameraKind = kind, _camera = camera, _transform = camera.transform };
+            }
+            SceneBuilder.Add<WorldModule>(null);
+            SceneBuilder.Add<GamePopups>(null);
+            SceneBuilder.Add<VoicePopups>(null);
+            SceneBuilder.Add<WardrobePopups>(null);
+        }
+
+        private static object Pair(Type pairType, NetworkService.PrefabIdKind kind, GameObject prefab)
+        {
+            var pair = Activator.CreateInstance(pairType, true);
+            pairType.GetField("_prefab").SetValue(pair, prefab);
+            pairType.GetField("_prefabIdKind").SetValue(pair, kind);
+            return pair;
+        }
+
         /// <summary>An avatar prefab of the wardrobe catalogue, with its preview sprite.</summary>
         private static AvatarPrefabHolder Avatar(string name)
         {
             var holder = SceneBuilder.Prefab<AvatarPrefabHolder>(name);
+            holder._data._animator = holder.gameObject.AddComponent<Animator>();
+            holder._data._transform = holder.transform;
             var sprite = name + "/Sprite";
             Addressables.RegisterAsset(sprite, Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f));
             holder._data._spriteReference = new AssetReferenceSprite(sprite);

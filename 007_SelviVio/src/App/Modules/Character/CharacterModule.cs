@@ -195,7 +195,7 @@ namespace SelviVio.App.Modules.Character
             // receives the user id.
             prefab.SetActive(false);
             var gameObject = UnityEngine.Object.Instantiate(prefab);
-            var component = gameObject.GetComponentInChildren<T>();
+            var component = gameObject.GetComponentInChildren<T>(true);
             component.InitWith(userId);
             gameObject.SetActive(true);
 
