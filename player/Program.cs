@@ -20,14 +20,8 @@ namespace SelviVio.Player
 
         public static int Main()
         {
-            var data = Path.Combine(AppContext.BaseDirectory, "data");
-            UnityWebRequest.MapHost("cdn.example", Path.Combine(data, "cdn"));
-            FirebaseFirestore.DataFile = Path.Combine(data, "firestore.json");
-            FirebaseStorage.Folder = Path.Combine(Application.temporaryCachePath, "storage");
+            Start();
             Host.UrlOpened += url => Console.WriteLine($"[browser] {url}");
-
-            Scenes.BuildFirst(data);
-            Scenes.RegisterLater();
             Console.WriteLine("Commands: " + Commands.Help);
 
             var lines = new BlockingCollection<string>();
@@ -60,6 +54,18 @@ namespace SelviVio.Player
             }
             Console.WriteLine(Host.QuitRequested ? "[quit]" : "[end of input]");
             return 0;
+        }
+
+        /// <summary>Points the services at the player's data and builds the first scene.</summary>
+        public static void Start()
+        {
+            var data = Path.Combine(AppContext.BaseDirectory, "data");
+            UnityWebRequest.MapHost("cdn.example", Path.Combine(data, "cdn"));
+            FirebaseFirestore.DataFile = Path.Combine(data, "firestore.json");
+            FirebaseStorage.Folder = Path.Combine(Application.temporaryCachePath, "storage");
+
+            Scenes.BuildFirst(data);
+            Scenes.RegisterLater();
         }
 
         private static void Step()
