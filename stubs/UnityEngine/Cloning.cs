@@ -95,7 +95,7 @@ namespace UnityEngine
         }
 
         private static bool IsSerialized(FieldInfo f) =>
-            !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized &&
+            !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false) &&
             (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) &&
             IsSerializable(f.FieldType);
 
