@@ -82,10 +82,11 @@ namespace SelviVio.Player
             return component;
         }
 
-        /// <summary>Popups and top subviews wait hidden until the game shows them.</summary>
+        /// <summary>Popups, top and middle subviews wait hidden until the game shows them.</summary>
         private static bool StartsHidden(Type type) =>
             typeof(SelviVio.App.Screens.Common.BasePopupSubview).IsAssignableFrom(type) ||
-            typeof(SelviVio.App.Screens.Common.BaseTopSubview).IsAssignableFrom(type);
+            typeof(SelviVio.App.Screens.Common.BaseTopSubview).IsAssignableFrom(type) ||
+            typeof(SelviVio.App.Screens.Common.BaseMiddleSubview).IsAssignableFrom(type);
 
         private static Transform Child(string name, Transform parent)
         {

@@ -3,7 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Photon.Voice.Unity;
+using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Components.My;
+using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
+using SelviVio.App.Modules.Character.Model.Enumerations;
+using SelviVio.Core.Modules.Navigation;
+using SelviVio.Core.Systems.Triggering;
+using SelviVio.Libs.InputLib.Modules.Input;
+using PrinoNo.AssFramework.App.Modules.Cameras;
+using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Modules.World;
 using SelviVio.App.Screens.Game.Popups.Game;
 using SelviVio.App.Screens.Game.Popups.Voice;
@@ -30,6 +39,15 @@ using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.GameSettings;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Reactions;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Tutorial;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.VideoSettings;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.VoiceHud;
+using SelviVio.App.Screens.Common.Subviews.Quit;
+using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Preparing.Badge;
 using SelviVio.App.Screens.Wardrobe.Popups;
 using SelviVio.App.Screens.Wardrobe.Wardrobe;
@@ -39,6 +57,7 @@ using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
 using PrinoNo.AddressablesLib.Model.Data;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.AddressableAssets;
 
 namespace SelviVio.Player
@@ -63,8 +82,9 @@ namespace SelviVio.Player
         };
 
         /// <summary>
-        /// The first scene: the parent app with the inactive launching app, the basic popups and
-        /// the localization module with its table.
+        /// The first scene: the parent app with the inactive launching app, the basic popups, the
+        /// quit panel (Esc and the fullscreen keys in every scene) and the localization module with
+        /// its table.
         /// </summary>
         public static void BuildFirst(string dataFolder)
         {
@@ -75,6 +95,7 @@ namespace SelviVio.Player
                 localization.Set("_textAssetsLocalizations", new System.Collections.Generic.List<TextAsset> { table });
 
                 SceneBuilder.Add<BasicPopups>(null);
+                SceneBuilder.Add<QuitHudSubview>(null);
 
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
                 launchingApp.gameObject.SetActive(false);
@@ -109,19 +130,25 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The game scene: the game app and its screens, the services with their characters'
-        /// prefabs and voice objects, the world and the game's popups.
+        /// The game scene: the game app and its screens with the HUD panels, tutorial pages and
+        /// admin panels placed under them, the services with their characters' prefabs and voice
+        /// objects, the rooms and a start location, cameras, the world and the game's popups.
         /// </summary>
         private static void BuildGame()
         {
-            App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen));
+            var game = App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen));
+            AddUnder<GameplayScreen>(game, typeof(EyeHudSubview), typeof(GameSettingsHudSubview), typeof(OtherUserHudSubview),
+                typeof(ReactionsHudSubview), typeof(VideoSettingsHudSubview), typeof(VoiceHudSubview));
+            AddUnder<TutorialPopupSubview>(game, typeof(TutorialPageItem), typeof(TutorialPageItem));
+            AddUnder<AdminParentSubview>(game, typeof(DebugSubview), typeof(EventSettingsSubview), typeof(PlayerRolesSubview),
+                typeof(SanctionsSubview), typeof(SpecialObjectsSubview), typeof(VideoStreamsSubview), typeof(WeatherSubview));
 
             var network = new GameObject(nameof(NetworkService)).AddComponent<NetworkService>();
             var pairType = typeof(NetworkService).GetNestedType("PrefabIdPair", BindingFlags.NonPublic);
             var pairs = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(pairType));
             pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.NetworkCharacter, SceneBuilder.Prefab<NetworkCharacterEntity>().gameObject));
-            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.MyLocalCharacter, SceneBuilder.Prefab<MyLocalCharacterEntity>().gameObject));
-            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.OtherLocalCharacter, SceneBuilder.Prefab<OtherLocalCharacterEntity>().gameObject));
+            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.MyLocalCharacter, MyCharacter()));
+            pairs.Add(Pair(pairType, NetworkService.PrefabIdKind.OtherLocalCharacter, OtherCharacter()));
             network.Set("_prefabIdPairs", pairs);
 
             var voice = new GameObject(nameof(VoiceService)).AddComponent<VoiceService>();
@@ -131,6 +158,11 @@ namespace SelviVio.Player
             voice.Set("_gameObjectVoicePure", voicePure);
             SceneBuilder.Fill(voice, 0);
 
+            var rooms = SceneBuilder.Add<RoomsHolder>(null, false, "Rooms");
+            rooms._data._transformRooms = rooms.transform;
+            rooms._data._size = new Vector3(40, 5, 40);
+            rooms._data._numAreas = new Vector3Int(2, 1, 2);
+            rooms.gameObject.SetActive(true);
             var hall = SceneBuilder.Add<LocationHolder>(null, false, "Hall");
             hall._data._zone._transform = hall.transform;
             hall._data._zone._bounds = new Bounds(Vector3.zero, new Vector3(20, 0, 20));
@@ -140,10 +172,81 @@ namespace SelviVio.Player
                 var camera = new GameObject(kind + "Camera").AddComponent<Camera>();
                 camera.gameObject.AddComponent<CameraHolder>()._data = new CameraData { _cameraKind = kind, _camera = camera, _transform = camera.transform };
             }
+            foreach (var module in new[] { typeof(InputModule), typeof(NavigationModule), typeof(CamerasModule), typeof(CullingModule), typeof(TriggeringSystem) })
+                SceneBuilder.Add(module, null);
             SceneBuilder.Add<WorldModule>(null);
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
             SceneBuilder.Add<WardrobePopups>(null);
+        }
+
+        /// <summary>
+        /// My character's prefab: its body (rigidbody, a resting agent, the spinner) on the root,
+        /// and its features, the reactions and the selfie, off until used.
+        /// </summary>
+        private static GameObject MyCharacter()
+        {
+            var go = new GameObject(nameof(MyLocalCharacterEntity));
+            var agent = go.AddComponent<NavMeshAgent>();
+            agent.enabled = false;
+            var character = go.AddComponent<MyLocalCharacterEntity>().Set("_rigidbody", go.AddComponent<Rigidbody>()).Set("_navMeshAgent", agent);
+            go.AddComponent<Spinner>();
+            SceneBuilder.Fill(character, 0);
+            var features = new List<BaseFeature>();
+            foreach (FeatureKind kind in Enum.GetValues(typeof(FeatureKind)))
+            {
+                BaseFeature feature;
+                if (kind == FeatureKind.Selfie)
+                {
+                    feature = character.GetComponentInChildren<SelfieFeature>(true);
+                }
+                else if (kind == FeatureKind.Applause)
+                {
+                    var applause = new GameObject(kind.ToString()).AddComponent<ApplauseFeature>();
+                    applause.Set("_audioSources", new List<AudioSource> { applause.gameObject.AddComponent<AudioSource>() });
+                    feature = applause;
+                }
+                else
+                {
+                    feature = new GameObject(kind.ToString()).AddComponent<AutoDeactivateFeature>();
+                }
+                feature.transform.SetParent(go.transform, false);
+                feature._kind = kind;
+                feature.Set("_isMine", true);
+                feature.gameObject.SetActive(false);
+                features.Add(feature);
+            }
+            character.Set("_features", features);
+            return Host.MakePrefab(WiredToRoot(go));
+        }
+
+        /// <summary>Another user's character prefab, with the badge shown above its head.</summary>
+        private static GameObject OtherCharacter()
+        {
+            var character = SceneBuilder.Add<OtherLocalCharacterEntity>(null);
+            var badge = new GameObject(nameof(BadgePerformer)).AddComponent<BadgePerformer>();
+            badge.transform.SetParent(character.transform, false);
+            badge.Set("_characterEntity", character);
+            SceneBuilder.Fill(badge, 1);
+            return Host.MakePrefab(WiredToRoot(character.gameObject));
+        }
+
+        /// <summary>Every part that moves or reads the character is given the character's root, as in the prefab.</summary>
+        private static GameObject WiredToRoot(GameObject character)
+        {
+            foreach (var part in character.GetComponentsInChildren<MonoBehaviour>(true))
+                for (var type = part.GetType(); type != null; type = type.BaseType)
+                    type.GetField("_transformCharacter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        ?.SetValue(part, character.transform);
+            return character;
+        }
+
+        /// <summary>Objects that the scene places under a screen's or panel's object.</summary>
+        private static void AddUnder<T>(Component app, params Type[] children) where T : Component
+        {
+            var parent = app.GetComponentInChildren<T>(true).transform;
+            foreach (var child in children)
+                SceneBuilder.Add(child, parent);
         }
 
         private static object Pair(Type pairType, NetworkService.PrefabIdKind kind, GameObject prefab)

@@ -1,0 +1,84 @@
+using System.Linq;
+using ChatServer;
+using Firebase.Firestore;
+using Photon.Pun;
+using SelviVio.App.Apps;
+using SelviVio.App.Modules.Character;
+using SelviVio.App.Modules.Launcher;
+using SelviVio.App.Screens.Game.Connecting;
+using SelviVio.App.Screens.Game.Gameplay;
+using SelviVio.Core.Model.Shared;
+using SelviVio.Core.Model.Shared.Data;
+using SelviVio.Core.Model.Users;
+using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace SelviVio.Tests.AppGame
+{
+    /// <summary>
+    /// The player's first scene, then its game scene as the launch leaves it, reached once for
+    /// every test of the collection: GameApp's start adds static handlers (CommunicationSystem,
+    /// VoiceService, WorldModule) and ContentService keeps its place in the steps, so a second
+    /// game scene in one process would not be a clean one. The tests share the scene and each puts
+    /// back what it changes (popups closed, keys released).
+    /// </summary>
+    public sealed class GameScene
+    {
+        public const int Me = 501;
+        public const int EventId = 1001;
+
+        /// <summary>How long the connecting screen stood before the game screens came.</summary>
+        public readonly float ConnectingSeconds;
+
+        public GameScene()
+        {
+            World.Clear();
+            ChatHub.ResetAll();
+            PhotonNetwork.Disconnect();
+            Host.Frame();
+            SelviVio.Player.Program.Start();
+            FirebaseFirestore.ResetAll();
+            Assert.True(Host.FramesUntil(() => LauncherModule.LaunchingData != null, 100));
+
+            // What the launch, badge and wardrobe scenes leave behind for the game scene.
+            UsersModel.ResetData();
+            SharedModel.ResetData();
+            UsersModel.PrepareCurrent(Me, 0);
+            UsersModel.PrepareCurrent("Ann Lee", "Designer", "North Studio", string.Empty);
+            SharedModel.PrepareEventWith(new StartEventData { _userId = Me, _eventId = EventId, _eventVersion = 1 });
+            var wardrobe = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<WardrobeAssetsObject>("Content/Wardrobe");
+            Assert.True(Host.FramesUntil(() => wardrobe.IsDone, 5));
+            wardrobe.Result.HandleLoaded();
+            Object.Destroy(Object.FindObjectOfType<LaunchingApp>(true).gameObject);
+
+            UnityEngine.AddressableAssets.Addressables.LoadSceneAsync("Scenes/Game", LoadSceneMode.Additive);
+            Assert.True(Host.FramesUntil(() => Shown<ConnectingScreen>(), 5));
+            var connectingStart = Time.time;
+            Assert.True(Host.FramesUntil(() => Shown<GameplayScreen>(), 600));
+            ConnectingSeconds = Time.time - connectingStart;
+            Assert.True(Host.FramesUntil(() => CharacterModule.GetMyLocalCharacter().PhotonView != null, 600));
+        }
+
+        public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
+
+        public static bool Shown<T>() where T : Component => Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy);
+
+        /// <summary>A key pressed for one frame and released on the next.</summary>
+        public static void Press(KeyCode key)
+        {
+            Input.PressKey(key);
+            Host.Frame();
+            Input.ReleaseKey(key);
+            Host.Frame();
+        }
+    }
+
+    [CollectionDefinition(nameof(GameScene))]
+    [TestCaseOrderer("SelviVio.Tests.AppGame.GameOrder", "SelviVio.Tests")]
+    public class GameSceneCollection : ICollectionFixture<GameScene>
+    {
+    }
+}

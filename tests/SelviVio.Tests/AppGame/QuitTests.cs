@@ -1,0 +1,9 @@
+using Xunit;
+
+namespace SelviVio.Tests.AppGame
+{
+    [Collection(nameof(GameScene))]
+    public class QuitTests
+    {
+    }
+}

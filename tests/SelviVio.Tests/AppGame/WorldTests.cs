@@ -1,0 +1,91 @@
+using Photon.Pun;
+using PrinoNo.AssFramework.App.Modules.Cameras;
+using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
+using PrinoNo.RenderingLib.Modules.Culling;
+using SelviVio.App.Modules.Character;
+using SelviVio.App.Modules.Character.Entities;
+using SelviVio.App.Screens.Common.Popups.Loading;
+using SelviVio.App.Screens.Game.Admin;
+using SelviVio.App.Screens.Game.Chat;
+using SelviVio.App.Screens.Game.Connecting;
+using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Systems.Communication.Model.Data;
+using UnityEngine;
+using Xunit;
+using static SelviVio.Tests.AppGame.GameScene;
+
+namespace SelviVio.Tests.AppGame
+{
+    [Collection(nameof(GameScene))]
+    public class WorldTests
+    {
+        private readonly GameScene _scene;
+
+        public WorldTests(GameScene scene) => _scene = scene;
+
+        [Fact]
+        public void ConnectingTakesItsFixedTimeThenTheGameScreensOpenAtTheStartLocation()
+        {
+            Assert.InRange(_scene.ConnectingSeconds, 11.9f, 12.1f);
+            Assert.False(Shown<ConnectingScreen>());
+            Assert.False(Shown<LoadingPopupSubview>());
+            Assert.True(Shown<ChatScreen>() && Shown<AdminScreen>());
+
+            Assert.Equal("3.54.2_1001", PhotonNetwork.PhotonServerSettings.AppSettings.AppVersion);
+            Assert.True(ChatService.CanChat);
+            Assert.Equal("1", PhotonNetwork.CurrentRoom.Name);
+            Assert.True(CullingModule.IsOcclusionActive);
+            var position = CharacterModule.GetMyLocalCharacter().Position;
+            Assert.InRange(position.x, -10f, 10f);
+            Assert.InRange(position.z, -10f, 10f);
+        }
+
+        [Fact]
+        public void MyCharacterIsBoundOnTheRoomJoinAndOthersComeWithTheirPingsAndGoOnExit()
+        {
+            var me = CharacterModule.GetMyLocalCharacter();
+            Assert.Equal(Me, me.UserId);
+            Assert.True(me.PhotonView.IsMine);
+            Assert.Same(me.transform, me.PhotonView.GetComponentInParent<NetworkCharacterEntity>(true).transform.parent);
+
+            var bo = new OtherAttendee(601);
+            bo.Ping("Bo Park");
+            var other = CharacterModule.GetOtherLocalCharacter(601);
+            Assert.Equal(601, other.UserId);
+
+            bo.Publish(new ExitGameData());
+            Host.Frame();
+            Assert.Null(CharacterModule.GetOtherLocalCharacter(601));
+            Assert.True(other == null);
+        }
+    
+        [Fact]
+        public void KeysWalkAndTurnMyCharacterWhoseCameraFollowsAndWhosePoseIsSent()
+        {
+            var me = CharacterModule.GetMyLocalCharacter().transform;
+            var start = me.position;
+            var forward = me.forward;
+            Hold(KeyCode.W, 30);
+            var walked = me.position - start;
+            Assert.InRange(walked.magnitude, 0.5f, 5f);
+            Assert.InRange(Vector3.Angle(forward, walked), 0f, 1f);
+
+            var yaw = me.eulerAngles.y;
+            Hold(KeyCode.D, 30);
+            Assert.InRange(Mathf.DeltaAngle(yaw, me.eulerAngles.y), 5f, 180f);
+
+            var anchor = CamerasModule.CurrentMode == CameraMode.ThirdPerson ? new Vector3(0, 1.5f, -2f) : new Vector3(0, 1.65f, 0.4f);
+            Assert.True((me.TransformPoint(anchor) - CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position).magnitude < 0.01f);
+            Host.Frames(3);
+            Assert.Contains(me.position, CharacterModule.GetMyLocalCharacter().PhotonView.LastSerialized);
+        }
+
+        private static void Hold(KeyCode key, int frames)
+        {
+            Input.PressKey(key);
+            Host.Frames(frames);
+            Input.ReleaseKey(key);
+            Host.Frames(30);
+        }
+    }
+}
