@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
+
+[assembly: TestCollectionOrderer("SelviVio.Tests.AppGame.GameLast", "SelviVio.Tests")]
 
 namespace SelviVio.Tests.AppGame
 {
@@ -17,5 +20,15 @@ namespace SelviVio.Tests.AppGame
                 .OrderBy(t => t.TestMethod.TestClass.Class.Name == typeof(QuitTests).FullName)
                 .ThenBy(t => t.TestMethod.TestClass.Class.Name, StringComparer.Ordinal)
                 .ThenBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+    }
+
+    /// <summary>
+    /// The game scene comes last in the run: it leaves GameApp's static handlers behind (the game
+    /// never leaves its last scene), which other tests must not meet. The others keep their order.
+    /// </summary>
+    public class GameLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections) =>
+            new DefaultTestCollectionOrderer().OrderTestCollections(testCollections).OrderBy(c => c.DisplayName == nameof(GameScene));
     }
 }
