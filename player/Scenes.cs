@@ -58,6 +58,7 @@ using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
 using PrinoNo.AddressablesLib.Model.Data;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 using UnityEngine.AddressableAssets;
 
 namespace SelviVio.Player
@@ -132,13 +133,15 @@ namespace SelviVio.Player
         /// <summary>
         /// The game scene: the game app and its screens with the HUD panels, tutorial pages and
         /// admin panels placed under them, the services with their characters' prefabs and voice
-        /// objects, the rooms and a start location, cameras, the world and the game's popups.
+        /// objects, the rooms and two locations, cameras, the world and the game's popups.
         /// </summary>
         private static void BuildGame()
         {
             var game = App<GameApp>(null, typeof(ConnectingScreen), typeof(GameplayScreen), typeof(ChatScreen), typeof(AdminScreen));
             AddUnder<GameplayScreen>(game, typeof(EyeHudSubview), typeof(GameSettingsHudSubview), typeof(OtherUserHudSubview),
                 typeof(ReactionsHudSubview), typeof(VideoSettingsHudSubview), typeof(VoiceHudSubview));
+            var reactions = game.GetComponentInChildren<ReactionsHudSubview>(true);
+            reactions.Set("_buttonsFeatures", Buttons(reactions, "Feature", 5)).Set("_buttonsAnimatedReactions", Buttons(reactions, "Reaction", 6));
             AddUnder<TutorialPopupSubview>(game, typeof(TutorialPageItem), typeof(TutorialPageItem));
             AddUnder<AdminParentSubview>(game, typeof(DebugSubview), typeof(EventSettingsSubview), typeof(PlayerRolesSubview),
                 typeof(SanctionsSubview), typeof(SpecialObjectsSubview), typeof(VideoStreamsSubview), typeof(WeatherSubview));
@@ -163,10 +166,8 @@ namespace SelviVio.Player
             rooms._data._size = new Vector3(40, 5, 40);
             rooms._data._numAreas = new Vector3Int(2, 1, 2);
             rooms.gameObject.SetActive(true);
-            var hall = SceneBuilder.Add<LocationHolder>(null, false, "Hall");
-            hall._data._zone._transform = hall.transform;
-            hall._data._zone._bounds = new Bounds(Vector3.zero, new Vector3(20, 0, 20));
-            hall.gameObject.SetActive(true);
+            Location("Hall", 1, Vector3.zero, 20);
+            Location("Garden", 2, new Vector3(15, 0, 15), 6);
             foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
             {
                 var camera = new GameObject(kind + "Camera").AddComponent<Camera>();
@@ -239,6 +240,27 @@ namespace SelviVio.Player
                     type.GetField("_transformCharacter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         ?.SetValue(part, character.transform);
             return character;
+        }
+
+        /// <summary>A location for the map and the teleports: a square zone of the given side.</summary>
+        private static void Location(string name, int id, Vector3 center, float side)
+        {
+            var location = SceneBuilder.Add<LocationHolder>(null, false, name);
+            location.transform.position = center;
+            location._data._locationId = id;
+            location._data._nameOnMapLocalizationId = name;
+            location._data._zone._transform = location.transform;
+            location._data._zone._bounds = new Bounds(Vector3.zero, new Vector3(side, 0, side));
+            location.gameObject.SetActive(true);
+        }
+
+        /// <summary>A row of buttons under a panel, as many as the panel's design has.</summary>
+        private static List<Button> Buttons(Component panel, string name, int count)
+        {
+            var buttons = new List<Button>();
+            for (var i = 0; i < count; i++)
+                buttons.Add(SceneBuilder.Add<Button>(panel.transform, true, name + (i + 1)));
+            return buttons;
         }
 
         /// <summary>Objects that the scene places under a screen's or panel's object.</summary>

@@ -5,6 +5,17 @@ using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Reactions;
+using SelviVio.App.Constants;
+using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Model;
+using SelviVio.App.Modules.Character.Model.Enumerations;
+using System.Collections.Generic;
+using System.Linq;
+using SelviVio.Core.Systems.Communication.Model.Data;
+using TMPro;
+using UnityEngine.UI;
 using SelviVio.App.Screens.Wardrobe.Popups.Wardrobe;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
@@ -86,6 +97,52 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal(CamerasModule.DefaultMode, CamerasModule.CurrentMode);
             Assert.True(InputModule.CanSpinCharacter);
             Object.Destroy(eye);
+        }
+    
+        [Fact]
+        public void AUserToInteractWithGetsAPanelWithTheirBadgeAndTheVoiceActionTheirStateAllows()
+        {
+            var cy = new OtherAttendee(603);
+            cy.Ping("Cy Moss");
+            UsersModel.DispatchWantInteractWith(603);
+            var panel = Find<OtherUserTopSubview>();
+            Assert.True(panel.gameObject.activeInHierarchy);
+            Assert.Equal("Cy Moss", ((TMP_Text)panel.Get("_textName")).text);
+            Assert.True(((Button)panel.Get("_buttonVoiceChat")).gameObject.activeSelf);
+            Assert.Equal("InviteVoiceChat", panel.Get("_textVoiceTip").Get("_id"));
+
+            cy.Ping("Cy Moss", "603_1");
+            UsersModel.DispatchWantInteractWith(603);
+            Assert.Equal("JoinVoiceChat", panel.Get("_textVoiceTip").Get("_id"));
+
+            cy.Publish(new ExitGameData());
+            Assert.False(panel.gameObject.activeInHierarchy);
+        }
+    
+        [Fact]
+        public void ReactionKeysShowAFeatureForAWhileOrPlayAReactionAndRTogglesTheBar()
+        {
+            var hud = Find<ReactionsHudSubview>();
+            Press(KeyCode.R);
+            Assert.True(((Toggle)hud.Get("_toggleReactions")).isOn);
+            Press(KeyCode.R);
+            Assert.False(((Toggle)hud.Get("_toggleReactions")).isOn);
+
+            var me = CharacterModule.GetMyLocalCharacter();
+            var applause = me.GetComponentsInChildren<ApplauseFeature>(true).Single();
+            Press(KeyCode.Alpha1);
+            Assert.True(applause.gameObject.activeSelf);
+            Assert.Equal(1, ApplauseModel.NumApplause);
+            Assert.True(Host.FramesUntil(() => !applause.gameObject.activeSelf, 160));
+            Assert.Equal(0, ApplauseModel.NumApplause);
+
+            ((List<Button>)hud.Get("_buttonsFeatures"))[1].onClick.Invoke();
+            Assert.True(me.GetComponentsInChildren<BaseFeature>(true).Single(f => f._kind == FeatureKind.Heart).gameObject.activeSelf);
+
+            // The second reaction key past the features plays the second reaction state.
+            Press(KeyCode.Alpha7);
+            var animator = me.GetComponentInChildren<AvatarPrefabHolder>()._data._animator;
+            Assert.Equal((int)CharacterState.CustomStateA + 1, animator.GetInteger(AnimationParameters.PlayerStateId));
         }
     }
 }

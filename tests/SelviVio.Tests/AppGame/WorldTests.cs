@@ -10,9 +10,14 @@ using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
+using System.Linq;
+using SelviVio.App.Screens.Game.Popups.Game.Map;
+using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static SelviVio.Tests.AppGame.GameScene;
+using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
 {
@@ -78,6 +83,22 @@ namespace SelviVio.Tests.AppGame
             Assert.True((me.TransformPoint(anchor) - CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position).magnitude < 0.01f);
             Host.Frames(3);
             Assert.Contains(me.position, CharacterModule.GetMyLocalCharacter().PhotonView.LastSerialized);
+        }
+
+        [Fact]
+        public void TheMapKeyShowsTheLocationsAndAPickedOneTeleportsMeIntoIt()
+        {
+            Press(KeyCode.L);
+            Assert.True(Shown<MapPopupSubview>());
+            Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<MapItem>().Select(m => m._locationId).OrderBy(i => i));
+
+            var garden = Object.FindObjectsOfType<MapItem>().Single(m => m._locationId == 2);
+            ((Button)garden.Get("_button")).onClick.Invoke();
+            Host.Frame();
+            Assert.False(Shown<MapPopupSubview>());
+            var position = CharacterModule.GetMyLocalCharacter().Position;
+            Assert.InRange(position.x, 12f, 18f);
+            Assert.InRange(position.z, 12f, 18f);
         }
 
         private static void Hold(KeyCode key, int frames)
