@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace SelviVio.Player
@@ -34,23 +36,26 @@ namespace SelviVio.Player
 
         public static T Prefab<T>(string name = null) where T : Component => Host.MakePrefab(Add<T>(null, true, name));
 
-        public static void Fill(Component component, int depth)
+        public static void Fill(Component component, int depth) => Fill(component, component.transform, depth);
+
+        /// <summary>The serialized fields of a component, or of a plain serializable object that it holds.</summary>
+        private static void Fill(object target, Transform owner, int depth)
         {
-            for (var type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            for (var type = target.GetType(); type != null && type != typeof(object) && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
                 foreach (var field in type.GetFields(Flags).Where(IsSerialized))
-                    FillField(component, field, depth);
+                    FillField(target, owner, field, depth);
         }
 
         private static bool IsSerialized(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
-        private static void FillField(Component owner, FieldInfo field, int depth)
+        private static void FillField(object target, Transform owner, FieldInfo field, int depth)
         {
-            var current = field.GetValue(owner);
+            var current = field.GetValue(target);
             if (current is Object existing && existing != null) return;
             if (current != null && !(current is Object)) return;
-            var value = Create(field.FieldType, field.Name, owner.transform, depth);
-            if (value != null) field.SetValue(owner, value);
+            var value = Create(field.FieldType, field.Name, owner, depth);
+            if (value != null) field.SetValue(target, value);
         }
 
         private static object Create(Type type, string name, Transform parent, int depth)
@@ -68,6 +73,13 @@ namespace SelviVio.Player
             if (type == typeof(TextAsset)) return new TextAsset(string.Empty);
             if (typeof(ScriptableObject).IsAssignableFrom(type) && Concrete(type) is Type so)
                 return ScriptableObject.CreateInstance(so);
+            if (IsPlainSerializable(type) && depth < MaxDepth)
+            {
+                // Unity never leaves such a field null: it holds the object with its own fields set.
+                var plain = Activator.CreateInstance(type, true);
+                Fill(plain, parent, depth + 1);
+                return plain;
+            }
             if (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type) || depth >= MaxDepth)
                 return null;
             if (!(Concrete(type) is Type concrete)) return null;
@@ -76,11 +88,17 @@ namespace SelviVio.Player
             var go = new GameObject(name.TrimStart('_'));
             if (!isPrefab) go.transform.SetParent(parent, false);
             var component = go.AddComponent(concrete);
+            // A toggle comes with its label, as Unity's own toggle does.
+            if (component is Toggle) Child("Label", go.transform).gameObject.AddComponent<TextMeshProUGUI>();
             Fill(component, depth + 1);
             if (isPrefab) Host.MakePrefab(go);
             else if (StartsHidden(concrete)) go.SetActive(false);
             return component;
         }
+
+        private static bool IsPlainSerializable(Type type) =>
+            type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) &&
+            GameTypes.Contains(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
         /// <summary>Popups, top and middle subviews wait hidden until the game shows them.</summary>
         private static bool StartsHidden(Type type) =>

@@ -14,6 +14,8 @@ using SelviVio.Libs.InputLib.Modules.Input;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Modules.World;
+using SelviVio.App.Modules.World.Components;
+using SelviVio.Core.Modules.Navigation.Model.Data;
 using SelviVio.App.Screens.Game.Popups.Game;
 using SelviVio.App.Screens.Game.Popups.Voice;
 using SelviVio.Core.Modules.Navigation.Model.DataHolders;
@@ -133,7 +135,7 @@ namespace SelviVio.Player
         /// <summary>
         /// The game scene: the game app and its screens with the HUD panels, tutorial pages and
         /// admin panels placed under them, the services with their characters' prefabs and voice
-        /// objects, the rooms and two locations, cameras, the world and the game's popups.
+        /// objects, the rooms and two locations, a video screen, cameras, the world and the game's popups.
         /// </summary>
         private static void BuildGame()
         {
@@ -168,6 +170,8 @@ namespace SelviVio.Player
             rooms.gameObject.SetActive(true);
             Location("Hall", 1, Vector3.zero, 20);
             Location("Garden", 2, new Vector3(15, 0, 15), 6);
+            var screen = SceneBuilder.Add<VideoStreamPerformer>(null, true, "HallScreen");
+            screen.Set("_transformPoints", new List<Transform> { screen.transform }).Set("_roomsGroup", new RoomsGroup { _rooms = { 1 } });
             foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
             {
                 var camera = new GameObject(kind + "Camera").AddComponent<Camera>();
@@ -221,7 +225,7 @@ namespace SelviVio.Player
             return Host.MakePrefab(WiredToRoot(go));
         }
 
-        /// <summary>Another user's character prefab, with the badge shown above its head.</summary>
+        /// <summary>Another user's character prefab, with the badge above its head, hidden until near.</summary>
         private static GameObject OtherCharacter()
         {
             var character = SceneBuilder.Add<OtherLocalCharacterEntity>(null);
@@ -229,6 +233,7 @@ namespace SelviVio.Player
             badge.transform.SetParent(character.transform, false);
             badge.Set("_characterEntity", character);
             SceneBuilder.Fill(badge, 1);
+            ((GameObject)badge.GetType().GetField("_gameObjectBadge", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(badge)).SetActive(false);
             return Host.MakePrefab(WiredToRoot(character.gameObject));
         }
 

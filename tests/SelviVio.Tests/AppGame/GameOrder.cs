@@ -10,15 +10,14 @@ using Xunit.Sdk;
 namespace SelviVio.Tests.AppGame
 {
     /// <summary>
-    /// The game tests share one scene, so they run in a fixed order, class by class and test by
-    /// test as named, with the quit last, as it ends the session.
+    /// The game tests share one scene, so they run in a fixed order, as named, with the quit last,
+    /// as it ends the session.
     /// </summary>
     public class GameOrder : ITestCaseOrderer
     {
         public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
             testCases
-                .OrderBy(t => t.TestMethod.TestClass.Class.Name == typeof(QuitTests).FullName)
-                .ThenBy(t => t.TestMethod.TestClass.Class.Name, StringComparer.Ordinal)
+                .OrderBy(t => t.TestMethod.Method.Name == nameof(GameTests.QuittingSaysGoodbyeLeavesTheRoomThenDisconnectsAndQuits))
                 .ThenBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
     }
 

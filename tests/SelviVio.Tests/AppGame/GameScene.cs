@@ -33,6 +33,9 @@ namespace SelviVio.Tests.AppGame
         /// <summary>How long the connecting screen stood before the game screens came.</summary>
         public readonly float ConnectingSeconds;
 
+        /// <summary>Where my character stood when the game screens came.</summary>
+        public readonly Vector3 StartPosition;
+
         public GameScene()
         {
             World.Clear();
@@ -59,6 +62,7 @@ namespace SelviVio.Tests.AppGame
             var connectingStart = Time.time;
             Assert.True(Host.FramesUntil(() => Shown<GameplayScreen>(), 600));
             ConnectingSeconds = Time.time - connectingStart;
+            StartPosition = CharacterModule.GetMyLocalCharacter().Position;
             Assert.True(Host.FramesUntil(() => CharacterModule.GetMyLocalCharacter().PhotonView != null, 600));
         }
 
@@ -77,7 +81,6 @@ namespace SelviVio.Tests.AppGame
     }
 
     [CollectionDefinition(nameof(GameScene))]
-    [TestCaseOrderer("SelviVio.Tests.AppGame.GameOrder", "SelviVio.Tests")]
     public class GameSceneCollection : ICollectionFixture<GameScene>
     {
     }

@@ -11,6 +11,10 @@ using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using System.Linq;
+using SelviVio.App.Modules.Character.Components.Other;
+using SelviVio.Core.Model.Local;
+using SelviVio.Core.Model.Local.Data;
+using TMPro;
 using SelviVio.App.Screens.Game.Popups.Game.Map;
 using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
 using UnityEngine;
@@ -21,13 +25,8 @@ using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
 {
-    [Collection(nameof(GameScene))]
-    public class WorldTests
+    public partial class GameTests
     {
-        private readonly GameScene _scene;
-
-        public WorldTests(GameScene scene) => _scene = scene;
-
         [Fact]
         public void ConnectingTakesItsFixedTimeThenTheGameScreensOpenAtTheStartLocation()
         {
@@ -40,9 +39,8 @@ namespace SelviVio.Tests.AppGame
             Assert.True(ChatService.CanChat);
             Assert.Equal("1", PhotonNetwork.CurrentRoom.Name);
             Assert.True(CullingModule.IsOcclusionActive);
-            var position = CharacterModule.GetMyLocalCharacter().Position;
-            Assert.InRange(position.x, -10f, 10f);
-            Assert.InRange(position.z, -10f, 10f);
+            Assert.InRange(_scene.StartPosition.x, -10f, 10f);
+            Assert.InRange(_scene.StartPosition.z, -10f, 10f);
         }
 
         [Fact]
@@ -99,6 +97,32 @@ namespace SelviVio.Tests.AppGame
             var position = CharacterModule.GetMyLocalCharacter().Position;
             Assert.InRange(position.x, 12f, 18f);
             Assert.InRange(position.z, 12f, 18f);
+        }
+
+        [Fact]
+        public void ABadgeShowsAboveAUserWithinTenMetresOfMyCameraWhileBadgesAreOn()
+        {
+            var di = new OtherAttendee(604);
+            di.Ping("Di Ross");
+            var badge = CharacterModule.GetOtherLocalCharacter(604).GetComponentInChildren<BadgePerformer>();
+            var view = (GameObject)badge.Get("_gameObjectBadge");
+            var camera = CamerasModule.GetCameraData(CameraKind.My)._transform;
+
+            camera.position = view.transform.position + Vector3.back * 9;
+            Host.Frame();
+            Assert.True(view.activeSelf);
+            Assert.Equal("Di Ross", ((TMP_Text)badge.Get("_textName")).text);
+
+            camera.position = view.transform.position + Vector3.back * 11;
+            Host.Frame();
+            Assert.False(view.activeSelf);
+
+            camera.position = view.transform.position;
+            LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = false;
+            Host.Frame();
+            Assert.False(view.activeSelf);
+            LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = true;
+            di.Publish(new ExitGameData());
         }
 
         private static void Hold(KeyCode key, int frames)

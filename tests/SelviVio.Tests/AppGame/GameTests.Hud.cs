@@ -32,8 +32,7 @@ using static SelviVio.Tests.AppGame.GameScene;
 
 namespace SelviVio.Tests.AppGame
 {
-    [Collection(nameof(GameScene))]
-    public class HudTests
+    public partial class GameTests
     {
         [Fact]
         public void TheAvatarKeyOpensTheWardrobeInPlaceOfTheHudAndTheNewLookGoesToOthers()

@@ -1,9 +1,0 @@
-using Xunit;
-
-namespace SelviVio.Tests.AppGame
-{
-    [Collection(nameof(GameScene))]
-    public class QuitTests
-    {
-    }
-}
