@@ -82,8 +82,9 @@ namespace SelviVio.Player
             return component;
         }
 
-        /// <summary>Popups and top subviews wait hidden until the game shows them.</summary>
+        /// <summary>Popups, top subviews and a screen's own panels wait hidden until the game shows them.</summary>
         private static bool StartsHidden(Type type) =>
+            type.BaseType == typeof(SelviVio.App.Screens.Common.BaseSubview) ||
             typeof(SelviVio.App.Screens.Common.BasePopupSubview).IsAssignableFrom(type) ||
             typeof(SelviVio.App.Screens.Common.BaseTopSubview).IsAssignableFrom(type);
 

@@ -22,6 +22,7 @@ using SelviVio.App.Screens.Launching.SignUp;
 using SelviVio.App.Screens.Launching.Start;
 using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Modules.Localization;
+using SelviVio.Core.Modules.Localization.Components.Helpers;
 using PrinoNo.AssFramework.App;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.DataHolders;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
@@ -63,8 +64,8 @@ namespace SelviVio.Player
         };
 
         /// <summary>
-        /// The first scene: the parent app with the inactive launching app, the basic popups and
-        /// the localization module with its table.
+        /// The first scene: the parent app with the inactive launching app (its language screen
+        /// with a language dropdown), the basic popups and the localization module with its table.
         /// </summary>
         public static void BuildFirst(string dataFolder)
         {
@@ -77,6 +78,7 @@ namespace SelviVio.Player
                 SceneBuilder.Add<BasicPopups>(null);
 
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
+                SceneBuilder.Add<LocalizationDropdownHelper>(launchingApp.GetComponentInChildren<SelectLanguageScreen>(true).transform);
                 launchingApp.gameObject.SetActive(false);
                 App<ParentApp>(parentApp => parentApp.Set("_launchingApp", launchingApp));
             });

@@ -35,7 +35,7 @@ namespace SelviVio.App.Screens.Launching.LogIn
                 Loading.ShowMinimal(3f);
                 // Reset is sent with the field text as typed; unlike log-in it is not trimmed
                 // first.
-                ServerService.ResetPassword(_inputFieldEmail.text, ResetPassCompletedHandler, null, HandleFail);
+                ServerService.ResetPassword(_inputFieldEmail.text, () => ResetPassCompletedHandler(_inputFieldEmail.text), null, HandleFail);
             }
         }
 
@@ -55,10 +55,10 @@ namespace SelviVio.App.Screens.Launching.LogIn
             }
         }
 
-        private static void ResetPassCompletedHandler()
+        private static void ResetPassCompletedHandler(string email)
         {
             Loading.Hide();
-            Message.Show("lnch.LinkSentEmail", "cmn.Cool", ServerService.AuthEmail);
+            Message.Show("lnch.LinkSentEmail", "cmn.Cool", email);
         }
         #endregion Private
     }
