@@ -1,3 +1,4 @@
+using System;
 using Firebase.Auth;
 using SelviVio.App.Screens.Launching.EditInfo;
 using SelviVio.App.Screens.Launching.LogIn;
@@ -12,9 +13,11 @@ using Xunit;
 namespace SelviVio.Tests.AppLaunch
 {
     /// <summary>J4–J6, J8 and J11: the cached session, sign-up, log-in, the profile and its end.</summary>
-    public class AccountTests
+    public class AccountTests : IDisposable
     {
         public AccountTests() => World.Clear();
+
+        public void Dispose() => Launch.Stop();
 
         [Fact]
         public void ACachedSessionGoesToTheEventsOrToTheProfileFormWhenTheAccountHasNoName()

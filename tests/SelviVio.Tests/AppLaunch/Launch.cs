@@ -34,20 +34,27 @@ namespace SelviVio.Tests.AppLaunch
         /// </summary>
         public static void Start(string settings = null)
         {
-            World.Clear();
+            Stop();
             FirebaseAuth.ResetAll();
             FirebaseFirestore.ResetAll();
             FirebaseStorage.ResetAll();
             typeof(Host).GetProperty(nameof(Host.QuitRequested)).SetValue(null, false);
-            // The game runs one ParentApp; the earlier tests' ones are gone, but the static handler
-            // that each subscribed to the launching app's end is still there.
-            typeof(LaunchingApp).GetField(nameof(LaunchingApp.OnFinished), BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, (Action)(() => { }));
 
             Program.Start();
             if (settings != null)
                 ServeSettings(settings);
             Host.FramesUntil(() => Shown() == "SelectLanguageScreen", 300);
+        }
+
+        /// <summary>
+        /// Clears the world. The game runs one ParentApp; a cleared one is gone, but the static
+        /// handler that it subscribed to the launching app's end would join the next one's.
+        /// </summary>
+        public static void Stop()
+        {
+            World.Clear();
+            typeof(LaunchingApp).GetField(nameof(LaunchingApp.OnFinished), BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, (Action)(() => { }));
         }
 
         /// <summary>Has the CDN serve this settings file (none when empty).</summary>

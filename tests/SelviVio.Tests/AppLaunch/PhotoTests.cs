@@ -15,9 +15,11 @@ using Xunit;
 namespace SelviVio.Tests.AppLaunch
 {
     /// <summary>J9–J10: the profile photo from the webcam, a file or Facebook.</summary>
-    public class PhotoTests
+    public class PhotoTests : IDisposable
     {
         public PhotoTests() => World.Clear();
+
+        public void Dispose() => Launch.Stop();
 
         /// <summary>Starts signed in as a new user with a name and no photo, on the profile screen.</summary>
         private static string StartOnProfile(string email, string name)

@@ -18,13 +18,15 @@ using Xunit;
 namespace SelviVio.Tests.AppLaunch
 {
     /// <summary>J1–J3: boot, the launch settings with their version gate, and the language.</summary>
-    public class StartTests
+    public class StartTests : IDisposable
     {
         /// <summary>The player's settings file with other versions, languages and options.</summary>
         private static string Settings(string versions, string languages = "English", string options = "0\t0") =>
             $"https://app-host.example/download\n{versions}\n{languages}\n{options}\n50\t20\t100\t50\t100\t100\n0\t0\t0\t0\t0\t0\t0\t0\t0\t0\n";
 
         public StartTests() => World.Clear();
+
+        public void Dispose() => Launch.Stop();
 
         [Fact]
         public void BootActivatesTheLaunchingAppAndLearnsTheServerTime()
