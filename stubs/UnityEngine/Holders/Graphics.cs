@@ -193,10 +193,17 @@ namespace UnityEngine
     {
         public static bool ready => true;
 
-        /// <summary>The stand-in caches no downloads, so there is always nothing left to clear.</summary>
-        public static bool ClearCache() => true;
+        /// <summary>The host's part: how many times a clear was asked for.</summary>
+        public static int ClearCount { get; private set; }
 
-        public static bool ClearCache(int expiration) => true;
+        /// <summary>The stand-in caches no downloads, so there is always nothing left to clear.</summary>
+        public static bool ClearCache()
+        {
+            ClearCount++;
+            return true;
+        }
+
+        public static bool ClearCache(int expiration) => ClearCache();
     }
 
     public static class Resources
