@@ -99,6 +99,23 @@ namespace SelviVio.Tests.Core
         }
 
         [Fact]
+        public void OnceConnectedTheSharedDataIsPolledEveryNineteenthInterval()
+        {
+            SharedModel.Handle(new EventSettingsData { Version = 1, RequestServerDataInterval = 0.1f });
+            CommunicationSystem.Connect();
+            Host.Frames(5);
+            FirebaseFirestore.LoadDocuments($@"{{
+                ""eventsRelated/{EventId}/shared/0"": {{""DataId"": 0, ""Version"": 4}}
+            }}");
+
+            // Intervals of 0.1 s (3 or 4 frames each): the 19th ends after 57 to 76 frames.
+            Host.Frames(50);
+            Assert.False(SharedModel.HasServerData(0));
+            Assert.True(Host.FramesUntil(() => SharedModel.HasServerData(0), 30));
+            CommunicationSystem.DisconnectAll();
+        }
+
+        [Fact]
         public void ActivityDataIsStoredUnderItsActivityAndARequestBringsItBack()
         {
             var data = new UniversalServerActivityData { ActivityId = 601, DataId = 1 };

@@ -15,7 +15,7 @@ namespace SelviVio.Tests.Core
     /// <summary>
     /// LoadingsModule over the UnityWebRequest stand-in, whose hosts are mapped to a local folder.
     /// </summary>
-    public class LoadingsTests
+    public class LoadingsTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "selvivio-core-tests", Guid.NewGuid().ToString("N"));
 
@@ -25,6 +25,13 @@ namespace SelviVio.Tests.Core
             Directory.CreateDirectory(_folder);
             UnityWebRequest.MapHost("img.example", _folder);
             UnityWebRequest.MapHost("cdn.example", _folder);
+        }
+
+        public void Dispose()
+        {
+            UnityWebRequest.MapHost("img.example", null);
+            UnityWebRequest.MapHost("cdn.example", null);
+            Directory.Delete(_folder, true);
         }
 
         private void WriteImage(string name) => File.WriteAllBytes(Path.Combine(_folder, name), new Texture2D(3, 2).EncodeToPNG());

@@ -123,6 +123,7 @@ namespace SelviVio.Tests.Core
             Assert.Equal("Eve", ServerService.Account.Name);
             Assert.Equal("CTO", Read($"accounts/{uid}")["Position"]);
             Assert.Equal(url, ServerService.Account.CustomPhotoUrl);
+            FirebaseStorage.ResetAll();
         }
 
         [Fact]
