@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ChatServer;
 using Firebase.Firestore;
@@ -139,7 +140,7 @@ namespace SelviVio.Tests.Core
             CommunicationSystem.SendServerUser(data, onSuccess: () => saved = true);
             Assert.True(Host.FramesUntil(() => saved, 5));
 
-            Assert.Equal(3L, ((System.Collections.Generic.Dictionary<string, object>)Read($"eventsRelated/{EventId}/users/{Me}/data/0")["Data"])["Int"]);
+            Assert.Equal(3L, ((Dictionary<string, object>)Read($"eventsRelated/{EventId}/users/{Me}/data/0")["Data"])["Int"]);
             var property = (UniversalServerUserData)SerializedData.Deserialize(PhotonNetwork.LocalPlayer.CustomProperties["sr0"]);
             Assert.Equal(Me, property.UserId);
             Assert.Equal(3, property.Data.Int);
