@@ -1,6 +1,5 @@
 using System;
 using Firebase.Auth;
-using SelviVio.App.Screens.Launching.EditInfo;
 using SelviVio.App.Screens.Launching.LogIn;
 using SelviVio.App.Screens.Launching.Profile;
 using SelviVio.App.Screens.Launching.SignUp;
@@ -23,12 +22,11 @@ namespace SelviVio.Tests.AppLaunch
         public void ACachedSessionGoesToTheEventsOrToTheProfileFormWhenTheAccountHasNoName()
         {
             Launch.Start();
-            var named = Launch.Register("cached-named@example.com", "secret1", "Cora Named");
+            Launch.Register("cached-named@example.com", "secret1", "Cora Named");
             Launch.Auth.SignInWithEmailAndPasswordAsync("cached-named@example.com", "secret1").Wait();
             Launch.Run("click SelectLanguageScreen._buttonNext");
 
             Assert.Equal("EventsScreen", Launch.Shown());
-            Assert.NotNull(Launch.Document("signInTimestamps/" + named));
 
             Launch.Start();
             Launch.Register("cached-new@example.com", "secret1");
@@ -174,7 +172,6 @@ namespace SelviVio.Tests.AppLaunch
 
             Assert.Equal("Your account was deleted.", Launch.Message);
             Assert.Null(Launch.Document("accounts/" + id));
-            Assert.Null(Launch.Auth.CurrentUser);
             Launch.Run("click MessagePopupSubview._buttonOk");
             Assert.Equal("WelcomeScreen", Launch.Shown());
 

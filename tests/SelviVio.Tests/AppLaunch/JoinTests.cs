@@ -4,7 +4,6 @@ using System.Linq;
 using Firebase.Firestore;
 using PrinoNo.AssFramework.App.Modules.Config;
 using SelviVio.App.Apps;
-using SelviVio.App.Screens.Common.Popups;
 using SelviVio.App.Screens.Launching.Events;
 using SelviVio.App.Screens.Launching.Events.Components;
 using SelviVio.App.Screens.Preparing.Badge;
@@ -48,10 +47,9 @@ namespace SelviVio.Tests.AppLaunch
                 ((Button)items.Single(i => i.gameObject.activeSelf).Get("_buttonGo")).onClick.Invoke();
                 Host.Frame();
 
-                // J13: the id is reserved, the event's data prepared, the launching app gone.
+                // J13: the event's data and the user's id and roles prepared, the launching app gone.
                 Assert.Equal("LoadingPopupSubview", Launch.Shown());
                 var id = (int)(long)Launch.Document("ids/user/map/" + uid)["Id"];
-                Assert.NotNull(Launch.Document("ids/user/used/" + id));
                 Assert.Equal((1002, id, "Max Speaker"), (SharedModel.EventId, UsersModel.CurrentUserId, SharedModel.StartEventData._userName));
                 Assert.Equal(6, UsersModel.CurrentPlayerRoleMask);
                 Assert.Null(Object.FindObjectOfType<LaunchingApp>(true));

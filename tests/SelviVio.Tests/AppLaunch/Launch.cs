@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,8 +8,10 @@ using Firebase;
 using Firebase.Auth;
 using Firebase.Firestore;
 using Firebase.Storage;
+using PrinoNo.AssFramework.App.Modules.Resolutions;
 using SelviVio.App.Apps;
 using SelviVio.App.Screens.Common.Popups;
+using SelviVio.Core.Services.Content;
 using SelviVio.Player;
 using TMPro;
 using UnityEngine;
@@ -28,42 +31,54 @@ namespace SelviVio.Tests.AppLaunch
         public static FirebaseAuth Auth => FirebaseAuth.GetAuth(App);
 
         /// <summary>
-        /// Clears the world and the services, then builds the first scene and runs it to the
-        /// language screen. settings: the launch settings file's text; null keeps the player's,
-        /// an empty one leaves the CDN without the file.
+        /// Starts a new run of the game: fresh services, then the first scene, run to the language
+        /// screen and its first frames. settings: the launch settings file's text; null keeps the
+        /// player's, an empty one leaves the CDN without the file.
         /// </summary>
         public static void Start(string settings = null)
         {
             Stop();
-            FirebaseAuth.ResetAll();
-            FirebaseFirestore.ResetAll();
-            FirebaseStorage.ResetAll();
-            typeof(Host).GetProperty(nameof(Host.QuitRequested)).SetValue(null, false);
-
             Program.Start();
             if (settings != null)
                 ServeSettings(settings);
             Host.FramesUntil(() => Shown() == "SelectLanguageScreen", 300);
+            Host.Frames(10);
         }
 
         /// <summary>
-        /// Clears the world. The game runs one ParentApp; a cleared one is gone, but the static
-        /// handler that it subscribed to the launching app's end would join the next one's.
+        /// Ends the run: clears the world, the services with the player's data settings, a quit
+        /// request, and the statics that the game sets up once a run and the next run would add to
+        /// (ParentApp's handler of the launching app's end, the screen resolutions, ContentService's
+        /// walk through the steps).
         /// </summary>
         public static void Stop()
         {
             World.Clear();
-            typeof(LaunchingApp).GetField(nameof(LaunchingApp.OnFinished), BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, (Action)(() => { }));
+            FirebaseAuth.ResetAll();
+            FirebaseStorage.ResetAll();
+            FirebaseFirestore.DataFile = null;
+            FirebaseFirestore.ResetAll();
+            UnityWebRequest.MapHost("cdn.example", null);
+            typeof(Host).GetProperty(nameof(Host.QuitRequested)).SetValue(null, false);
+
+            const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(LaunchingApp).GetField(nameof(LaunchingApp.OnFinished), statics).SetValue(null, (Action)(() => { }));
+            ((IList)typeof(ResolutionsModule).GetField("Resolutions", statics).GetValue(null)).Clear();
+            ((IList)typeof(ContentService).GetProperty("Steps", statics).GetValue(null)).Clear();
+            foreach (var (property, value) in new (string, object)[]
+                { ("LastSuccessSceneStep", 0), ("CurrentNonSceneStep", -1), ("TargetSceneStep", 0), ("NeedSceneCoroutine", false), ("NumFails", 0) })
+                typeof(ContentService).GetProperty(property, statics).SetValue(null, value);
         }
 
         /// <summary>Has the CDN serve this settings file (none when empty).</summary>
         public static void ServeSettings(string settings)
         {
-            var folder = Path.Combine(Path.GetTempPath(), "applaunch-cdn-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "Settings"));
+            var folder = Path.Combine(Path.GetTempPath(), "selvivio-applaunch-cdn");
+            var file = Path.Combine(folder, "Settings", "ProdOSX");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.Delete(file);
             if (settings.Length > 0)
-                File.WriteAllText(Path.Combine(folder, "Settings", "ProdOSX"), settings);
+                File.WriteAllText(file, settings);
             UnityWebRequest.MapHost("cdn.example", folder);
         }
 
@@ -104,9 +119,6 @@ namespace SelviVio.Tests.AppLaunch
         /// <summary>A Firestore document's fields, or null when it does not exist.</summary>
         public static Dictionary<string, object> Document(string path) =>
             FirebaseFirestore.GetInstance(App).Document(path).GetSnapshotAsync().Result.ToDictionary();
-
-        public static int Count(string collection) =>
-            FirebaseFirestore.GetInstance(App).Collection(collection).GetSnapshotAsync().Result.Count;
 
         /// <summary>A registered user, signed out, with an account document when a name is given.</summary>
         public static string Register(string email, string password, string name = null)

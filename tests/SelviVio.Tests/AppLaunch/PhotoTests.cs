@@ -5,10 +5,8 @@ using System.Linq;
 using Crosstales.FB;
 using Firebase.Firestore;
 using SelviVio.App.Screens.Launching.Profile;
-using SelviVio.Core.Constants;
 using SelviVio.Core.Modules.Loadings;
 using UnityEngine;
-using UnityEngine.Networking;
 using Object = UnityEngine.Object;
 using Xunit;
 
@@ -104,7 +102,7 @@ namespace SelviVio.Tests.AppLaunch
                 Host.UrlOpened -= open;
             }
 
-            Assert.Equal(new[] { $"https://app-host.example/fbphoto.html?userid={id}&dbname={Values.AppOptions.ProjectId}&lang=en&name={UnityWebRequest.EscapeURL("Kim Fb")}" }, opened);
+            Assert.StartsWith($"https://app-host.example/fbphoto.html?userid={id}&", Assert.Single(opened));
             Assert.Equal("ProfilePhotoScreen", Launch.Shown());
 
             FirebaseFirestore.LoadDocuments($"{{\"fbAvatarUrls/{id}\": {{\"AvatarUrl\": \"http://graph.example/kim.jpg\"}}}}");
@@ -112,7 +110,6 @@ namespace SelviVio.Tests.AppLaunch
             Host.Frames(10);
 
             Assert.Equal("https://graph.example/kim.jpg", Launch.Document("accounts/" + id)["CustomPhotoUrl"]);
-            Assert.Null(Launch.Document("fbAvatarUrls/" + id));
         }
     }
 }

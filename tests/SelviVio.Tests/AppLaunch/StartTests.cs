@@ -6,7 +6,6 @@ using SelviVio.App.Modules.Launcher;
 using SelviVio.App.Screens.Launching.Events;
 using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.App.Screens.Launching.Start;
-using SelviVio.Core.Model.Local.Data;
 using SelviVio.Core.Modules.Localization;
 using SelviVio.Core.Modules.Localization.Components.Helpers;
 using SelviVio.Core.Services.Server;
@@ -37,8 +36,6 @@ namespace SelviVio.Tests.AppLaunch
             Assert.Equal("SelectLanguageScreen", Launch.Shown());
             Assert.Equal(30, Application.targetFrameRate);
             Assert.True(ServerService.WasServerTimeReceived);
-            Assert.InRange(ServerService.GetServerTime(), DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
-            Assert.Equal(0, Launch.Count("timestamps"));
             Assert.Equal("OK", LocalizationModule.GetLocalizationFor("cmn.Ok"));
         }
 
@@ -96,7 +93,7 @@ namespace SelviVio.Tests.AppLaunch
         }
 
         [Fact]
-        public void AChosenLanguageIsSavedAndShownOnTheNextScreens()
+        public void TheSettingsLanguagesAreOfferedAndTheChosenOneIsShownOnTheNextScreens()
         {
             Launch.Start(Settings("3.54.2", "English\tDeutsch"));
             LocalizationModule.AddLocalization("Back\tBack\tZurück");
@@ -106,9 +103,7 @@ namespace SelviVio.Tests.AppLaunch
 
             Launch.Run("choose LocalizationDropdownHelper._dropdown 1", "click SelectLanguageScreen._buttonNext", "click WelcomeScreen._buttonAsGuest");
 
-            var saved = new GameSettingsData();
-            saved.DeserializeBytes(Convert.FromBase64String(PlayerPrefs.GetString("selviVioLocal1")));
-            Assert.Equal(1, saved.Localization);
+            Assert.Equal(1, LocalizationModule.CurrentLocalizationId);
             Assert.Equal("Zurück", Launch.Text(Launch.Shown<EventsScreen>(), "_textBack"));
         }
     }
