@@ -98,6 +98,7 @@ namespace SelviVio.Tests.Rendering
         [Fact]
         public void CullingModuleFeedsItsZonesToTheOcclusionShaderAndSwitchesThemByTheReadBackStates()
         {
+            Host.Frame();
             var camera = RenderingWorld.AddMainCamera();
             RenderingWorld.UsePrinoNoPipeline(TopQuality);
             CullingModule module = null;
