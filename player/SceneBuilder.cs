@@ -100,8 +100,9 @@ namespace SelviVio.Player
             type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) &&
             GameTypes.Contains(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
-        /// <summary>Popups, top and middle subviews wait hidden until the game shows them.</summary>
+        /// <summary>Popups, top and middle subviews and a screen's own panels wait hidden until the game shows them.</summary>
         private static bool StartsHidden(Type type) =>
+            type.BaseType == typeof(SelviVio.App.Screens.Common.BaseSubview) ||
             typeof(SelviVio.App.Screens.Common.BasePopupSubview).IsAssignableFrom(type) ||
             typeof(SelviVio.App.Screens.Common.BaseTopSubview).IsAssignableFrom(type) ||
             typeof(SelviVio.App.Screens.Common.BaseMiddleSubview).IsAssignableFrom(type);
