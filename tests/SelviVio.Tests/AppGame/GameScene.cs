@@ -1,4 +1,7 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
+using PrinoNo.AssFramework.App.Modules.Resolutions;
 using ChatServer;
 using Firebase.Firestore;
 using Photon.Pun;
@@ -38,8 +41,19 @@ namespace SelviVio.Tests.AppGame
 
         public GameScene()
         {
+            // A fresh run: services, a quit asked for earlier, the screen resolutions that the start
+            // adds to, and this machine's display modes.
             World.Clear();
+            typeof(Host).GetProperty(nameof(Host.QuitRequested)).SetValue(null, false);
+            ((IList)typeof(ResolutionsModule).GetField("Resolutions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             ChatHub.ResetAll();
+            Screen.resolutions = new[]
+            {
+                new Resolution { width = 1280, height = 720 },
+                new Resolution { width = 1024, height = 768 },
+                new Resolution { width = 1920, height = 1080 },
+                new Resolution { width = 2560, height = 1440 },
+            };
             PhotonNetwork.Disconnect();
             Host.Frame();
             SelviVio.Player.Program.Start();

@@ -7,6 +7,7 @@ using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Reactions;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Tutorial;
 using SelviVio.App.Constants;
 using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Modules.Character.Model;
@@ -142,6 +143,25 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.Alpha7);
             var animator = me.GetComponentInChildren<AvatarPrefabHolder>()._data._animator;
             Assert.Equal((int)CharacterState.CustomStateA + 1, animator.GetInteger(AnimationParameters.PlayerStateId));
+        }
+    
+        [Fact]
+        public void TheTutorialKeyShowsItsPagesOneAtATimeAndGoingPastTheLastCloses()
+        {
+            Press(KeyCode.T);
+            var popup = Find<TutorialPopupSubview>();
+            Assert.True(popup.gameObject.activeInHierarchy);
+            var pages = popup.GetComponentsInChildren<TutorialPageItem>(true).Select(p => (GameObject)p.Get("_gameObjectContent")).ToArray();
+            var first = pages.Single(p => p.activeSelf);
+
+            Run("click TutorialPopupSubview._buttonNext");
+            Assert.Equal(pages.Single(p => p != first), pages.Single(p => p.activeSelf));
+            Assert.False(((Button)popup.Get("_buttonNext")).gameObject.activeSelf);
+            Assert.Equal(new object[] { 2, 2 }, (object[])popup.Get("_textStep").Get("_forFormat"));
+
+            Run("click TutorialPopupSubview._buttonNextBig");
+            Assert.False(popup.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(pages, p => p.activeSelf);
         }
     }
 }

@@ -41,7 +41,6 @@ namespace SelviVio.Tests.AppGame
         public void QuittingSaysGoodbyeLeavesTheRoomThenDisconnectsAndQuits()
         {
             var bo = new OtherAttendee(609);
-            var quitBefore = Host.QuitRequested;
             Run("click QuitHudSubview._buttonQuit");
             Run("click ConfirmPopupSubview._buttonYes");
             bo.Chat.Exchange();
@@ -53,8 +52,8 @@ namespace SelviVio.Tests.AppGame
             Assert.True(PhotonNetwork.IsConnected);
             Assert.True(Host.FramesUntil(() => !PhotonNetwork.IsConnected, 20));
             Assert.False(ChatService.CanChat);
-            // A quit asked for earlier in this process leaves nothing more to see.
-            Assert.True(quitBefore || !Host.QuitRequested && Host.FramesUntil(() => Host.QuitRequested, 40));
+            Assert.False(Host.QuitRequested);
+            Assert.True(Host.FramesUntil(() => Host.QuitRequested, 40));
         }
 
         private static DialogItem[] DialogItems() =>
