@@ -88,8 +88,13 @@ namespace SelviVio.Player
             var go = new GameObject(name.TrimStart('_'));
             if (!isPrefab) go.transform.SetParent(parent, false);
             var component = go.AddComponent(concrete);
-            // A toggle comes with its label, as Unity's own toggle does.
+            // A toggle comes with its label and a scroll view with its viewport and content, as Unity's own do.
             if (component is Toggle) Child("Label", go.transform).gameObject.AddComponent<TextMeshProUGUI>();
+            if (component is ScrollRect scroll)
+            {
+                scroll.viewport = Child("Viewport", go.transform).gameObject.AddComponent<RectTransform>();
+                scroll.content = Child("Content", scroll.viewport).gameObject.AddComponent<RectTransform>();
+            }
             Fill(component, depth + 1);
             if (isPrefab) Host.MakePrefab(go);
             else if (StartsHidden(concrete)) go.SetActive(false);

@@ -7,7 +7,7 @@ using Firebase.Firestore;
 using Photon.Pun;
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Character;
-using SelviVio.App.Modules.Launcher;
+using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.Core.Model.Shared;
@@ -58,7 +58,7 @@ namespace SelviVio.Tests.AppGame
             Host.Frame();
             SelviVio.Player.Program.Start();
             FirebaseFirestore.ResetAll();
-            Assert.True(Host.FramesUntil(() => LauncherModule.LaunchingData != null, 100));
+            Assert.True(Host.FramesUntil(() => Shown<SelectLanguageScreen>(), 300));
 
             // What the launch, badge and wardrobe scenes leave behind for the game scene.
             UsersModel.ResetData();

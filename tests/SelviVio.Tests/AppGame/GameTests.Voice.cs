@@ -1,0 +1,148 @@
+using System.Linq;
+using Photon.Voice.Unity;
+using SelviVio.App.Screens.Common.Popups.Confirm;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.GameSettings;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.VoiceHud;
+using SelviVio.App.Screens.Game.Popups.Voice.Decide;
+using SelviVio.App.Screens.Game.Popups.Voice.Waiting;
+using SelviVio.Core.Model.Local;
+using SelviVio.Core.Model.Local.Data;
+using SelviVio.Core.Model.Users;
+using SelviVio.Core.Services.Voice;
+using SelviVio.Core.Systems.Communication.Model.Data;
+using SelviVio.Core.Systems.Communication.Model.Enumerations;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SelviVio.Player.Commands;
+using static SelviVio.Tests.AppGame.GameScene;
+
+namespace SelviVio.Tests.AppGame
+{
+    public partial class GameTests
+    {
+        [Fact]
+        public void AVoiceProposalWaitsForTheAnswerThenOpensAChatThatTheOtherIsToldToJoin()
+        {
+            var eve = new OtherAttendee(606);
+            eve.Ping("Eve Stone");
+            UsersModel.DispatchWantInteractWith(606);
+            Run("click OtherUserTopSubview._buttonVoiceChat");
+            // The microphone is granted, answering on the next frame; no offer of its settings.
+            Host.Frame();
+            Assert.False(Shown<ConfirmPopupSubview>());
+            eve.Chat.Exchange();
+            Assert.Equal(VoiceChatEventKind.Propose, eve.Chat.Last<VoiceChatEventData>().EventKind);
+            Assert.True(Shown<ProposeSentPopupSubview>());
+
+            eve.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.ProposeAccepted });
+            Assert.False(Shown<ProposeSentPopupSubview>());
+            Assert.True(Host.FramesUntil(() => VoiceService.IsInVoiceChat, 10));
+            var room = VoiceService.CurrentRoomName;
+            Assert.StartsWith(Me + "_", room);
+            Assert.Equal(room, UsersModel.CurrentVoiceChatData.VoiceChatName);
+            eve.Chat.Exchange();
+            var command = eve.Chat.Last<VoiceChatEventData>();
+            Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
+
+            // While I am in it, another asks to come in and is given the room.
+            var gus = new OtherAttendee(607);
+            gus.Ping("Gus Hall");
+            gus.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.RequestInvite });
+            Assert.Equal("Gus Hall", ((TMP_Text)Find<InviteRequestedPopupSubview>().Get("_textName")).text);
+            Press(KeyCode.Y);
+            gus.Chat.Exchange();
+            var answer = gus.Chat.Last<VoiceChatEventData>();
+            Assert.Equal((VoiceChatEventKind.RequestInviteAccepted, room), (answer.EventKind, answer.RoomName));
+
+            // No one else's voice comes, so the empty chat is left after four seconds.
+            Assert.True(Host.FramesUntil(() => UsersModel.CurrentVoiceChatData.VoiceChatName == string.Empty, 130));
+            Assert.False(VoiceService.IsInVoiceChat);
+        }
+
+        [Fact]
+        public void AProposalToMeIsAnsweredWithYOrNOrLeftToTimeOut()
+        {
+            var fay = new OtherAttendee(608);
+            fay.Ping("Fay Wu");
+            var popup = Find<VoiceProposedPopupSubview>();
+
+            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Press(KeyCode.N);
+            fay.Chat.Exchange();
+            Assert.Equal(VoiceChatEventKind.ProposeRejected, fay.Chat.Last<VoiceChatEventData>().EventKind);
+            Assert.False(popup.gameObject.activeInHierarchy);
+
+            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            Press(KeyCode.Y);
+            fay.Chat.Exchange();
+            Assert.Equal(VoiceChatEventKind.ProposeAccepted, fay.Chat.Last<VoiceChatEventData>().EventKind);
+
+            var answers = fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me);
+            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            Assert.True(Host.FramesUntil(() => !popup.gameObject.activeInHierarchy, 320));
+            fay.Chat.Exchange();
+            Assert.Equal(answers, fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me));
+        }
+    
+        [Fact]
+        public void InAVoiceChatTheHudListsMeAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
+        {
+            var hal = new OtherAttendee(610);
+            hal.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.JoinRoomCommand, RoomName = "610_1" });
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "610_1", 10));
+            var hud = Find<VoiceHudSubview>();
+            Assert.True(((Button)hud.Get("_buttonExit")).gameObject.activeSelf);
+            Assert.Equal(Me, hud.GetComponentsInChildren<VoiceUserItem>().Single().Get("_userId"));
+
+            Assert.True(VoiceService.WantTransmit);
+            Press(KeyCode.M);
+            Assert.False(VoiceService.WantTransmit);
+            Press(KeyCode.M);
+            Assert.True(VoiceService.WantTransmit);
+
+            Press(KeyCode.G);
+            Run("on GameSettingsTopSubview._togglePushToTalk");
+            Press(KeyCode.Escape);
+            Assert.False(VoiceService.WantTransmit);
+            Input.PressKey(KeyCode.M);
+            Host.Frame();
+            Assert.True(VoiceService.WantTransmit);
+            Input.ReleaseKey(KeyCode.M);
+            Host.Frame();
+            Assert.False(VoiceService.WantTransmit);
+            Press(KeyCode.G);
+            Run("off GameSettingsTopSubview._togglePushToTalk");
+            Press(KeyCode.Escape);
+
+            Press(KeyCode.U);
+            Assert.False(VoiceService.IsInRoom);
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "610_1", 10));
+
+            Run("click VoiceHudSubview._buttonExit");
+            Run("click ConfirmPopupSubview._buttonYes");
+            Assert.True(Host.FramesUntil(() => !((Button)hud.Get("_buttonExit")).gameObject.activeSelf, 5));
+            Assert.False(VoiceService.IsInRoom);
+        }
+
+        [Fact]
+        public void TheSettingsListTheMicrophonesAndTheChosenOneAndNoiseLevelGoToTheRecorder()
+        {
+            var recorder = Find<Recorder>();
+            Press(KeyCode.G);
+            var mics = (TMP_Dropdown)Find<GameSettingsTopSubview>().Get("_dropdownMic");
+            Assert.Equal(new[] { "Stand-in Microphone Photon", "Stand-in Microphone" }, mics.options.Select(o => o.text));
+
+            Run("choose GameSettingsTopSubview._dropdownMic 1");
+            Assert.Equal("Stand-in Microphone", LocalModel.GetOrInit<GameSettingsData>().LastMicName);
+            Assert.Equal((Recorder.MicType.Unity, "Stand-in Microphone"), (recorder.MicrophoneType, recorder.UnityMicrophoneDevice));
+            Run("choose GameSettingsTopSubview._dropdownMic 0");
+            Assert.Equal(Recorder.MicType.Photon, recorder.MicrophoneType);
+
+            ((Slider)Find<GameSettingsTopSubview>().Get("_sliderNoiseReduction")).value = 1f;
+            Assert.Equal(0.1f, recorder.VoiceDetectionThreshold, 4);
+        }
+    }
+}
