@@ -6,11 +6,21 @@ using SelviVio.App.Modules.World.Components;
 using SelviVio.App.Modules.World.Model;
 using SelviVio.App.Modules.World.Model.Data;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.VideoSettings;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Selfie;
+using SelviVio.App.Screens.Common.Popups.Message;
+using SelviVio.Core.Modules.PhotoRecording;
+using SelviVio.Core.Modules.VideoRecording;
+using PrinoNo.AssFramework.App.Modules.Cameras;
+using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
+using PrinoNo.FoldersLib;
+using System.IO;
+using System.Linq;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Tests.Chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SelviVio.Player.Commands;
 using static SelviVio.Tests.AppGame.GameScene;
 
 namespace SelviVio.Tests.AppGame
@@ -52,6 +62,72 @@ namespace SelviVio.Tests.AppGame
             Assert.False(player.Control.IsPlaying());
             Assert.True(Host.FramesUntil(() => VideoStreamsModel.IsAnyStream, 200));
             Press(KeyCode.O);
+            Press(KeyCode.Escape);
+        }
+    
+        [Fact]
+        public void ThePhotoKeyOpensTheSelfieCameraWhoseShotIsPreviewedThenSavedAsAPng()
+        {
+            Press(KeyCode.P);
+            Assert.True(CamerasModule.IsSelfieMode);
+            Assert.True(Shown<SelfieMiddleSubview>());
+            var camera = CamerasModule.GetCameraData(CameraKind.My)._camera;
+            var size = Screen.height < 1080 ? (1280, 720) : (1920, 1080);
+            Assert.Equal((size.Item2, size.Item1), (camera.targetTexture.width, camera.targetTexture.height));
+            Press(KeyCode.O);
+            Assert.Equal(size, (camera.targetTexture.width, camera.targetTexture.height));
+
+            Press(KeyCode.Return);
+            Assert.True(Shown<PhotoResultTopSubview>());
+            Assert.Equal(size, (PhotoRecordingModule.RecordedPhoto.width, PhotoRecordingModule.RecordedPhoto.height));
+            Run("click PhotoResultTopSubview._buttonSave");
+            try
+            {
+                Assert.Equal(FoldersWrapper.GetDownloadsPath(), Path.GetDirectoryName(PhotoRecordingModule.LastSavedPath));
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(PhotoRecordingModule.LastSavedPath).Take(4));
+            }
+            finally
+            {
+                File.Delete(PhotoRecordingModule.LastSavedPath);
+            }
+            Run("click MessagePopupSubview._buttonOk");
+            Assert.False(Shown<PhotoResultTopSubview>());
+
+            Press(KeyCode.O);
+            Press(KeyCode.Escape);
+            Assert.False(Shown<SelfieMiddleSubview>());
+            Assert.Equal(CamerasModule.DefaultMode, CamerasModule.CurrentMode);
+            Assert.Null(camera.targetTexture);
+        }
+
+        [Fact]
+        public void ASelfieVideoStopsByItselfAfterTwentySecondsAndIsSavedWithAMessage()
+        {
+            Press(KeyCode.P);
+            Press(KeyCode.V);
+            Press(KeyCode.Return);
+            var selfie = Find<SelfieMiddleSubview>();
+            Assert.False(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
+
+            // Twenty seconds pass in one frame (copying the camera's frames is slow here).
+            Host.FrameDuration = 19.9f;
+            Host.Frame();
+            Host.FrameDuration = 1f / 30f;
+            Assert.True(((Toggle)selfie.Get("_toggleVideoMode")).isOn && !((Toggle)selfie.Get("_toggleVideoMode")).interactable);
+            Host.Frames(2);
+            Assert.True(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
+            Assert.True(Host.FramesUntil(() => Shown<MessagePopupSubview>(), 2));
+            try
+            {
+                Assert.StartsWith(FoldersWrapper.GetDownloadsPath(), VideoRecordingModule.LastSavedPath);
+                Assert.True(File.Exists(VideoRecordingModule.LastSavedPath));
+            }
+            finally
+            {
+                File.Delete(VideoRecordingModule.LastSavedPath);
+            }
+            Run("click MessagePopupSubview._buttonOk");
+            Press(KeyCode.V);
             Press(KeyCode.Escape);
         }
     }
