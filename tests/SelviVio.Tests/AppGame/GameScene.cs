@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PrinoNo.AssFramework.App.Modules.Resolutions;
@@ -83,6 +84,26 @@ namespace SelviVio.Tests.AppGame
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
 
         public static bool Shown<T>() where T : Component => Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy);
+
+        /// <summary>The errors and exceptions that the game logs while the action runs.</summary>
+        public static List<string> Errors(System.Action action)
+        {
+            var errors = new List<string>();
+            Application.LogCallback log = (message, _, type) =>
+            {
+                if (type == LogType.Exception || type == LogType.Error) errors.Add(message);
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return errors;
+        }
 
         /// <summary>A key pressed for one frame and released on the next.</summary>
         public static void Press(KeyCode key)

@@ -11,6 +11,13 @@ using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using System.Linq;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
+using SelviVio.App.Systems.Gameplay.Entities;
+using SelviVio.Core.Model.Users.Data;
+using SelviVio.Core.Systems.Triggering.Components;
+using SelviVio.Core.Systems.Triggering.Model.DataHolders;
+using SelviVio.Core.Systems.Triggering.Model.Enumerations;
+using SelviVio.Libs.GeometryLib.Model.Data;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
@@ -123,6 +130,59 @@ namespace SelviVio.Tests.AppGame
             Assert.False(view.activeSelf);
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = true;
             di.Publish(new ExitGameData());
+        }
+
+        [Fact]
+        public void AGateWhereIStandSendsMeToItsLocationAndEByAUserOpensTheirPanel()
+        {
+            CharacterModule.TeleportMe(1);
+            Host.Frame();
+            var me = CharacterModule.GetMyLocalCharacter().transform;
+            var gate = Trigger(me, TriggerKind.ManyAtOnce, go =>
+            {
+                go.AddComponent<TriggerCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
+                go.AddComponent<TeleportEntity>().Set("_locationId", 2);
+            });
+            Assert.True(Host.FramesUntil(() => me.position.x > 11f && me.position.z > 11f, 5));
+            Object.Destroy(gate);
+
+            var ida = new OtherAttendee(611);
+            ida.Ping("Ida Bell");
+            var initiator = Trigger(me, TriggerKind.UserAction, go =>
+            {
+                go.AddComponent<TriggerUserActionCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
+                go.AddComponent<InteractionInitiator>().Set("_userIdProvider", new UserIdProviderData { _mode = UserIdProviderData.Mode.UseProviderInParent });
+            });
+            initiator.transform.SetParent(CharacterModule.GetOtherLocalCharacter(611).transform);
+            // E right on arriving at the spot is not yet taken; with nothing else listening to the
+            // user's actions, E goes by without an error.
+            Assert.Empty(Errors(() => Press(KeyCode.E)));
+            Assert.False(Shown<OtherUserTopSubview>());
+            Host.Frames(3);
+            Press(KeyCode.E);
+            Assert.Equal("Ida Bell", ((TMP_Text)Find<OtherUserTopSubview>().Get("_textName")).text);
+            Assert.True(Shown<OtherUserTopSubview>());
+            Object.Destroy(initiator);
+            ida.Publish(new ExitGameData());
+        }
+
+        /// <summary>A world trigger whose zone is around me, with its handler, as the scene places them.</summary>
+        private static GameObject Trigger(Transform me, TriggerKind kind, System.Action<GameObject> handler)
+        {
+            GameObject trigger = null;
+            Host.Build(() =>
+            {
+                trigger = new GameObject("Trigger");
+                trigger.AddComponent<TriggerHolder>()._data = new TriggerData
+                {
+                    _detectMode = TriggerDetectMode.CharacterPosition,
+                    _kind = kind,
+                    _useZoneConstraint = true,
+                    _zone = new ZoneData { _transform = me, _bounds = new Bounds(Vector3.zero, Vector3.one * 2) },
+                };
+                handler(trigger);
+            });
+            return trigger;
         }
 
         private static void Hold(KeyCode key, int frames)

@@ -106,8 +106,7 @@ namespace SelviVio.Libs.InputLib.Modules.Input
         {
             IsGamerMode = value;
             UpdateCursorLockState();
-            // Throws if no listener is subscribed. The same applies to the other dispatchers.
-            OnGamerModeChanged();
+            OnGamerModeChanged?.Invoke();
         }
 
         #endregion
@@ -116,7 +115,7 @@ namespace SelviVio.Libs.InputLib.Modules.Input
 
         private static void DispatchUserActionChanged()
         {
-            OnUserActionChanged();
+            OnUserActionChanged?.Invoke();
         }
 
         #endregion
@@ -202,7 +201,7 @@ namespace SelviVio.Libs.InputLib.Modules.Input
 
         private static void DispatchWantJump()
         {
-            OnWantJump();
+            OnWantJump?.Invoke();
         }
 
         #endregion

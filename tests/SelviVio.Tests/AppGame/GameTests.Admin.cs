@@ -1,0 +1,59 @@
+using System.Linq;
+using PrinoNo.AssFramework.App.Modules.Debug;
+using PrinoNo.RenderingLib.Modules.Culling;
+using SelviVio.App.Screens.Game.Admin.Subviews;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SelviVio.Player.Commands;
+using static SelviVio.Tests.AppGame.GameScene;
+
+namespace SelviVio.Tests.AppGame
+{
+    public partial class GameTests
+    {
+        [Fact]
+        public void TheAdminKeyOpensAMenuWithAButtonPerPanelThatComesBackWhenThePanelCloses()
+        {
+            Press(KeyCode.O);
+            var admin = Find<AdminParentSubview>();
+            Assert.True(admin.gameObject.activeInHierarchy);
+            var buttons = (GameObject)admin.Get("_gameObjectButtons");
+            var panels = admin.GetComponentsInChildren<BaseAdminSubview>(true);
+            Assert.Equal(7, panels.Length);
+            Assert.All(panels, p => Assert.Same(buttons.transform, ((Button)p.Get("_buttonToActivateSubview")).transform.parent));
+            Assert.DoesNotContain(panels, p => p.gameObject.activeSelf);
+
+            var weather = panels.OfType<WeatherSubview>().Single();
+            ((Button)weather.Get("_buttonToActivateSubview")).onClick.Invoke();
+            Assert.True(weather.gameObject.activeInHierarchy);
+            Assert.False(buttons.activeSelf);
+            Run("click WeatherSubview._buttonBackground");
+            Assert.False(weather.gameObject.activeSelf);
+            Assert.True(buttons.activeSelf);
+
+            Press(KeyCode.Escape);
+            Assert.False(admin.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void TheDebugPanelSwitchesTheDebugViewsAndTheCullingModule()
+        {
+            Press(KeyCode.O);
+            var debug = Find<DebugSubview>();
+            ((Button)debug.Get("_buttonToActivateSubview")).onClick.Invoke();
+            var culling = Find<CullingModule>();
+            Assert.True(((Toggle)debug.Get("_toggleCullingModule")).isOn);
+
+            Run("off DebugSubview._toggleCullingModule");
+            Assert.False(culling.enabled);
+            Run("on DebugSubview._toggleFps");
+            Assert.True(DebugModule.AreDebugViewsActive);
+
+            Run("on DebugSubview._toggleCullingModule");
+            Run("off DebugSubview._toggleFps");
+            Assert.True(culling.enabled);
+            Assert.False(DebugModule.AreDebugViewsActive);
+        }
+    }
+}
