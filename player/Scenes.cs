@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Photon.Voice.Unity;
+using SelviVio.App.Modules.Character.Components.Common;
 using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Modules.Character.Components.My;
 using SelviVio.App.Modules.Character.Components.Other;
@@ -286,10 +287,15 @@ namespace SelviVio.Player
             return pair;
         }
 
-        /// <summary>An avatar prefab of the wardrobe catalogue, with its preview sprite.</summary>
+        /// <summary>An avatar prefab of the wardrobe catalogue, with its seat quad and its preview sprite.</summary>
         private static AvatarPrefabHolder Avatar(string name)
         {
-            var holder = SceneBuilder.Prefab<AvatarPrefabHolder>(name);
+            var holder = SceneBuilder.Add<AvatarPrefabHolder>(null, true, name);
+            // The quad under the avatar that marks a seated character.
+            var quad = SceneBuilder.Add<CharacterQuad>(holder.transform);
+            quad._renderer = quad.gameObject.AddComponent<MeshRenderer>();
+            quad._renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            Host.MakePrefab(holder);
             holder._data._animator = holder.gameObject.AddComponent<Animator>();
             holder._data._transform = holder.transform;
             var sprite = name + "/Sprite";

@@ -10,7 +10,11 @@ using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using SelviVio.App.Modules.Character.Components.Common;
+using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Systems.Gameplay.Entities;
 using SelviVio.Core.Model.Users.Data;
@@ -164,6 +168,46 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Shown<OtherUserTopSubview>());
             Object.Destroy(initiator);
             ida.Publish(new ExitGameData());
+        }
+
+        [Fact]
+        public void AWalkingCrowdComesWithItsContainerWalksItsAreaAndGoesWithIt()
+        {
+            var area = new GameObject("Square").transform;
+            area.position = new Vector3(0, 0, -6);
+            area.localScale = new Vector3(6, 1, 6);
+            BotsContainerEntity crowd = null;
+            Host.Build(() =>
+            {
+                var features = new GameObject("Features");
+                for (var i = 0; i < 2; i++)
+                {
+                    var feature = new GameObject("Feature").AddComponent<AutoDeactivateFeature>();
+                    feature.transform.SetParent(features.transform);
+                    feature.gameObject.SetActive(false);
+                }
+                crowd = new GameObject("Crowd").AddComponent<BotsContainerEntity>()
+                    .Set("_gameObjectFeaturesPrefab", Host.MakePrefab(features))
+                    .Set("_randomAreas", new List<Transform> { area })
+                    .Set("_minNumBots", 3)
+                    .Set("_maxNumBots", 3);
+                var type = typeof(BotsContainerEntity).GetField("_type", BindingFlags.Instance | BindingFlags.NonPublic);
+                type.SetValue(crowd, System.Enum.Parse(type.FieldType, "Walking"));
+            });
+            var bots = Object.FindObjectsOfType<BotPerformer>();
+            Assert.Equal(3, bots.Length);
+            Assert.All(bots, b => Assert.StartsWith("Avatar", b.name));
+            var starts = bots.Select(b => b.transform.position).ToArray();
+
+            Host.Frames(30);
+            Assert.Contains(bots, b => !starts.Contains(b.transform.position));
+            Assert.All(bots, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 3 && Mathf.Abs(b.transform.position.z + 6) <= 3));
+
+            crowd.gameObject.SetActive(false);
+            Host.Frame();
+            Assert.Empty(Object.FindObjectsOfType<BotPerformer>());
+            Object.Destroy(crowd.gameObject);
+            Object.Destroy(area.gameObject);
         }
 
         /// <summary>A world trigger whose zone is around me, with its handler, as the scene places them.</summary>
