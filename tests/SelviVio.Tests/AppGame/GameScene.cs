@@ -2,15 +2,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using PrinoNo.AssFramework.App.Modules.Resolutions;
 using ChatServer;
 using Firebase.Firestore;
 using Photon.Pun;
+using PrinoNo.AssFramework.App.Modules.Resolutions;
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Character;
-using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay;
+using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
@@ -23,11 +23,11 @@ using Object = UnityEngine.Object;
 namespace SelviVio.Tests.AppGame
 {
     /// <summary>
-    /// The player's first scene, then its game scene as the launch leaves it, reached once for
-    /// every test of the collection: GameApp's start adds static handlers (CommunicationSystem,
-    /// VoiceService, WorldModule) and ContentService keeps its place in the steps, so a second
-    /// game scene in one process would not be a clean one. The tests share the scene and each puts
-    /// back what it changes (popups closed, keys released).
+    /// The player's first scene, then its game scene with the models as the launch, badge and
+    /// wardrobe scenes leave them, reached once for every test of the collection: GameApp's start
+    /// adds static handlers (CommunicationSystem, VoiceService, WorldModule), so a second game
+    /// scene in one process would not be a clean one. The tests share the scene and each puts
+    /// back what it changes.
     /// </summary>
     public sealed class GameScene
     {

@@ -1,35 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
 using Photon.Pun;
-using SelviVio.App.Modules.Character;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
+using SelviVio.App.Constants;
+using SelviVio.App.Modules.Character;
+using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Model;
+using SelviVio.App.Modules.Character.Model.Enumerations;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Reactions;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Tutorial;
-using SelviVio.App.Constants;
-using SelviVio.App.Modules.Character.Components.Common.Features;
-using SelviVio.App.Modules.Character.Model;
-using SelviVio.App.Modules.Character.Model.Enumerations;
-using System.Collections.Generic;
-using System.Linq;
-using SelviVio.Core.Systems.Communication.Model.Data;
-using TMPro;
-using UnityEngine.UI;
 using SelviVio.App.Screens.Wardrobe.Popups.Wardrobe;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Network.Model.Utils;
+using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Libs.InputLib.Modules.Input;
 using SelviVio.Libs.InputLib.Modules.Input.Model.Enumerations;
 using SelviVio.Libs.SerializationLib.Model.Data;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static SelviVio.Player.Commands;
-using Object = UnityEngine.Object;
 using static SelviVio.Tests.AppGame.GameScene;
+using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
 {
@@ -98,7 +98,7 @@ namespace SelviVio.Tests.AppGame
             Assert.True(InputModule.CanSpinCharacter);
             Object.Destroy(eye);
         }
-    
+
         [Fact]
         public void AUserToInteractWithGetsAPanelWithTheirBadgeAndTheVoiceActionTheirStateAllows()
         {
@@ -118,7 +118,7 @@ namespace SelviVio.Tests.AppGame
             cy.Publish(new ExitGameData());
             Assert.False(panel.gameObject.activeInHierarchy);
         }
-    
+
         [Fact]
         public void ReactionKeysShowAFeatureForAWhileOrPlayAReactionAndRTogglesTheBar()
         {
@@ -144,7 +144,7 @@ namespace SelviVio.Tests.AppGame
             var animator = me.GetComponentInChildren<AvatarPrefabHolder>()._data._animator;
             Assert.Equal((int)CharacterState.CustomStateA + 1, animator.GetInteger(AnimationParameters.PlayerStateId));
         }
-    
+
         [Fact]
         public void TheTutorialKeyShowsItsPagesOneAtATimeAndGoingPastTheLastCloses()
         {

@@ -1,20 +1,20 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PrinoNo.AssFramework.App.Modules.Cameras;
+using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
+using PrinoNo.FoldersLib;
 using RenderHeads.Media.AVProVideo;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.World;
 using SelviVio.App.Modules.World.Components;
 using SelviVio.App.Modules.World.Model;
 using SelviVio.App.Modules.World.Model.Data;
-using SelviVio.App.Screens.Game.Gameplay.Subviews.VideoSettings;
-using SelviVio.App.Screens.Game.Gameplay.Subviews.Selfie;
 using SelviVio.App.Screens.Common.Popups.Message;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Selfie;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.VideoSettings;
 using SelviVio.Core.Modules.PhotoRecording;
 using SelviVio.Core.Modules.VideoRecording;
-using PrinoNo.AssFramework.App.Modules.Cameras;
-using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
-using PrinoNo.FoldersLib;
-using System.IO;
-using System.Linq;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Tests.Chat;
 using UnityEngine;
@@ -64,7 +64,7 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.O);
             Press(KeyCode.Escape);
         }
-    
+
         [Fact]
         public void ThePhotoKeyOpensTheSelfieCameraWhoseShotIsPreviewedThenSavedAsAPng()
         {

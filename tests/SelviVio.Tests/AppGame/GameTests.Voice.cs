@@ -86,7 +86,7 @@ namespace SelviVio.Tests.AppGame
             fay.Chat.Exchange();
             Assert.Equal(answers, fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me));
         }
-    
+
         [Fact]
         public void InAVoiceChatTheHudListsMeAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
         {

@@ -1,33 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Photon.Pun;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Modules.Character;
+using SelviVio.App.Modules.Character.Components.Common;
+using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
+using SelviVio.App.Screens.Game.Popups.Game.Map;
+using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
+using SelviVio.App.Systems.Gameplay.Entities;
+using SelviVio.Core.Model.Local;
+using SelviVio.Core.Model.Local.Data;
+using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
-using SelviVio.App.Modules.Character.Components.Common;
-using SelviVio.App.Modules.Character.Components.Common.Features;
-using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
-using SelviVio.App.Systems.Gameplay.Entities;
-using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Systems.Triggering.Components;
 using SelviVio.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Core.Systems.Triggering.Model.Enumerations;
 using SelviVio.Libs.GeometryLib.Model.Data;
-using SelviVio.App.Modules.Character.Components.Other;
-using SelviVio.Core.Model.Local;
-using SelviVio.Core.Model.Local.Data;
 using TMPro;
-using SelviVio.App.Screens.Game.Popups.Game.Map;
-using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -71,8 +71,14 @@ namespace SelviVio.Tests.AppGame
             Host.Frame();
             Assert.Null(CharacterModule.GetOtherLocalCharacter(601));
             Assert.True(other == null);
+
+            // One not heard from again is dropped when a ping interval and five seconds have passed.
+            new OtherAttendee(612).Ping("Jo Dunn");
+            Host.Frames(24 * 30);
+            Assert.NotNull(CharacterModule.GetOtherLocalCharacter(612));
+            Assert.True(Host.FramesUntil(() => CharacterModule.GetOtherLocalCharacter(612) == null, 60));
         }
-    
+
         [Fact]
         public void KeysWalkAndTurnMyCharacterWhoseCameraFollowsAndWhosePoseIsSent()
         {
