@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Modules.Flipchart.Model.Data;
 using SelviVio.Activities.Screens.Subviews.Activities.Items;
+using SelviVio.Core.Systems.Communication;
 using UnityEngine;
 using Color = UnityEngine.Color;
 
@@ -65,6 +67,16 @@ namespace SelviVio.Activities.Modules.Flipchart.Components {
             _selectedCardEditingElements.SetActive(false);
         }
         
+        protected override void Send(Action onSuccess) {
+            var settings = ActivitiesSettingsModel.GetSettings<FlipchartCustomViewSettingsData>(ActivityId);
+            settings.CustomQuestionLocalizationKey = _textOptionalQuestion.text;
+            settings.CardsLocalizationIds = _cards.Select(c => c.Content).ToList();
+            settings.CardsColorsParsed = _cards.Select(c => c.Color).ToList();
+            settings.InitialPositions = _cards.Select(c => c.Position).ToList();
+
+            CommunicationSystem.SendServerActivity(settings, onSuccess);
+        }
+
         private void OnAddCardButtonClick() {
             _cards.Add(new Card {
                 Content = "New Unnamed Card",
