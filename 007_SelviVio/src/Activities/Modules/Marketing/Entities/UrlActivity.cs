@@ -45,7 +45,7 @@ namespace SelviVio.Activities.Modules.Marketing.Entities
 
     private void SelectedHandler(int index)
     {
-      if (index <= 2)
+      if (index < 2)
         OpenUrlIn((Model.Enumerations.BrowserKind) index);
     }
 
