@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ChatServer;
 using Firebase.Firestore;
+using PrinoNo.CoreLib.Components.Activators;
 using PrinoNo.CoreLib.Components.Conditions;
+using SelviVio.Activities.Entities.Triggered;
 using PrinoNo.EnumLib.Model.Data;
 using SelviVio.Activities.Components.Providers;
 using SelviVio.Activities.Model.Data;
@@ -112,6 +114,18 @@ namespace SelviVio.Tests.Activities
                 _isTouched = isTouched;
                 UpdateStateImpl();
             }
+        }
+
+        /// <summary>An activator of the scene that shows the object while its condition holds.</summary>
+        public static T ShownWhile<T>(GameObject shown) where T : BaseCondition
+        {
+            shown.SetActive(false);
+            var go = new GameObject("activator");
+            go.AddComponent<ConditionsContainer>();
+            var condition = go.AddComponent<T>();
+            go.AddComponent<ActivatorEntity>().Set("_gameObjectsActivator", go.AddComponent<ActionGameObjectsActivator>()
+                .Set("_gameObjectsToActivate", new List<GameObject> { shown }));
+            return condition;
         }
 
         /// <summary>A component of the activity's parts, given the id provider that the scene gives it.</summary>

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using PrinoNo.CoreLib.Components.Activators;
-using PrinoNo.CoreLib.Components.Conditions;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
-using SelviVio.Activities.Entities.Triggered;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Enumerations;
 using SelviVio.Activities.Modules.Timer.Components;
@@ -59,12 +56,7 @@ namespace SelviVio.Tests.Activities
             {
                 visualizer = Part<TimerVisualizerItem, TimerActivityIdProvider>();
                 visualizer.Set("_textTime", Text(visualizer.gameObject)).Set("_textRunningCaption", Localizer(visualizer.gameObject));
-                visualizer.gameObject.SetActive(false);
-                var shower = new GameObject("shower");
-                shower.AddComponent<ConditionsContainer>();
-                shower.AddComponent<TimerActivityStateCondition>();
-                shower.AddComponent<ActivatorEntity>().Set("_gameObjectsActivator", shower.AddComponent<ActionGameObjectsActivator>()
-                    .Set("_gameObjectsToActivate", new List<GameObject> { visualizer.gameObject }));
+                ShownWhile<TimerActivityStateCondition>(visualizer.gameObject);
             });
             Activity<TimerActivity>(id);
             SendSettings(id, new TimerSettingsData { ActiveDurationInSeconds = 90, TimerRunningCaption = "Hurry" });
