@@ -197,10 +197,6 @@ namespace SelviVio.Activities.Modules.Contacts.Subviews {
             }
         }
 
-        /// <summary>
-        /// CurrentCardIndex is never written into Data.CardIndex here, so what goes out carries
-        /// whatever CardIndex the shared draft already holds.
-        /// </summary>
         private void ShowCard(int index) {
             if (!_cardByIndex.ContainsKey(index)) {
                 _cardByIndex[index] = Instantiate(CardsProvider.GetCardPrefab(index), _transformContainer);
@@ -233,6 +229,7 @@ namespace SelviVio.Activities.Modules.Contacts.Subviews {
         private void SendCard() {
             // Sent as hidden private chat data. The receiving BaseCardActivity<T> picks it up by
             // type through ChatService.DataEvents.
+            Data.CardIndex = CurrentCardIndex;
             ChatService.SendHiddenPrivate(UserId, Data);
             Message.Show(SentLocalizationId, "cmn.Cool");
         }
