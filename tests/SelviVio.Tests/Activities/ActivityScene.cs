@@ -12,6 +12,7 @@ using SelviVio.Activities.Model.Data;
 using SelviVio.Activities.Model.Data.Activities;
 using SelviVio.Activities.Model.EnumAttributes;
 using SelviVio.Activities.Modules;
+using SelviVio.App.Model.Players;
 using SelviVio.App.Screens.Common.Components;
 using SelviVio.App.Screens.Common.Popups;
 using SelviVio.App.Screens.Common.Popups.Confirm;
@@ -25,6 +26,7 @@ using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Enumerations;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
+using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Services.Server;
 using SelviVio.Core.Systems.Communication;
@@ -73,6 +75,17 @@ namespace SelviVio.Tests.Activities
                 World.Add<CoreActivitiesModule>().Set("_slotsItems", new List<SlotsData>());
                 BuildPopups();
             });
+        }
+
+        /// <summary>Leaves no user, shared or activity data, observed players or tracked character to the tests that come next.</summary>
+        public static void Stop()
+        {
+            World.Clear();
+            NavigationModule.StopTracking();
+            PlayersModel.HandleRoomJoined(0, new List<int>());
+            UsersModel.ResetData();
+            SharedModel.ResetData();
+            ActivitiesModel.ResetData();
         }
 
         /// <summary>An activity entity with its conditions container, set up by the caller before it wakes.</summary>
@@ -167,8 +180,8 @@ namespace SelviVio.Tests.Activities
         public static TextProLocalizer Localizer(GameObject parent)
         {
             var go = Child(parent, "text");
-            go.AddComponent<TextMeshProUGUI>();
-            return go.AddComponent<TextProLocalizer>();
+            // The editor's OnValidate stores the label in the scene.
+            return go.AddComponent<TextProLocalizer>().Set("_text", go.AddComponent<TextMeshProUGUI>());
         }
 
         public static string Shown(this BaseTextLocalizer localizer) => localizer.GetComponent<TMP_Text>().text;

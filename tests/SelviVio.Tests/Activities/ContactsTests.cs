@@ -10,7 +10,6 @@ using SelviVio.Activities.Modules.Contacts.Subviews;
 using SelviVio.App.Screens.Common.Popups;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Modules.Loadings.Components;
-using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Modules.PhotoRecording;
 using SelviVio.Tests.Chat;
 using TMPro;
@@ -22,9 +21,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class ContactsTests
+    public class ContactsTests : System.IDisposable
     {
         public ContactsTests() => Start();
+
+        public void Dispose() => Stop();
 
         private static CardItem Design(int width) => Prefab<CardItem>(c =>
         {

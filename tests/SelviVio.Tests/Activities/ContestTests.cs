@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Data.Scoreboard;
 using SelviVio.Activities.Model.Enumerations;
@@ -19,9 +18,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class ContestTests
+    public class ContestTests : System.IDisposable
     {
         public ContestTests() => Start();
+
+        public void Dispose() => Stop();
 
         [Fact]
         public void ContestScoresRightAnswersOnceAndPutsScoreAndTimeOnTheScoreboard()

@@ -3,7 +3,6 @@ using SelviVio.Activities.Modules.Flipchart.Components;
 using SelviVio.Activities.Modules.Flipchart.Entities;
 using SelviVio.Activities.Modules.Flipchart.Model;
 using SelviVio.Activities.Modules.Flipchart.Model.Data;
-using SelviVio.Core.Components.Conditions;
 using SelviVio.Core.Modules.Navigation.Components;
 using TMPro;
 using UnityEngine;
@@ -14,11 +13,13 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class FlipchartTests
+    public class FlipchartTests : System.IDisposable
     {
         private const int Team = 30;
 
         public FlipchartTests() => Start();
+
+        public void Dispose() => Stop();
 
         private static FlipchartResultsData SavedResults()
         {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Enumerations;
@@ -15,9 +14,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class LifecycleTests
+    public class LifecycleTests : System.IDisposable
     {
         public LifecycleTests() => Start();
+
+        public void Dispose() => Stop();
 
         private static string MessageShown =>
             BasicPopups.Message.gameObject.activeSelf ? ((BaseTextLocalizer)BasicPopups.Message.Get("_textContent")).Shown() : null;

@@ -5,6 +5,7 @@ using SelviVio.Activities.Modules.Lottery.Entities;
 using SelviVio.Activities.Modules.Lottery.Model.Data;
 using SelviVio.App.Screens.Common.Popups;
 using SelviVio.Core.Model.Users;
+using SelviVio.Core.Modules.Localization;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Tests.Chat;
@@ -16,11 +17,13 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class LotteryTests
+    public class LotteryTests : System.IDisposable
     {
         private const int Admin = 20, Player = 21, Winner = 22;
 
         public LotteryTests() => Start(BitMaskUtil.Add(0, Admin));
+
+        public void Dispose() => Stop();
 
         [Fact]
         public void DrawPicksAnAnsweringCandidateAndTheWinnerSwapsTheirRole()
@@ -58,7 +61,7 @@ namespace SelviVio.Tests.Activities
             Host.Frames(40);
             Assert.False(UsersModel.HasCurrentPlayerRole(Player));
             Assert.True(UsersModel.HasCurrentPlayerRole(Winner));
-            Assert.Equal("actv.WonLottery", ((BaseTextLocalizer)BasicPopups.Message.Get("_textContent")).Shown());
+            Assert.Equal(LocalizationModule.GetLocalizationFor("actv.WonLottery"), ((BaseTextLocalizer)BasicPopups.Message.Get("_textContent")).Shown());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using SelviVio.Activities.Entities.Triggered;
 using SelviVio.Activities.Modules.Marketing.Entities;
 using SelviVio.Activities.Modules.Marketing.Model.Data;
@@ -13,9 +12,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class MarketingTests
+    public class MarketingTests : System.IDisposable
     {
         public MarketingTests() => Start();
+
+        public void Dispose() => Stop();
 
         [Fact]
         public void SponsorUrlOpensInTheChosenBrowserAndCancelOpensNothing()

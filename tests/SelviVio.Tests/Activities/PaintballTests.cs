@@ -23,9 +23,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class PaintballTests
+    public class PaintballTests : System.IDisposable
     {
         public PaintballTests() => Start();
+
+        public void Dispose() => Stop();
 
         private static Texture2D Texture(params Color32[] pixels)
         {

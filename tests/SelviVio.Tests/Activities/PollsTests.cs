@@ -32,7 +32,7 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class PollsTests
+    public class PollsTests : System.IDisposable
     {
         private readonly PollsHudSubview _hud;
         private readonly OtherChatUser _ann;
@@ -49,6 +49,8 @@ namespace SelviVio.Tests.Activities
             _bob = new OtherChatUser(3, nearby);
             PlayersModel.HandleRoomJoined(Room, new List<int> { 2, 3 });
         }
+
+        public void Dispose() => Stop();
 
         private static T Questions<T>(GameObject parent) where T : BaseQuestionsPopupSubview
         {

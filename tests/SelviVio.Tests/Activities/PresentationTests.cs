@@ -17,11 +17,13 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class PresentationTests
+    public class PresentationTests : System.IDisposable
     {
         private const int Speaker = 40;
 
         public PresentationTests() => Start(BitMaskUtil.Add(0, Speaker));
+
+        public void Dispose() => Stop();
 
         private static RectTransform Rect(GameObject parent, float width, float height)
         {

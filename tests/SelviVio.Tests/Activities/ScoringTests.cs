@@ -22,9 +22,11 @@ using static SelviVio.Tests.Activities.ActivityScene;
 
 namespace SelviVio.Tests.Activities
 {
-    public class ScoringTests
+    public class ScoringTests : System.IDisposable
     {
         public ScoringTests() => Start();
+
+        public void Dispose() => Stop();
 
         [Fact]
         public void RisingOwnScoreSendsTheSortedTopRowsThatTheScoreboardShows()
