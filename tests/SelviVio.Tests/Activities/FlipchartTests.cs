@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Activities.Modules.Flipchart.Components;
 using SelviVio.Activities.Modules.Flipchart.Entities;
 using SelviVio.Activities.Modules.Flipchart.Model;
 using SelviVio.Activities.Modules.Flipchart.Model.Data;
+using SelviVio.App.Screens.Game.Admin.Components;
 using SelviVio.Core.Modules.Navigation.Components;
+using SelviVio.Core.Services.Server;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -91,6 +94,47 @@ namespace SelviVio.Tests.Activities
             Host.Frames(6);
             Assert.Equal(1, right.childCount);
             Assert.False(((Image)popup.Get("_imageBackground")).enabled);
+        }
+
+        [Fact]
+        public void AdminSendsTheCustomCardsAndQuestionAsTheActivitySettings()
+        {
+            const int id = 29;
+            FlipchartCustomViewSettings item = null;
+            Host.Build(() =>
+            {
+                item = World.Add<FlipchartCustomViewSettings>();
+                var go = item.gameObject;
+                var colors = World.Add<ColorSelectorItem>(go).Set("_result", World.Add<Image>(go));
+                foreach (var channel in new[] { "Red", "Green", "Blue", "Alpha" })
+                    colors.Set("_slider" + channel, World.Add<Slider>(go)).Set("_text" + channel, World.Add<Text>(go));
+                var sides = World.Add<TMP_Dropdown>(go);
+                sides.AddOptions(new List<string> { "Left", "Right" });
+                item.Set("_textName", Text(go)).Set("_buttonSend", World.Add<Button>(go)).Set("_buttonClose", World.Add<Button>(go)).Set("_buttonBackground", World.Add<Button>(go))
+                    .Set("_textOptionalQuestion", World.Add<TMP_InputField>(go)).Set("_dropdownListOfCards", World.Add<TMP_Dropdown>(go))
+                    .Set("_buttonAddNewCard", World.Add<Button>(go)).Set("_buttonDeleteSelectedCard", World.Add<Button>(go)).Set("_selectedCardEditingElements", Child(go))
+                    .Set("_textSelectedCardContent", World.Add<TMP_InputField>(go)).Set("_colorSelectorItem", colors).Set("_dropdownInitialPosition", sides);
+            });
+            item.Init(id);
+            Host.Frame();
+            var sent = 0;
+            item.OnSendingSuccess += () => sent++;
+
+            ((TMP_InputField)item.Get("_textOptionalQuestion")).text = "Sort the risks";
+            ((Button)item.Get("_buttonAddNewCard")).Click();
+            ((TMP_InputField)item.Get("_textSelectedCardContent")).text = "Late delivery";
+            ((TMP_Dropdown)item.Get("_dropdownInitialPosition")).value = 1;
+            ((Button)item.Get("_buttonSend")).Click();
+            Host.Frames(3);
+
+            FlipchartCustomViewSettingsData stored = null;
+            ServerService.RequestActivity<FlipchartCustomViewSettingsData>(77, id, 1, d => stored = d);
+            Host.Frames(3);
+            Assert.Equal(1, sent);
+            Assert.Equal("Sort the risks", stored.CustomQuestionLocalizationKey);
+            Assert.Equal(new[] { "Late delivery" }, stored.CardsLocalizationIds);
+            Assert.Equal(new[] { FlipchartCard.Position.Right }, stored.InitialPositions);
+            Assert.Equal(new[] { Color.white }, stored.CardsColorsParsed);
         }
     }
 }
