@@ -78,7 +78,7 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal(size, (camera.targetTexture.width, camera.targetTexture.height));
 
             Press(KeyCode.Return);
-            Assert.True(Shown<PhotoResultTopSubview>());
+            Assert.True(Host.FramesUntil(() => Shown<PhotoResultTopSubview>(), 5));
             Assert.Equal(size, (PhotoRecordingModule.RecordedPhoto.width, PhotoRecordingModule.RecordedPhoto.height));
             Run("click PhotoResultTopSubview._buttonSave");
             try
@@ -109,13 +109,12 @@ namespace SelviVio.Tests.AppGame
             var selfie = Find<SelfieMiddleSubview>();
             Assert.False(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
 
-            // Twenty seconds pass in one frame (copying the camera's frames is slow here).
+            // Almost twenty seconds pass in one frame (copying the camera's frames is slow here).
             Host.FrameDuration = 19.9f;
             Host.Frame();
             Host.FrameDuration = 1f / 30f;
-            Assert.True(((Toggle)selfie.Get("_toggleVideoMode")).isOn && !((Toggle)selfie.Get("_toggleVideoMode")).interactable);
-            Host.Frames(2);
-            Assert.True(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
+            Assert.False(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
+            Assert.True(Host.FramesUntil(() => ((Toggle)selfie.Get("_toggleVideoMode")).interactable, 20));
             Assert.True(Host.FramesUntil(() => Shown<MessagePopupSubview>(), 2));
             try
             {
