@@ -23,7 +23,7 @@ namespace SelviVio.Tests.AppGame
     public partial class GameTests
     {
         [Fact]
-        public void AVoiceProposalWaitsForTheAnswerThenOpensAChatThatTheOtherIsToldToJoin()
+        public void AVoiceProposalOpensAChatOnItsAnswerThatOthersJoinByInviteOrByAsking()
         {
             var eve = new OtherAttendee(606);
             eve.Ping("Eve Stone");
@@ -46,14 +46,28 @@ namespace SelviVio.Tests.AppGame
             var command = eve.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
 
-            // While I am in it, another asks to come in and is given the room.
+            // While I am in it, I invite one who is told to join once they accept...
             var gus = new OtherAttendee(607);
             gus.Ping("Gus Hall");
-            gus.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.RequestInvite });
-            Assert.Equal("Gus Hall", ((TMP_Text)Find<InviteRequestedPopupSubview>().Get("_textName")).text);
-            Press(KeyCode.Y);
+            UsersModel.DispatchWantInteractWith(607);
+            Run("click OtherUserTopSubview._buttonVoiceChat");
+            Host.Frame();
             gus.Chat.Exchange();
-            var answer = gus.Chat.Last<VoiceChatEventData>();
+            Assert.Equal(VoiceChatEventKind.Invite, gus.Chat.Last<VoiceChatEventData>().EventKind);
+            Assert.True(Shown<InviteSentPopupSubview>());
+            gus.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.InviteAccepted });
+            Assert.False(Shown<InviteSentPopupSubview>());
+            command = gus.Chat.Last<VoiceChatEventData>();
+            Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
+
+            // ...and another asks to come in and is given the room.
+            var kim = new OtherAttendee(613);
+            kim.Ping("Kim Lo");
+            kim.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.RequestInvite });
+            Assert.Equal("Kim Lo", ((TMP_Text)Find<InviteRequestedPopupSubview>().Get("_textName")).text);
+            Press(KeyCode.Y);
+            kim.Chat.Exchange();
+            var answer = kim.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.RequestInviteAccepted, room), (answer.EventKind, answer.RoomName));
 
             // No one else's voice comes, so the empty chat is left after four seconds.
