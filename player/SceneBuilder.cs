@@ -102,7 +102,7 @@ namespace SelviVio.Player
         }
 
         private static bool IsPlainSerializable(Type type) =>
-            type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) &&
+            type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type) &&
             GameTypes.Contains(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
         /// <summary>Popups, top and middle subviews and a screen's own panels wait hidden until the game shows them.</summary>
