@@ -137,10 +137,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Only behaviours running when the pass begins: one enabled during it waits for the next frame.</summary>
         internal static void SendToRunning(string message)
         {
-            foreach (var behaviour in Live.ToList())
-                if (behaviour.Started && behaviour.EnableCalled && !behaviour.IsDestroyed && Has(behaviour, message))
+            foreach (var behaviour in Live.Where(b => b.Started && b.EnableCalled && !b.IsDestroyed && Has(b, message)).ToList())
+                if (behaviour.EnableCalled && !behaviour.IsDestroyed)
                     Send(behaviour, message);
         }
 
