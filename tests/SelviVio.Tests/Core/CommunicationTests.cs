@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 using ChatServer;
@@ -9,6 +10,7 @@ using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Systems.Communication;
 using SelviVio.Core.Systems.Communication.Model.Data;
@@ -45,6 +47,8 @@ namespace SelviVio.Tests.Core
             SharedModel.PrepareEventWith(new StartEventData { _eventId = EventId });
             SharedModel.ResetData();
             ActivitiesModel.ResetData();
+            // No voice service is in these scenes; one wanted by an earlier test is forgotten.
+            typeof(VoiceService).GetField("_needConnection", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         private static void Connect()
