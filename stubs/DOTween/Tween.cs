@@ -21,14 +21,6 @@ namespace DG.Tweening
         Incremental,
     }
 
-    public enum UpdateType
-    {
-        Normal,
-        Late,
-        Fixed,
-        Manual,
-    }
-
     public enum ScrambleMode
     {
         None,
@@ -277,13 +269,6 @@ namespace DG.Tweening.Plugins.Options
             axisConstraint = AxisConstraint.None;
             snapping = false;
         }
-    }
-
-    public struct ColorOptions : IPlugOptions
-    {
-        public bool alphaOnly;
-
-        public void Reset() => alphaOnly = false;
     }
 
     public struct StringOptions : IPlugOptions

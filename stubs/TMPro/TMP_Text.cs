@@ -12,7 +12,7 @@ namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic
     {
-        [SerializeField] [TextArea(5, 10)] protected string m_text = string.Empty;
+        [SerializeField] protected string m_text = string.Empty;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected float m_fontSizeMin = 18f;
         [SerializeField] protected float m_fontSizeMax = 72f;

@@ -21,20 +21,6 @@ namespace UnityEngine
         WebGLPlayer = 17,
     }
 
-    public enum NetworkReachability
-    {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork,
-    }
-
-    public enum SystemLanguage
-    {
-        English = 10,
-        Russian = 30,
-        Unknown = 42,
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -59,8 +45,6 @@ namespace UnityEngine
         public static string identifier { get; set; } = "com.prinono.selvivio";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; } = true;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
         /// <summary>The folder under which the player keeps its data; the host may move it.</summary>
         public static string DataRoot { get; set; } = Path.Combine(Path.GetTempPath(), "selvivio-player");
@@ -140,15 +124,6 @@ namespace UnityEngine
         Windowed,
     }
 
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-    }
-
     public struct Resolution
     {
         public int width { get; set; }
@@ -166,7 +141,6 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static Resolution[] resolutions { get; set; } =

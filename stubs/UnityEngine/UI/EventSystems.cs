@@ -272,11 +272,6 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public interface IDropHandler : IEventSystemHandler
-    {
-        void OnDrop(PointerEventData eventData);
-    }
-
     public interface IScrollHandler : IEventSystemHandler
     {
         void OnScroll(PointerEventData eventData);

@@ -24,18 +24,6 @@ namespace UnityEngine.UI
             Radial360 = 4,
         }
 
-        public enum OriginHorizontal
-        {
-            Left,
-            Right,
-        }
-
-        public enum OriginVertical
-        {
-            Bottom,
-            Top,
-        }
-
         [SerializeField] private Sprite m_Sprite;
         [NonSerialized] private Sprite m_OverrideSprite;
         [SerializeField] private Type m_Type = Type.Simple;

@@ -1,31 +1,10 @@
 // Stand-in for UnityEngine.UI's layout parts the game uses: AspectRatioFitter (sizes its
-// RectTransform to the aspect ratio when the ratio or mode is set, and when enabled),
-// LayoutElement (a holder of layout sizes) and LayoutRebuilder (layout is not computed, so a
-// rebuild does nothing).
+// RectTransform to the aspect ratio when the ratio or mode is set, and when enabled) and
+// LayoutRebuilder (layout is not computed, so a rebuild does nothing).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public interface ILayoutElement
-    {
-        float minWidth { get; }
-        float preferredWidth { get; }
-        float flexibleWidth { get; }
-        float minHeight { get; }
-        float preferredHeight { get; }
-        float flexibleHeight { get; }
-        int layoutPriority { get; }
-
-        void CalculateLayoutInputHorizontal();
-
-        void CalculateLayoutInputVertical();
-    }
-
-    public interface ILayoutIgnorer
-    {
-        bool ignoreLayout { get; }
-    }
-
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
@@ -37,7 +16,6 @@ namespace UnityEngine.UI
         }
     }
 
-    [ExecuteAlways]
     [RequireComponent(typeof(RectTransform))]
     [DisallowMultipleComponent]
     public class AspectRatioFitter : UIBehaviour
@@ -116,73 +94,4 @@ namespace UnityEngine.UI
         public bool IsAspectModeValid() => m_AspectMode != AspectMode.FitInParent && m_AspectMode != AspectMode.EnvelopeParent || transform.parent is RectTransform;
     }
 
-    [RequireComponent(typeof(RectTransform))]
-    [ExecuteAlways]
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-    {
-        [SerializeField] private bool m_IgnoreLayout;
-        [SerializeField] private float m_MinWidth = -1;
-        [SerializeField] private float m_MinHeight = -1;
-        [SerializeField] private float m_PreferredWidth = -1;
-        [SerializeField] private float m_PreferredHeight = -1;
-        [SerializeField] private float m_FlexibleWidth = -1;
-        [SerializeField] private float m_FlexibleHeight = -1;
-        [SerializeField] private int m_LayoutPriority = 1;
-
-        public virtual bool ignoreLayout
-        {
-            get => m_IgnoreLayout;
-            set => m_IgnoreLayout = value;
-        }
-
-        public virtual float minWidth
-        {
-            get => m_MinWidth;
-            set => m_MinWidth = value;
-        }
-
-        public virtual float minHeight
-        {
-            get => m_MinHeight;
-            set => m_MinHeight = value;
-        }
-
-        public virtual float preferredWidth
-        {
-            get => m_PreferredWidth;
-            set => m_PreferredWidth = value;
-        }
-
-        public virtual float preferredHeight
-        {
-            get => m_PreferredHeight;
-            set => m_PreferredHeight = value;
-        }
-
-        public virtual float flexibleWidth
-        {
-            get => m_FlexibleWidth;
-            set => m_FlexibleWidth = value;
-        }
-
-        public virtual float flexibleHeight
-        {
-            get => m_FlexibleHeight;
-            set => m_FlexibleHeight = value;
-        }
-
-        public virtual int layoutPriority
-        {
-            get => m_LayoutPriority;
-            set => m_LayoutPriority = value;
-        }
-
-        public virtual void CalculateLayoutInputHorizontal()
-        {
-        }
-
-        public virtual void CalculateLayoutInputVertical()
-        {
-        }
-    }
 }

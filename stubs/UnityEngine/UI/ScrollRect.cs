@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    [SelectionBase]
     [DisallowMultipleComponent]
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler

@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        [TextArea(3, 10)] [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private int m_FontSize = 14;
         [SerializeField] private bool m_RichText = true;
         [SerializeField] private float m_LineSpacing = 1f;
