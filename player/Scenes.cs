@@ -70,7 +70,7 @@ namespace SelviVio.Player
     /// <summary>
     /// The scenes' root objects, as the scene files hold them.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         /// <summary>The address that the events' documents name for their content steps.</summary>
         private const string ContentSteps = "Content/Steps";
