@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Collections.Generic;
 using System.IO;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.DataHolders;

@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Collections.Generic;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Data.Scoreboard;

@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Collections.Generic;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
 using SelviVio.Activities.Modules.Lottery.Components;

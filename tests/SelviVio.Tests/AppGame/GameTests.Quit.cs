@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Linq;
 using ChatServer;
 using Photon.Pun;

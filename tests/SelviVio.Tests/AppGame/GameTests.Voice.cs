@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Linq;
 using Photon.Voice.Unity;
 using SelviVio.App.Screens.Common.Popups.Confirm;

@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Collections.Generic;
 using System.Linq;
 using ChatServer;

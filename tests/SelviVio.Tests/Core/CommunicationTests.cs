@@ -1,3 +1,4 @@
+using SelviVio.Player;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;

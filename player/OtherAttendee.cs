@@ -3,15 +3,14 @@ using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
 using SelviVio.Libs.SerializationLib.Model.Data.Volatile;
-using SelviVio.Tests.Chat;
 
-namespace SelviVio.Tests.AppGame
+namespace SelviVio.Player
 {
     /// <summary>
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
     /// (pings of its session data, private data to a user) and receives room 1's data.
     /// </summary>
-    internal sealed class OtherAttendee
+    public sealed class OtherAttendee
     {
         public readonly int Id;
         public readonly OtherChatUser Chat;

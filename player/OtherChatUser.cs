@@ -4,12 +4,12 @@ using ChatServer;
 using SelviVio.Libs.SerializationLib.Model.Data;
 using UnityEngine;
 
-namespace SelviVio.Tests.Chat
+namespace SelviVio.Player
 {
     /// <summary>
     /// Another user of the chat, played by the test on its own stand-in client.
     /// </summary>
-    internal class OtherChatUser : IChatClientListener
+    public class OtherChatUser : IChatClientListener
     {
         public readonly ChatClient Client;
         public readonly List<(string channel, SerializedData data)> Received = new List<(string, SerializedData)>();
