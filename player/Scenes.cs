@@ -25,6 +25,7 @@ using SelviVio.Core.Services.Voice;
 using System.IO;
 using SelviVio.App.Apps;
 using SelviVio.App.Screens.Common.Popups;
+using SelviVio.App.Screens.Common.Popups.Loading;
 using SelviVio.App.Screens.Launching.EditInfo;
 using SelviVio.App.Screens.Launching.Events;
 using SelviVio.App.Screens.Launching.LogIn;
@@ -54,6 +55,11 @@ using SelviVio.App.Screens.Common.Subviews.Quit;
 using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Preparing.Badge;
 using SelviVio.App.Screens.Wardrobe.Popups;
+using SelviVio.App.Screens.Wardrobe.Popups.Wardrobe;
+using SelviVio.App.Screens.Wardrobe.Popups.Wardrobe.Components;
+using SelviVio.Core.Model.Users.Configs;
+using PrinoNo.AssFramework.App.Modules.Debug.Components;
+using PrinoNo.AssFramework.App.Modules.Debug.Model.Enumerations;
 using SelviVio.App.Screens.Wardrobe.Wardrobe;
 using SelviVio.Core.Services.Content.Model.Data;
 using SelviVio.Core.Services.Content.Model.Enumerations;
@@ -99,13 +105,22 @@ namespace SelviVio.Player
                 var table = TextAsset.FromBytes("localization", File.ReadAllBytes(Path.Combine(dataFolder, "localization.tsv")));
                 localization.Set("_textAssetsLocalizations", new System.Collections.Generic.List<TextAsset> { table });
 
-                SceneBuilder.Add<BasicPopups>(null);
+                // The loading popup's texts sit in its container, which its minimal mode hides.
+                var loading = SceneBuilder.Add<BasicPopups>(null).GetComponentInChildren<LoadingPopupSubview>(true);
+                Under(loading, "_container", "_textContent", "_textProgress", "_progressHelper");
                 SceneBuilder.Add<QuitHudSubview>(null);
 
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
                 SceneBuilder.Add<LocalizationDropdownHelper>(launchingApp.GetComponentInChildren<SelectLanguageScreen>(true).transform);
+                Under(launchingApp.GetComponentInChildren<EventsScreen>(true), "_toggles", "_toggleEvents", "_toggleDemo");
                 launchingApp.gameObject.SetActive(false);
-                App<ParentApp>(parentApp => parentApp.Set("_launchingApp", launchingApp));
+                App<ParentApp>(parentApp =>
+                {
+                    // The level at which ParentApp registers D+7, and the FPS view that D+7 shows and hides.
+                    parentApp.Set("_launchingApp", launchingApp).Set("_debugLevel", DebugLevel.Low);
+                    var debug = SceneBuilder.Add<DebugView>(parentApp.transform);
+                    debug.Set("_gameObjectsViews", new List<GameObject> { SceneBuilder.Add<FpsHelper>(debug.transform, false).gameObject });
+                });
             });
         }
 
@@ -115,11 +130,23 @@ namespace SelviVio.Player
         /// </summary>
         public static void RegisterLater()
         {
-            Addressables.RegisterScene(PreparingScene, () => App<PreparingApp>(null, typeof(BadgeScreen)));
+            Addressables.RegisterScene(PreparingScene, () =>
+            {
+                // The badge form on page 1 and the company category on page 2, with the categories' config.
+                var badge = App<PreparingApp>(null, typeof(BadgeScreen)).GetComponentInChildren<BadgeScreen>(true);
+                var pages = new List<GameObject> { new GameObject("PageBadge"), new GameObject("PageCategory") };
+                pages.ForEach(page => page.transform.SetParent(badge.transform, false));
+                badge.Set("_pages", pages);
+                Under(badge, pages[0], "_loadingHelper", "_inputName", "_inputPosition", "_inputCompany", "_togglePolicy");
+                Under(badge, pages[1], "_dropdownCategory", "_inputCompanyCategory");
+                var badges = SceneBuilder.Add<BadgesConfigHolder>(null).GetConfig();
+                badges._companyCategoriesIds.AddRange(new[] { "bdg.Studio", "bdg.Publisher", "bdg.Press", "bdg.Other" });
+                badges._categoryColors = new List<Color> { Color.green, Color.blue, Color.red, Color.gray };
+            });
             Addressables.RegisterScene(WardrobeScene, () =>
             {
                 App<WardrobeApp>(null, typeof(WardrobeScreen));
-                SceneBuilder.Add<WardrobePopups>(null);
+                AddWardrobePopups();
             });
             Addressables.RegisterScene(GameScene, BuildGame);
 
@@ -185,7 +212,7 @@ namespace SelviVio.Player
             SceneBuilder.Add<WorldModule>(null);
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
-            SceneBuilder.Add<WardrobePopups>(null);
+            AddWardrobePopups();
         }
 
         /// <summary>
@@ -287,6 +314,19 @@ namespace SelviVio.Player
             return pair;
         }
 
+        /// <summary>
+        /// The wardrobe's popups: the avatar tile that the list copies sits in the scene under the
+        /// tiles' container, its toggle in the container's one toggle group, so one tile is on at a time.
+        /// </summary>
+        private static void AddWardrobePopups()
+        {
+            var popup = SceneBuilder.Add<WardrobePopups>(null).GetComponentInChildren<WardrobePopupSubview>(true);
+            var container = (Transform)Get(popup, "_transformItemsContainer");
+            var tile = SceneBuilder.Add<AvatarItem>(container, false);
+            ((Toggle)Get(tile, "_toggle")).Set("m_Group", container.gameObject.AddComponent<ToggleGroup>());
+            popup.Set("_avatarItemPrefab", tile);
+        }
+
         /// <summary>An avatar prefab of the wardrobe catalogue, with its seat quad and its preview sprite.</summary>
         private static AvatarPrefabHolder Avatar(string name)
         {
@@ -314,6 +354,22 @@ namespace SelviVio.Player
                 SceneBuilder.Add(screen, manager.transform, false);
             SceneBuilder.Fill(app, 0);
             return app;
+        }
+
+        /// <summary>Places the objects that the named fields hold under the given object, or the one that a field names.</summary>
+        private static void Under(Component owner, object parent, params string[] fields)
+        {
+            var target = parent is string name ? Get(owner, name) : parent;
+            foreach (var field in fields)
+                ((Component)Get(owner, field)).transform.SetParent(target is GameObject go ? go.transform : ((Component)target).transform, false);
+        }
+
+        private static object Get(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+                if (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo info)
+                    return info.GetValue(target);
+            return null;
         }
 
         private static T Set<T>(this T target, string field, object value)

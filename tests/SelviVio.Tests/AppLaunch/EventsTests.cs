@@ -38,7 +38,7 @@ namespace SelviVio.Tests.AppLaunch
             var screen = Launch.Shown<EventsScreen>();
 
             Assert.Equal(new[] { 1001 }, ShownIds);
-            Assert.False(((GameObject)screen.Get("_toggles")).activeSelf);
+            Assert.False(((Toggle)screen.Get("_toggleEvents")).gameObject.activeInHierarchy);
             Assert.Equal("Back", Launch.Text(screen, "_textBack"));
 
             Launch.Run("click EventsScreen._buttonBack");
@@ -58,7 +58,7 @@ namespace SelviVio.Tests.AppLaunch
             var screen = Launch.Shown<EventsScreen>();
 
             Assert.Equal(new[] { 1001, 1002 }, Items.Select(i => (int)i.Get("_eventId")).OrderBy(i => i));
-            Assert.True(((GameObject)screen.Get("_toggles")).activeSelf);
+            Assert.True(((Toggle)screen.Get("_toggleEvents")).gameObject.activeInHierarchy);
             Assert.Equal(new[] { 1002 }, ShownIds);
 
             Launch.Run("off EventsScreen._toggleEvents");

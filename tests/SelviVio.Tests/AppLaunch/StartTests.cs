@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PrinoNo.AssFramework.App.Modules.Debug.Components;
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Launcher;
 using SelviVio.App.Screens.Launching.Events;
@@ -16,7 +17,7 @@ using Xunit;
 
 namespace SelviVio.Tests.AppLaunch
 {
-    /// <summary>J1–J3: boot, the launch settings with their version gate, and the language.</summary>
+    /// <summary>J1–J3 and J54: boot, the launch settings with their version gate, the language and the debug views.</summary>
     public class StartTests : IDisposable
     {
         /// <summary>The player's settings file with other versions, languages and options.</summary>
@@ -105,6 +106,25 @@ namespace SelviVio.Tests.AppLaunch
 
             Assert.Equal(1, LocalizationModule.CurrentLocalizationId);
             Assert.Equal("Zurück", Launch.Text(Launch.Shown<EventsScreen>(), "_textBack"));
+        }
+
+        [Fact]
+        public void DAnd7TogetherShowAndHideTheDebugViews()
+        {
+            Launch.Start();
+            var fps = Object.FindObjectOfType<FpsHelper>(true).gameObject;
+
+            foreach (var shown in new[] { true, false })
+            {
+                Input.PressKey(KeyCode.D);
+                Input.PressKey(KeyCode.Alpha7);
+                Host.Frame();
+                Input.ReleaseKey(KeyCode.D);
+                Input.ReleaseKey(KeyCode.Alpha7);
+                Host.Frames(40);
+                Assert.Equal(shown, fps.activeSelf);
+            }
+            Assert.StartsWith("fps: ", ((TMP_Text)fps.GetComponent<FpsHelper>().Get("_textFps")).text);
         }
     }
 }

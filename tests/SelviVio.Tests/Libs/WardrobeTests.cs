@@ -1,5 +1,9 @@
 using System;
+using System.Linq;
 using PrinoNo.RenderingLib.Constants;
+using SelviVio.Core.Services.Content.Model.Data;
+using SelviVio.Core.Services.Content.Model.Enumerations;
+using SelviVio.Player;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components.Part;
@@ -22,11 +26,16 @@ namespace SelviVio.Tests.Libs
         [Fact]
         public void LoadedAssetsReachTheModuleWhoseExitShowsTheChosenPrefab()
         {
-            var first = Host.MakePrefab(World.Add<AvatarPrefabHolder>());
-            var chosen = Host.MakePrefab(World.Add<AvatarPrefabHolder>());
-            chosen._data._animator = chosen.gameObject.AddComponent<Animator>();
-            var asset = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
-            asset._data._customAvatarPrefabs = new[] { first, chosen };
+            // The player's wardrobe catalogue, found as ContentService finds it: through the
+            // event's content steps.
+            Scenes.RegisterLater();
+            var steps = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<ContentStepsObject>("Content/Steps");
+            Host.Frame();
+            var step = steps.Result._steps.Single(s => s._stepKind == StepKind.ContentObject);
+            var loaded = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<WardrobeAssetsObject>(step._contentReference.RuntimeKey);
+            Host.Frame();
+            var asset = loaded.Result;
+            var chosen = asset._data._customAvatarPrefabs[1];
             AvatarVisualizer visualizer = null;
             Host.Build(() => visualizer = World.Add<AvatarVisualizer>());
             IAvatarProvider provider = visualizer;

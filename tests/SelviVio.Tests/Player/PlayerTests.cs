@@ -27,6 +27,8 @@ namespace SelviVio.Tests.Player
             "type BadgeScreen._inputName Ann Lee",
             "on BadgeScreen._togglePolicy",
             "click BadgeScreen._buttonNext",
+            "choose BadgeScreen._dropdownCategory 1",
+            "click BadgeScreen._buttonNext",
             "wait 2",
             "click WardrobePopupSubview._buttonRight",
             "click WardrobePopupSubview._buttonNext",
