@@ -96,16 +96,15 @@ namespace SelviVio.Tests.AppLaunch
         [Fact]
         public void TheSettingsLanguagesAreOfferedAndTheChosenOneIsShownOnTheNextScreens()
         {
-            Launch.Start(Settings("3.54.2", "English\tDeutsch"));
-            LocalizationModule.AddLocalization("Back\tBack\tZurück");
+            Launch.Start();
             var dropdown = (TMP_Dropdown)Object.FindObjectOfType<LocalizationDropdownHelper>().Get("_dropdown");
-            Assert.Equal(new[] { "English", "Deutsch" }, dropdown.options.Select(o => o.text));
+            Assert.Equal(new[] { "English", "Українська" }, dropdown.options.Select(o => o.text));
             Assert.Equal("v. 3.54.2", Launch.Text(Launch.Shown<SelectLanguageScreen>(), "_textVersions"));
 
             Launch.Run("choose LocalizationDropdownHelper._dropdown 1", "click SelectLanguageScreen._buttonNext", "click WelcomeScreen._buttonAsGuest");
 
             Assert.Equal(1, LocalizationModule.CurrentLocalizationId);
-            Assert.Equal("Zurück", Launch.Text(Launch.Shown<EventsScreen>(), "_textBack"));
+            Assert.Equal("Назад", Launch.Text(Launch.Shown<EventsScreen>(), "_textBack"));
         }
 
         [Fact]
