@@ -44,6 +44,12 @@ namespace ChatServer
 
         public bool IsConnected { get; private set; }
 
+        /// <summary>
+        /// Over zero, how many received messages a channel keeps for its owner to read later. This
+        /// client keeps none once Service has handed them on, so every limit holds.
+        /// </summary>
+        public int MessageLimit { get; set; }
+
         public bool Connect(string userId)
         {
             if (IsConnecting || IsConnected)

@@ -66,7 +66,8 @@ namespace SelviVio.Tests.Chat
             ChatService.Connect();
             Assert.False(ChatService.NeedToConnect);
             Assert.False(ChatService.CanChat);
-            Host.Frame();
+            // The channels go to the client in the next batch of subscriptions.
+            Host.Frames(4);
             var other = new OtherChatUser(9, lobby.ChannelName);
             other.Publish(lobby.ChannelName, new TextVisibleData { SenderUserId = 9, Text = "back" });
             other.Exchange();
@@ -122,6 +123,7 @@ namespace SelviVio.Tests.Chat
         public void UserDataOfAPingReachesUsersModelAndOwnUserDataReachesNearbyRooms()
         {
             ChatService.HandleRoomChanged(201, new List<int> { 200, 201 });
+            Host.Frames(4);
             var other = new OtherChatUser(2, ChannelsUtil.GetVolatileNearbyRoomsChannelName(201));
             var badges = new List<BadgeData>();
             System.Action<BadgeData> handler = badges.Add;
@@ -256,6 +258,7 @@ namespace SelviVio.Tests.Chat
             var meta = new MetaVisibleChannel { _visibleName = "History" };
             ChatService.Subscribe(meta);
             var channel = ChatService.GetVisibleChannels().Single(c => c.ShownName == "History");
+            Host.Frames(4);
             var other = new OtherChatUser(2, channel.ChannelName);
             var dirty = 0;
             System.Action handler = () => dirty++;

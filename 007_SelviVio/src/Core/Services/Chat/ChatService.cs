@@ -21,6 +21,7 @@ using PrinoNo.AssFramework.App.Modules.Config;
 using PrinoNo.AssFramework.Core.Services;
 using PrinoNo.CoreLib.Patterns.EventBus;
 using PrinoNo.CoreLib.Utils.UnityBased;
+using UnityEngine;
 
 namespace SelviVio.Core.Services.Chat
 {
@@ -28,7 +29,7 @@ namespace SelviVio.Core.Services.Chat
     /// Static facade over the chat client, pumped by one scene instance. Hidden channels carry
     /// stored and volatile data to DataEvents; visible channels (permanent, special, users' and
     /// private ones) keep the last messages for the chat screens. The channels wanted are kept
-    /// while disconnected and subscribed again on each connect.
+    /// while disconnected and subscribed again on each connect, in one batch per SubscribeInterval.
     /// </summary>
     public class ChatService : BaseMonoService<ChatService>, IChatClientListener
     {
@@ -47,6 +48,10 @@ namespace SelviVio.Core.Services.Chat
         /// Every channel the client is to be subscribed to, hidden and visible.
         /// </summary>
         private static readonly HashSet<string> ChannelNames = new();
+        /// <summary>
+        /// Channels wanted since the last batch of subscriptions went to the client.
+        /// </summary>
+        private static readonly HashSet<string> ChannelsToSubscribe = new();
         private static readonly List<VisibleChannel> VisibleChannels = new();
         private static readonly Dictionary<string, List<VisibleMessageData>> MessagesByChannel = new();
         private static readonly Dictionary<int, ActivityDataIds> RunningActivities = new();
@@ -55,6 +60,7 @@ namespace SelviVio.Core.Services.Chat
         private static ChatClient _client;
         private static VisibleChannel _selectedChannel;
         private static int _roomId;
+        private static float _lastSubscribeTime = float.NegativeInfinity;
 
         public static IEventBusHandling<SerializedData> DataEvents => EventBus;
 
@@ -81,7 +87,7 @@ namespace SelviVio.Core.Services.Chat
             foreach (var channel in ConfigModule.GetConfig<ChatConfig>()._permanentVisibleChannels)
                 AddPublicChannelIfNotYet(ChannelsUtil.GetPermanentChannelName(channel));
 
-            _client = new ChatClient(Instance);
+            _client = new ChatClient(Instance) { MessageLimit = ChatValues.ChatClientMessageLimit };
             _client.Connect(UsersModel.CurrentUserIdAsString);
         }
 
@@ -255,9 +261,13 @@ namespace SelviVio.Core.Services.Chat
 
         #region Receiving
 
-        private void Update() => _client?.Service();
+        private void Update()
+        {
+            _client?.Service();
+            SubscribeWaitingIfTime();
+        }
 
-        void IChatClientListener.OnConnected() => _client.Subscribe(ChannelNames.ToArray());
+        void IChatClientListener.OnConnected() => ChannelsToSubscribe.UnionWith(ChannelNames);
 
         void IChatClientListener.OnMessage(string channelName, string senderId, object message)
             => HandleMessage(message, () => FindVisibleChannel(channelName));
@@ -377,13 +387,30 @@ namespace SelviVio.Core.Services.Chat
         private static void SubscribeChannel(string channelName)
         {
             if (ChannelNames.Add(channelName) && CanChat)
-                _client.Subscribe(channelName);
+                ChannelsToSubscribe.Add(channelName);
         }
 
+        /// <summary>
+        /// A channel still waiting for its batch is only taken out of it.
+        /// </summary>
         private static void UnsubscribeChannel(string channelName)
         {
-            if (ChannelNames.Remove(channelName) && CanChat)
+            if (ChannelNames.Remove(channelName) && !ChannelsToSubscribe.Remove(channelName) && CanChat)
                 _client.Unsubscribe(channelName);
+        }
+
+        /// <summary>
+        /// The channels wanted since the last batch go to the client together, at most once per
+        /// SubscribeInterval.
+        /// </summary>
+        private static void SubscribeWaitingIfTime()
+        {
+            if (ChannelsToSubscribe.Count == 0 || !CanChat || Time.time < _lastSubscribeTime + ChatValues.SubscribeInterval)
+                return;
+
+            _client.Subscribe(ChannelsToSubscribe.ToArray());
+            ChannelsToSubscribe.Clear();
+            _lastSubscribeTime = Time.time;
         }
 
         #endregion
