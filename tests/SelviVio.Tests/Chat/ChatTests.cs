@@ -51,6 +51,8 @@ namespace SelviVio.Tests.Chat
             SharedModel.PrepareEventWith(new StartEventData { _eventId = 77 });
             ChatService.Connect();
             Assert.True(Host.FramesUntil(() => ChatService.CanChat, 5));
+            // Until the connect's batch of subscriptions has gone out and its interval has passed.
+            Host.Frames(10);
         }
 
         private static VisibleChannel Global => ChatService.GetVisibleChannels().First(c => c.ShownName == "Global");
