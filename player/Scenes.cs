@@ -213,6 +213,7 @@ namespace SelviVio.Player
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
             AddWardrobePopups();
+            Snowballs(null, game.GetComponentInChildren<GameplayScreen>(true).transform);
         }
 
         /// <summary>
