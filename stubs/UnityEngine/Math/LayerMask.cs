@@ -1,5 +1,8 @@
-// Stand-in for Unity's LayerMask: a 32-bit layer mask plus the table of layer names (Unity's built-ins preset).
+// Stand-in for Unity's LayerMask: a 32-bit layer mask plus the table of layer names: the
+// project's, which the player reads from its settings (here `data/layers` beside the program, one
+// name a line, line N for layer N), else Unity's built-ins.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -12,9 +15,11 @@ namespace UnityEngine
 
         static string[] CreateDefaultNames()
         {
-            string[] names = new string[32];
-            for (int i = 0; i < names.Length; i++) names[i] = "";
-            names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
+            string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+            string file = Path.Combine(AppContext.BaseDirectory, "data", "layers");
+            if (File.Exists(file)) names = File.ReadAllLines(file);
+            Array.Resize(ref names, 32);
+            for (int i = 0; i < names.Length; i++) names[i] ??= "";
             return names;
         }
 
@@ -42,13 +47,6 @@ namespace UnityEngine
                 if (layer != -1) mask |= 1 << layer;
             }
             return mask;
-        }
-
-        // Not part of Unity: the host's hook for declaring the project's own layer names (Unity reads them from TagManager).
-        public static void SetLayerName(int layer, string name)
-        {
-            if (layer < 0 || layer >= 32) throw new ArgumentOutOfRangeException(nameof(layer), "Layer must be in 0..31.");
-            layerNames[layer] = name ?? "";
         }
     }
 }

@@ -62,6 +62,11 @@ namespace SelviVio.Tests.Activities
                 sight.GetComponent<BulletsStrikingPerformer>().Set("_transformRifleSight", sight);
                 Part<BulletsSpawningPerformer, PaintballActivityIdProvider>()
                     .Set("_bulletPrefab", bulletPrefab).Set("_splashPrefab", Prefab<Transform>().gameObject).Set("_paintingTrace", Prefab<Transform>(t => t.name = "trace").gameObject);
+                // A wall of the activity's layer, 8 m ahead, turned and scaled.
+                var wall = World.Add<BoxCollider>();
+                wall.gameObject.layer = LayerMask.NameToLayer("Activities0");
+                wall.transform.SetPositionAndRotation(new Vector3(0, 1, 8.5f), Quaternion.Euler(0, 90, 0));
+                wall.transform.localScale = new Vector3(1, 4, 4);
             });
             NavigationModule.StartTracking(sight);
             Activity<PaintballActivity>(id);
@@ -81,17 +86,20 @@ namespace SelviVio.Tests.Activities
             Assert.Equal(1f, bullet.transform.position.y, 3);
             Host.Frames(60);
             Assert.Empty(Object.FindObjectsOfType<BulletPerformer>());
+            ann.Exchange();
+            var trace = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("trace"));
+            Assert.True((trace.position - new Vector3(0, 1, 8)).magnitude < 0.01f);
+            Assert.True(Vector3.Angle(Vector3.back, trace.forward) < 0.1f);
+            Assert.Equal(trace.position, ((Pose)ann.Last<BulletObstacleVolatileData>().Pose).position);
 
             strike.SenderUserId = 2;
             strike.StartServerTime = ServerService.GetServerTime();
             ann.Publish(room, strike);
             BulletsModel.DispatchWantSplashOtherPlayer(new BulletOtherPlayerVolatileData { SenderUserId = Me, ActivityId = id, OtherId = 2 });
-            BulletsModel.DispatchWantSplashObstacle(new BulletObstacleVolatileData { SenderUserId = Me, ActivityId = id, Pose = new Pose(Vector3.one, Quaternion.identity) });
             ann.Exchange();
             Assert.Single(Object.FindObjectsOfType<BulletPerformer>());
             Assert.Equal(2, ann.Last<BulletOtherPlayerVolatileData>().OtherId);
             Assert.Equal(1, ScoreboardModel.GetOwnVisualScore(id));
-            Assert.Equal(Vector3.one, Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("trace")).position);
 
             var renderer = avatar.GetComponentInChildren<SkinnedMeshRenderer>();
             ann.Publish(room, new BulletOtherPlayerVolatileData { SenderUserId = 2, ActivityId = id, OtherId = Me });

@@ -9,6 +9,7 @@ using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Components.Common;
 using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Components.My;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
@@ -30,6 +31,7 @@ using SelviVio.Core.Systems.Triggering.Model.Enumerations;
 using SelviVio.Libs.GeometryLib.Model.Data;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
 using static SelviVio.Tests.AppGame.GameScene;
@@ -175,6 +177,50 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Shown<OtherUserTopSubview>());
             Object.Destroy(initiator);
             ida.Publish(new ExitGameData());
+        }
+
+        [Fact]
+        public void AClickOnTheFloorWalksMeToThePointClicked()
+        {
+            var me = CharacterModule.GetMyLocalCharacter();
+            var target = me.Position + me.transform.forward * 4 + me.transform.right;
+            GameObject floor = null;
+            Host.Build(() =>
+            {
+                floor = new GameObject("Floor") { layer = LayerMask.NameToLayer("Floor") };
+                floor.transform.position = me.Position + Vector3.down * 0.5f;
+                floor.AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
+                var holder = floor.AddComponent<TriggerHolder>();
+                holder._data = new TriggerData { _detectMode = TriggerDetectMode.GazePhysics, _kind = TriggerKind.UserAction, _zone = new ZoneData { _transform = floor.transform } };
+                floor.AddComponent<TriggerUserActionCondition>().Set("_holder", holder);
+                floor.AddComponent<NavMeshMover>().Set("_triggerHolder", holder).Set("_navMeshAgent", me.GetComponent<NavMeshAgent>());
+            });
+            // The main camera views from the watcher's place.
+            var main = CamerasModule.GetCameraData(CameraKind.Main)._camera;
+            main.transform.SetPositionAndRotation(CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position, me.transform.rotation);
+            Input.mousePosition = main.WorldToScreenPoint(target);
+            Host.Frames(5);
+            Press(KeyCode.Mouse0);
+            // The agent stops within 0.3 m of the point.
+            Assert.True(Host.FramesUntil(() => !me.GetComponent<NavMeshAgent>().enabled, 90));
+            Assert.InRange((me.Position - target).magnitude, 0.2f, 0.3f);
+            main.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+            Object.Destroy(floor);
+        }
+
+        [Fact]
+        public void AWallBehindMePullsTheThirdPersonCameraToIt()
+        {
+            var me = CharacterModule.GetMyLocalCharacter().transform;
+            var wall = World.Add<BoxCollider>();
+            wall.gameObject.layer = LayerMask.NameToLayer("Wall");
+            wall.transform.SetPositionAndRotation(me.TransformPoint(0, 1.5f, -1.5f), me.rotation);
+            wall.size = new Vector3(4, 4, 1);
+            Host.Frames(2);
+            Assert.Equal(CameraMode.ThirdPerson, CamerasModule.CurrentMode);
+            var camera = CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position;
+            Assert.True((me.TransformPoint(0, 1.5f, -1f) - camera).magnitude < 0.01f);
+            Object.Destroy(wall.gameObject);
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace SelviVio.Tests.Core
             protected override void HandleState() => States.Add(_conditions.AreRespected);
         }
 
-        private static RecordingHandler BuildTrigger(Vector3 position, float size)
+        private static RecordingHandler BuildTrigger(Vector3 position, float size, TriggerDetectMode mode = TriggerDetectMode.CharacterPosition)
         {
             RecordingHandler handler = null;
             Host.Build(() =>
@@ -41,9 +41,9 @@ namespace SelviVio.Tests.Core
                 var holder = go.AddComponent<TriggerHolder>();
                 holder._data = new TriggerData
                 {
-                    _detectMode = TriggerDetectMode.CharacterPosition,
+                    _detectMode = mode,
                     _kind = TriggerKind.OneAtOnce,
-                    _useZoneConstraint = true,
+                    _useZoneConstraint = mode == TriggerDetectMode.CharacterPosition,
                     _zone = new ZoneData { _transform = go.transform, _bounds = new Bounds(Vector3.zero, Vector3.one * size) },
                 };
                 handler = go.AddComponent<RecordingHandler>().Set("_triggerHolder", holder);
@@ -52,8 +52,7 @@ namespace SelviVio.Tests.Core
             return handler;
         }
 
-        [Fact]
-        public void TheNearestTriggerHoldingTheCharacterIsReachedAndLeftAsTheCharacterMoves()
+        private static Transform BuildCharacter()
         {
             Transform character = null;
             Host.Build(() =>
@@ -66,6 +65,13 @@ namespace SelviVio.Tests.Core
                 character.position = new Vector3(0, 0, 20);
             });
             NavigationModule.StartTracking(character);
+            return character;
+        }
+
+        [Fact]
+        public void TheNearestTriggerHoldingTheCharacterIsReachedAndLeftAsTheCharacterMoves()
+        {
+            var character = BuildCharacter();
             var hall = BuildTrigger(Vector3.zero, 10);
             var door = BuildTrigger(new Vector3(3, 0, 0), 2);
             Host.Frame();
@@ -83,6 +89,26 @@ namespace SelviVio.Tests.Core
 
             Assert.Equal(new[] { false, true, false }, door.States);
             Assert.Equal(new[] { false, true, false }, hall.States);
+        }
+
+        [Fact]
+        public void APadUnderTheCharacterIsReachedByTheDownRayUntilABlockerLiesBetween()
+        {
+            var character = BuildCharacter();
+            var pad = BuildTrigger(new Vector3(0, 0, 20), 1, TriggerDetectMode.CharacterPhysics);
+            pad.gameObject.layer = LayerMask.NameToLayer("Trigger5m");
+            pad.gameObject.AddComponent<SphereCollider>().radius = 0.2f;
+            var ceiling = World.Add<CapsuleCollider>();
+            ceiling.transform.position = new Vector3(0, 0.6f, 20);
+            ceiling.radius = 0.2f;
+            ceiling.direction = 0;
+            Host.Frame();
+            Assert.Equal(new[] { false, true }, pad.States);
+
+            ceiling.gameObject.layer = LayerMask.NameToLayer("TriggerBlocker");
+            Host.Frame();
+            NavigationModule.StopTracking();
+            Assert.Equal(new[] { false, true, false }, pad.States);
         }
     }
 }
