@@ -2,6 +2,7 @@
 // holding a string and its settings. textInfo is worked out from the text when read: the parsed
 // characters (rich-text tags removed) and the <link="id">...</link> tags, listed in linkInfo.
 // The mesh has one quad per visible character (see UnityEngine.UI.GlyphQuads); nothing is drawn.
+// FindIntersectingLink finds a link's characters in that same layout.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -248,13 +249,27 @@ namespace TMPro
             m_textInfo.Fill(m_parsedText, links);
         }
 
-        protected override void OnPopulateMesh(VertexHelper vh)
+        protected override void OnPopulateMesh(VertexHelper vh) => GlyphQuads.Fill(vh, TextRect, VisibleText, m_fontSize, 1 + m_lineSpacing / 100f, color);
+
+        /// <summary>The parsed character laid out under a local point of the rectangle, or -1.</summary>
+        internal int CharacterAt(Vector2 local) => GlyphQuads.CharacterAt(TextRect, VisibleText, m_fontSize, 1 + m_lineSpacing / 100f, local);
+
+        private string VisibleText
         {
-            var visible = GetParsedText();
-            if (visible.Length > m_maxVisibleCharacters && m_maxVisibleCharacters >= 0) visible = visible.Substring(0, m_maxVisibleCharacters);
-            var r = GetPixelAdjustedRect();
-            r = new Rect(r.x + m_margin.x, r.y + m_margin.w, r.width - m_margin.x - m_margin.z, r.height - m_margin.y - m_margin.w);
-            GlyphQuads.Fill(vh, r, visible, m_fontSize, 1 + m_lineSpacing / 100f, color);
+            get
+            {
+                var visible = GetParsedText();
+                return visible.Length > m_maxVisibleCharacters && m_maxVisibleCharacters >= 0 ? visible.Substring(0, m_maxVisibleCharacters) : visible;
+            }
+        }
+
+        private Rect TextRect
+        {
+            get
+            {
+                var r = GetPixelAdjustedRect();
+                return new Rect(r.x + m_margin.x, r.y + m_margin.w, r.width - m_margin.x - m_margin.z, r.height - m_margin.y - m_margin.w);
+            }
         }
     }
 
@@ -364,8 +379,17 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        /// <summary>The index in textInfo.linkInfo of the link under a screen position. The stand-in lays
-        /// no text out on a screen, so no link is ever under a position: always -1.</summary>
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
+        /// <summary>The index in textInfo.linkInfo of the link over whose characters the screen position
+        /// falls, as the text is laid out in its rectangle; -1 when none is.</summary>
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, position, camera, out var local)) return -1;
+            var index = text.CharacterAt(local);
+            var links = text.textInfo.linkInfo;
+            for (var i = 0; i < links.Length; i++)
+                if (index >= links[i].linkTextfirstCharacterIndex && index < links[i].linkTextfirstCharacterIndex + links[i].linkTextLength)
+                    return i;
+            return -1;
+        }
     }
 }

@@ -2,6 +2,7 @@
 // has one quad per visible character, laid out in lines of a fixed advance (half the font size)
 // that wrap at the rect's width; rich-text tags are not drawn when supportRichText is on.
 using System;
+using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine.UI
@@ -127,27 +128,47 @@ namespace UnityEngine.UI
         {
             vh.Clear();
             var advance = fontSize * 0.5f;
-            var lineHeight = fontSize * lineSpacing;
-            float x = r.xMin, y = r.yMax;
             Color32 c = color;
-            foreach (var ch in visible)
+            foreach (var (i, x, y) in Layout(r, visible, fontSize, lineSpacing))
             {
+                if (char.IsWhiteSpace(visible[i])) continue;
+                var start = vh.currentVertCount;
+                vh.AddVert(new Vector3(x, y - fontSize), c, new Vector2(0, 0));
+                vh.AddVert(new Vector3(x, y), c, new Vector2(0, 1));
+                vh.AddVert(new Vector3(x + advance, y), c, new Vector2(1, 1));
+                vh.AddVert(new Vector3(x + advance, y - fontSize), c, new Vector2(1, 0));
+                vh.AddTriangle(start, start + 1, start + 2);
+                vh.AddTriangle(start + 2, start + 3, start);
+            }
+        }
+
+        /// <summary>The index of the character whose cell (advance wide, a line high) holds the point, or -1.</summary>
+        internal static int CharacterAt(Rect r, string visible, float fontSize, float lineSpacing, Vector2 point)
+        {
+            foreach (var (i, x, y) in Layout(r, visible, fontSize, lineSpacing))
+                if (point.x >= x && point.x < x + fontSize * 0.5f && point.y <= y && point.y > y - fontSize * lineSpacing)
+                    return i;
+            return -1;
+        }
+
+        /// <summary>
+        /// Each character but a line break with the top-left corner of its cell: fixed-width
+        /// characters, half the font size wide, from the rectangle's top left, wrapped at its width.
+        /// </summary>
+        private static IEnumerable<(int, float, float)> Layout(Rect r, string visible, float fontSize, float lineSpacing)
+        {
+            var advance = fontSize * 0.5f;
+            float x = r.xMin, y = r.yMax;
+            for (var i = 0; i < visible.Length; i++)
+            {
+                var ch = visible[i];
                 if (ch == '\n' || (r.width > 0 && x + advance > r.xMax + 0.001f && x > r.xMin))
                 {
                     x = r.xMin;
-                    y -= lineHeight;
+                    y -= fontSize * lineSpacing;
                     if (ch == '\n') continue;
                 }
-                if (!char.IsWhiteSpace(ch))
-                {
-                    var start = vh.currentVertCount;
-                    vh.AddVert(new Vector3(x, y - fontSize), c, new Vector2(0, 0));
-                    vh.AddVert(new Vector3(x, y), c, new Vector2(0, 1));
-                    vh.AddVert(new Vector3(x + advance, y), c, new Vector2(1, 1));
-                    vh.AddVert(new Vector3(x + advance, y - fontSize), c, new Vector2(1, 0));
-                    vh.AddTriangle(start, start + 1, start + 2);
-                    vh.AddTriangle(start + 2, start + 3, start);
-                }
+                yield return (i, x, y);
                 x += advance;
             }
         }

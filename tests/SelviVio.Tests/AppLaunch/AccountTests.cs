@@ -4,7 +4,10 @@ using SelviVio.App.Screens.Launching.LogIn;
 using SelviVio.App.Screens.Launching.Profile;
 using SelviVio.App.Screens.Launching.SignUp;
 using SelviVio.Core.Services.Server;
+using ICODES.STUDIO.WWebView;
+using SelviVio.App.Screens.Common.Components;
 using TMPro;
+using UnityEngine.EventSystems;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -182,6 +185,32 @@ namespace SelviVio.Tests.AppLaunch
 
             Assert.Equal("WelcomeScreen", Launch.Shown());
             Assert.Null(Launch.Auth.CurrentUser);
+        }
+
+        [Fact]
+        public void ATapOnThePolicyLinkOpensItsPageInTheAppBrowserAndATapBesideItNothing()
+        {
+            Launch.Start();
+            Launch.Run("click SelectLanguageScreen._buttonNext", "click WelcomeScreen._buttonSignUp");
+            var toggle = (Component)Launch.Shown<SignUpEmailPassScreen>().Get("_togglePolicy");
+            var label = toggle.GetComponentInChildren<TextMeshProUGUI>();
+            label.gameObject.AddComponent<TextLinkHelper>().Set("_text", label);
+            label.text = "I accept the <link=https://pages.example/privacy>privacy policy</link>";
+            label.fontSize = 20;
+            label.rectTransform.sizeDelta = new Vector2(200, 60);
+            // Ten pixels a character, twenty a line: "policy" starts the second line's second cell.
+            var top = label.rectTransform.rect;
+            void Tap(float x, float y) => ExecuteEvents.Execute<IPointerClickHandler>(label.gameObject,
+                new PointerEventData(EventSystem.current) { position = label.rectTransform.TransformPoint(new Vector3(top.xMin + x, top.yMax - y)) },
+                (h, d) => h.OnPointerClick((PointerEventData)d));
+
+            Tap(45, 10);
+            Host.Frames(2);
+            Assert.Null(Object.FindObjectOfType<WWebView>());
+
+            Tap(35, 30);
+            Host.Frames(2);
+            Assert.Equal("https://pages.example/privacy", Object.FindObjectOfType<WWebView>().Url);
         }
     }
 }
