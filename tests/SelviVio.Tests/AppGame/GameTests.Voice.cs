@@ -1,4 +1,5 @@
 using SelviVio.Player;
+using System.Collections.Generic;
 using System.Linq;
 using Photon.Voice.Unity;
 using SelviVio.App.Screens.Common.Popups.Confirm;
@@ -101,6 +102,39 @@ namespace SelviVio.Tests.AppGame
             fay.Chat.Exchange();
             Assert.Equal(answers, fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me));
         }
+
+        [Fact]
+        public void WithTheMicrophoneDeniedAnAcceptedProposalIsRejectedAndTheSettingsAreOffered()
+        {
+            var gil = new OtherAttendee(613);
+            gil.Ping("Gil Ames");
+            var opened = new List<string>();
+            System.Action<string> handler = opened.Add;
+            Host.UrlOpened += handler;
+            // The run's environment, which the native library reads.
+            setenv("MACMIC_STATUS", "2", 1);
+            try
+            {
+                gil.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+                Press(KeyCode.Y);
+            }
+            finally
+            {
+                unsetenv("MACMIC_STATUS");
+            }
+            gil.Chat.Exchange();
+            Assert.Equal(VoiceChatEventKind.ProposeRejected, gil.Chat.Last<VoiceChatEventData>().EventKind);
+            Run("click ConfirmPopupSubview._buttonYes");
+            Host.UrlOpened -= handler;
+            Assert.Equal(new[] { "x-apple.systempreferences:com.apple.preference.security?Privacy_Microphone" }, opened);
+            gil.Publish(new ExitGameData());
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unsetenv(string name);
 
         [Fact]
         public void InAVoiceChatTheHudListsMeAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
