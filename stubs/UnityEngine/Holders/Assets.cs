@@ -44,6 +44,9 @@ namespace UnityEngine
             get => null;
             set { }
         }
+
+        /// <summary>The pixels, for a reader that keeps them: the texture changes its own copy from now on.</summary>
+        internal virtual Color32[] SharedPixelData => PixelData;
     }
 
     public class Texture2D : Texture
@@ -94,6 +97,16 @@ namespace UnityEngine
         {
             get => Pixels;
             set => Pixels = value;
+        }
+
+        internal override Color32[] SharedPixelData
+        {
+            get
+            {
+                var pixels = Pixels;
+                _owner = null;
+                return pixels;
+            }
         }
 
         public static Texture2D whiteTexture { get; } = Filled(Color.white);

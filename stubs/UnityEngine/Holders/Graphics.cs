@@ -1,6 +1,7 @@
 // Stand-in for Unity's Graphics, Display, RenderSettings, QualitySettings, SystemInfo, DynamicGI,
 // Caching and Resources: holders that keep what is set. Graphics.Blit and CopyTexture copy real
-// pixels between textures that keep them (Texture2D, RenderTexture); nothing is drawn.
+// pixels between textures that keep them (Texture2D, RenderTexture), Blit when they are read;
+// nothing is drawn.
 using System;
 using System.Runtime.InteropServices;
 
@@ -10,34 +11,35 @@ namespace UnityEngine
     {
         public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, Vector2.one, Vector2.zero);
 
-        /// <summary>The material's shader is not run: the source is copied as it is.</summary>
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => Blit(source, dest);
-
-        /// <summary>To the screen, which keeps no pixels.</summary>
-        public static void Blit(Texture source, Material mat, int pass = -1) => RenderTexture.active = null;
-
-        /// <summary>Fills dest with the source sampled at uv * scale + offset; dest becomes RenderTexture.active.</summary>
+        /// <summary>
+        /// Fills dest with the source sampled at uv * scale + offset; dest becomes RenderTexture.active.
+        /// The pixels are worked out when dest's pixels are first read, so a frame that nobody reads
+        /// (a recorder's) costs nothing.
+        /// </summary>
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset)
         {
             RenderTexture.active = dest;
             if (source == null || dest == null) return;
-            var from = source.PixelData;
+            var from = source.SharedPixelData;
             if (from == null) return;
-            if (ReferenceEquals(source, dest)) from = (Color32[])from.Clone();
 
             int sw = source.width, sh = source.height, dw = dest.width, dh = dest.height;
-            var to = dest.PixelData;
             var point = source.filterMode == FilterMode.Point;
             var repeat = source.wrapMode == TextureWrapMode.Repeat;
-            for (var y = 0; y < dh; y++)
-            for (var x = 0; x < dw; x++)
+            dest.Draw(() =>
             {
-                var u = (x + 0.5f) / dw * scale.x + offset.x;
-                var v = (y + 0.5f) / dh * scale.y + offset.y;
-                to[y * dw + x] = point
-                    ? Texel(from, sw, sh, (int)Math.Floor(u * sw), (int)Math.Floor(v * sh), repeat)
-                    : Bilinear(from, sw, sh, u * sw - 0.5f, v * sh - 0.5f, repeat);
-            }
+                var to = new Color32[Math.Max(0, dw * dh)];
+                for (var y = 0; y < dh; y++)
+                for (var x = 0; x < dw; x++)
+                {
+                    var u = (x + 0.5f) / dw * scale.x + offset.x;
+                    var v = (y + 0.5f) / dh * scale.y + offset.y;
+                    to[y * dw + x] = point
+                        ? Texel(from, sw, sh, (int)Math.Floor(u * sw), (int)Math.Floor(v * sh), repeat)
+                        : Bilinear(from, sw, sh, u * sw - 0.5f, v * sh - 0.5f, repeat);
+                }
+                return to;
+            });
         }
 
         private static Color32 Texel(Color32[] pixels, int w, int h, int x, int y, bool repeat)

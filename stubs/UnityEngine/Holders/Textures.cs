@@ -30,6 +30,7 @@ namespace UnityEngine
     {
         private static readonly List<RenderTexture> FreeTemporaries = new List<RenderTexture>();
         private Color32[] _pixels;
+        private Func<Color32[]> _drawn;
         // As in Texture2D: a member-by-member copy takes its own pixels before the first access.
         private object _owner;
 
@@ -60,10 +61,16 @@ namespace UnityEngine
         public bool autoGenerateMips { get; set; } = true;
         public bool enableRandomWrite { get; set; }
 
+        /// <summary>Its pixels are only replaced, never changed in place, so a reader may keep them.</summary>
         internal override Color32[] PixelData
         {
             get
             {
+                if (_drawn != null)
+                {
+                    _pixels = _drawn();
+                    _drawn = null;
+                }
                 if (_pixels == null || _pixels.Length != width * height) _pixels = new Color32[Math.Max(0, width * height)];
                 else if (!ReferenceEquals(_owner, this)) _pixels = (Color32[])_pixels.Clone();
                 _owner = this;
@@ -72,9 +79,13 @@ namespace UnityEngine
             set
             {
                 _pixels = value;
+                _drawn = null;
                 _owner = this;
             }
         }
+
+        /// <summary>Pixels drawn into it, worked out when first read.</summary>
+        internal void Draw(Func<Color32[]> pixels) => _drawn = pixels;
 
         public bool Create()
         {
@@ -82,10 +93,10 @@ namespace UnityEngine
             return true;
         }
 
-        public bool IsCreated() => _pixels != null;
+        public bool IsCreated() => _pixels != null || _drawn != null;
 
         /// <summary>Frees the pixels, as Unity frees the GPU memory; the next use starts from blank.</summary>
-        public void Release() => _pixels = null;
+        public void Release() => (_pixels, _drawn) = (null, null);
 
         public void DiscardContents()
         {

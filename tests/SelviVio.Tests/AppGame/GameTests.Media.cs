@@ -110,12 +110,9 @@ namespace SelviVio.Tests.AppGame
             var selfie = Find<SelfieMiddleSubview>();
             Assert.False(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
 
-            // Almost twenty seconds pass in one frame (copying the camera's frames is slow here).
-            Host.FrameDuration = 19.9f;
-            Host.Frame();
-            Host.FrameDuration = 1f / 30f;
+            Host.Frames(595);
             Assert.False(((Toggle)selfie.Get("_toggleVideoMode")).interactable);
-            Assert.True(Host.FramesUntil(() => ((Toggle)selfie.Get("_toggleVideoMode")).interactable, 20));
+            Assert.True(Host.FramesUntil(() => ((Toggle)selfie.Get("_toggleVideoMode")).interactable, 10));
             Assert.True(Host.FramesUntil(() => Shown<MessagePopupSubview>(), 2));
             try
             {
