@@ -87,26 +87,19 @@ namespace RenderHeads.Media.AVProVideo
     {
         bool IsPlaying();
         bool IsFinished();
-        bool IsLooping();
         void SetLooping(bool looping);
-        void Seek(double time);
         void SeekFast(double time);
-        double GetCurrentTime();
         void SetVolume(float volume);
-        float GetVolume();
     }
 
     public interface IMediaInfo
     {
         /// <summary>Length in seconds; 0 while nothing is loaded.</summary>
         double GetDuration();
-        int GetVideoWidth();
-        int GetVideoHeight();
     }
 
     public interface ITextureProducer
     {
-        int GetTextureCount();
         /// <summary>The current video frame; null until the first frame is ready.</summary>
         Texture GetTexture(int index = 0);
         bool RequiresVerticalFlip();
@@ -326,31 +319,17 @@ namespace RenderHeads.Media.AVProVideo
 
             public bool IsFinished() => _finished;
 
-            public bool IsLooping() => _player._loop;
-
             public void SetLooping(bool looping) => _player._loop = looping;
 
-            public void Seek(double time)
+            public void SeekFast(double time)
             {
                 _time = Math.Clamp(time, 0, _duration);
                 _finished = false;
             }
 
-            public void SeekFast(double time) => Seek(time);
-
-            public double GetCurrentTime() => _time;
-
             public void SetVolume(float volume) => _player._audioVolume = Mathf.Clamp01(volume);
 
-            public float GetVolume() => _player._audioVolume;
-
             public double GetDuration() => _duration;
-
-            public int GetVideoWidth() => _frame != null ? _frame.width : 0;
-
-            public int GetVideoHeight() => _frame != null ? _frame.height : 0;
-
-            public int GetTextureCount() => _frame != null ? 1 : 0;
 
             public Texture GetTexture(int index = 0) => index == 0 ? _frame : null;
 

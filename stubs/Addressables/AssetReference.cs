@@ -30,8 +30,6 @@ namespace UnityEngine.AddressableAssets
 
         public bool IsValid() => _operation.IsValid();
 
-        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
-
         /// <summary>Loads through Addressables and keeps the handle; a second load before ReleaseAsset is an error and returns the first handle.</summary>
         public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
         {

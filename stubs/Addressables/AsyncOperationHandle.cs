@@ -133,8 +133,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             remove => Op?.RemoveCallback(value);
         }
 
-        public string DebugName => IsValid() ? Op.DebugName : "InvalidHandle";
-
         /// <summary>An invalid (released or default) handle counts as done, so nothing waits on it for ever.</summary>
         public bool IsDone => !IsValid() || Op.IsDone;
 
@@ -143,8 +141,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public object Result => Valid.Result;
 
         public AsyncOperationStatus Status => Valid.Status;
-
-        public Exception OperationException => Valid.Exception;
 
         public Task<object> Task => Valid.GetTask<object>();
 

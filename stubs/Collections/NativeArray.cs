@@ -25,8 +25,6 @@ namespace Unity.Collections
 
         public int Length => _items?.Length ?? 0;
 
-        public bool IsCreated => _items != null;
-
         public T this[int index]
         {
             get => Items[index];
@@ -36,10 +34,6 @@ namespace Unity.Collections
         private T[] Items => _items ?? throw new ObjectDisposedException(nameof(NativeArray<T>), "The NativeArray has been deallocated.");
 
         public T[] ToArray() => (T[])Items.Clone();
-
-        public void CopyFrom(T[] array) => Array.Copy(array, Items, Length);
-
-        public void CopyTo(T[] array) => Array.Copy(Items, array, Length);
 
         public void Dispose() => _items = null;
 

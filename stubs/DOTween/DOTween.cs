@@ -1,6 +1,6 @@
 // Stand-in for DOTween's static API and its setting/shortcut extensions: To creates tweens,
-// Kill finds them by target or id, and the extension methods set ease, loops, target, delay and
-// callbacks, or make tweens of Unity values (DOLocalMove, DOFade, DOText). The running tweens are
+// Kill finds them by target or id, and the extension methods set ease, loops, target and
+// OnComplete, or make tweens of Unity values (DOLocalMove, DOFade, DOText). The running tweens are
 // advanced by TweenManager, created on the first tween.
 using System;
 using System.Collections.Generic;
@@ -65,37 +65,6 @@ namespace DG.Tweening
                 }
             return count;
         }
-
-        public static int KillAll(bool complete = false)
-        {
-            var count = 0;
-            foreach (var tween in TweenManager.Running())
-            {
-                tween.Kill(complete);
-                count++;
-            }
-            return count;
-        }
-
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            var count = 0;
-            foreach (var tween in TweenManager.Running())
-                if (TweenManager.Matches(tween, targetOrId) && tween.Loops >= 0)
-                {
-                    tween.CompleteNow();
-                    count++;
-                }
-            return count;
-        }
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            foreach (var tween in TweenManager.Running())
-                if (TweenManager.Matches(tween, targetOrId) && (!alsoCheckIfIsPlaying || tween.Playing))
-                    return true;
-            return false;
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -123,65 +92,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetId<T>(this T t, object objectId) where T : Tween
-        {
-            if (t != null && t.Active) t.id = objectId;
-            return t;
-        }
-
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (t != null && t.Active && !t.Started) t.DelayValue = Math.Max(0f, delay);
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            if (t != null && t.Active) t.AutoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        /// <summary>With isIndependentUpdate the tween runs on unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null && t.Active) t.IndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        /// <summary>The end value is taken as a change from the start value.</summary>
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            if (t != null && t.Active && !t.Started) t.IsRelative = isRelative;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.Active) t.OnStartCallback = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.Active) t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.Active) t.onStepComplete = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.Active) t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.Active) t.onKill = action;
             return t;
         }
     }
@@ -212,11 +125,7 @@ namespace DG.Tweening
             return t;
         }
 
-        public static bool IsActive(this Tween t) => t != null && t.Active;
-
         public static bool IsPlaying(this Tween t) => t != null && t.Active && t.Playing;
-
-        public static bool IsComplete(this Tween t) => t != null && t.Completed;
     }
 
     public static class ShortcutExtensions
@@ -370,7 +279,7 @@ namespace DG.Tweening
         private static void EnsureDriver()
         {
             if (_driver != null) return;
-            var go = new GameObject("[DOTween]") { hideFlags = HideFlags.HideAndDontSave };
+            var go = new GameObject("[DOTween]");
             UnityEngine.Object.DontDestroyOnLoad(go);
             _driver = go.AddComponent<TweenDriver>();
         }
@@ -378,7 +287,7 @@ namespace DG.Tweening
         internal static void Update()
         {
             foreach (var tween in Running())
-                tween.Advance((tween.IndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * DOTween.timeScale);
+                tween.Advance(Time.deltaTime * DOTween.timeScale);
             Tweens.RemoveAll(t => !t.Active);
         }
 

@@ -1,9 +1,8 @@
-// Stand-in for DOTween's tween objects: a tween moves a value from where it is when it starts
-// (after its delay) to an end value over its duration, eased, with loops (Restart, Yoyo,
-// Incremental; -1 loops without end), and calls OnStart/OnUpdate/OnStepComplete/OnComplete/OnKill.
-// Tweens are advanced each frame by a hidden DontDestroyOnLoad object (see TweenManager) by
-// Time.deltaTime (unscaled with SetUpdate(true)). A tween whose target is a destroyed Unity
-// object is killed without completing.
+// Stand-in for DOTween's tween objects: a tween moves a value from where it is when it starts to
+// an end value over its duration, eased, with loops (Restart, Yoyo, Incremental; -1 loops without
+// end), and calls OnComplete. Tweens are advanced each frame by a hidden DontDestroyOnLoad object
+// (see TweenManager) by Time.deltaTime. A tween whose target is a destroyed Unity object is
+// killed without completing.
 using System;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
@@ -40,27 +39,18 @@ namespace DG.Tweening
         public object target;
         public TweenCallback onPlay;
         public TweenCallback onPause;
-        public TweenCallback onUpdate;
-        public TweenCallback onStepComplete;
         public TweenCallback onComplete;
-        public TweenCallback onKill;
 
-        internal TweenCallback OnStartCallback;
         internal float DurationValue;
-        internal float DelayValue;
-        internal float ElapsedDelay;
         internal float Elapsed;
         internal int Loops = 1;
         internal LoopType LoopTypeValue = LoopType.Restart;
         internal Ease EaseValue = DOTween.defaultEaseType;
-        internal bool IndependentUpdate;
         internal bool AutoKill = DOTween.defaultAutoKill;
-        internal bool IsRelative;
         internal bool Active = true;
         internal bool Playing = true;
         internal bool Started;
         internal bool Completed;
-        internal int CompletedLoops;
 
         /// <summary>Reads the start value from the target and works out the change to the end value.</summary>
         internal abstract void Startup();
@@ -79,16 +69,8 @@ namespace DG.Tweening
                 Kill(false);
                 return;
             }
-            deltaTime *= timeScale;
-            if (ElapsedDelay < DelayValue)
-            {
-                ElapsedDelay += deltaTime;
-                if (ElapsedDelay < DelayValue) return;
-                deltaTime = ElapsedDelay - DelayValue;
-                ElapsedDelay = DelayValue;
-            }
             if (!EnsureStarted()) return;
-            Goto(Elapsed + deltaTime);
+            Goto(Elapsed + deltaTime * timeScale);
         }
 
         private bool EnsureStarted()
@@ -96,11 +78,10 @@ namespace DG.Tweening
             if (Started) return true;
             Started = true;
             if (!Guard(Startup)) return false;
-            Invoke(OnStartCallback);
             return Active;
         }
 
-        /// <summary>Puts the tween at a time since its start (delay excluded) and raises the callbacks that time reaches.</summary>
+        /// <summary>Puts the tween at a time since its start and calls OnComplete when that time ends it.</summary>
         internal void Goto(float elapsed)
         {
             Elapsed = Math.Max(0f, elapsed);
@@ -123,14 +104,6 @@ namespace DG.Tweening
             if (LoopTypeValue == LoopType.Yoyo && loopIndex % 2 == 1) position = 1f - position;
             var increments = LoopTypeValue == LoopType.Incremental ? loopIndex : 0;
             if (!Guard(() => Apply(EaseFunctions.Evaluate(EaseValue, position), increments))) return;
-            Invoke(onUpdate);
-
-            var loopsDone = finished ? Math.Max(1, Loops) : loopIndex;
-            while (Active && CompletedLoops < loopsDone)
-            {
-                CompletedLoops++;
-                Invoke(onStepComplete);
-            }
             if (finished && Active && !Completed)
             {
                 Completed = true;
@@ -173,7 +146,6 @@ namespace DG.Tweening
         {
             if (!Active || Completed || Loops < 0) return;
             if (!EnsureStarted()) return;
-            ElapsedDelay = DelayValue;
             Goto(DurationValue * Math.Max(1, Loops));
         }
 
@@ -184,7 +156,6 @@ namespace DG.Tweening
             if (!Active) return;
             Active = false;
             Playing = false;
-            Invoke(onKill);
         }
     }
 
@@ -212,7 +183,7 @@ namespace DG.Tweening.Core
         /// <summary>Reads the current value as the start value (T1 to T2).</summary>
         internal Func<T1, T2> ToStartValue;
 
-        /// <summary>The change from start to end (or end itself for a relative tween).</summary>
+        /// <summary>The change from start to end.</summary>
         internal Func<T2, T2, T2> Difference;
 
         /// <summary>The value at an eased position: (tween, eased, increments) → value.</summary>
@@ -221,27 +192,10 @@ namespace DG.Tweening.Core
         internal override void Startup()
         {
             startValue = ToStartValue(getter());
-            if (IsRelative && Difference != null)
-            {
-                changeValue = endValue;
-                return;
-            }
             changeValue = Difference != null ? Difference(startValue, endValue) : endValue;
         }
 
         internal override void Apply(float eased, int increments) => setter(Evaluate(this, eased, increments));
-
-        /// <summary>Changes the end value; with snapStartValue the start is read again from the target.</summary>
-        public TweenerCore<T1, T2, TPlugOptions> ChangeEndValue(T2 newEndValue, bool snapStartValue = false)
-        {
-            endValue = newEndValue;
-            if (Started)
-            {
-                if (snapStartValue) startValue = ToStartValue(getter());
-                changeValue = Difference != null ? Difference(startValue, endValue) : endValue;
-            }
-            return this;
-        }
     }
 }
 

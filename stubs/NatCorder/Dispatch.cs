@@ -19,7 +19,7 @@ namespace NatCorder.Dispatch
                 _onFrame += value;
                 if (_dispatcher == null)
                 {
-                    var go = new GameObject("NatCorder Dispatch") { hideFlags = HideFlags.HideAndDontSave };
+                    var go = new GameObject("NatCorder Dispatch");
                     Object.DontDestroyOnLoad(go);
                     _dispatcher = go.AddComponent<Dispatcher>();
                 }

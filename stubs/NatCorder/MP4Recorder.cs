@@ -47,10 +47,6 @@ namespace NatCorder
             _keyframeInterval = keyframeInterval;
         }
 
-        public int pixelWidth => _width;
-
-        public int pixelHeight => _height;
-
         public RenderTexture AcquireFrame() => _frameBuffer ??= new RenderTexture(_width, _height, 24);
 
         public void CommitFrame(RenderTexture frame, long timestamp)

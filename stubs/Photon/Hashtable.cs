@@ -21,13 +21,6 @@ namespace ExitGames.Client.Photon
             set => base[key] = value;
         }
 
-        public object Clone()
-        {
-            var copy = new Hashtable(Count);
-            foreach (var pair in this) copy.Add(pair.Key, pair.Value);
-            return copy;
-        }
-
         public override string ToString() => "{" + string.Join(", ", this.Select(p => $"({p.Key.GetType().Name}){p.Key}=({p.Value?.GetType().Name}){p.Value}")) + "}";
 
         /// <summary>A copy that keeps only the string keys, as Photon does for custom properties; optionally without null values.</summary>

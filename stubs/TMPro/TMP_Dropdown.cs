@@ -147,8 +147,6 @@ namespace TMPro
             set => m_MultiSelect = value;
         }
 
-        public bool IsExpanded => false;
-
         public int value
         {
             get => m_Value;

@@ -128,8 +128,6 @@ namespace TMPro
             set => SetText(value, true);
         }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
         private void SetText(string value, bool sendCallback)
         {
             if (m_Text == value) return;
@@ -143,8 +141,6 @@ namespace TMPro
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
             UpdateLabel();
         }
-
-        public bool isFocused => _focused;
 
         public bool readOnly
         {
@@ -283,8 +279,6 @@ namespace TMPro
             set => m_CharacterValidation = value;
         }
 
-        public bool multiLine => m_LineType != LineType.SingleLine;
-
         public char asteriskChar
         {
             get => m_AsteriskChar;
@@ -360,12 +354,6 @@ namespace TMPro
             if (!shift) _anchor = _caret;
         }
 
-        public void MoveTextStart(bool shift)
-        {
-            _caret = 0;
-            if (!shift) _anchor = 0;
-        }
-
         /// <summary>Gives the field focus (raising onSelect the first time); with onFocusSelectAll the whole text is selected.</summary>
         public void ActivateInputField()
         {
@@ -424,8 +412,6 @@ namespace TMPro
             m_OnSubmit.Invoke(m_Text);
             DeactivateInputField();
         }
-
-        public void ForceLabelUpdate() => UpdateLabel();
 
         protected void UpdateLabel()
         {

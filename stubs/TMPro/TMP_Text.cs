@@ -38,7 +38,6 @@ namespace TMPro
                 value ??= string.Empty;
                 if (m_text == value) return;
                 m_text = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
                 SetLayoutDirty();
             }
@@ -55,7 +54,6 @@ namespace TMPro
             {
                 if (m_fontSize == value) return;
                 m_fontSize = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
                 SetLayoutDirty();
             }
@@ -90,7 +88,6 @@ namespace TMPro
             {
                 if (m_isRichText == value) return;
                 m_isRichText = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
             }
         }
@@ -155,8 +152,6 @@ namespace TMPro
             }
         }
 
-        public bool havePropertiesChanged { get; set; }
-
         /// <summary>The text's characters and links, worked out again whenever the text has changed.</summary>
         public TMP_TextInfo textInfo
         {
@@ -174,13 +169,6 @@ namespace TMPro
             return m_parsedText;
         }
 
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
-        {
-            if (forceTextReparsing) m_parsedFor = null;
-            Parse();
-            havePropertiesChanged = false;
-        }
-
         private float Advance => m_fontSize * 0.5f;
 
         public float preferredWidth
@@ -192,8 +180,6 @@ namespace TMPro
                 return widest * Advance;
             }
         }
-
-        public float preferredHeight => GetParsedText().Split('\n').Length * m_fontSize * (1 + m_lineSpacing / 100f);
 
         private void Parse()
         {
@@ -244,8 +230,6 @@ namespace TMPro
             if (openLink >= 0) links[openLink] = links[openLink].Closed(parsed.Length);
 
             m_parsedText = parsed.ToString();
-            for (var l = 0; l < links.Count; l++)
-                links[l] = links[l].WithText(m_parsedText);
             m_textInfo.Fill(m_parsedText, links);
         }
 
@@ -338,7 +322,6 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         private string _id;
-        private string _text;
 
         internal TMP_LinkInfo(TMP_Text owner, int idIndex, string id, int textStart)
         {
@@ -349,18 +332,11 @@ namespace TMPro
             linkTextfirstCharacterIndex = textStart;
             linkTextLength = 0;
             _id = id;
-            _text = string.Empty;
         }
 
         internal TMP_LinkInfo Closed(int textEnd)
         {
             linkTextLength = Math.Max(0, textEnd - linkTextfirstCharacterIndex);
-            return this;
-        }
-
-        internal TMP_LinkInfo WithText(string parsed)
-        {
-            _text = parsed.Substring(linkTextfirstCharacterIndex, Math.Min(linkTextLength, parsed.Length - linkTextfirstCharacterIndex));
             return this;
         }
 
@@ -373,8 +349,6 @@ namespace TMPro
         }
 
         public string GetLinkID() => _id ?? string.Empty;
-
-        public string GetLinkText() => _text ?? string.Empty;
     }
 
     public static class TMP_TextUtilities

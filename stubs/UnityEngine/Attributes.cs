@@ -86,7 +86,6 @@ namespace UnityEngine
         public string fileName { get; set; }
         public int order { get; set; }
     }
-
 }
 
 namespace UnityEngine.Serialization
@@ -94,8 +93,8 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) => this.oldName = oldName;
-
-        public string oldName { get; }
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+        }
     }
 }

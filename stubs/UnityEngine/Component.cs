@@ -115,10 +115,6 @@ namespace UnityEngine
         internal bool Started;
         internal bool EnableCalled;
 
-        public bool useGUILayout { get; set; } = true;
-
-        public bool runInEditMode { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -136,9 +132,5 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -98,8 +98,6 @@ namespace UnityEngine
 
         public int priority { get; set; }
 
-        public bool allowSceneActivation { get; set; } = true;
-
         public event Action<AsyncOperation> completed
         {
             add

@@ -52,8 +52,6 @@ namespace UnityEngine
 
         public bool activeSelf => _activeSelf;
 
-        internal bool IsAsset => transform.root.gameObject.IsAssetRoot;
-
         public bool activeInHierarchy
         {
             get
@@ -181,12 +179,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) =>
             SceneObjects.FirstOrDefault(g => !g.IsDestroyed && g.activeInHierarchy && g.name == name);
-
-        public static GameObject FindWithTag(string tag) =>
-            SceneObjects.FirstOrDefault(g => !g.IsDestroyed && g.activeInHierarchy && g.tag == tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            SceneObjects.Where(g => !g.IsDestroyed && g.activeInHierarchy && g.tag == tag).ToArray();
 
         internal override void DestroyNow()
         {

@@ -68,8 +68,6 @@ namespace UnityEngine
 
         public static void SendApplicationFocus(bool hasFocus) => Lifecycle.SendToAll("OnApplicationFocus", hasFocus);
 
-        public static void SendApplicationPause(bool pauseStatus) => Lifecycle.SendToAll("OnApplicationPause", pauseStatus);
-
         internal static void OpenUrl(string url) => UrlOpened(url);
 
         internal static void ScheduleDestroy(Object obj, float time)
@@ -124,15 +122,10 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static float fixedUnscaledTime => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static double timeAsDouble => time;
         public static double realtimeSinceStartupAsDouble => realtimeSinceStartup;
 
         internal static void Advance(float duration)

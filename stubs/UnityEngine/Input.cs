@@ -20,7 +20,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum CursorLockMode
@@ -48,12 +47,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Down.Count > 0;
         public static int touchCount => Touches.Count;
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; }
-        public static string inputString { get; private set; } = string.Empty;
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
 
@@ -69,8 +63,6 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out var v) ? v : 0f;
 
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-
         public static Touch GetTouch(int index) => Touches[index];
 
         /// <summary>The host's part: a key goes down before the next frame.</summary>
@@ -78,9 +70,6 @@ namespace UnityEngine
 
         /// <summary>The host's part: a key comes up before the next frame.</summary>
         public static void ReleaseKey(KeyCode key) => PendingUp.Add(key);
-
-        /// <summary>The host's part: the value of a virtual axis such as "Mouse X".</summary>
-        public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
 
         internal static void BeginFrame()
         {

@@ -21,10 +21,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() => _id;
-
         public override string ToString() => $"{name} ({GetType().Name})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsDestroyed;
@@ -148,19 +144,5 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 }

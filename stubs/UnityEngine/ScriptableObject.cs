@@ -53,8 +53,6 @@ namespace UnityEngine
 
         public byte[] bytes => _bytes;
 
-        public long dataSize => _bytes.Length;
-
         public override string ToString() => text;
     }
 }

@@ -32,8 +32,6 @@ namespace UnityEngine
             m_LocalScale = other.m_LocalScale;
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get => m_LocalPosition;
@@ -98,8 +96,6 @@ namespace UnityEngine
 
         public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         public Transform parent
         {
             get => _parent;
@@ -109,8 +105,6 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
 
         public int childCount => Children.Count;
-
-        public Transform GetChild(int index) => Children[index];
 
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
 
@@ -145,13 +139,6 @@ namespace UnityEngine
             _parent = null;
         }
 
-        public void DetachChildren()
-        {
-            foreach (var child in Children.ToList()) child.SetParent(null);
-        }
-
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.Children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
@@ -162,13 +149,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (t == p) return true;
-            return false;
-        }
 
         /// <summary>A child by name, or by a path of names split by '/'.</summary>
         public Transform Find(string n)
@@ -188,12 +168,6 @@ namespace UnityEngine
             rotation = r;
         }
 
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            m_LocalPosition = p;
-            m_LocalRotation = r;
-        }
-
         public Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
 
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -210,8 +184,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
@@ -254,13 +226,6 @@ namespace UnityEngine
             var delta = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * delta;
             else rotation = delta * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var delta = Quaternion.AngleAxis(angle, axis);
-            position = point + delta * (position - point);
-            rotation = delta * rotation;
         }
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);

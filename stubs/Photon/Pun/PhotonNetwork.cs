@@ -160,7 +160,7 @@ namespace Photon.Pun
             }
             foreach (var view in views)
             {
-                view.SetUp(AllocateViewId(), LocalPlayer, group, data);
+                view.SetUp(AllocateViewId(), LocalPlayer, group);
                 Views[view.ViewID] = view;
             }
             Instantiated.Add(go);
@@ -245,7 +245,7 @@ namespace Photon.Pun
         private static void EnsureHandler()
         {
             if (_handler != null) return;
-            var go = new GameObject("PhotonMono") { hideFlags = HideFlags.HideInHierarchy };
+            var go = new GameObject("PhotonMono");
             Object.DontDestroyOnLoad(go);
             _handler = go.AddComponent<PhotonHandler>();
         }

@@ -40,11 +40,7 @@ namespace Photon.Pun
         /// <summary>The player who instantiated this view; null for a view placed in a scene.</summary>
         public Player Owner { get; private set; }
 
-        public int OwnerActorNr => Owner?.ActorNumber ?? 0;
-
         public bool IsMine => Owner != null ? Owner.IsLocal : ViewID != 0 && PhotonNetwork.IsMasterClient;
-
-        public object[] InstantiationData { get; set; }
 
         /// <summary>The host's part: what the last serialization wrote, i.e. what would have been sent.</summary>
         public IReadOnlyList<object> LastSerialized => _lastSerialized;
@@ -52,12 +48,11 @@ namespace Photon.Pun
         /// <summary>The host's part: how many times this view was serialized.</summary>
         public int SerializedCount { get; private set; }
 
-        internal void SetUp(int viewId, Player owner, byte group, object[] data)
+        internal void SetUp(int viewId, Player owner, byte group)
         {
             ViewID = viewId;
             Owner = owner;
             Group = group;
-            InstantiationData = data;
         }
 
         /// <summary>Writes the observed components into a new stream, in their list order.</summary>
@@ -99,8 +94,6 @@ namespace Photon.Pun
 
         public bool IsWriting { get; private set; }
 
-        public bool IsReading => !IsWriting;
-
         public int Count => _data.Count;
 
         public void SendNext(object obj)
@@ -123,16 +116,6 @@ namespace Photon.Pun
             return _data[_readPosition++];
         }
 
-        public object PeekNext()
-        {
-            if (IsWriting)
-            {
-                Debug.LogError("Error: you cannot read this stream for you are writing!");
-                return null;
-            }
-            return _data[_readPosition];
-        }
-
         public object[] ToArray() => _data.ToArray();
     }
 
@@ -149,8 +132,6 @@ namespace Photon.Pun
 
         public readonly Player Sender;
         public readonly PhotonView photonView;
-
-        public int SentServerTimestamp => _timeInt;
 
         public double SentServerTime => (uint)_timeInt / 1000.0;
 

@@ -59,8 +59,6 @@ namespace Photon.Realtime
 
         public Room CurrentRoom { get; private set; }
 
-        public DisconnectCause DisconnectedCause { get; private set; }
-
         public ClientState State
         {
             get => _state;
@@ -116,9 +114,6 @@ namespace Photon.Realtime
         /// <summary>The host's part: the interest groups the server has for this client in its room.</summary>
         public IReadOnlyCollection<byte> InterestGroups => _interestGroups;
 
-        /// <summary>The host's part: true after an empty "add" list subscribed the client to every group.</summary>
-        public bool InterestedInAllGroups { get; private set; }
-
         public void AddCallbackTarget(object target)
         {
             if (target != null && IndexOf(target) < 0) _targets.Add(target);
@@ -144,7 +139,6 @@ namespace Photon.Realtime
             }
             AppId = appSettings.GetAppId(ClientType);
             AppVersion = appSettings.AppVersion;
-            DisconnectedCause = DisconnectCause.None;
             var epoch = ++_epoch;
             State = ClientState.ConnectingToNameServer;
             Later(epoch, () =>
@@ -167,7 +161,6 @@ namespace Photon.Realtime
             Later(epoch, () =>
             {
                 ClearRoom();
-                DisconnectedCause = cause;
                 State = ClientState.Disconnected;
                 Raise<IConnectionCallbacks>(t => t.OnDisconnected(cause));
             });
@@ -186,18 +179,16 @@ namespace Photon.Realtime
             var playerProperties = enterRoomParams?.PlayerProperties;
             if (playerProperties != null && !ReferenceEquals(playerProperties, LocalPlayer.CustomProperties))
                 LocalPlayer.InternalCacheProperties(playerProperties);
-            var expectedUsers = enterRoomParams?.ExpectedUsers;
             var epoch = _epoch;
             State = ClientState.Joining;
             Later(epoch, () =>
             {
                 if (_state != ClientState.Joining) return;
-                var room = new Room(roomName, options) { MasterClientId = 1, ExpectedUsers = expectedUsers };
+                var room = new Room(roomName, options) { MasterClientId = 1 };
                 LocalPlayer.ActorNumber = 1;
                 LocalPlayer.RoomReference = room;
                 room.Players[LocalPlayer.ActorNumber] = LocalPlayer;
                 _interestGroups.Clear();
-                InterestedInAllGroups = false;
                 CurrentRoom = room;
                 State = ClientState.Joined;
                 Raise<IMatchmakingCallbacks>(t => t.OnCreatedRoom());
@@ -233,7 +224,7 @@ namespace Photon.Realtime
 
         /// <summary>
         /// Changes the groups this client receives in its room. Removal comes first: null removes
-        /// nothing, an empty array removes all. Then null adds nothing, an empty array adds all.
+        /// nothing, an empty array removes all. Then the groups to add are added.
         /// </summary>
         public bool OpChangeGroups(byte[] groupsToRemove, byte[] groupsToAdd)
         {
@@ -243,18 +234,13 @@ namespace Photon.Realtime
                 if (groupsToRemove.Length == 0)
                 {
                     _interestGroups.Clear();
-                    InterestedInAllGroups = false;
                 }
                 else
                 {
                     foreach (var group in groupsToRemove) _interestGroups.Remove(group);
                 }
             }
-            if (groupsToAdd != null)
-            {
-                if (groupsToAdd.Length == 0) InterestedInAllGroups = true;
-                else _interestGroups.UnionWith(groupsToAdd);
-            }
+            if (groupsToAdd != null) _interestGroups.UnionWith(groupsToAdd);
             return true;
         }
 
@@ -296,7 +282,6 @@ namespace Photon.Realtime
             LocalPlayer.RoomReference = null;
             LocalPlayer.ActorNumber = -1;
             _interestGroups.Clear();
-            InterestedInAllGroups = false;
         }
 
         /// <summary>Runs a server answer on the next frame, unless a Connect or Disconnect came in between.</summary>

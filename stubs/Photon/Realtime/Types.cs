@@ -125,8 +125,6 @@ namespace Photon.Realtime
         public TypedLobby(string name) => Name = name;
 
         public string Name { get; set; }
-
-        public bool IsDefault => string.IsNullOrEmpty(Name);
     }
 
     public class RoomOptions
@@ -235,8 +233,6 @@ namespace Photon.Realtime
 
         public int MasterClientId { get; internal set; }
 
-        public string[] ExpectedUsers { get; internal set; }
-
         public Hashtable CustomProperties { get; } = new Hashtable();
 
         public Player GetPlayer(int id) => Players.TryGetValue(id, out var player) ? player : null;
@@ -255,6 +251,5 @@ namespace Photon.Realtime
     /// <summary>The region list of the name server; this stand-in never pings regions, so it stays empty.</summary>
     public class RegionHandler
     {
-        public string SummaryToCache { get; internal set; }
     }
 }

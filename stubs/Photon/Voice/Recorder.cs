@@ -21,33 +21,24 @@ namespace Photon.Voice
 
     public interface ILevelMeter
     {
-        float CurrentAvgAmp { get; }
         float CurrentPeakAmp { get; }
     }
 
-    /// <summary>Peak and average amplitude of the last samples processed; 0 while nothing is recorded.</summary>
+    /// <summary>Peak amplitude of the last samples processed; 0 while nothing is recorded.</summary>
     internal sealed class LevelMeter : ILevelMeter
     {
-        public float CurrentAvgAmp { get; private set; }
         public float CurrentPeakAmp { get; private set; }
 
         public void Process(float[] samples)
         {
-            float peak = 0f, sum = 0f;
-            foreach (var sample in samples)
-            {
-                var amp = Math.Abs(sample);
-                peak = Math.Max(peak, amp);
-                sum += amp;
-            }
+            float peak = 0f;
+            foreach (var sample in samples) peak = Math.Max(peak, Math.Abs(sample));
             CurrentPeakAmp = peak;
-            CurrentAvgAmp = samples.Length == 0 ? 0f : sum / samples.Length;
         }
 
         public void Reset()
         {
             CurrentPeakAmp = 0f;
-            CurrentAvgAmp = 0f;
         }
     }
 
@@ -171,10 +162,6 @@ namespace Photon.Voice.Unity
 
         public Photon.Voice.ILevelMeter LevelMeter => _levelMeter;
 
-        /// <summary>Transmitting: recording, transmit on, and (with voice detection) the level above the threshold.</summary>
-        public bool IsCurrentlyTransmitting =>
-            IsRecording && TransmitEnabled && isActiveAndEnabled && (!VoiceDetection || _levelMeter.CurrentPeakAmp >= VoiceDetectionThreshold);
-
         public void StartRecording()
         {
             if (IsRecording) return;
@@ -195,12 +182,6 @@ namespace Photon.Voice.Unity
             if (!IsRecording || (!force && !RequiresRestart)) return;
             StopRecording();
             StartRecording();
-        }
-
-        /// <summary>The host's part: audio captured by the microphone; the level meter measures it while recording.</summary>
-        public void PushSamples(float[] samples)
-        {
-            if (IsRecording && samples != null) _levelMeter.Process(samples);
         }
 
         private void SetSourceSetting<T>(ref T field, T value)

@@ -6,32 +6,22 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         [SerializeField] private float m_Speed = 3.5f;
-        [SerializeField] private float m_AngularSpeed = 120f;
         [SerializeField] private float m_Acceleration = 8f;
         [SerializeField] private float m_StoppingDistance;
         [SerializeField] private float m_Radius = 0.5f;
         [SerializeField] private float m_Height = 2f;
-        [SerializeField] private float m_BaseOffset;
         private Vector3? _destination;
         private bool _moving;
         private bool _hooked;
 
         public float speed { get => m_Speed; set => m_Speed = value; }
-        public float angularSpeed { get => m_AngularSpeed; set => m_AngularSpeed = value; }
         public float acceleration { get => m_Acceleration; set => m_Acceleration = value; }
-        public float stoppingDistance { get => m_StoppingDistance; set => m_StoppingDistance = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public float baseOffset { get => m_BaseOffset; set => m_BaseOffset = value; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
-        public bool isOnNavMesh => isActiveAndEnabled;
         public Vector3 velocity { get; private set; }
-
-        public bool hasPath => _moving && isActiveAndEnabled;
-        public bool pathPending => false;
-        public float remainingDistance => _destination.HasValue && isActiveAndEnabled ? Vector3.Distance(transform.position, _destination.Value) : 0f;
 
         public Vector3 nextPosition
         {
@@ -68,13 +58,6 @@ namespace UnityEngine.AI
         {
             _moving = false;
             velocity = Vector3.zero;
-        }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            ResetPath();
-            return true;
         }
 
         /// <summary>One frame of straight-line motion; false once the path is over.</summary>

@@ -122,12 +122,6 @@ namespace UnityEngine
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id);
 
-        /// <summary>A trigger stays set until reset: no state machine consumes it.</summary>
-        public void SetTrigger(string name) => SetBool(name, true);
-        public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
-
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {
             if (humanBoneId < 0 || humanBoneId >= HumanBodyBones.LastBone) throw new IndexOutOfRangeException("humanBoneId");

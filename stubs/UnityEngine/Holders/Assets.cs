@@ -36,7 +36,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
 
         /// <summary>The pixels that Graphics.Blit/CopyTexture and ReadPixels copy, bottom row first; null where none are kept.</summary>
         internal virtual Color32[] PixelData
@@ -70,10 +69,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; internal set; }
-
-        public bool isReadable => true;
-
-        public int mipmapCount => 1;
 
         private Color32[] Pixels
         {
@@ -124,10 +119,6 @@ namespace UnityEngine
 
         public void SetPixels32(Color32[] colors) => Pixels = Fit(colors);
 
-        public Color[] GetPixels() => Array.ConvertAll(Pixels, c => (Color)c);
-
-        public void SetPixels(Color[] colors) => Pixels = Fit(Array.ConvertAll(colors, c => (Color32)c));
-
         private Color32[] Fit(Color32[] colors)
         {
             var count = width * height;
@@ -136,14 +127,6 @@ namespace UnityEngine
             var copy = new Color32[count];
             Array.Copy(colors, copy, count);
             return copy;
-        }
-
-        public Color GetPixel(int x, int y) => Pixels.Length == 0 ? default(Color) : Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height) return;
-            Pixels[y * width + x] = color;
         }
 
         /// <summary>Copies a rectangle of RenderTexture.active (bottom-left origin) into this texture at (destX, destY).</summary>
@@ -178,21 +161,18 @@ namespace UnityEngine
             Pixels = new Color32[w * h];
             return true;
         }
-
-        public bool Reinitialize(int w, int h) => Resize(w, h);
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : string.Empty };
+            new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : string.Empty };
     }
 
     public sealed class Shader : Object
@@ -227,10 +207,6 @@ namespace UnityEngine
         public static void SetGlobalTexture(int nameID, Texture value) => GlobalValues[nameID] = value;
 
         public static void SetGlobalVector(int nameID, Vector4 value) => GlobalValues[nameID] = value;
-
-        public static void SetGlobalFloat(int nameID, float value) => GlobalValues[nameID] = value;
-
-        public static void SetGlobalColor(int nameID, Color value) => GlobalValues[nameID] = value;
     }
 
     /// <summary>Partial so that the rendering stand-in can add the members that take its types (SetBuffer).</summary>
@@ -328,10 +304,6 @@ namespace UnityEngine
 
         public bool IsKeywordEnabled(string keyword) => Keywords.Contains(keyword);
 
-        public bool HasProperty(string name) => Values.ContainsKey(Shader.PropertyToID(name));
-
-        public bool HasProperty(int nameID) => Values.ContainsKey(nameID);
-
         private T Get<T>(int id) => Values.TryGetValue(id, out var v) && v is T t ? t : default;
 
         /// <summary>Keeps any property value by id; for the partial parts of this class.</summary>
@@ -405,13 +377,6 @@ namespace UnityEngine
                 else if (pair.Value is Color c && from is Color sc) Values[pair.Key] = Color.Lerp(sc, c, t);
                 else Values[pair.Key] = t < 0.5f && from != null ? from : pair.Value;
             }
-        }
-
-        public void CopyPropertiesFromMaterial(Material source)
-        {
-            _values = new Dictionary<int, object>(source.Values);
-            _keywords = new HashSet<string>(source.Keywords);
-            _owner = this;
         }
     }
 }

@@ -21,8 +21,6 @@ namespace UnityEngine
     {
         public static int outputSampleRate { get; set; } = 48000;
         public static AudioSpeakerMode speakerMode { get; set; } = AudioSpeakerMode.Stereo;
-        public static AudioSpeakerMode driverCapabilities => AudioSpeakerMode.Stereo;
-        public static double dspTime => Time.realtimeSinceStartupAsDouble;
     }
 
     public sealed class AudioClip : Object
@@ -68,9 +66,6 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
-        [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_SpatialBlend;
         private bool _playing;
         private float _startTime;
 
@@ -78,9 +73,6 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = value; }
 
         /// <summary>From Play until Stop, or until the clip's length has passed when not looping.</summary>
         public bool isPlaying => _playing && m_audioClip != null && (m_Loop || Elapsed < m_audioClip.length);
@@ -99,15 +91,9 @@ namespace UnityEngine
             _startTime = Time.time;
         }
 
-        public void PlayOneShot(AudioClip oneShotClip, float volumeScale = 1f)
-        {
-        }
-
         public void Stop() => _playing = false;
 
         public void Pause() => _playing = false;
-
-        public void UnPause() => _playing = m_audioClip != null;
     }
 
     public sealed class AudioListener : Behaviour
@@ -136,14 +122,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public static void End(string deviceName) => Recordings.Remove(Key(deviceName));
-
-        public static bool IsRecording(string deviceName)
-        {
-            if (!Recordings.TryGetValue(Key(deviceName), out var r)) return false;
-            return r.loop || Position(r) < r.clip.samples;
-        }
-
         public static int GetPosition(string deviceName) =>
             Recordings.TryGetValue(Key(deviceName), out var r) ? Math.Min(Position(r), r.clip.samples) % Math.Max(r.clip.samples, 1) : 0;
 
@@ -151,13 +129,6 @@ namespace UnityEngine
         {
             var position = (int)((Time.realtimeSinceStartup - r.start) * r.clip.frequency);
             return r.loop && r.clip.samples > 0 ? position % r.clip.samples : position;
-        }
-
-        /// <summary>0 and 0: any frequency is supported.</summary>
-        public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq)
-        {
-            minFreq = 0;
-            maxFreq = 0;
         }
     }
 }

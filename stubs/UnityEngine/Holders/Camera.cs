@@ -52,10 +52,6 @@ namespace UnityEngine
 
         public static Camera current => null;
 
-        public static Camera[] allCameras => FindEnabled().ToArray();
-
-        public static int allCamerasCount => FindEnabled().Count();
-
         private static System.Collections.Generic.IEnumerable<Camera> FindEnabled() =>
             FindObjectsOfType<Camera>().Where(c => c.enabled);
 
@@ -67,7 +63,6 @@ namespace UnityEngine
         public float depth { get => m_Depth; set => m_Depth = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
         public Rect rect { get => m_Rect; set => m_Rect = value; }
         public bool allowHDR { get => m_AllowHDR; set => m_AllowHDR = value; }
@@ -102,7 +97,7 @@ namespace UnityEngine
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
 
-        /// <summary>Width over height of the pixel rectangle until set; ResetAspect goes back to that.</summary>
+        /// <summary>Width over height of the pixel rectangle until set.</summary>
         public float aspect
         {
             get
@@ -113,8 +108,6 @@ namespace UnityEngine
             }
             set => _aspect = value;
         }
-
-        public void ResetAspect() => _aspect = null;
 
         /// <summary>Draws nothing: the stand-in has no renderer.</summary>
         public void Render()
@@ -157,8 +150,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         /// <summary>A ray from the near plane through the point, as Unity casts it.</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -182,8 +173,6 @@ namespace UnityEngine
                 return m;
             }
         }
-
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Matrix4x4 projectionMatrix
         {
@@ -235,9 +224,6 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(world);
             return true;
         }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
 
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) =>
             cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);

@@ -30,18 +30,14 @@ namespace UnityEngine
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private float m_Intensity = 1f;
         [SerializeField] private float m_Range = 10f;
-        [SerializeField] private float m_SpotAngle = 30f;
         [SerializeField] private LightShadows m_Shadows;
-        [SerializeField] private float m_ShadowStrength = 1f;
         [SerializeField] private int m_CullingMask = -1;
 
         public LightType type { get => m_Type; set => m_Type = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public float intensity { get => m_Intensity; set => m_Intensity = value; }
         public float range { get => m_Range; set => m_Range = value; }
-        public float spotAngle { get => m_SpotAngle; set => m_SpotAngle = value; }
         public LightShadows shadows { get => m_Shadows; set => m_Shadows = value; }
-        public float shadowStrength { get => m_ShadowStrength; set => m_ShadowStrength = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
     }
 
@@ -65,12 +61,9 @@ namespace UnityEngine
         [SerializeField] private LOD[] m_LODs = Array.Empty<LOD>();
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private float m_Size = 1f;
-        [SerializeField] private Vector3 m_LocalReferencePoint;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public float size { get => m_Size; set => m_Size = value; }
-        public Vector3 localReferencePoint { get => m_LocalReferencePoint; set => m_LocalReferencePoint = value; }
-        public int lodCount => m_LODs.Length;
 
         /// <summary>A copy, as in Unity: edits take effect only through SetLODs.</summary>
         public LOD[] GetLODs() => Copy(m_LODs);
@@ -82,15 +75,6 @@ namespace UnityEngine
             {
                 fadeTransitionWidth = l.fadeTransitionWidth,
             }).ToArray();
-
-        /// <summary>Nothing is drawn, so there is no level to force.</summary>
-        public void ForceLOD(int index)
-        {
-        }
-
-        public void RecalculateBounds()
-        {
-        }
     }
 
     public struct BoundingSphere
@@ -113,10 +97,9 @@ namespace UnityEngine
 
     public struct CullingGroupEvent
     {
-        internal CullingGroupEvent(int index, int previousDistance, int currentDistance, bool wasVisible, bool isVisible)
+        internal CullingGroupEvent(int index, int currentDistance, bool wasVisible, bool isVisible)
         {
             this.index = index;
-            this.previousDistance = previousDistance;
             this.currentDistance = currentDistance;
             this.wasVisible = wasVisible;
             this.isVisible = isVisible;
@@ -125,10 +108,7 @@ namespace UnityEngine
         public int index { get; }
         public bool isVisible { get; }
         public bool wasVisible { get; }
-        public bool hasBecomeVisible => isVisible && !wasVisible;
-        public bool hasBecomeInvisible => !isVisible && wasVisible;
         public int currentDistance { get; }
-        public int previousDistance { get; }
     }
 
     public class CullingGroup : IDisposable
@@ -184,8 +164,6 @@ namespace UnityEngine
             _referencePoint = point;
         }
 
-        public bool IsVisible(int index) => index >= 0 && index < _count;
-
         public int GetDistance(int index) => index >= 0 && index < _bands.Length ? _bands[index] : 0;
 
         private int BandOf(BoundingSphere sphere, Vector3 reference)
@@ -208,7 +186,7 @@ namespace UnityEngine
             {
                 var band = BandOf(_spheres[i], reference);
                 if (_known[i] && _bands[i] == band) continue;
-                var change = new CullingGroupEvent(i, _bands[i], band, _known[i], true);
+                var change = new CullingGroupEvent(i, band, _known[i], true);
                 _bands[i] = band;
                 _known[i] = true;
                 onStateChanged?.Invoke(change);

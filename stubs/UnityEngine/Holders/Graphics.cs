@@ -80,15 +80,8 @@ namespace UnityEngine
 
         public static Display main { get; } = new Display();
 
-        public static Display[] displays { get; } = { main };
-
         public bool active => true;
         public bool requiresSrgbBlitToBackbuffer => false;
-        public bool requiresBlitToBackbuffer => false;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
-        public int systemWidth => Screen.width;
-        public int systemHeight => Screen.height;
 
         public void Activate()
         {
@@ -100,15 +93,9 @@ namespace UnityEngine
         public static Material skybox { get; set; }
         public static Light sun { get; set; }
         public static float ambientIntensity { get; set; } = 1f;
-        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
         public static float reflectionIntensity { get; set; } = 1f;
-        public static int reflectionBounces { get; set; } = 1;
         public static Rendering.DefaultReflectionMode defaultReflectionMode { get; set; } = Rendering.DefaultReflectionMode.Skybox;
-        public static int defaultReflectionResolution { get; set; } = 128;
         public static Texture customReflection { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
     }
 
     public enum ColorSpace
@@ -131,14 +118,8 @@ namespace UnityEngine
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) =>
             _level = Mathf.Clamp(index, 0, names.Length - 1);
 
-        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(_level + 1);
-
-        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(_level - 1);
-
         public static int antiAliasing { get; set; }
         public static ColorSpace activeColorSpace => ColorSpace.Linear;
-        public static int vSyncCount { get; set; } = 1;
-        public static float lodBias { get; set; } = 2f;
         public static float shadowDistance { get; set; } = 150f;
     }
 
@@ -163,24 +144,8 @@ namespace UnityEngine
     {
         public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : string.Empty);
 
-        public static OperatingSystemFamily operatingSystemFamily =>
-            OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows
-            : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX
-            : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux
-            : OperatingSystemFamily.Other;
-
-        public static DeviceType deviceType => DeviceType.Desktop;
-        public static string deviceModel => "Stand-in PC";
-        public static string deviceName => Environment.MachineName;
-        public static string deviceUniqueIdentifier => "00000000000000000000000000000000";
-        public static int processorCount => Environment.ProcessorCount;
-        public static int systemMemorySize => 16384;
-        public static string graphicsDeviceName => "Stand-in Graphics";
-        public static int graphicsMemorySize => 4096;
         public static bool usesReversedZBuffer => true;
         public static bool supportsMultisampleAutoResolve => false;
-        public static bool supportsComputeShaders => true;
-        public static bool supportsAsyncGPUReadback => true;
     }
 
     public static class DynamicGI

@@ -58,7 +58,6 @@ namespace UnityEngine
         public bool wordWrap { get; set; }
         public bool richText { get; set; } = true;
         public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public GUIStyleState hover { get; set; } = new GUIStyleState();
         public GUIStyleState active { get; set; } = new GUIStyleState();
     }
 

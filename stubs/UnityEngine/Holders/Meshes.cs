@@ -35,10 +35,6 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
 
-        public bool isReadable => true;
-
-        public int vertexCount => _vertices.Length;
-
         public Vector3[] vertices
         {
             get => (Vector3[])_vertices.Clone();
@@ -90,20 +86,6 @@ namespace UnityEngine
 
         public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
 
-        public void GetVertices(List<Vector3> result)
-        {
-            result.Clear();
-            result.AddRange(_vertices);
-        }
-
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals?.ToArray();
-
-        public void SetColors(List<Color> inColors) => colors = inColors?.ToArray();
-
-        public void SetUVs(int channel, List<Vector2> inUvs) => SetUvs(channel, inUvs?.ToArray());
-
-        public void SetUVs(int channel, Vector2[] inUvs) => SetUvs(channel, inUvs);
-
         private Vector2[] GetUvs(int channel) => (Vector2[])(_uvs[channel] ?? Array.Empty<Vector2>()).Clone();
 
         private void SetUvs(int channel, Vector2[] value)
@@ -149,11 +131,6 @@ namespace UnityEngine
 
         public int[] GetIndices(int submesh) => (int[])_subMeshes[submesh].indices.Clone();
 
-        public int[] GetTriangles(int submesh) =>
-            _subMeshes[submesh].topology == MeshTopology.Triangles ? GetIndices(submesh) : Array.Empty<int>();
-
-        public MeshTopology GetTopology(int submesh) => _subMeshes[submesh].topology;
-
         public void Clear() => Clear(true);
 
         public void Clear(bool keepVertexLayout)
@@ -179,38 +156,6 @@ namespace UnityEngine
             bounds = b;
         }
 
-        /// <summary>Each vertex gets the area-weighted average of its triangles' normals.</summary>
-        public void RecalculateNormals()
-        {
-            var result = new Vector3[_vertices.Length];
-            foreach (var (indices, topology) in _subMeshes)
-            {
-                if (topology != MeshTopology.Triangles) continue;
-                for (var i = 0; i + 2 < indices.Length; i += 3)
-                {
-                    int a = indices[i], b = indices[i + 1], c = indices[i + 2];
-                    var n = Vector3.Cross(_vertices[b] - _vertices[a], _vertices[c] - _vertices[a]);
-                    result[a] += n;
-                    result[b] += n;
-                    result[c] += n;
-                }
-            }
-            for (var i = 0; i < result.Length; i++) result[i] = result[i].normalized;
-            _normals = result;
-        }
-
-        public void RecalculateTangents()
-        {
-        }
-
-        public void MarkDynamic()
-        {
-        }
-
-        public void UploadMeshData(bool markNoLongerReadable)
-        {
-        }
-
         public int blendShapeCount => _blendShapes.Length;
 
         public string GetBlendShapeName(int shapeIndex)
@@ -218,24 +163,6 @@ namespace UnityEngine
             if (shapeIndex < 0 || shapeIndex >= _blendShapes.Length) throw new ArgumentException("Index out of bounds.", nameof(shapeIndex));
             return _blendShapes[shapeIndex].name;
         }
-
-        public int GetBlendShapeIndex(string blendShapeName) => Array.FindIndex(_blendShapes, s => s.name == blendShapeName);
-
-        public int GetBlendShapeFrameCount(int shapeIndex) => _blendShapes[shapeIndex].frameWeights.Length;
-
-        public float GetBlendShapeFrameWeight(int shapeIndex, int frameIndex) => _blendShapes[shapeIndex].frameWeights[frameIndex];
-
-        /// <summary>Adds a frame to the named shape, making the shape if it is new; the deltas are not kept.</summary>
-        public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
-        {
-            var shapes = _blendShapes.ToList();
-            var index = shapes.FindIndex(s => s.name == shapeName);
-            if (index < 0) shapes.Add((shapeName, new[] { frameWeight }));
-            else shapes[index] = (shapeName, shapes[index].frameWeights.Append(frameWeight).ToArray());
-            _blendShapes = shapes.ToArray();
-        }
-
-        public void ClearBlendShapes() => _blendShapes = Array.Empty<(string, float[])>();
     }
 
     public sealed class MeshFilter : Component
@@ -355,8 +282,6 @@ namespace UnityEngine
         /// <summary>The mesh bounds in this object's space; a point where there is no mesh.</summary>
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
 
-        public Bounds localBounds => LocalBounds;
-
         /// <summary>The world-space box around the local bounds.</summary>
         public Bounds bounds
         {
@@ -424,8 +349,6 @@ namespace UnityEngine
             get => m_UpdateWhenOffscreen;
             set => m_UpdateWhenOffscreen = value;
         }
-
-        public float GetBlendShapeWeight(int index) => index >= 0 && index < m_BlendShapeWeights.Length ? m_BlendShapeWeights[index] : 0f;
 
         public void SetBlendShapeWeight(int index, float value)
         {

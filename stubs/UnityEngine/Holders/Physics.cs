@@ -246,17 +246,12 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Mass = 1f;
         [SerializeField] private float m_Drag;
-        [SerializeField] private float m_AngularDrag = 0.05f;
-        [SerializeField] private bool m_UseGravity = true;
         [SerializeField] private bool m_IsKinematic;
 
         public float mass { get => m_Mass; set => m_Mass = value; }
         public float drag { get => m_Drag; set => m_Drag = value; }
-        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
-        public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
 
         public Vector3 position
         {
@@ -287,9 +282,7 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position) => transform.position = position;
 
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-
-        public void Sleep() => velocity = angularVelocity = Vector3.zero;
+        public void Sleep() => velocity = Vector3.zero;
 
         public void WakeUp()
         {

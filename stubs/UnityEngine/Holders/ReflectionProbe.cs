@@ -57,7 +57,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_BoxOffset;
         [SerializeField] private float m_Intensity = 1f;
         [SerializeField] private float m_NearClip = 0.3f;
-        [SerializeField] private float m_FarClip = 1000f;
         [SerializeField] private Texture m_CustomBakedTexture;
         private RenderTexture _realtimeTexture;
         private int _lastRenderId;
@@ -67,7 +66,6 @@ namespace UnityEngine
         public bool hdr { get => m_HDR; set => m_HDR = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public ReflectionProbeClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public ReflectionProbeMode mode { get => m_Mode; set => m_Mode = value; }
         public ReflectionProbeRefreshMode refreshMode { get => m_RefreshMode; set => m_RefreshMode = value; }
         public ReflectionProbeTimeSlicingMode timeSlicingMode { get => m_TimeSlicingMode; set => m_TimeSlicingMode = value; }
@@ -75,9 +73,6 @@ namespace UnityEngine
         public Vector3 center { get => m_BoxOffset; set => m_BoxOffset = value; }
         public float intensity { get => m_Intensity; set => m_Intensity = value; }
         public float nearClipPlane { get => m_NearClip; set => m_NearClip = value; }
-        public float farClipPlane { get => m_FarClip; set => m_FarClip = value; }
-        public Texture customBakedTexture { get => m_CustomBakedTexture; set => m_CustomBakedTexture = value; }
-        public Texture realtimeTexture => _realtimeTexture;
 
         /// <summary>The realtime texture for a realtime probe, else the custom one.</summary>
         public Texture texture => m_Mode == ReflectionProbeMode.Realtime ? _realtimeTexture : m_CustomBakedTexture;

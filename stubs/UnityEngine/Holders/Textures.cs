@@ -59,7 +59,6 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
 
         /// <summary>Its pixels are only replaced, never changed in place, so a reader may keep them.</summary>
         internal override Color32[] PixelData
@@ -93,14 +92,8 @@ namespace UnityEngine
             return true;
         }
 
-        public bool IsCreated() => _pixels != null || _drawn != null;
-
         /// <summary>Frees the pixels, as Unity frees the GPU memory; the next use starts from blank.</summary>
         public void Release() => (_pixels, _drawn) = (null, null);
-
-        public void DiscardContents()
-        {
-        }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
 
@@ -147,14 +140,9 @@ namespace UnityEngine
 
     public struct WebCamDevice
     {
-        internal WebCamDevice(string name, bool isFrontFacing)
-        {
-            this.name = name;
-            this.isFrontFacing = isFrontFacing;
-        }
+        internal WebCamDevice(string name) => this.name = name;
 
         public string name { get; }
-        public bool isFrontFacing { get; }
         public WebCamKind kind => WebCamKind.WideAngle;
     }
 
@@ -177,22 +165,15 @@ namespace UnityEngine
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS = 30)
         {
-            this.deviceName = deviceName ?? devices[0].name;
             this.requestedWidth = requestedWidth;
             this.requestedHeight = requestedHeight;
-            this.requestedFPS = requestedFPS;
         }
 
-        public static WebCamDevice[] devices => new[] { new WebCamDevice("Stand-in Camera", true) };
+        public static WebCamDevice[] devices => new[] { new WebCamDevice("Stand-in Camera") };
 
-        public string deviceName { get; set; }
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
-        public bool didUpdateThisFrame => isPlaying;
-        public int videoRotationAngle => 0;
-        public bool videoVerticallyMirrored => false;
 
         /// <summary>16 until the camera plays, as in Unity; then the requested size.</summary>
         public override int width
@@ -228,7 +209,5 @@ namespace UnityEngine
             for (var i = 0; i < count; i++) colors[i] = new Color32(0, 0, 0, 255);
             return colors;
         }
-
-        public Color GetPixel(int x, int y) => Color.black;
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
 
         public static Color Lerp(Color x, Color y, float t)
         {

@@ -28,8 +28,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] : "";
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;

@@ -15,15 +15,10 @@ namespace UnityEngine
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static float Tan(float f) => MathF.Tan(f);
-        public static float Asin(float f) => MathF.Asin(f);
-        public static float Acos(float f) => MathF.Acos(f);
-        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Exp(float power) => MathF.Exp(power);
         public static float Log(float f) => MathF.Log(f);
         public static float Log(float f, float p) => MathF.Log(f, p);
-        public static float Log10(float f) => MathF.Log10(f);
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
@@ -40,15 +35,12 @@ namespace UnityEngine
         public static float Round(float f) => MathF.Round(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Floor(float f) => MathF.Floor(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static float Ceil(float f) => MathF.Ceiling(f);
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
@@ -73,15 +65,6 @@ namespace UnityEngine
         {
             float delta = Repeat(target - current, 360f);
             return delta > 180f ? delta - 360f : delta;
-        }
-
-        public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            return MoveTowards(current, current + delta, maxDelta);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) =>

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
-        public Pose GetTransformedBy(Pose lhs) => new Pose(lhs.position + lhs.rotation * position, lhs.rotation * rotation);
-
         public static bool operator ==(Pose a, Pose b) => a.position == b.position && a.rotation == b.rotation;
         public static bool operator !=(Pose a, Pose b) => !(a == b);
         public bool Equals(Pose other) => position == other.position && rotation == other.rotation;

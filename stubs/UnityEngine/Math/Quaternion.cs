@@ -152,8 +152,6 @@ namespace UnityEngine
             return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float dot = Dot(a, b);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random: static pseudo-random helpers, all backed by one System.Random (re-seeded by InitState).
+// Stand-in for Unity's Random: static pseudo-random helpers, all backed by one System.Random.
 using System;
 
 namespace UnityEngine
@@ -9,8 +9,6 @@ namespace UnityEngine
         static readonly object gate = new object();
 
         static float Next01() { lock (gate) return (float)rng.NextDouble(); }
-
-        public static void InitState(int seed) { lock (gate) rng = new System.Random(seed); }
 
         public static float value => Next01();
 

@@ -63,97 +63,79 @@ namespace UnityEngine.Networking
         /// <summary>Form encoding: spaces become '+', other reserved characters %XX of their UTF-8 bytes.</summary>
         public static string EscapeURL(string s) => s == null ? null : WebUtility.UrlEncode(s);
 
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
-
         public string url { get; set; }
         public string method { get; set; }
         public Uri uri => Uri.TryCreate(url, UriKind.Absolute, out var u) ? u : null;
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public ulong downloadedBytes { get; private set; }
         public float downloadProgress => isDone ? 1f : _sent ? 0f : -1f;
-        public float uploadProgress => isDone ? 1f : _sent ? 0f : -1f;
-
-        public void SetRequestHeader(string name, string value) => _requestHeaders[name] = value;
-
-        public string GetRequestHeader(string name) => _requestHeaders.TryGetValue(name, out var v) ? v : null;
 
         /// <summary>Starts the request; it is done on the next frame.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (_sent) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
             _sent = true;
-            _operation = new UnityWebRequestAsyncOperation(this);
+            _operation = new UnityWebRequestAsyncOperation();
             Host.MainThreadContext.Instance.Post(_ => Finish(), null);
             return _operation;
-        }
-
-        public void Abort()
-        {
-            if (isDone || !_sent) return;
-            End(Result.ConnectionError, "Request aborted", 0);
         }
 
         private void Finish()
         {
             if (isDone) return;
-            var (outcome, message, code, body) = Read();
+            var (outcome, message, body) = Read();
             if (outcome == Result.Success && downloadHandler != null && method != kHttpVerbHEAD)
             {
                 var handlerError = downloadHandler.Receive(body);
                 if (handlerError != null)
                 {
-                    End(Result.DataProcessingError, handlerError, code);
+                    End(Result.DataProcessingError, handlerError);
                     return;
                 }
             }
-            if (outcome == Result.Success) downloadedBytes = (ulong)body.Length;
-            End(outcome, message, code);
+            End(outcome, message);
         }
 
-        private void End(Result outcome, string message, long code)
+        private void End(Result outcome, string message)
         {
             result = outcome;
             error = message;
-            responseCode = code;
             isDone = true;
             if (downloadHandler != null) downloadHandler.IsDoneFlag = true;
             _operation.Finish();
         }
 
         /// <summary>Reads the body from this machine: a file:// path, or the file under the folder mapped to the host.</summary>
-        private (Result, string, long, byte[]) Read()
+        private (Result, string, byte[]) Read()
         {
             if (!Uri.TryCreate(url, UriKind.Absolute, out var u) && !Uri.TryCreate("http://" + url, UriKind.Absolute, out u))
-                return (Result.ConnectionError, "Malformed URL", 0, null);
+                return (Result.ConnectionError, "Malformed URL", null);
 
             if (u.IsFile)
             {
                 return File.Exists(u.LocalPath)
-                    ? (Result.Success, null, 200, File.ReadAllBytes(u.LocalPath))
-                    : (Result.ConnectionError, "Cannot connect to destination host", 0, null);
+                    ? (Result.Success, null, File.ReadAllBytes(u.LocalPath))
+                    : (Result.ConnectionError, "Cannot connect to destination host", null);
             }
 
             if (u.Scheme != Uri.UriSchemeHttp && u.Scheme != Uri.UriSchemeHttps)
-                return (Result.ConnectionError, "Unsupported Protocol", 0, null);
+                return (Result.ConnectionError, "Unsupported Protocol", null);
             if (!FolderByHost.TryGetValue(u.Host, out var folder))
-                return (Result.ConnectionError, "Cannot resolve destination host", 0, null);
+                return (Result.ConnectionError, "Cannot resolve destination host", null);
             if (method != kHttpVerbGET && method != kHttpVerbHEAD)
-                return (Result.ProtocolError, "HTTP/1.1 405 Method Not Allowed", 405, null);
+                return (Result.ProtocolError, "HTTP/1.1 405 Method Not Allowed", null);
 
             var relative = Uri.UnescapeDataString(u.AbsolutePath).TrimStart('/');
             var path = Path.GetFullPath(Path.Combine(folder, relative));
             var inside = path.StartsWith(folder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal);
             if (!inside || !File.Exists(path))
-                return (Result.ProtocolError, "HTTP/1.1 404 Not Found", 404, null);
-            return (Result.Success, null, 200, File.ReadAllBytes(path));
+                return (Result.ProtocolError, "HTTP/1.1 404 Not Found", null);
+            return (Result.Success, null, File.ReadAllBytes(path));
         }
 
         public void Dispose()
@@ -175,10 +157,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) => webRequest = request;
-
-        public UnityWebRequest webRequest { get; }
-
         internal void Finish() => Complete();
     }
 }

@@ -17,11 +17,6 @@ namespace UnityEngine.Rendering
 
         public string name { get; set; } = string.Empty;
 
-        public int sizeInBytes => _commands.Count * 16;
-
-        /// <summary>The host's part: the names of the commands recorded since the last Clear, in order.</summary>
-        public IReadOnlyList<string> RecordedCommands => _commands.ConvertAll(c => c.name);
-
         private void Record(string command, Action run = null) => _commands.Add((command, run));
 
         internal void RunRecorded()
@@ -45,10 +40,6 @@ namespace UnityEngine.Rendering
         public void ClearRandomWriteTargets() => Record(nameof(ClearRandomWriteTargets));
 
         public void SetRandomWriteTarget(int index, GraphicsBuffer buffer) => Record(nameof(SetRandomWriteTarget));
-
-        public void SetRenderTarget(RenderTargetIdentifier rt) => Record(nameof(SetRenderTarget));
-
-        public void SetRenderTarget(RenderTargetIdentifier color, RenderTargetIdentifier depth) => Record(nameof(SetRenderTarget));
 
         public void SetViewProjectionMatrices(Matrix4x4 view, Matrix4x4 proj) => Record(nameof(SetViewProjectionMatrices));
 

@@ -90,8 +90,6 @@ namespace UnityEngine.Rendering
 
         public bool hasError => _pending == null || _pending.Data == null;
 
-        public int layerCount => 1;
-
         public int layerDataSize => _pending?.Data?.Length ?? 0;
 
         public int width => layerDataSize;
@@ -103,8 +101,6 @@ namespace UnityEngine.Rendering
         public void Update()
         {
         }
-
-        public void WaitForCompletion() => _pending?.Finish();
 
         /// <summary>The bytes read back, seen as T; valid once done and without error.</summary>
         public NativeArray<T> GetData<T>(int layer = 0) where T : struct

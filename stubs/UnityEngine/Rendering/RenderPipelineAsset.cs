@@ -31,7 +31,7 @@ namespace UnityEngine.Rendering
                 Debug.LogError("Cannot create required material because shader is null");
                 return null;
             }
-            return new Material(shader) { hideFlags = HideFlags.HideAndDontSave };
+            return new Material(shader);
         }
 
         public static Material CreateEngineMaterial(string shaderPath) => CreateEngineMaterial(Shader.Find(shaderPath));

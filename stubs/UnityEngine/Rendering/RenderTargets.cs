@@ -37,8 +37,6 @@ namespace UnityEngine.Rendering
 
         public BuiltinRenderTextureType type => _type;
 
-        public int nameID => _nameID;
-
         public Texture texture => _texture;
 
         public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) => new RenderTargetIdentifier(type);
@@ -79,8 +77,6 @@ namespace UnityEngine
             this.height = height;
             this.depthBufferBits = depthBufferBits;
             msaaSamples = 1;
-            volumeDepth = 1;
-            mipCount = -1;
             dimension = Rendering.TextureDimension.Tex2D;
             autoGenerateMips = true;
         }
@@ -88,14 +84,10 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int msaaSamples { get; set; }
-        public int volumeDepth { get; set; }
-        public int mipCount { get; set; }
         public int depthBufferBits { get; set; }
         public Rendering.TextureDimension dimension { get; set; }
         public bool sRGB { get; set; }
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
-        public bool bindMS { get; set; }
     }
 }

@@ -73,11 +73,9 @@ namespace UnityEngine.Rendering
         public SortingSettings(Camera camera)
         {
             this.camera = camera;
-            criteria = SortingCriteria.None;
         }
 
         public Camera camera { get; set; }
-        public SortingCriteria criteria { get; set; }
     }
 
     public struct DrawingSettings
@@ -89,22 +87,7 @@ namespace UnityEngine.Rendering
         {
             _passNames = new ShaderTagId[maxShaderPasses];
             _passNames[0] = shaderPassName;
-            this.sortingSettings = sortingSettings;
-            overrideMaterial = null;
-            overrideMaterialPassIndex = 0;
-            enableDynamicBatching = false;
-            enableInstancing = true;
-            mainLightIndex = -1;
         }
-
-        public SortingSettings sortingSettings { get; set; }
-        public Material overrideMaterial { get; set; }
-        public int overrideMaterialPassIndex { get; set; }
-        public bool enableDynamicBatching { get; set; }
-        public bool enableInstancing { get; set; }
-        public int mainLightIndex { get; set; }
-
-        public ShaderTagId GetShaderPassName(int index) => _passNames?[index] ?? default;
 
         public void SetShaderPassName(int index, ShaderTagId shaderPassName)
         {
@@ -121,21 +104,16 @@ namespace UnityEngine.Rendering
             this.renderQueueRange = renderQueueRange ?? RenderQueueRange.all;
             this.layerMask = layerMask;
             this.renderingLayerMask = renderingLayerMask;
-            this.excludeMotionVectorObjects = excludeMotionVectorObjects != 0;
         }
-
-        public static FilteringSettings defaultValue => new FilteringSettings(RenderQueueRange.all);
 
         public RenderQueueRange renderQueueRange { get; set; }
         public int layerMask { get; set; }
         public uint renderingLayerMask { get; set; }
-        public bool excludeMotionVectorObjects { get; set; }
     }
 
     public struct BlendState
     {
         public bool alphaToMask { get; set; }
-        public bool separateMRTBlendStates { get; set; }
     }
 
     public struct RenderStateBlock

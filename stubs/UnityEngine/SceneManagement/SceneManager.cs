@@ -23,11 +23,7 @@ namespace UnityEngine.SceneManagement
 
         public string path => name;
 
-        public int buildIndex => -1;
-
         public bool isLoaded => SceneManager.Loaded.Contains(Handle);
-
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool IsValid() => SceneManager.Names.ContainsKey(Handle);
 
@@ -60,8 +56,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => Loaded.Count;
-
         public static Scene GetActiveScene() => _active;
 
         public static bool SetActiveScene(Scene scene)
@@ -88,8 +82,6 @@ namespace UnityEngine.SceneManagement
                     return new Scene { Handle = pair.Key };
             return default;
         }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.transform.root.gameObject.SetScene(scene);
 
         /// <summary>The host's part: tells the scripts that a scene has finished loading.</summary>
         public static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);

@@ -98,9 +98,6 @@ namespace UnityEngine
                 return root;
             }
         }
-
-        /// <summary>Rebuilds at once the graphics waiting for a rebuild.</summary>
-        public static void ForceUpdateCanvases() => UI.CanvasUpdateRegistry.PerformUpdate();
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -144,13 +141,7 @@ namespace UnityEngine
 
         public bool cull { get; set; }
 
-        public bool cullTransparentMesh { get; set; }
-
-        public int materialCount { get; set; } = 1;
-
         public int absoluteDepth => -1;
-
-        public bool hasMoved => false;
 
         /// <summary>The host's part: the mesh the graphic last built (positions and triangle indices).</summary>
         public Vector3[] vertices { get; private set; } = new Vector3[0];
@@ -170,8 +161,6 @@ namespace UnityEngine
 
         public void SetAlpha(float alpha) => _color.a = alpha;
 
-        public float GetAlpha() => _color.a;
-
         public void SetMaterial(Material material, Texture texture)
         {
             _material = material;
@@ -179,10 +168,6 @@ namespace UnityEngine
         }
 
         public void SetMaterial(Material material, int index) => _material = material;
-
-        public Material GetMaterial() => _material;
-
-        public Material GetMaterial(int index) => _material;
 
         public void SetTexture(Texture texture) => _texture = texture;
 

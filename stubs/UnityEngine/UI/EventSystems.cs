@@ -45,23 +45,11 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void OnBeforeTransformParentChanged()
-        {
-        }
-
         protected virtual void OnTransformParentChanged()
         {
         }
 
         protected virtual void OnDidApplyAnimationProperties()
-        {
-        }
-
-        protected virtual void OnCanvasGroupChanged()
-        {
-        }
-
-        protected virtual void OnCanvasHierarchyChanged()
         {
         }
     }
@@ -158,8 +146,6 @@ namespace UnityEngine.EventSystems
         public virtual bool used => m_Used;
 
         public virtual void Reset() => m_Used = false;
-
-        public virtual void Use() => m_Used = true;
     }
 
     public class BaseEventData : AbstractEventData
@@ -198,29 +184,13 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public Camera enterEventCamera { get; set; }
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerClick { get; set; }
-        public List<GameObject> hovered { get; set; } = new List<GameObject>();
-
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }
 
     public interface IEventSystemHandler
@@ -250,11 +220,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler
     {
         void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface IInitializePotentialDragHandler : IEventSystemHandler
-    {
-        void OnInitializePotentialDrag(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler : IEventSystemHandler
@@ -314,15 +279,6 @@ namespace UnityEngine.EventSystems
                 handled = true;
             }
             return handled;
-        }
-
-        /// <summary>Walks up from the target to the first object with an active handler and sends it there.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction))
-                    return t.gameObject;
-            return null;
         }
     }
 }

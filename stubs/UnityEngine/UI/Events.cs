@@ -41,9 +41,6 @@ namespace UnityEngine.Events
         /// <summary>Removes the runtime listeners (those added by AddListener).</summary>
         public void RemoveAllListeners() => Listeners.Clear();
 
-        /// <summary>Persistent (inspector) listeners are not kept by the stand-in.</summary>
-        public int GetPersistentEventCount() => 0;
-
         public override string ToString() => $"{base.ToString()} {GetType().FullName}";
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI's Graphic and MaskableGraphic: the base of every drawn UI element.
 // It keeps color, material and raycastTarget; a change marks it dirty and, before the frame's
-// end (or on Canvas.ForceUpdateCanvases), it is rebuilt: OnPopulateMesh fills a VertexHelper and
+// end, it is rebuilt: OnPopulateMesh fills a VertexHelper and
 // the result goes to its CanvasRenderer. Nothing is drawn. Subclasses (the game's own graphics)
 // override OnPopulateMesh to build their mesh.
 using System;
@@ -25,10 +25,6 @@ namespace UnityEngine.UI
         Transform transform { get; }
 
         void Rebuild(CanvasUpdate executing);
-
-        void LayoutComplete();
-
-        void GraphicUpdateComplete();
 
         bool IsDestroyed();
     }
@@ -184,14 +180,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void LayoutComplete()
-        {
-        }
-
-        public virtual void GraphicUpdateComplete()
-        {
-        }
-
         /// <summary>Builds the mesh: OnPopulateMesh, then every IMeshModifier on the object.</summary>
         protected virtual void UpdateGeometry()
         {
@@ -209,7 +197,6 @@ namespace UnityEngine.UI
         protected virtual void UpdateMaterial()
         {
             if (!IsActive()) return;
-            canvasRenderer.materialCount = 1;
             canvasRenderer.SetMaterial(materialForRendering, 0);
             canvasRenderer.SetTexture(mainTexture);
         }
@@ -229,12 +216,6 @@ namespace UnityEngine.UI
         }
 
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
-
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
-
-        public virtual void SetNativeSize()
-        {
-        }
 
         /// <summary>Whether a pointer at a screen point hits this graphic; the stand-in has no layout on screen, so any active raycast target is hit.</summary>
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled && raycastTarget;
@@ -266,7 +247,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic, IMaskable, IClippable
+    public abstract class MaskableGraphic : Graphic, IClippable
     {
         [Serializable]
         public class CullStateChangedEvent : UnityEvent<bool>
@@ -293,10 +274,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool isMaskingGraphic { get; set; }
-
-        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-
         public virtual void Cull(Rect clipRect, bool validRect)
         {
             var cull = !validRect;
@@ -304,25 +281,6 @@ namespace UnityEngine.UI
             canvasRenderer.cull = cull;
             m_OnCullStateChanged.Invoke(cull);
         }
-
-        public virtual void SetClipRect(Rect clipRect, bool validRect)
-        {
-        }
-
-        public virtual void SetClipSoftness(Vector2 clipSoftness)
-        {
-        }
-
-        public virtual void RecalculateClipping()
-        {
-        }
-
-        public virtual void RecalculateMasking() => SetMaterialDirty();
-    }
-
-    public interface IMaskable
-    {
-        void RecalculateMasking();
     }
 
     public interface IClippable
@@ -331,17 +289,11 @@ namespace UnityEngine.UI
 
         RectTransform rectTransform { get; }
 
-        void RecalculateClipping();
-
         void Cull(Rect clipRect, bool validRect);
-
-        void SetClipRect(Rect value, bool validRect);
-
-        void SetClipSoftness(Vector2 clipSoftness);
     }
 
     /// <summary>Graphics waiting for a rebuild; they are rebuilt at the end of each frame by a hidden
-    /// object (as Unity does before rendering), or at once by Canvas.ForceUpdateCanvases.</summary>
+    /// object, as Unity does before rendering.</summary>
     public class CanvasUpdateRegistry
     {
         private static readonly List<ICanvasElement> GraphicQueue = new List<ICanvasElement>();
@@ -349,10 +301,6 @@ namespace UnityEngine.UI
         private static bool _updating;
 
         public static CanvasUpdateRegistry instance { get; } = new CanvasUpdateRegistry();
-
-        public static bool IsRebuildingGraphics() => _updating;
-
-        public static bool IsRebuildingLayout() => false;
 
         public static bool TryRegisterCanvasElementForGraphicRebuild(ICanvasElement element)
         {
@@ -365,12 +313,6 @@ namespace UnityEngine.UI
 
         public static void RegisterCanvasElementForGraphicRebuild(ICanvasElement element) =>
             TryRegisterCanvasElementForGraphicRebuild(element);
-
-        public static bool TryRegisterCanvasElementForLayoutRebuild(ICanvasElement element) => false;
-
-        public static void RegisterCanvasElementForLayoutRebuild(ICanvasElement element)
-        {
-        }
 
         public static void UnRegisterCanvasElementForRebuild(ICanvasElement element)
         {
@@ -391,7 +333,6 @@ namespace UnityEngine.UI
                     try
                     {
                         element.Rebuild(CanvasUpdate.PreRender);
-                        element.GraphicUpdateComplete();
                     }
                     catch (Exception e)
                     {
@@ -409,7 +350,7 @@ namespace UnityEngine.UI
         {
             // Not while a scene or clone is being built: the graphics enabled afterwards ask again.
             if (_driver != null || Lifecycle.IsSuspended) return;
-            var go = new GameObject("[CanvasUpdateRegistry]") { hideFlags = HideFlags.HideAndDontSave };
+            var go = new GameObject("[CanvasUpdateRegistry]");
             Object.DontDestroyOnLoad(go);
             _driver = go.AddComponent<CanvasUpdateDriver>();
         }

@@ -152,8 +152,6 @@ namespace UnityEngine.UI
             set => m_PixelsPerUnitMultiplier = Mathf.Max(0.01f, value);
         }
 
-        public bool hasBorder => false;
-
         public override Texture mainTexture
         {
             get
@@ -163,15 +161,6 @@ namespace UnityEngine.UI
                 if (material != null && material.mainTexture != null) return material.mainTexture;
                 return s_WhiteTexture;
             }
-        }
-
-        public override void SetNativeSize()
-        {
-            var s = activeSprite;
-            if (s == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height) * pixelsPerUnitMultiplier;
-            SetAllDirty();
         }
 
         /// <summary>The drawn rectangle: the whole rect, or the largest part with the sprite's aspect when preserveAspect is set.</summary>
@@ -265,14 +254,6 @@ namespace UnityEngine.UI
                 if (material != null && material.mainTexture != null) return material.mainTexture;
                 return s_WhiteTexture;
             }
-        }
-
-        public override void SetNativeSize()
-        {
-            var tex = mainTexture;
-            if (tex == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(tex.width * m_UVRect.width, tex.height * m_UVRect.height);
         }
 
         protected override void OnPopulateMesh(VertexHelper vh)

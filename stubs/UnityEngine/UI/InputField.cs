@@ -92,8 +92,6 @@ namespace UnityEngine.UI
             set => SetText(value, true);
         }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
         private void SetText(string value, bool sendCallback)
         {
             if (m_Text == value) return;
@@ -107,8 +105,6 @@ namespace UnityEngine.UI
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
             UpdateLabel();
         }
-
-        public bool isFocused => _focused;
 
         public bool readOnly
         {
@@ -153,8 +149,6 @@ namespace UnityEngine.UI
             get => m_LineType;
             set => m_LineType = value;
         }
-
-        public bool multiLine => m_LineType != LineType.SingleLine;
 
         public char asteriskChar
         {
@@ -212,12 +206,6 @@ namespace UnityEngine.UI
             if (!shift) _selectAnchor = _caret;
         }
 
-        public void MoveTextStart(bool shift)
-        {
-            _caret = 0;
-            if (!shift) _selectAnchor = 0;
-        }
-
         public void ActivateInputField()
         {
             if (!IsActive() || !IsInteractable()) return;
@@ -266,8 +254,6 @@ namespace UnityEngine.UI
             m_OnSubmit.Invoke(m_Text);
             DeactivateInputField();
         }
-
-        public void ForceLabelUpdate() => UpdateLabel();
 
         protected void UpdateLabel()
         {

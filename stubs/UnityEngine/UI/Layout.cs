@@ -90,8 +90,5 @@ namespace UnityEngine.UI
         }
 
         protected override void OnTransformParentChanged() => SetDirty();
-
-        public bool IsAspectModeValid() => m_AspectMode != AspectMode.FitInParent && m_AspectMode != AspectMode.EnvelopeParent || transform.parent is RectTransform;
     }
-
 }

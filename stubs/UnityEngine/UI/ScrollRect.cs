@@ -11,7 +11,7 @@ namespace UnityEngine.UI
 {
     [DisallowMultipleComponent]
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType
         {
@@ -108,8 +108,6 @@ namespace UnityEngine.UI
             get => _velocity;
             set => _velocity = value;
         }
-
-        public void StopMovement() => _velocity = Vector2.zero;
 
         private RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
@@ -275,8 +273,6 @@ namespace UnityEngine.UI
             _prevViewBounds = viewBounds;
             if (!first) m_OnValueChanged.Invoke(normalizedPosition);
         }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => _velocity = Vector2.zero;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

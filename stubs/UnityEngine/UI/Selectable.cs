@@ -20,15 +20,9 @@ namespace UnityEngine.UI
             Animation,
         }
 
-        private static readonly List<Selectable> Selectables = new List<Selectable>();
-
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private Graphic m_TargetGraphic;
         [SerializeField] private bool m_Interactable = true;
-
-        public static Selectable[] allSelectablesArray => Selectables.ToArray();
-
-        public static int allSelectableCount => Selectables.Count;
 
         public Transition transition
         {
@@ -90,50 +84,30 @@ namespace UnityEngine.UI
             system.SetSelectedGameObject(gameObject);
         }
 
-        protected bool IsHighlighted() => isPointerInside && !isPointerDown;
-
-        protected bool IsPressed() => IsActive() && isPointerInside && isPointerDown;
-
-        protected bool isPointerInside { get; private set; }
-
-        protected bool isPointerDown { get; private set; }
-
-        protected bool hasSelection { get; private set; }
-
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
         public virtual void OnPointerUp(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
-
-        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
-
-        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
-
-        protected override void OnEnable()
+        public virtual void OnPointerEnter(PointerEventData eventData)
         {
-            base.OnEnable();
-            if (!Selectables.Contains(this)) Selectables.Add(this);
         }
 
-        protected override void OnDisable()
+        public virtual void OnPointerExit(PointerEventData eventData)
         {
-            Selectables.Remove(this);
-            isPointerInside = false;
-            isPointerDown = false;
-            hasSelection = false;
-            base.OnDisable();
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+        }
+
+        public virtual void OnDeselect(BaseEventData eventData)
+        {
         }
     }
 
@@ -332,21 +306,9 @@ namespace UnityEngine.UI
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
 
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            var old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var toggle in m_Toggles.ToList())
-            {
-                if (sendCallback) toggle.isOn = false;
-                else toggle.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 
-    public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+    public class Slider : Selectable, IDragHandler
     {
         public enum Direction
         {
@@ -470,8 +432,6 @@ namespace UnityEngine.UI
             if (m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom) t = 1 - t;
             normalizedValue = Mathf.Clamp01(t);
         }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => eventData.useDragThreshold = false;
 
         protected override void OnEnable()
         {

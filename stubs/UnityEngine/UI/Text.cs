@@ -114,8 +114,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual float preferredHeight => VisibleText.Split('\n').Length * m_FontSize * m_LineSpacing;
-
         protected override void OnPopulateMesh(VertexHelper vh) =>
             GlyphQuads.Fill(vh, GetPixelAdjustedRect(), VisibleText, m_FontSize, m_LineSpacing, color);
     }

@@ -43,8 +43,6 @@ namespace UnityEngine.UI
 
         public int currentVertCount => Positions.Count;
 
-        public int currentIndexCount => Indices.Count;
-
         public void Clear()
         {
             Positions.Clear();
@@ -72,18 +70,6 @@ namespace UnityEngine.UI
             vertex.tangent = _tangents[i];
         }
 
-        public void SetUIVertex(UIVertex vertex, int i)
-        {
-            Positions[i] = vertex.position;
-            _colors[i] = vertex.color;
-            _uv0[i] = vertex.uv0;
-            _uv1[i] = vertex.uv1;
-            _uv2[i] = vertex.uv2;
-            _uv3[i] = vertex.uv3;
-            _normals[i] = vertex.normal;
-            _tangents[i] = vertex.tangent;
-        }
-
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0, Vector4 uv1, Vector4 uv2, Vector4 uv3, Vector3 normal, Vector4 tangent)
         {
             Positions.Add(position);
@@ -109,41 +95,6 @@ namespace UnityEngine.UI
             Indices.Add(idx0);
             Indices.Add(idx1);
             Indices.Add(idx2);
-        }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            var start = currentVertCount;
-            for (var i = 0; i < 4; i++) AddVert(verts[i]);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null)
-                foreach (var v in verts) AddVert(v);
-            if (indices != null) Indices.AddRange(indices);
-        }
-
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            if (verts == null) return;
-            var start = currentVertCount;
-            foreach (var v in verts) AddVert(v);
-            for (var i = 0; i + 2 < verts.Count; i += 3) AddTriangle(start + i, start + i + 1, start + i + 2);
-        }
-
-        /// <summary>Fills the stream with one vertex per index (three per triangle).</summary>
-        public void GetUIVertexStream(List<UIVertex> stream)
-        {
-            stream.Clear();
-            foreach (var index in Indices)
-            {
-                var v = new UIVertex();
-                PopulateUIVertex(ref v, index);
-                stream.Add(v);
-            }
         }
     }
 }

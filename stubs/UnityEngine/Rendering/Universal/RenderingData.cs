@@ -51,7 +51,7 @@ namespace UnityEngine.Rendering.Universal
         public bool clearDepth;
         public SortingCriteria defaultOpaqueSortFlags;
 
-        /// <summary>The host's part: sets the matrices that GetViewMatrix and GetProjectionMatrix return.</summary>
+        /// <summary>The host's part: sets the matrices that GetViewMatrix and GetGPUProjectionMatrix return.</summary>
         public void SetViewAndProjectionMatrix(Matrix4x4 viewMatrix, Matrix4x4 projectionMatrix)
         {
             _viewMatrix = viewMatrix;
@@ -59,8 +59,6 @@ namespace UnityEngine.Rendering.Universal
         }
 
         public Matrix4x4 GetViewMatrix(int viewIndex = 0) => _viewMatrix;
-
-        public Matrix4x4 GetProjectionMatrix(int viewIndex = 0) => _projectionMatrix;
 
         /// <summary>The projection as the graphics API wants it; the stand-in has no API, so it is the projection itself.</summary>
         public Matrix4x4 GetGPUProjectionMatrix(int viewIndex = 0) => _projectionMatrix;

@@ -20,15 +20,9 @@ namespace UnityEngine.Rendering.Universal
 
         public class RenderingFeatures
         {
-            public bool cameraStacking { get; set; }
-            public bool msaa { get; set; } = true;
         }
 
         public RenderingFeatures supportedRenderingFeatures { get; protected set; } = new RenderingFeatures();
-
-        public RenderTargetIdentifier cameraColorTarget => _cameraColorTarget;
-
-        public RenderTargetIdentifier cameraDepthTarget => _cameraDepthTarget;
 
         /// <summary>The host's part: the passes enqueued since the last Execute, in the order they were enqueued.</summary>
         public IReadOnlyList<ScriptableRenderPass> ActivePasses => _activePasses;
@@ -111,14 +105,6 @@ namespace UnityEngine.Rendering.Universal
 
         public ProfilingSampler profilingSampler { get; protected set; }
 
-        public RenderTargetIdentifier colorAttachment => _colorAttachment;
-
-        public RenderTargetIdentifier depthAttachment => _depthAttachment;
-
-        public ClearFlag clearFlag { get; private set; }
-
-        public Color clearColor { get; private set; } = Color.black;
-
         public void ConfigureTarget(RenderTargetIdentifier colorAttachment) =>
             ConfigureTarget(colorAttachment, BuiltinRenderTextureType.CameraTarget);
 
@@ -130,8 +116,6 @@ namespace UnityEngine.Rendering.Universal
 
         public void ConfigureClear(ClearFlag clearFlag, Color clearColor)
         {
-            this.clearFlag = clearFlag;
-            this.clearColor = clearColor;
         }
 
         public virtual void OnCameraSetup(CommandBuffer cmd, ref RenderingData renderingData)
@@ -150,12 +134,7 @@ namespace UnityEngine.Rendering.Universal
 
         public DrawingSettings CreateDrawingSettings(ShaderTagId shaderTagId, ref RenderingData renderingData, SortingCriteria sortingCriteria)
         {
-            var sorting = new SortingSettings(renderingData.cameraData.camera) { criteria = sortingCriteria };
-            return new DrawingSettings(shaderTagId, sorting)
-            {
-                enableDynamicBatching = renderingData.supportsDynamicBatching,
-                mainLightIndex = renderingData.lightData.mainLightIndex,
-            };
+            return new DrawingSettings(shaderTagId, new SortingSettings(renderingData.cameraData.camera));
         }
 
         public DrawingSettings CreateDrawingSettings(List<ShaderTagId> shaderTagIdList, ref RenderingData renderingData, SortingCriteria sortingCriteria)

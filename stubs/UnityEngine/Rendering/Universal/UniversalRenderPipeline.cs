@@ -15,8 +15,6 @@ namespace UnityEngine.Rendering.Universal
         /// <summary>How many additional lights a camera may see: fewer on mobile players, as in URP.</summary>
         public static int maxVisibleAdditionalLights => Application.isMobilePlatform ? 32 : 256;
 
-        public static int maxPerObjectLights => 8;
-
         /// <summary>Renders one camera with the current asset's renderer; nothing happens without an asset or renderer.</summary>
         public static void RenderSingleCamera(ScriptableRenderContext context, Camera camera)
         {
@@ -83,7 +81,6 @@ namespace UnityEngine.Rendering.Universal
         public bool supportsMainLightShadows { get; set; } = true;
         public bool supportsAdditionalLightShadows { get; set; }
         public float shadowDistance { get; set; } = 50f;
-        public int maxAdditionalLightsCount { get; set; } = 4;
         public bool supportsDynamicBatching { get; set; }
 
         public static UniversalRenderPipelineAsset Create(ScriptableRendererData rendererData = null)
@@ -92,8 +89,6 @@ namespace UnityEngine.Rendering.Universal
             instance.m_RendererDataList[0] = rendererData;
             return instance;
         }
-
-        public ScriptableRendererData scriptableRendererData => m_RendererDataList[m_DefaultRendererIndex];
 
         /// <summary>The default renderer, built from its renderer data on first use.</summary>
         public ScriptableRenderer scriptableRenderer => GetRenderer(m_DefaultRendererIndex);
