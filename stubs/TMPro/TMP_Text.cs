@@ -2,6 +2,7 @@
 // holding a string and its settings. textInfo is worked out from the text when read: the parsed
 // characters (rich-text tags removed) and the <link="id">...</link> tags, listed in linkInfo.
 // The mesh has one quad per visible character (see UnityEngine.UI.GlyphQuads); nothing is drawn.
+// FindIntersectingLink finds a link's characters in that same layout.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -37,7 +38,6 @@ namespace TMPro
                 value ??= string.Empty;
                 if (m_text == value) return;
                 m_text = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
                 SetLayoutDirty();
             }
@@ -54,7 +54,6 @@ namespace TMPro
             {
                 if (m_fontSize == value) return;
                 m_fontSize = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
                 SetLayoutDirty();
             }
@@ -89,7 +88,6 @@ namespace TMPro
             {
                 if (m_isRichText == value) return;
                 m_isRichText = value;
-                havePropertiesChanged = true;
                 SetVerticesDirty();
             }
         }
@@ -154,8 +152,6 @@ namespace TMPro
             }
         }
 
-        public bool havePropertiesChanged { get; set; }
-
         /// <summary>The text's characters and links, worked out again whenever the text has changed.</summary>
         public TMP_TextInfo textInfo
         {
@@ -173,13 +169,6 @@ namespace TMPro
             return m_parsedText;
         }
 
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
-        {
-            if (forceTextReparsing) m_parsedFor = null;
-            Parse();
-            havePropertiesChanged = false;
-        }
-
         private float Advance => m_fontSize * 0.5f;
 
         public float preferredWidth
@@ -191,8 +180,6 @@ namespace TMPro
                 return widest * Advance;
             }
         }
-
-        public float preferredHeight => GetParsedText().Split('\n').Length * m_fontSize * (1 + m_lineSpacing / 100f);
 
         private void Parse()
         {
@@ -243,18 +230,30 @@ namespace TMPro
             if (openLink >= 0) links[openLink] = links[openLink].Closed(parsed.Length);
 
             m_parsedText = parsed.ToString();
-            for (var l = 0; l < links.Count; l++)
-                links[l] = links[l].WithText(m_parsedText);
             m_textInfo.Fill(m_parsedText, links);
         }
 
-        protected override void OnPopulateMesh(VertexHelper vh)
+        protected override void OnPopulateMesh(VertexHelper vh) => GlyphQuads.Fill(vh, TextRect, VisibleText, m_fontSize, 1 + m_lineSpacing / 100f, color);
+
+        /// <summary>The parsed character laid out under a local point of the rectangle, or -1.</summary>
+        internal int CharacterAt(Vector2 local) => GlyphQuads.CharacterAt(TextRect, VisibleText, m_fontSize, 1 + m_lineSpacing / 100f, local);
+
+        private string VisibleText
         {
-            var visible = GetParsedText();
-            if (visible.Length > m_maxVisibleCharacters && m_maxVisibleCharacters >= 0) visible = visible.Substring(0, m_maxVisibleCharacters);
-            var r = GetPixelAdjustedRect();
-            r = new Rect(r.x + m_margin.x, r.y + m_margin.w, r.width - m_margin.x - m_margin.z, r.height - m_margin.y - m_margin.w);
-            GlyphQuads.Fill(vh, r, visible, m_fontSize, 1 + m_lineSpacing / 100f, color);
+            get
+            {
+                var visible = GetParsedText();
+                return visible.Length > m_maxVisibleCharacters && m_maxVisibleCharacters >= 0 ? visible.Substring(0, m_maxVisibleCharacters) : visible;
+            }
+        }
+
+        private Rect TextRect
+        {
+            get
+            {
+                var r = GetPixelAdjustedRect();
+                return new Rect(r.x + m_margin.x, r.y + m_margin.w, r.width - m_margin.x - m_margin.z, r.height - m_margin.y - m_margin.w);
+            }
         }
     }
 
@@ -323,7 +322,6 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         private string _id;
-        private string _text;
 
         internal TMP_LinkInfo(TMP_Text owner, int idIndex, string id, int textStart)
         {
@@ -334,18 +332,11 @@ namespace TMPro
             linkTextfirstCharacterIndex = textStart;
             linkTextLength = 0;
             _id = id;
-            _text = string.Empty;
         }
 
         internal TMP_LinkInfo Closed(int textEnd)
         {
             linkTextLength = Math.Max(0, textEnd - linkTextfirstCharacterIndex);
-            return this;
-        }
-
-        internal TMP_LinkInfo WithText(string parsed)
-        {
-            _text = parsed.Substring(linkTextfirstCharacterIndex, Math.Min(linkTextLength, parsed.Length - linkTextfirstCharacterIndex));
             return this;
         }
 
@@ -358,14 +349,21 @@ namespace TMPro
         }
 
         public string GetLinkID() => _id ?? string.Empty;
-
-        public string GetLinkText() => _text ?? string.Empty;
     }
 
     public static class TMP_TextUtilities
     {
-        /// <summary>The index in textInfo.linkInfo of the link under a screen position. The stand-in lays
-        /// no text out on a screen, so no link is ever under a position: always -1.</summary>
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
+        /// <summary>The index in textInfo.linkInfo of the link over whose characters the screen position
+        /// falls, as the text is laid out in its rectangle; -1 when none is.</summary>
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, position, camera, out var local)) return -1;
+            var index = text.CharacterAt(local);
+            var links = text.textInfo.linkInfo;
+            for (var i = 0; i < links.Length; i++)
+                if (index >= links[i].linkTextfirstCharacterIndex && index < links[i].linkTextfirstCharacterIndex + links[i].linkTextLength)
+                    return i;
+            return -1;
+        }
     }
 }

@@ -30,6 +30,7 @@ namespace UnityEngine
     {
         private static readonly List<RenderTexture> FreeTemporaries = new List<RenderTexture>();
         private Color32[] _pixels;
+        private Func<Color32[]> _drawn;
         // As in Texture2D: a member-by-member copy takes its own pixels before the first access.
         private object _owner;
 
@@ -58,12 +59,17 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
 
+        /// <summary>Its pixels are only replaced, never changed in place, so a reader may keep them.</summary>
         internal override Color32[] PixelData
         {
             get
             {
+                if (_drawn != null)
+                {
+                    _pixels = _drawn();
+                    _drawn = null;
+                }
                 if (_pixels == null || _pixels.Length != width * height) _pixels = new Color32[Math.Max(0, width * height)];
                 else if (!ReferenceEquals(_owner, this)) _pixels = (Color32[])_pixels.Clone();
                 _owner = this;
@@ -72,9 +78,13 @@ namespace UnityEngine
             set
             {
                 _pixels = value;
+                _drawn = null;
                 _owner = this;
             }
         }
+
+        /// <summary>Pixels drawn into it, worked out when first read.</summary>
+        internal void Draw(Func<Color32[]> pixels) => _drawn = pixels;
 
         public bool Create()
         {
@@ -82,14 +92,8 @@ namespace UnityEngine
             return true;
         }
 
-        public bool IsCreated() => _pixels != null;
-
         /// <summary>Frees the pixels, as Unity frees the GPU memory; the next use starts from blank.</summary>
-        public void Release() => _pixels = null;
-
-        public void DiscardContents()
-        {
-        }
+        public void Release() => (_pixels, _drawn) = (null, null);
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
 
@@ -136,14 +140,9 @@ namespace UnityEngine
 
     public struct WebCamDevice
     {
-        internal WebCamDevice(string name, bool isFrontFacing)
-        {
-            this.name = name;
-            this.isFrontFacing = isFrontFacing;
-        }
+        internal WebCamDevice(string name) => this.name = name;
 
         public string name { get; }
-        public bool isFrontFacing { get; }
         public WebCamKind kind => WebCamKind.WideAngle;
     }
 
@@ -166,22 +165,15 @@ namespace UnityEngine
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS = 30)
         {
-            this.deviceName = deviceName ?? devices[0].name;
             this.requestedWidth = requestedWidth;
             this.requestedHeight = requestedHeight;
-            this.requestedFPS = requestedFPS;
         }
 
-        public static WebCamDevice[] devices => new[] { new WebCamDevice("Stand-in Camera", true) };
+        public static WebCamDevice[] devices => new[] { new WebCamDevice("Stand-in Camera") };
 
-        public string deviceName { get; set; }
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
-        public bool didUpdateThisFrame => isPlaying;
-        public int videoRotationAngle => 0;
-        public bool videoVerticallyMirrored => false;
 
         /// <summary>16 until the camera plays, as in Unity; then the requested size.</summary>
         public override int width
@@ -217,7 +209,5 @@ namespace UnityEngine
             for (var i = 0; i < count; i++) colors[i] = new Color32(0, 0, 0, 255);
             return colors;
         }
-
-        public Color GetPixel(int x, int y) => Color.black;
     }
 }
