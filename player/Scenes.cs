@@ -138,7 +138,8 @@ namespace SelviVio.Player
         /// <summary>
         /// The game scene: the game app and its screens with the HUD panels, tutorial pages and
         /// admin panels placed under them, the services with their characters' prefabs and voice
-        /// objects, the rooms and two locations, a video screen, cameras, the world and the game's popups.
+        /// objects, the rooms and two locations, a video screen, cameras, the world and the game's popups;
+        /// then the world's parts (Scenes.World.cs).
         /// </summary>
         private static void BuildGame()
         {
@@ -175,17 +176,28 @@ namespace SelviVio.Player
             Location("Garden", 2, new Vector3(15, 0, 15), 6);
             var screen = SceneBuilder.Add<VideoStreamPerformer>(null, true, "HallScreen");
             screen.Set("_transformPoints", new List<Transform> { screen.transform }).Set("_roomsGroup", new RoomsGroup { _rooms = { 1 } });
+            // The main camera renders what the watcher sees, so it stands at the watcher's pose.
+            var watcher = GameCamera(null, CameraKind.Watcher).transform;
             foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
-            {
-                var camera = new GameObject(kind + "Camera").AddComponent<Camera>();
-                camera.gameObject.AddComponent<CameraHolder>()._data = new CameraData { _cameraKind = kind, _camera = camera, _transform = camera.transform };
-            }
-            foreach (var module in new[] { typeof(InputModule), typeof(NavigationModule), typeof(CamerasModule), typeof(CullingModule), typeof(TriggeringSystem) })
+                if (kind != CameraKind.Watcher) GameCamera(kind == CameraKind.Main ? watcher : null, kind);
+            foreach (var module in new[] { typeof(InputModule), typeof(NavigationModule), typeof(CamerasModule), typeof(TriggeringSystem) })
                 SceneBuilder.Add(module, null);
+            SceneBuilder.Add<CullingModule>(null).Set("_shaderOcclusion", Shader.Find("Hidden/PrinoNo/Occlusion"));
             SceneBuilder.Add<WorldModule>(null);
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
             SceneBuilder.Add<WardrobePopups>(null);
+
+            WorldNames();
+            WorldState();
+            Stage();
+            HallTriggers();
+            HallCrowd();
+            SpecialChannelGate(game.GetComponentInChildren<GameplayScreen>(true).transform,
+                ((Button)game.GetComponentInChildren<GameplayScreen>(true).Get("_buttonQuestion")).gameObject);
+            QuestionsChannel(null);
+            AdminRights(game);
+            RenderPipeline();
         }
 
         /// <summary>
@@ -211,7 +223,7 @@ namespace SelviVio.Player
                 else if (kind == FeatureKind.Applause)
                 {
                     var applause = new GameObject(kind.ToString()).AddComponent<ApplauseFeature>();
-                    applause.Set("_audioSources", new List<AudioSource> { applause.gameObject.AddComponent<AudioSource>() });
+                    applause.Set("_audioSources", new List<AudioSource> { ApplauseSource(applause.gameObject) });
                     feature = applause;
                 }
                 else
@@ -228,7 +240,7 @@ namespace SelviVio.Player
             return Host.MakePrefab(WiredToRoot(go));
         }
 
-        /// <summary>Another user's character prefab, with the badge above its head, hidden until near.</summary>
+        /// <summary>Another user's character prefab, with the badge above its head, hidden until near, and the trigger that E acts on.</summary>
         private static GameObject OtherCharacter()
         {
             var character = SceneBuilder.Add<OtherLocalCharacterEntity>(null);
@@ -237,6 +249,7 @@ namespace SelviVio.Player
             badge.Set("_characterEntity", character);
             SceneBuilder.Fill(badge, 1);
             ((GameObject)badge.GetType().GetField("_gameObjectBadge", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(badge)).SetActive(false);
+            InteractionTrigger(character);
             return Host.MakePrefab(WiredToRoot(character.gameObject));
         }
 
@@ -287,15 +300,21 @@ namespace SelviVio.Player
             return pair;
         }
 
-        /// <summary>An avatar prefab of the wardrobe catalogue, with its seat quad and its preview sprite.</summary>
+        /// <summary>An avatar prefab of the wardrobe catalogue, with its seat quad, its levels of detail and its preview sprite.</summary>
         private static AvatarPrefabHolder Avatar(string name)
         {
-            var holder = SceneBuilder.Add<AvatarPrefabHolder>(null, true, name);
-            // The quad under the avatar that marks a seated character.
-            var quad = SceneBuilder.Add<CharacterQuad>(holder.transform);
-            quad._renderer = quad.gameObject.AddComponent<MeshRenderer>();
-            quad._renderer.sharedMaterial = new Material(Shader.Find("Standard"));
-            Host.MakePrefab(holder);
+            AvatarPrefabHolder holder = null;
+            // Built as an asset is: its parts get no messages until a clone of it is made.
+            Host.Build(() =>
+            {
+                holder = SceneBuilder.Add<AvatarPrefabHolder>(null, true, name);
+                // The quad under the avatar that marks a seated character.
+                var quad = SceneBuilder.Add<CharacterQuad>(holder.transform);
+                quad._renderer = quad.gameObject.AddComponent<MeshRenderer>();
+                quad._renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+                holder._data._distanceLodGroup = AvatarLods(holder);
+                Host.MakePrefab(holder);
+            });
             holder._data._animator = holder.gameObject.AddComponent<Animator>();
             holder._data._transform = holder.transform;
             var sprite = name + "/Sprite";

@@ -34,6 +34,9 @@ namespace UnityEngine
             Lifecycle.SendToRunning("Update");
             Coroutines.ResumeAll();
             Lifecycle.SendToRunning("LateUpdate");
+            // The player loop's rendering: each enabled camera, in depth order, through the current pipeline.
+            foreach (var camera in Camera.allCameras.OrderBy(c => c.depth))
+                Rendering.Universal.UniversalRenderPipeline.RenderSingleCamera(default, camera);
             DestroyScheduled();
         }
 

@@ -14,6 +14,8 @@ using SelviVio.App.Screens.Launching.SelectLanguage;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
+using SelviVio.Core.Systems.Communication.Model.Data;
+using SelviVio.Player;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -82,6 +84,10 @@ namespace SelviVio.Tests.AppGame
         }
 
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
+
+        /// <summary>The roles that an admin among the other attendees gives me, with a player role command (J49).</summary>
+        public static void GiveRoles(long mask) =>
+            new OtherAttendee(690).Send(Me, new PlayerRoleCommandData { UserId = Me, PlayerRolesMask = mask });
 
         public static bool Shown<T>() where T : Component => Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy);
 

@@ -2,6 +2,7 @@ using System.Linq;
 using PrinoNo.AssFramework.App.Modules.Debug;
 using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Screens.Game.Admin.Subviews;
+using SelviVio.Core.Constants;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,6 +18,10 @@ namespace SelviVio.Tests.AppGame
         {
             Press(KeyCode.O);
             var admin = Find<AdminParentSubview>();
+            Assert.False(admin.gameObject.activeInHierarchy);
+
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Press(KeyCode.O);
             Assert.True(admin.gameObject.activeInHierarchy);
             var buttons = (GameObject)admin.Get("_gameObjectButtons");
             var panels = admin.GetComponentsInChildren<BaseAdminSubview>(true);
@@ -34,11 +39,19 @@ namespace SelviVio.Tests.AppGame
 
             Press(KeyCode.Escape);
             Assert.False(admin.gameObject.activeInHierarchy);
+
+            // A panel's own role shows its button alone; without an admin role there is no menu.
+            GiveRoles(1L << PlayerRoleIds.WeatherAdmin);
+            Press(KeyCode.O);
+            Assert.Same(weather, Assert.Single(panels, p => ((Button)p.Get("_buttonToActivateSubview")).gameObject.activeSelf));
+            GiveRoles(0);
+            Assert.False(admin.gameObject.activeInHierarchy);
         }
 
         [Fact]
         public void TheDebugPanelSwitchesTheDebugViewsAndTheCullingModule()
         {
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
             Press(KeyCode.O);
             var debug = Find<DebugSubview>();
             ((Button)debug.Get("_buttonToActivateSubview")).onClick.Invoke();
@@ -54,6 +67,7 @@ namespace SelviVio.Tests.AppGame
             Run("off DebugSubview._toggleFps");
             Assert.True(culling.enabled);
             Assert.False(DebugModule.AreDebugViewsActive);
+            GiveRoles(0);
         }
     }
 }

@@ -51,8 +51,6 @@ namespace SelviVio.Tests.AppGame
             Assert.True(((Button)hud.Get("_buttonRefresh")).gameObject.activeSelf);
             Press(KeyCode.O);
             Assert.True(Host.FramesUntil(() => player.MediaPath.Path == "https://video.example/hall-low.m3u8", 10));
-            // O opens the admin panel too.
-            Press(KeyCode.Escape);
 
             var volume = WorldModule.VideoStreamsVolume;
             Press(KeyCode.Minus);
@@ -63,7 +61,6 @@ namespace SelviVio.Tests.AppGame
             Assert.False(player.Control.IsPlaying());
             Assert.True(Host.FramesUntil(() => VideoStreamsModel.IsAnyStream, 200));
             Press(KeyCode.O);
-            Press(KeyCode.Escape);
         }
 
         [Fact]

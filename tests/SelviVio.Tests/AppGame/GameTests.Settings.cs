@@ -3,6 +3,7 @@ using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.App.Modules.Resolutions;
 using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.GameSettings;
+using SelviVio.Core.Constants;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
 using UnityEngine;
@@ -45,9 +46,11 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal(new[] { 1, 2 }, settings.SpecialObjectLocalIds);
             Assert.NotEqual(stored, PlayerPrefs.GetString(settings.Key));
 
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
             Run("click GameSettingsTopSubview._buttonAdmin");
             Assert.False(Shown<GameSettingsTopSubview>());
             Assert.True(Shown<AdminParentSubview>());
+            GiveRoles(0);
         }
     }
 }

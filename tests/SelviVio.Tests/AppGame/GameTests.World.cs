@@ -1,14 +1,11 @@
 using SelviVio.Player;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Photon.Pun;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.RenderingLib.Modules.Culling;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Components.Common;
-using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
@@ -18,16 +15,10 @@ using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Popups.Game.Map;
 using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
-using SelviVio.App.Systems.Gameplay.Entities;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
-using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Systems.Communication.Model.Data;
-using SelviVio.Core.Systems.Triggering.Components;
-using SelviVio.Core.Systems.Triggering.Model.DataHolders;
-using SelviVio.Core.Systems.Triggering.Model.Enumerations;
-using SelviVio.Libs.GeometryLib.Model.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -106,7 +97,7 @@ namespace SelviVio.Tests.AppGame
         {
             Press(KeyCode.L);
             Assert.True(Shown<MapPopupSubview>());
-            Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<MapItem>().Select(m => m._locationId).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 2, 3 }, Object.FindObjectsOfType<MapItem>().Select(m => m._locationId).OrderBy(i => i));
 
             var garden = Object.FindObjectsOfType<MapItem>().Single(m => m._locationId == 2);
             ((Button)garden.Get("_button")).onClick.Invoke();
@@ -146,25 +137,13 @@ namespace SelviVio.Tests.AppGame
         [Fact]
         public void AGateWhereIStandSendsMeToItsLocationAndEByAUserOpensTheirPanel()
         {
-            CharacterModule.TeleportMe(1);
-            Host.Frame();
             var me = CharacterModule.GetMyLocalCharacter().transform;
-            var gate = Trigger(me, TriggerKind.ManyAtOnce, go =>
-            {
-                go.AddComponent<TriggerCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
-                go.AddComponent<TeleportEntity>().Set("_locationId", 2);
-            });
+            me.position = GameObject.Find("GardenGate").transform.position;
             Assert.True(Host.FramesUntil(() => me.position.x > 11f && me.position.z > 11f, 5));
-            Object.Destroy(gate);
 
             var ida = new OtherAttendee(611);
             ida.Ping("Ida Bell");
-            var initiator = Trigger(me, TriggerKind.UserAction, go =>
-            {
-                go.AddComponent<TriggerUserActionCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
-                go.AddComponent<InteractionInitiator>().Set("_userIdProvider", new UserIdProviderData { _mode = UserIdProviderData.Mode.UseProviderInParent });
-            });
-            initiator.transform.SetParent(CharacterModule.GetOtherLocalCharacter(611).transform);
+            me.position = CharacterModule.GetOtherLocalCharacter(611).Position;
             // E right on arriving at the spot is not yet taken; with nothing else listening to the
             // user's actions, E goes by without an error.
             Assert.Empty(Errors(() => Press(KeyCode.E)));
@@ -173,34 +152,18 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.E);
             Assert.Equal("Ida Bell", ((TMP_Text)Find<OtherUserTopSubview>().Get("_textName")).text);
             Assert.True(Shown<OtherUserTopSubview>());
-            Object.Destroy(initiator);
             ida.Publish(new ExitGameData());
         }
 
         [Fact]
         public void AWalkingCrowdComesWithItsContainerWalksItsAreaAndGoesWithIt()
         {
-            var area = new GameObject("Square").transform;
-            area.position = new Vector3(0, 0, -6);
-            area.localScale = new Vector3(6, 1, 6);
-            BotsContainerEntity crowd = null;
-            Host.Build(() =>
-            {
-                var features = new GameObject("Features");
-                for (var i = 0; i < 2; i++)
-                {
-                    var feature = new GameObject("Feature").AddComponent<AutoDeactivateFeature>();
-                    feature.transform.SetParent(features.transform);
-                    feature.gameObject.SetActive(false);
-                }
-                crowd = new GameObject("Crowd").AddComponent<BotsContainerEntity>()
-                    .Set("_gameObjectFeaturesPrefab", Host.MakePrefab(features))
-                    .Set("_randomAreas", new List<Transform> { area })
-                    .Set("_minNumBots", 3)
-                    .Set("_maxNumBots", 3);
-                var type = typeof(BotsContainerEntity).GetField("_type", BindingFlags.Instance | BindingFlags.NonPublic);
-                type.SetValue(crowd, System.Enum.Parse(type.FieldType, "Walking"));
-            });
+            var crowd = Find<BotsContainerEntity>();
+            crowd.gameObject.SetActive(false);
+            Host.Frame();
+            Assert.Empty(Object.FindObjectsOfType<BotPerformer>());
+
+            crowd.gameObject.SetActive(true);
             var bots = Object.FindObjectsOfType<BotPerformer>();
             Assert.Equal(3, bots.Length);
             Assert.All(bots, b => Assert.StartsWith("Avatar", b.name));
@@ -209,31 +172,6 @@ namespace SelviVio.Tests.AppGame
             Host.Frames(30);
             Assert.Contains(bots, b => !starts.Contains(b.transform.position));
             Assert.All(bots, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 3 && Mathf.Abs(b.transform.position.z + 6) <= 3));
-
-            crowd.gameObject.SetActive(false);
-            Host.Frame();
-            Assert.Empty(Object.FindObjectsOfType<BotPerformer>());
-            Object.Destroy(crowd.gameObject);
-            Object.Destroy(area.gameObject);
-        }
-
-        /// <summary>A world trigger whose zone is around me, with its handler, as the scene places them.</summary>
-        private static GameObject Trigger(Transform me, TriggerKind kind, System.Action<GameObject> handler)
-        {
-            GameObject trigger = null;
-            Host.Build(() =>
-            {
-                trigger = new GameObject("Trigger");
-                trigger.AddComponent<TriggerHolder>()._data = new TriggerData
-                {
-                    _detectMode = TriggerDetectMode.CharacterPosition,
-                    _kind = kind,
-                    _useZoneConstraint = true,
-                    _zone = new ZoneData { _transform = me, _bounds = new Bounds(Vector3.zero, Vector3.one * 2) },
-                };
-                handler(trigger);
-            });
-            return trigger;
         }
 
         private static void Hold(KeyCode key, int frames)
