@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using ChatServer;
 using Firebase.Firestore;
-using PrinoNo.CoreLib.Components.Conditions;
 using SelviVio.Core.Model.Activities;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
-using SelviVio.Core.Services.Chat.Components;
 using SelviVio.Core.Services.Chat.Model.Data;
 using SelviVio.Core.Services.Chat.Model.Data.Messages;
 using SelviVio.Core.Services.Chat.Model.Utils;
@@ -298,29 +296,27 @@ namespace SelviVio.Tests.Chat
         }
 
         [Fact]
-        public void SpecialChannelToggledOnSubscribesTheChannelsThatWaitForIt()
+        public void TheSpecialQuestionsChannelComesInTheHallAndShowsWhatWaitsForIt()
         {
-            var special = new MetaVisibleChannel { _isSpecial = true, _visibleName = "Stage" };
-            var backstage = new MetaVisibleChannel { _visibleName = "Backstage" };
-            Toggle toggle = null;
+            var character = Core.NavigationTests.BuildRoomsAndCharacter(1, new Vector3(-15, 0, 0));
+            Button question = null;
             Host.Build(() =>
             {
-                toggle = World.Add<Toggle>();
-                toggle.gameObject.AddComponent<ToggleChatChannel>().Set("_channel", special).Set("_toggle", toggle);
-                var waiting = new GameObject("Waiting");
-                waiting.AddComponent<ConditionsContainer>();
-                waiting.AddComponent<ConditionChatChannel>().Set("_channel", backstage);
-                waiting.AddComponent<SpecialChannelCondition>();
+                question = World.Add<Button>();
+                Scenes.QuestionsChannel(null);
+                Scenes.SpecialChannelGate(null, question.gameObject);
             });
             Assert.False(ChatService.IsSpecialChannelPresent);
+            Assert.False(question.gameObject.activeSelf);
 
-            toggle.isOn = true;
-            Assert.Equal("Stage", ChatService.GetSpecialChannelIfPresent().ShownName);
-            Assert.True(ChatService.IsSubscribedTo(backstage));
+            Host.Frame();
+            Assert.Equal("Questions", ChatService.GetSpecialChannelIfPresent().ShownName);
+            Assert.True(question.gameObject.activeSelf);
 
-            toggle.isOn = false;
+            character.position = new Vector3(15, 0, 0);
+            Host.Frame();
             Assert.False(ChatService.IsSpecialChannelPresent);
-            Assert.False(ChatService.IsSubscribedTo(backstage));
+            Assert.False(question.gameObject.activeSelf);
         }
     }
 }

@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using Photon.Voice.Unity;
-using PrinoNo.CoreLib.Components.Conditions;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
-using SelviVio.Core.Modules.Navigation.Components;
 using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Services.Voice.Components;
-using SelviVio.Core.Services.Voice.Model.Data;
 using SelviVio.Core.Services.Voice.Model.Enumerations;
+using SelviVio.Player;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -50,13 +48,8 @@ namespace SelviVio.Tests.Core
             _connection = connection;
         }
 
-        private static void BuildZone(int zoneId, VoiceZoneMode mode, int roomId) => Host.Build(() =>
-        {
-            var zone = new GameObject("VoiceZone");
-            zone.AddComponent<ConditionsContainer>();
-            zone.AddComponent<VoiceZone>().Set("_data", new VoiceZoneData { _id = zoneId, _mode = mode });
-            zone.AddComponent<RoomCondition>().Set("_roomId", roomId);
-        });
+        private static void BuildZone(int zoneId, VoiceZoneMode mode, int roomId) =>
+            Host.Build(() => Scenes.VoiceZone(null, zoneId, mode, roomId));
 
         private IEnumerable<byte> InterestGroups => _connection.Client.InterestGroups.OrderBy(g => g);
 
