@@ -318,8 +318,8 @@ namespace SelviVio.Player
             var applause = new GameObject("Applause");
             applause.AddComponent<CommonApplausePerformer>().Set("_audioSources", new[] { ApplauseSource(applause), ApplauseSource(applause) });
 
-            CullingZone("HallNorthWall", new Vector3(0, 2, 19), new Vector3(40, 4, 1), CullingZoneKind.Blocker);
-            CullingZone("GardenPavilion", new Vector3(17, 1.5f, 17), new Vector3(3, 3, 3), CullingZoneKind.CanBeBlocked);
+            CullingZone(null, "HallNorthWall", new Vector3(0, 2, 19), new Vector3(40, 4, 1), CullingZoneKind.Blocker);
+            CullingZone(null, "GardenPavilion", new Vector3(17, 1.5f, 17), new Vector3(3, 3, 3), CullingZoneKind.CanBeBlocked);
         }
 
         private static AudioSource ApplauseSource(GameObject go)
@@ -329,12 +329,16 @@ namespace SelviVio.Player
             return source;
         }
 
-        private static void CullingZone(string name, Vector3 position, Vector3 size, CullingZoneKind kind)
+        /// <summary>A culling zone of the given kind around its object's renderer, which the culling module switches.</summary>
+        public static CullingZoneHolder CullingZone(Transform parent, string name, Vector3 position, Vector3 size, CullingZoneKind kind)
         {
             var go = new GameObject(name);
-            go.transform.position = position;
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position;
             go.AddComponent<MeshRenderer>();
-            go.AddComponent<CullingZoneHolder>()._data = new CullingZoneData { _kind = kind, _transform = go.transform, _bounds = new Bounds(Vector3.zero, size) };
+            var zone = go.AddComponent<CullingZoneHolder>();
+            zone._data = new CullingZoneData { _kind = kind, _transform = go.transform, _bounds = new Bounds(Vector3.zero, size) };
+            return zone;
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using PrinoNo.RenderingLib.Modules.Lod.Components;
 using PrinoNo.RenderingLib.Modules.Lod.Model.Data;
 using PrinoNo.RenderingLib.Modules.Pipeline.Model.Enumerations;
 using PrinoNo.RenderingLib.Modules.Pipeline.Model.Utils;
+using SelviVio.Player;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
@@ -86,10 +87,8 @@ namespace SelviVio.Tests.Rendering
 
         private static CullingZoneHolder AddZone(CullingZoneKind kind, Vector3 position, uint renderingLayer = 1)
         {
-            var holder = World.Add<CullingZoneHolder>();
-            holder.transform.position = position;
-            holder._data = new CullingZoneData { _kind = kind, _transform = holder.transform };
-            World.Add<MeshRenderer>(holder.gameObject).renderingLayerMask = renderingLayer;
+            var holder = Scenes.CullingZone(null, kind.ToString(), position, Vector3.one, kind);
+            RendererOf(holder).renderingLayerMask = renderingLayer;
             return holder;
         }
 
