@@ -9,7 +9,11 @@ using SelviVio.App.Modules.Character.Components.Common;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
+using SelviVio.App.Modules.World.Components;
+using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.App.Screens.Game.Admin;
+using SelviVio.App.Screens.Game.Admin.Subviews;
+using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
@@ -17,12 +21,15 @@ using SelviVio.App.Screens.Game.Popups.Game.Map;
 using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
+using SelviVio.Core.Constants;
 using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SelviVio.Player.Commands;
 using static SelviVio.Tests.AppGame.GameScene;
 using Object = UnityEngine.Object;
 
@@ -172,6 +179,56 @@ namespace SelviVio.Tests.AppGame
             Host.Frames(30);
             Assert.Contains(bots, b => !starts.Contains(b.transform.position));
             Assert.All(bots, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 3 && Mathf.Abs(b.transform.position.z + 6) <= 3));
+        }
+
+        [Fact]
+        public void TheSharedWorldStateShowsItsObjectsAndSkyAndAnAdminsPanelsChangeThem()
+        {
+            var objects = Object.FindObjectsOfType<SpecialObjectHolder>(true).ToDictionary(h => h.name, h => h.gameObject);
+            var night = (Light)Find<DayNightPerformer>().Get("_lightNight");
+            Assert.True(objects["Banner"].activeSelf);
+            Assert.False(objects["Fountain"].activeSelf);
+            Assert.False(night.enabled);
+            // The main camera renders each frame: the pavilion's zone, which nothing drew, reads as hidden.
+            Assert.False(GameObject.Find("GardenPavilion").GetComponent<MeshRenderer>().enabled);
+
+            GiveRoles(1L << PlayerRoleIds.SpecialObjectsAdmin | 1L << PlayerRoleIds.WeatherAdmin);
+            Press(KeyCode.O);
+            ((Button)Find<SpecialObjectsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            Run("on SpecialObjectItem#2._toggle");
+            Assert.True(Host.FramesUntil(() => objects["Fountain"].activeSelf, 10));
+            Run("off SpecialObjectItem#2._toggle");
+            Assert.True(Host.FramesUntil(() => !objects["Fountain"].activeSelf, 10));
+
+            Run("click SpecialObjectsSubview._buttonBackground");
+            ((Button)Find<WeatherSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            Run("type WeatherSubview._inputFieldStartHour 22");
+            Run("type WeatherSubview._inputFieldSpeed 0");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => night.enabled, 10));
+            Run("type WeatherSubview._inputFieldStartHour 12");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => !night.enabled, 10));
+            GiveRoles(0);
+        }
+
+        [Fact]
+        public void OnTheStageOnlySpeakersAreHeardTheQuestionsGoAndEShowsTheHallThroughTheEye()
+        {
+            var question = ((Button)Find<GameplayScreen>().Get("_buttonQuestion")).gameObject;
+            Assert.True(question.activeSelf);
+
+            CharacterModule.TeleportMe(3);
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "1", 30));
+            Assert.False(VoiceService.IsNotSilentSendGroup);
+            Assert.False(question.activeSelf);
+            Host.Frames(3);
+            Press(KeyCode.E);
+            Assert.Equal(CameraMode.Eye, CamerasModule.CurrentMode);
+            Press(KeyCode.Escape);
+
+            CharacterModule.TeleportMe(1);
+            Assert.True(Host.FramesUntil(() => !VoiceService.IsInRoom && question.activeSelf, 30));
         }
 
         private static void Hold(KeyCode key, int frames)
