@@ -250,7 +250,10 @@ namespace SelviVio.Player
             var gates = new GameObject("AdminGates").transform;
             gates.SetParent(game.transform, false);
             var admins = Enumerable.Range(PlayerRoleIds.SanctionsAdmin, PlayerRoleIds.SuperAdmin).ToList();
-            Gate(gates, "Admin", holder.gameObject, settingsAdmin.gameObject).AddComponent<AnyPlayerRoleCondition>().Set("_ids", admins);
+            var admin = Gate(gates, "Admin", holder.gameObject, settingsAdmin.gameObject);
+            // The menu comes with the rights closed, whatever O asked for before them.
+            admin.GetComponent<ActionGameObjectsActivator>().Set("_gameObjectsToDeactivate", new List<GameObject> { menu.gameObject });
+            admin.AddComponent<AnyPlayerRoleCondition>().Set("_ids", admins);
             // The video streams panel's rows: their buttons show a label and an image, as a button does.
             var streamItem = (Component)menu.GetComponentInChildren<VideoStreamsSubview>(true).Get("_videoStreamItemPrefab");
             foreach (var button in streamItem.GetComponentsInChildren<Button>(true))

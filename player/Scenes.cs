@@ -36,7 +36,6 @@ using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Modules.Localization;
 using SelviVio.Core.Modules.Localization.Components.Helpers;
 using PrinoNo.AssFramework.App;
-using PrinoNo.AssFramework.App.Modules.Cameras.Model.DataHolders;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.App.Screens.ScreensManager;
 using SelviVio.App.Screens.Game.Admin;

@@ -21,6 +21,7 @@ namespace SelviVio.Tests.AppGame
             Assert.False(admin.gameObject.activeInHierarchy);
 
             GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Assert.False(admin.gameObject.activeInHierarchy);
             Press(KeyCode.O);
             Assert.True(admin.gameObject.activeInHierarchy);
             var buttons = (GameObject)admin.Get("_gameObjectButtons");
