@@ -38,7 +38,11 @@ namespace SelviVio.Tests.AppGame
                 Version = 50,
                 VideoStreams = new List<VideoStreamData>
                 {
-                    new VideoStreamData { VideoId = 1, DirectUrl = "https://video.example/hall.m3u8", DirectUrlAlternative = "https://video.example/hall-low.m3u8" },
+                    new VideoStreamData
+                    {
+                        VideoId = 1, DirectUrl = "https://video.example/hall.m3u8", DirectUrlAlternative = "https://video.example/hall-low.m3u8",
+                        ChromakeyShaderData = new ChromakeyShaderData(),
+                    },
                 },
             });
             admin.Exchange();

@@ -1,6 +1,7 @@
 using SelviVio.Player;
 using System.Linq;
 using Photon.Pun;
+using RenderHeads.Media.AVProVideo;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.RenderingLib.Modules.Culling;
@@ -192,7 +193,8 @@ namespace SelviVio.Tests.AppGame
             // The main camera renders each frame: the pavilion's zone, which nothing drew, reads as hidden.
             Assert.False(GameObject.Find("GardenPavilion").GetComponent<MeshRenderer>().enabled);
 
-            GiveRoles(1L << PlayerRoleIds.SpecialObjectsAdmin | 1L << PlayerRoleIds.WeatherAdmin);
+            GiveRoles(1L << PlayerRoleIds.SpecialObjectsAdmin | 1L << PlayerRoleIds.WeatherAdmin | 1L << PlayerRoleIds.VideoStreamsAdmin);
+            CharacterModule.TeleportMe(1);
             Press(KeyCode.O);
             ((Button)Find<SpecialObjectsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
             Run("on SpecialObjectItem#2._toggle");
@@ -209,6 +211,18 @@ namespace SelviVio.Tests.AppGame
             Run("type WeatherSubview._inputFieldStartHour 12");
             Run("click WeatherSubview._buttonSend");
             Assert.True(Host.FramesUntil(() => !night.enabled, 10));
+
+            Run("click WeatherSubview._buttonBackground");
+            ((Button)Find<VideoStreamsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            var player = Find<VideoStreamPerformer>().GetComponentInChildren<MediaPlayer>();
+            Run("type VideoStreamItem#1._inputFieldUrl https://video.example/keynote.m3u8");
+            Run("type VideoStreamItem#1._inputFieldUrlTranslated https://video.example/keynote-low.m3u8");
+            Run("click VideoStreamsSubview._buttonSend");
+            // O switches the screens to the alternative stream, so it depends on how often O was pressed.
+            Assert.True(Host.FramesUntil(() => player.MediaPath.Path.StartsWith("https://video.example/keynote"), 90));
+            Run("type VideoStreamItem#1._inputFieldUrl https://video.example/hall.m3u8");
+            Run("type VideoStreamItem#1._inputFieldUrlTranslated https://video.example/hall-low.m3u8");
+            Run("click VideoStreamsSubview._buttonSend");
             GiveRoles(0);
         }
 
@@ -220,6 +234,7 @@ namespace SelviVio.Tests.AppGame
 
             CharacterModule.TeleportMe(3);
             Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "1", 30));
+            Assert.Equal("Stage", GameObject.Find("StageSet").GetComponent<MeshFilter>().sharedMesh.name);
             Assert.False(VoiceService.IsNotSilentSendGroup);
             Assert.False(question.activeSelf);
             Host.Frames(3);
