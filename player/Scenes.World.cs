@@ -186,7 +186,7 @@ namespace SelviVio.Player
         /// A trigger whose zone is a box around its own object, detected by the character's
         /// position: acted on with E (user action) or stepped on (the other kinds).
         /// </summary>
-        public static GameObject Trigger(Transform parent, string name, Vector3 position, TriggerKind kind, Vector3 size)
+        private static GameObject Trigger(Transform parent, string name, Vector3 position, TriggerKind kind, Vector3 size)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
@@ -210,6 +210,14 @@ namespace SelviVio.Player
             // The zone goes where the character goes.
             trigger.GetComponent<TriggerHolder>()._data._zone._isDynamic = true;
             trigger.AddComponent<InteractionInitiator>().Set("_userIdProvider", new UserIdProviderData { _mode = UserIdProviderData.Mode.UseProviderInParent });
+        }
+
+        /// <summary>The questions to the speaker: their channel in the hall, and the question button shown while it is there.</summary>
+        private static void Questions(GameApp game)
+        {
+            var gameplay = game.GetComponentInChildren<GameplayScreen>(true);
+            QuestionsChannel(null);
+            SpecialChannelGate(gameplay.transform, ((Button)gameplay.Get("_buttonQuestion")).gameObject);
         }
 
         /// <summary>
@@ -249,21 +257,25 @@ namespace SelviVio.Player
 
             var gates = new GameObject("AdminGates").transform;
             gates.SetParent(game.transform, false);
-            var admins = Enumerable.Range(PlayerRoleIds.SanctionsAdmin, PlayerRoleIds.SuperAdmin).ToList();
+            var admins = Enumerable.Range(PlayerRoleIds.SanctionsAdmin, PlayerRoleIds.SuperAdmin - PlayerRoleIds.SanctionsAdmin + 1).ToList();
             var admin = Gate(gates, "Admin", holder.gameObject, settingsAdmin.gameObject);
             // The menu comes with the rights closed, whatever O asked for before them.
             admin.GetComponent<ActionGameObjectsActivator>().Set("_gameObjectsToDeactivate", new List<GameObject> { menu.gameObject });
             admin.AddComponent<AnyPlayerRoleCondition>().Set("_ids", admins);
-            // The video streams panel's rows: their buttons show a label and an image, as a button does.
-            var streamItem = (Component)menu.GetComponentInChildren<VideoStreamsSubview>(true).Get("_videoStreamItemPrefab");
-            foreach (var button in streamItem.GetComponentsInChildren<Button>(true))
+            foreach (var panel in menu.GetComponentsInChildren<BaseAdminSubview>(true))
+                Gate(gates, panel.GetType().Name, panel._buttonToActivateSubview.gameObject)
+                    .AddComponent<AnyPlayerRoleCondition>().Set("_ids", new List<int> { PlayerRoleIds.SuperAdmin, PanelRole(panel) });
+        }
+
+        /// <summary>The video streams panel's rows: their buttons show a label and an image, as a button does.</summary>
+        private static void VideoStreamRows(GameApp game)
+        {
+            var row = (Component)game.GetComponentInChildren<VideoStreamsSubview>(true).Get("_videoStreamItemPrefab");
+            foreach (var button in row.GetComponentsInChildren<Button>(true))
             {
                 button.gameObject.AddComponent<Image>();
                 SceneBuilder.Add<Text>(button.transform, true, "Text");
             }
-            foreach (var panel in menu.GetComponentsInChildren<BaseAdminSubview>(true))
-                Gate(gates, panel.GetType().Name, panel._buttonToActivateSubview.gameObject)
-                    .AddComponent<AnyPlayerRoleCondition>().Set("_ids", new List<int> { PlayerRoleIds.SuperAdmin, PanelRole(panel) });
         }
 
         /// <summary>The role that a panel is for besides SuperAdmin; the debug and event settings panels have none.</summary>
@@ -294,9 +306,8 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The hall's crowd (J33) that walks the square south of the screen, the shared applause
-        /// that plays when avatars clap (J29), and the culling zones (J79): the hall's north wall
-        /// that blocks the view, and the garden's pavilion that it can hide.
+        /// The hall's crowd (J33) that walks the square south of the screen, and the shared
+        /// applause that plays when avatars clap (J29).
         /// </summary>
         private static void HallCrowd()
         {
@@ -320,7 +331,11 @@ namespace SelviVio.Player
 
             var applause = new GameObject("Applause");
             applause.AddComponent<CommonApplausePerformer>().Set("_audioSources", new[] { ApplauseSource(applause), ApplauseSource(applause) });
+        }
 
+        /// <summary>The culling zones (J79): the hall's north wall that blocks the view, and the garden's pavilion that it can hide.</summary>
+        private static void CullingZones()
+        {
             CullingZone(null, "HallNorthWall", new Vector3(0, 2, 19), new Vector3(40, 4, 1), CullingZoneKind.Blocker);
             CullingZone(null, "GardenPavilion", new Vector3(17, 1.5f, 17), new Vector3(3, 3, 3), CullingZoneKind.CanBeBlocked);
         }

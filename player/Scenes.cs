@@ -192,9 +192,9 @@ namespace SelviVio.Player
             Stage();
             HallTriggers();
             HallCrowd();
-            SpecialChannelGate(game.GetComponentInChildren<GameplayScreen>(true).transform,
-                ((Button)game.GetComponentInChildren<GameplayScreen>(true).Get("_buttonQuestion")).gameObject);
-            QuestionsChannel(null);
+            CullingZones();
+            Questions(game);
+            VideoStreamRows(game);
             AdminRights(game);
             RenderPipeline();
         }
