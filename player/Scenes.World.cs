@@ -76,7 +76,7 @@ namespace SelviVio.Player
             Names<RoomEnumContainer, RoomEnumAttribute>(names, "Hall", "Stage");
             Names<VideoStreamEnumContainer, VideoStreamEnumAttribute>(names, "HallScreen");
             Names<SpecialObjectServerEnumContainer, SpecialObjectServerEnumAttribute>(names, "Banner", "Fountain");
-            Names<WorldPartEnumContainer, WorldPartEnumAttribute>(names, "HallDecor");
+            Names<WorldPartEnumContainer, WorldPartEnumAttribute>(names, "HallDecor", "StageSet");
             Names<VoiceZoneEnumContainer, VoiceZoneEnumAttribute>(names, "StageVoice");
         }
 
@@ -95,16 +95,21 @@ namespace SelviVio.Player
             SpecialObject("Fountain", new Vector3(15, 0, 15), 2, 0, SpecialObjectData.ActivationMode.Server);
             SpecialObject("Bushes", new Vector3(-6, 0, 6), 0, 2, SpecialObjectData.ActivationMode.Local);
 
-            var decor = new GameObject("HallDecor");
-            decor.AddComponent<WorldPartHolder>()._data = new WorldPartData { _gameObject = decor, _worldPartId = 1 };
-            var group = new GameObject("HallParts");
-            var conditions = group.AddComponent<ConditionsContainer>();
-            group.AddComponent<RoomCondition>().Set("_roomId", HallRoom);
-            group.AddComponent<WorldPartsGroupHolder>()._data = new WorldPartsGroupData { _conditions = conditions, _worldParts = { 1 } };
+            WorldPart(new GameObject("HallDecor"), 1, HallRoom);
 
             var dayNight = SceneBuilder.Add<DayNightPerformer>(null, true, "DayNight");
             ((Material)dayNight.Get("_materialSkyDay")).color = new Color(0.5f, 0.7f, 1f);
             ((Material)dayNight.Get("_materialSkyNight")).color = new Color(0.02f, 0.02f, 0.1f);
+        }
+
+        /// <summary>A part of the world, shown while the user is in its room.</summary>
+        private static void WorldPart(GameObject part, int id, int roomId)
+        {
+            part.AddComponent<WorldPartHolder>()._data = new WorldPartData { _gameObject = part, _worldPartId = id };
+            var group = new GameObject(part.name + "Group");
+            var conditions = group.AddComponent<ConditionsContainer>();
+            group.AddComponent<RoomCondition>().Set("_roomId", roomId);
+            group.AddComponent<WorldPartsGroupHolder>()._data = new WorldPartsGroupData { _conditions = conditions, _worldParts = { id } };
         }
 
         private static void SpecialObject(string name, Vector3 position, int serverId, int localId, SpecialObjectData.ActivationMode mode)
@@ -121,7 +126,8 @@ namespace SelviVio.Player
         /// <summary>
         /// The stage north of the hall: its room, its place on the map, its voice zone where only
         /// speakers are heard (J41), the eye that looks from it at the hall screen (J27), and its
-        /// set, whose mesh and material stream in while it is shown (J16).
+        /// set, a part of the world shown while the user is on the stage, whose mesh and material
+        /// stream in while it is shown (J16).
         /// </summary>
         private static void Stage()
         {
@@ -155,6 +161,8 @@ namespace SelviVio.Player
                 _meshRenderers = new[] { renderer }, _renderersMaterialsIndices = new[] { 0 },
                 _materialsData = new[] { new AddressablesLoaderData.MaterialsData { _keysIndices = new[] { 0 }, _materials = new Material[1] } },
             };
+            set.SetActive(false);
+            WorldPart(set, 2, StageRoom);
         }
 
         /// <summary>A voice zone, joined while its room is the user's (J41).</summary>

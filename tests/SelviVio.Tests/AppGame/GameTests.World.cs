@@ -234,7 +234,9 @@ namespace SelviVio.Tests.AppGame
 
             CharacterModule.TeleportMe(3);
             Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "1", 30));
-            Assert.Equal("Stage", GameObject.Find("StageSet").GetComponent<MeshFilter>().sharedMesh.name);
+            var set = GameObject.Find("StageSet").GetComponent<MeshFilter>();
+            Assert.True(Host.FramesUntil(() => set.sharedMesh != null, 5));
+            Assert.Equal("Stage", set.sharedMesh.name);
             Assert.False(VoiceService.IsNotSilentSendGroup);
             Assert.False(question.activeSelf);
             Host.Frames(3);
@@ -244,6 +246,8 @@ namespace SelviVio.Tests.AppGame
 
             CharacterModule.TeleportMe(1);
             Assert.True(Host.FramesUntil(() => !VoiceService.IsInRoom && question.activeSelf, 30));
+            Assert.False(set.gameObject.activeSelf);
+            Assert.Null(set.sharedMesh);
         }
 
         private static void Hold(KeyCode key, int frames)
