@@ -52,6 +52,8 @@ namespace UnityEngine
 
         public static Camera current => null;
 
+        public static Camera[] allCameras => FindEnabled().ToArray();
+
         private static System.Collections.Generic.IEnumerable<Camera> FindEnabled() =>
             FindObjectsOfType<Camera>().Where(c => c.enabled);
 

@@ -1,8 +1,7 @@
 using SelviVio.Player;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Photon.Pun;
+using RenderHeads.Media.AVProVideo;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.RenderingLib.Modules.Culling;
@@ -13,27 +12,33 @@ using SelviVio.App.Modules.Character.Components.My;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
+using SelviVio.App.Modules.World.Components;
+using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.App.Screens.Game.Admin;
+using SelviVio.App.Screens.Game.Admin.Subviews;
+using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Popups.Game.Map;
 using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
-using SelviVio.App.Systems.Gameplay.Entities;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
-using SelviVio.Core.Model.Users.Data;
+using SelviVio.Core.Constants;
 using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Core.Systems.Triggering.Components;
 using SelviVio.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Core.Systems.Triggering.Model.Enumerations;
 using SelviVio.Libs.GeometryLib.Model.Data;
+using SelviVio.App.Systems.Gameplay.Entities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
+using static SelviVio.Player.Commands;
 using static SelviVio.Tests.AppGame.GameScene;
 using Object = UnityEngine.Object;
 
@@ -108,7 +113,7 @@ namespace SelviVio.Tests.AppGame
         {
             Press(KeyCode.L);
             Assert.True(Shown<MapPopupSubview>());
-            Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<MapItem>().Select(m => m._locationId).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 2, 3 }, Object.FindObjectsOfType<MapItem>().Select(m => m._locationId).OrderBy(i => i));
 
             var garden = Object.FindObjectsOfType<MapItem>().Single(m => m._locationId == 2);
             ((Button)garden.Get("_button")).onClick.Invoke();
@@ -148,25 +153,13 @@ namespace SelviVio.Tests.AppGame
         [Fact]
         public void AGateWhereIStandSendsMeToItsLocationAndEByAUserOpensTheirPanel()
         {
-            CharacterModule.TeleportMe(1);
-            Host.Frame();
             var me = CharacterModule.GetMyLocalCharacter().transform;
-            var gate = Trigger(me, TriggerKind.ManyAtOnce, go =>
-            {
-                go.AddComponent<TriggerCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
-                go.AddComponent<TeleportEntity>().Set("_locationId", 2);
-            });
+            me.position = GameObject.Find("GardenGate").transform.position;
             Assert.True(Host.FramesUntil(() => me.position.x > 11f && me.position.z > 11f, 5));
-            Object.Destroy(gate);
 
             var ida = new OtherAttendee(611);
             ida.Ping("Ida Bell");
-            var initiator = Trigger(me, TriggerKind.UserAction, go =>
-            {
-                go.AddComponent<TriggerUserActionCondition>().Set("_holder", go.GetComponent<TriggerHolder>());
-                go.AddComponent<InteractionInitiator>().Set("_userIdProvider", new UserIdProviderData { _mode = UserIdProviderData.Mode.UseProviderInParent });
-            });
-            initiator.transform.SetParent(CharacterModule.GetOtherLocalCharacter(611).transform);
+            me.position = CharacterModule.GetOtherLocalCharacter(611).Position;
             // E right on arriving at the spot is not yet taken; with nothing else listening to the
             // user's actions, E goes by without an error.
             Assert.Empty(Errors(() => Press(KeyCode.E)));
@@ -175,7 +168,6 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.E);
             Assert.Equal("Ida Bell", ((TMP_Text)Find<OtherUserTopSubview>().Get("_textName")).text);
             Assert.True(Shown<OtherUserTopSubview>());
-            Object.Destroy(initiator);
             ida.Publish(new ExitGameData());
         }
 
@@ -226,27 +218,12 @@ namespace SelviVio.Tests.AppGame
         [Fact]
         public void AWalkingCrowdComesWithItsContainerWalksItsAreaAndGoesWithIt()
         {
-            var area = new GameObject("Square").transform;
-            area.position = new Vector3(0, 0, -6);
-            area.localScale = new Vector3(6, 1, 6);
-            BotsContainerEntity crowd = null;
-            Host.Build(() =>
-            {
-                var features = new GameObject("Features");
-                for (var i = 0; i < 2; i++)
-                {
-                    var feature = new GameObject("Feature").AddComponent<AutoDeactivateFeature>();
-                    feature.transform.SetParent(features.transform);
-                    feature.gameObject.SetActive(false);
-                }
-                crowd = new GameObject("Crowd").AddComponent<BotsContainerEntity>()
-                    .Set("_gameObjectFeaturesPrefab", Host.MakePrefab(features))
-                    .Set("_randomAreas", new List<Transform> { area })
-                    .Set("_minNumBots", 3)
-                    .Set("_maxNumBots", 3);
-                var type = typeof(BotsContainerEntity).GetField("_type", BindingFlags.Instance | BindingFlags.NonPublic);
-                type.SetValue(crowd, System.Enum.Parse(type.FieldType, "Walking"));
-            });
+            var crowd = Find<BotsContainerEntity>();
+            crowd.gameObject.SetActive(false);
+            Host.Frame();
+            Assert.Empty(Object.FindObjectsOfType<BotPerformer>());
+
+            crowd.gameObject.SetActive(true);
             var bots = Object.FindObjectsOfType<BotPerformer>();
             Assert.Equal(3, bots.Length);
             Assert.All(bots, b => Assert.StartsWith("Avatar", b.name));
@@ -255,31 +232,76 @@ namespace SelviVio.Tests.AppGame
             Host.Frames(30);
             Assert.Contains(bots, b => !starts.Contains(b.transform.position));
             Assert.All(bots, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 3 && Mathf.Abs(b.transform.position.z + 6) <= 3));
-
-            crowd.gameObject.SetActive(false);
-            Host.Frame();
-            Assert.Empty(Object.FindObjectsOfType<BotPerformer>());
-            Object.Destroy(crowd.gameObject);
-            Object.Destroy(area.gameObject);
+            // Each avatar shows the one body of its distance from the main camera.
+            Assert.All(bots, b => Assert.Single(b.GetComponentsInChildren<MeshRenderer>(), r => r.name.StartsWith("Body") && !r.forceRenderingOff));
         }
 
-        /// <summary>A world trigger whose zone is around me, with its handler, as the scene places them.</summary>
-        private static GameObject Trigger(Transform me, TriggerKind kind, System.Action<GameObject> handler)
+        [Fact]
+        public void TheSharedWorldStateShowsItsObjectsAndSkyAndAnAdminsPanelsChangeThem()
         {
-            GameObject trigger = null;
-            Host.Build(() =>
-            {
-                trigger = new GameObject("Trigger");
-                trigger.AddComponent<TriggerHolder>()._data = new TriggerData
-                {
-                    _detectMode = TriggerDetectMode.CharacterPosition,
-                    _kind = kind,
-                    _useZoneConstraint = true,
-                    _zone = new ZoneData { _transform = me, _bounds = new Bounds(Vector3.zero, Vector3.one * 2) },
-                };
-                handler(trigger);
-            });
-            return trigger;
+            var objects = Object.FindObjectsOfType<SpecialObjectHolder>(true).ToDictionary(h => h.name, h => h.gameObject);
+            var night = (Light)Find<DayNightPerformer>().Get("_lightNight");
+            Assert.True(objects["Banner"].activeSelf);
+            Assert.False(objects["Fountain"].activeSelf);
+            Assert.False(night.enabled);
+            // The main camera renders each frame: the pavilion's zone, which nothing drew, reads as hidden.
+            Assert.False(GameObject.Find("GardenPavilion").GetComponent<MeshRenderer>().enabled);
+
+            GiveRoles(1L << PlayerRoleIds.SpecialObjectsAdmin | 1L << PlayerRoleIds.WeatherAdmin | 1L << PlayerRoleIds.VideoStreamsAdmin);
+            CharacterModule.TeleportMe(1);
+            Press(KeyCode.O);
+            ((Button)Find<SpecialObjectsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            Run("on SpecialObjectItem#2._toggle");
+            Assert.True(Host.FramesUntil(() => objects["Fountain"].activeSelf, 10));
+            Run("off SpecialObjectItem#2._toggle");
+            Assert.True(Host.FramesUntil(() => !objects["Fountain"].activeSelf, 10));
+
+            Run("click SpecialObjectsSubview._buttonBackground");
+            ((Button)Find<WeatherSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            Run("type WeatherSubview._inputFieldStartHour 22");
+            Run("type WeatherSubview._inputFieldSpeed 0");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => night.enabled, 10));
+            Run("type WeatherSubview._inputFieldStartHour 12");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => !night.enabled, 10));
+
+            Run("click WeatherSubview._buttonBackground");
+            ((Button)Find<VideoStreamsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            var player = Find<VideoStreamPerformer>().GetComponentInChildren<MediaPlayer>();
+            Run("type VideoStreamItem#1._inputFieldUrl https://video.example/keynote.m3u8");
+            Run("type VideoStreamItem#1._inputFieldUrlTranslated https://video.example/keynote-low.m3u8");
+            Run("click VideoStreamsSubview._buttonSend");
+            // O switches the screens to the alternative stream, so it depends on how often O was pressed.
+            Assert.True(Host.FramesUntil(() => player.MediaPath.Path.StartsWith("https://video.example/keynote"), 90));
+            Run("type VideoStreamItem#1._inputFieldUrl https://video.example/hall.m3u8");
+            Run("type VideoStreamItem#1._inputFieldUrlTranslated https://video.example/hall-low.m3u8");
+            Run("click VideoStreamsSubview._buttonSend");
+            GiveRoles(0);
+        }
+
+        [Fact]
+        public void OnTheStageOnlySpeakersAreHeardTheQuestionsGoAndEShowsTheHallThroughTheEye()
+        {
+            var question = ((Button)Find<GameplayScreen>().Get("_buttonQuestion")).gameObject;
+            Assert.True(question.activeSelf);
+
+            CharacterModule.TeleportMe(3);
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "1", 30));
+            var set = GameObject.Find("StageSet").GetComponent<MeshFilter>();
+            Assert.True(Host.FramesUntil(() => set.sharedMesh != null, 5));
+            Assert.Equal("Stage", set.sharedMesh.name);
+            Assert.False(VoiceService.IsNotSilentSendGroup);
+            Assert.False(question.activeSelf);
+            Host.Frames(3);
+            Press(KeyCode.E);
+            Assert.Equal(CameraMode.Eye, CamerasModule.CurrentMode);
+            Press(KeyCode.Escape);
+
+            CharacterModule.TeleportMe(1);
+            Assert.True(Host.FramesUntil(() => !VoiceService.IsInRoom && question.activeSelf, 30));
+            Assert.False(set.gameObject.activeSelf);
+            Assert.Null(set.sharedMesh);
         }
 
         private static void Hold(KeyCode key, int frames)
