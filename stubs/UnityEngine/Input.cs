@@ -1,7 +1,9 @@
 // Stand-in for Unity's Input: the host presses and releases keys and buttons between frames
-// (PressKey, ReleaseKey, ...); GetKeyDown and GetKeyUp answer true for the one frame after the
+// (PressKey, ReleaseKey, ...), or holds a key or an axis value for a while (HoldKey, SetAxis with
+// seconds), by unscaled time; GetKeyDown and GetKeyUp answer true for the one frame after the
 // change, GetKey while a key is held. No device is read.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -44,6 +46,9 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> PendingDown = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> PendingUp = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
+        private static readonly Dictionary<KeyCode, float> KeysUntil = new Dictionary<KeyCode, float>();
+        private static readonly Dictionary<string, float> AxesUntil = new Dictionary<string, float>();
+        private static readonly HashSet<string> PendingAxes = new HashSet<string>();
         private static readonly List<Touch> Touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
@@ -79,11 +84,33 @@ namespace UnityEngine
         /// <summary>The host's part: a key comes up before the next frame.</summary>
         public static void ReleaseKey(KeyCode key) => PendingUp.Add(key);
 
+        /// <summary>The host's part: a key goes down before the next frame and comes up once the seconds have passed (one frame at least).</summary>
+        public static void HoldKey(KeyCode key, float seconds)
+        {
+            PendingDown.Add(key);
+            KeysUntil[key] = Time.unscaledTime + seconds;
+        }
+
         /// <summary>The host's part: the value of a virtual axis such as "Mouse X".</summary>
         public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
 
+        /// <summary>The host's part: an axis keeps the value for the seconds (one frame at least), then goes back to 0.</summary>
+        public static void SetAxis(string axisName, float value, float seconds)
+        {
+            Axes[axisName] = value;
+            AxesUntil[axisName] = Time.unscaledTime + seconds;
+            PendingAxes.Add(axisName);
+        }
+
         internal static void BeginFrame()
         {
+            foreach (var (key, until) in KeysUntil.ToList())
+                if (until <= Time.unscaledTime && !PendingDown.Contains(key) && KeysUntil.Remove(key))
+                    PendingUp.Add(key);
+            foreach (var (axis, until) in AxesUntil.ToList())
+                if (until <= Time.unscaledTime && !PendingAxes.Contains(axis) && AxesUntil.Remove(axis))
+                    Axes[axis] = 0f;
+            PendingAxes.Clear();
             Down.Clear();
             Up.Clear();
             foreach (var key in PendingDown)
