@@ -1,10 +1,11 @@
 // Stand-in for Unity's Application, PlayerPrefs, Screen, SystemInfo and related player
 // settings: the macOS desktop player that the game is built for; Quit and OpenURL are handed to the host (see Host); PlayerPrefs
-// keep their values in memory for the run.
+// keep their values in the preferences file that the host names, written on Save and on quit, and read when named.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -70,6 +71,7 @@ namespace UnityEngine
             if (Host.QuitRequested) return;
             Host.QuitRequested = true;
             Lifecycle.SendToAll("OnApplicationQuit");
+            PlayerPrefs.Save();
             quitting?.Invoke();
         }
 
@@ -84,6 +86,24 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, string> Values = new Dictionary<string, string>();
+        private static string _dataFile;
+
+        /// <summary>
+        /// The host's part: the preferences file (JSON) where the values are kept between runs;
+        /// naming it reads the values it holds, in place of those in memory. Null: memory only.
+        /// </summary>
+        public static string DataFile
+        {
+            get => _dataFile;
+            set
+            {
+                _dataFile = value;
+                Values.Clear();
+                if (value != null && File.Exists(value))
+                    foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(value)))
+                        Values[pair.Key] = pair.Value;
+            }
+        }
 
         public static string GetString(string key) => GetString(key, string.Empty);
 
@@ -113,6 +133,9 @@ namespace UnityEngine
 
         public static void Save()
         {
+            if (_dataFile == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_dataFile)));
+            File.WriteAllText(_dataFile, JsonSerializer.Serialize(Values));
         }
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for Cloud Firestore's FirebaseFirestore: a working in-memory document database. All
 // instances (one per app) share one store per process, keyed by full document path; a document
 // holds plain values (see FirestoreMapper). Subcollections are independent of their parent
-// document, as in Firestore. Every operation returns an already completed task.
+// document, as in Firestore. Every operation returns an already completed task. When the host
+// names a SaveFile, the documents are kept there between runs, as the service keeps them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +28,12 @@ namespace Firebase.Firestore
         /// again after ResetAll), in the format LoadDocuments takes. Null: the store starts empty.
         /// </summary>
         public static string DataFile { get; set; }
+
+        /// <summary>
+        /// The host's part: the JSON file where the documents are kept between runs; when it
+        /// exists it is read in place of DataFile, and each write rewrites it. Null: memory only.
+        /// </summary>
+        public static string SaveFile { get; set; }
 
         /// <summary>
         /// The host's part: while set, every read and write fails with a FirestoreException of this
@@ -76,12 +83,13 @@ namespace Firebase.Firestore
             {
                 EnsureDataFileRead();
                 foreach (var pair in loaded) Documents[pair.Key] = pair.Value;
+                Save();
             }
         }
 
         /// <summary>
-        /// The host's part: empties the store and clears SimulatedError; DataFile (if set) is read
-        /// again on the next use. Instances and their settings stay.
+        /// The host's part: empties the store, the SaveFile with it, and clears SimulatedError;
+        /// DataFile (if set) is read again on the next use. Instances and their settings stay.
         /// </summary>
         public static void ResetAll()
         {
@@ -90,6 +98,7 @@ namespace Firebase.Firestore
                 Documents.Clear();
                 SimulatedError = null;
                 _dataFileRead = false;
+                if (SaveFile != null && File.Exists(SaveFile)) File.Delete(SaveFile);
             }
         }
 
@@ -149,6 +158,7 @@ namespace Firebase.Firestore
                         Documents[path] = (Dictionary<string, object>)FirestoreMapper.ResolveSentinels(copy, now);
                     }
                 }
+                Save();
             }
         }
 
@@ -156,9 +166,64 @@ namespace Firebase.Firestore
         {
             if (_dataFileRead) return;
             _dataFileRead = true;
-            if (string.IsNullOrEmpty(DataFile)) return;
-            if (!File.Exists(DataFile)) throw new FileNotFoundException("Firestore data file not found.", DataFile);
-            foreach (var pair in Parse(File.ReadAllText(DataFile), DataFile)) Documents[pair.Key] = pair.Value;
+            var file = SaveFile != null && File.Exists(SaveFile) ? SaveFile : DataFile;
+            if (string.IsNullOrEmpty(file)) return;
+            if (!File.Exists(file)) throw new FileNotFoundException("Firestore data file not found.", file);
+            foreach (var pair in Parse(File.ReadAllText(file), file)) Documents[pair.Key] = pair.Value;
+        }
+
+        /// <summary>Writes every document to SaveFile, in the format that LoadDocuments takes.</summary>
+        private static void Save()
+        {
+            if (SaveFile == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(SaveFile)));
+            using var stream = File.Create(SaveFile);
+            using var json = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true });
+            json.WriteStartObject();
+            foreach (var pair in Documents.OrderBy(p => p.Key, StringComparer.Ordinal))
+            {
+                json.WritePropertyName(pair.Key);
+                ToJson(json, pair.Value);
+            }
+            json.WriteEndObject();
+        }
+
+        private static void ToJson(Utf8JsonWriter json, object value)
+        {
+            switch (value)
+            {
+                case null: json.WriteNullValue(); break;
+                case bool b: json.WriteBooleanValue(b); break;
+                case long l: json.WriteNumberValue(l); break;
+                // A whole double keeps its point, so that it is read back as a double.
+                case double d when d == Math.Floor(d) && Math.Abs(d) < 1e15: json.WriteRawValue(d.ToString("0.0", CultureInfo.InvariantCulture)); break;
+                case double d: json.WriteNumberValue(d); break;
+                case string text: json.WriteStringValue(text); break;
+                case DateTimeOffset time:
+                    json.WriteStartObject();
+                    json.WriteString("__timestamp", time.UtcDateTime.ToString("O", CultureInfo.InvariantCulture));
+                    json.WriteEndObject();
+                    break;
+                case byte[] bytes:
+                    json.WriteStartObject();
+                    json.WriteString("__bytes", Convert.ToBase64String(bytes));
+                    json.WriteEndObject();
+                    break;
+                case List<object> list:
+                    json.WriteStartArray();
+                    foreach (var item in list) ToJson(json, item);
+                    json.WriteEndArray();
+                    break;
+                case Dictionary<string, object> map:
+                    json.WriteStartObject();
+                    foreach (var pair in map)
+                    {
+                        json.WritePropertyName(pair.Key);
+                        ToJson(json, pair.Value);
+                    }
+                    json.WriteEndObject();
+                    break;
+            }
         }
 
         private static Dictionary<string, Dictionary<string, object>> Parse(string json, string source)
