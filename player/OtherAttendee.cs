@@ -1,49 +1,130 @@
+using System.Linq;
+using SelviVio.Activities.Modules.Contacts.Model.Data;
+using SelviVio.Activities.Modules.Lottery.Model.Data;
+using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Users.Data;
+using SelviVio.Core.Services.Chat.Model.Data;
+using SelviVio.Core.Services.Chat.Model.Data.Messages;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Systems.Communication.Model.Data;
+using SelviVio.Core.Systems.Communication.Model.Enumerations;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
 using SelviVio.Libs.SerializationLib.Model.Data.Volatile;
+using UnityEngine;
+using static SelviVio.Core.Systems.Communication.Model.Enumerations.VoiceChatEventKind;
 
 namespace SelviVio.Player
 {
     /// <summary>
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
-    /// (pings of its session data, private data to a user) and receives room 1's data.
+    /// (pings of its session data, private data to a user, messages, cards, voice events, a
+    /// lottery answer) and receives room 1's data, the shared data and its private data.
     /// </summary>
     public sealed class OtherAttendee
     {
+        /// <summary>The event's permanent channel, as the chat config names it.</summary>
+        private static readonly string Global = ChannelsUtil.GetPermanentChannelName(new MetaVisibleChannel { _visibleName = "Global" });
+
         public readonly int Id;
         public readonly OtherChatUser Chat;
+
+        /// <summary>The area of room 1 that its pings give, where its avatar stands.</summary>
+        public int AreaIndex = 1;
         private int _version;
+        private string _name = string.Empty;
+        private long _roles;
+        private float _nextPing;
+        private int _answered;
 
         public OtherAttendee(int id)
         {
             Id = id;
-            Chat = new OtherChatUser(id, ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ChannelsUtil.GetVolatileRoomChannelName(1));
+            Chat = new OtherChatUser(id, ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ChannelsUtil.GetVolatileRoomChannelName(1),
+                ChannelsUtil.GetVolatileSharedChannelName());
         }
 
         /// <summary>The ping that CommunicationSystem sends every interval, with newer versions each time.</summary>
         public void Ping(string name, string voiceChatName = "", int roomId = 1)
         {
             _version++;
+            _name = name;
+            _nextPing = Time.time + SharedModel.EventSettings.UserPingDataInterval;
             var ping = new UserPingData
             {
                 SenderUserId = Id,
                 UniversalSession = Stored(new UniversalSessionUserData()),
                 Badge = Stored(new BadgeData { Name = name, Company = "South Studio" }),
-                PlayerRole = Stored(new PlayerRoleData()),
+                PlayerRole = Stored(new PlayerRoleData { Mask = _roles }),
                 Avatar = Stored(new AvatarUserData()),
                 Sit = Stored(new SitData()),
-                RoomArea = Stored(new RoomAreaData { RoomId = roomId, AreaIndex = 1 }),
+                RoomArea = Stored(new RoomAreaData { RoomId = roomId, AreaIndex = AreaIndex }),
                 VoiceChat = Stored(new VoiceChatData { VoiceChatName = voiceChatName }),
             };
             Chat.Publish(ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ping);
             Chat.Exchange();
         }
 
+        /// <summary>
+        /// What the game on this attendee's machine does by itself, once a frame: it pings when the
+        /// event's interval has passed and answers a search that its name or role matches and a
+        /// role command for it.
+        /// </summary>
+        public void KeepUp()
+        {
+            Chat.Client.Service();
+            if (Time.time >= _nextPing) Ping(_name);
+            for (; _answered < Chat.Received.Count; _answered++)
+            {
+                switch (Chat.Received[_answered].data)
+                {
+                    case SearchRequestData search when search.SenderUserId != Id && Matches(search):
+                        Send(search.SenderUserId, new SearchResponseData { SearchText = search.SearchText, SearchRoleId = search.SearchRoleId, PlayerRoleData = Stored(new PlayerRoleData { Mask = _roles }) });
+                        break;
+                    case PlayerRoleCommandData command when command.UserId == Id:
+                        _roles = command.PlayerRolesMask;
+                        Send(command.SenderUserId, new PlayerRoleResponseData { PlayerRoleData = Stored(new PlayerRoleData { Mask = _roles }) });
+                        Ping(_name);
+                        break;
+                }
+            }
+        }
+
+        /// <summary>Says goodbye, as quitting does; others drop its avatar.</summary>
+        public void Exit() => Publish(new ExitGameData());
+
+        /// <summary>A message on the event's Global channel.</summary>
+        public void Say(string text)
+        {
+            Chat.Publish(Global, new TextVisibleData { SenderUserId = Id, Text = text });
+            Chat.Exchange();
+        }
+
+        /// <summary>A private message, which opens a private channel at the user's.</summary>
+        public void Message(int userId, string text) => Send(userId, new TextVisibleData { Text = text });
+
+        /// <summary>A voice chat event: a proposal, a request to be invited, a join command, or an answer.</summary>
+        public void Voice(int userId, VoiceChatEventKind kind, string roomName = "") =>
+            Send(userId, new VoiceChatEventData { EventKind = kind, RoomName = roomName });
+
+        /// <summary>Accepts or declines the last voice proposal or invitation that it was sent.</summary>
+        public void AnswerVoice(bool accept)
+        {
+            var asked = Chat.Received.Select(r => r.data).OfType<VoiceChatEventData>()
+                .Last(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite));
+            var answer = asked.EventKind == Propose ? accept ? ProposeAccepted : ProposeRejected : accept ? InviteAccepted : InviteRejected;
+            Voice(asked.SenderUserId, answer);
+        }
+
+        /// <summary>A business card of the first design, with its fields.</summary>
+        public void Card(int userId, params string[] fields) => Send(userId, new BusinessCardData { CardIndex = 0, StringArray = fields });
+
+        /// <summary>Answers the last lottery draw's call for candidates.</summary>
+        public void EnterLottery() => Send(Chat.Last<RequestCandidatesData>().SenderUserId, new LotteryCandidateData { Name = _name });
+
         public void Send(int userId, VolatileSerializedData data)
         {
             data.SenderUserId = Id;
+            if (data is WithBadgePrivateData withBadge) withBadge.BadgeData = Stored(new BadgeData { Name = _name, Company = "South Studio" });
             Chat.SendTo(userId, data);
             Chat.Exchange();
         }
@@ -53,6 +134,14 @@ namespace SelviVio.Player
             data.SenderUserId = Id;
             Chat.Publish(ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), data);
             Chat.Exchange();
+        }
+
+        /// <summary>As CommunicationSystem matches a search: a role held, or a first or last name starting with the text.</summary>
+        private bool Matches(SearchRequestData search)
+        {
+            if (search.SearchRoleId > 0) return (_roles & (1L << search.SearchRoleId)) != 0;
+            var text = search.SearchText.Trim();
+            return _name.Split(' ').Take(2).Any(n => n.StartsWith(text, System.StringComparison.OrdinalIgnoreCase));
         }
 
         private T Stored<T>(T data) where T : UserStoredData

@@ -11,6 +11,7 @@ using SelviVio.App.Modules.Character;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Launching.SelectLanguage;
+using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
@@ -42,8 +43,11 @@ namespace SelviVio.Tests.AppGame
 
         public GameScene()
         {
-            // A fresh run: services, a quit asked for earlier, the screen resolutions that the start
-            // adds to, and this machine's display modes.
+            // A fresh run: its own data folder and no local data read by an earlier run, services, a
+            // quit asked for earlier, the screen resolutions that the start adds to, and this
+            // machine's display modes.
+            System.Environment.SetEnvironmentVariable(SelviVio.Player.Program.KeptVariable, SelviVio.Tests.Player.FreshData.NewFolder());
+            ((IDictionary)typeof(LocalModel).GetField("DataByKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             World.Clear();
             typeof(Host).GetProperty(nameof(Host.QuitRequested)).SetValue(null, false);
             ((IList)typeof(ResolutionsModule).GetField("Resolutions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Crosstales.FB;
 using Firebase.Firestore;
 using SelviVio.App.Screens.Launching.Profile;
 using SelviVio.Core.Modules.Loadings;
@@ -50,19 +49,10 @@ namespace SelviVio.Tests.AppLaunch
             image.SetPixels32(Enumerable.Repeat(new Color32(200, 10, 10, 255), 200 * 100).ToArray());
             var png = Path.Combine(folder, "photo.png");
             File.WriteAllBytes(png, image.EncodeToPNG());
-            try
-            {
-                FileBrowser.SelectedPathForTests = notImage;
-                Launch.Run("click AddPhotoSubview._buttonChoose");
-                Assert.Equal("Please choose a PNG or JPG image.", Launch.Message);
+            Launch.Run("file " + notImage, "click AddPhotoSubview._buttonChoose");
+            Assert.Equal("Please choose a PNG or JPG image.", Launch.Message);
 
-                FileBrowser.SelectedPathForTests = png;
-                Launch.Run("click MessagePopupSubview._buttonOk", "click AddPhotoSubview._buttonChoose", "click CropTexturePopupSubview._buttonOk");
-            }
-            finally
-            {
-                FileBrowser.SelectedPathForTests = null;
-            }
+            Launch.Run("click MessagePopupSubview._buttonOk", "file " + png, "click AddPhotoSubview._buttonChoose", "click CropTexturePopupSubview._buttonOk");
 
             var avatar = Avatar(id);
             Assert.Equal((128, 128), (avatar.width, avatar.height));

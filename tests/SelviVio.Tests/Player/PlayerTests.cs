@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using SelviVio.Player;
 using Xunit;
 
 namespace SelviVio.Tests.Player
@@ -8,7 +10,7 @@ namespace SelviVio.Tests.Player
     public class PlayerTests
     {
         /// <summary>The README's example session, typed into the player as a person would.</summary>
-        private static readonly string[] Session =
+        private static readonly string[] SignUp =
         {
             "wait 1",
             "click SelectLanguageScreen._buttonNext",
@@ -21,6 +23,10 @@ namespace SelviVio.Tests.Player
             "type SignUpUserInfoScreen._inputFieldName Ann Lee",
             "click SignUpUserInfoScreen._buttonNext",
             "click ProfilePhotoScreen._buttonNext",
+        };
+
+        private static readonly string[] ToTheGame =
+        {
             "wait 1",
             "click EventItem#1._buttonGo",
             "wait 2",
@@ -31,32 +37,58 @@ namespace SelviVio.Tests.Player
             "click WardrobePopupSubview._buttonRight",
             "click WardrobePopupSubview._buttonNext",
             "wait 13",
+            "attendee Bob",
+            "attendee Bob say Hello Ann",
         };
 
-        [Fact]
-        public void APersonSignsUpJoinsAnEventAndReachesTheGameScene()
+        /// <summary>Runs the player on the lines, keeping its data in the folder; what it printed.</summary>
+        private static string Play(string folder, params string[] lines)
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "SelviVio.Player.dll"))
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                Environment = { [Program.KeptVariable] = folder },
             };
             using var player = Process.Start(start);
             var errors = player.StandardError.ReadToEndAsync();
-            player.StandardInput.Write(string.Join("\n", Session) + "\n");
+            player.StandardInput.Write(string.Join("\n", lines) + "\n");
             player.StandardInput.Close();
             var output = player.StandardOutput.ReadToEnd();
             player.WaitForExit();
-
             Assert.DoesNotContain("[Exception]", errors.Result);
+            Assert.EndsWith("[end of input]", output.Replace("\r", "").TrimEnd());
+            return output;
+        }
+
+        [Fact]
+        public void APersonSignsUpJoinsAnEventReachesTheGameSceneAndAnotherAttendeeTalks()
+        {
+            var output = Play(FreshData.NewFolder(), SignUp.Concat(ToTheGame).ToArray());
+
             Assert.Contains("[screen] SelectLanguageScreen", output);
             Assert.Contains("[screen] ProfilePhotoScreen", output);
             Assert.Contains("EventItem#1: _textName: \"Spring Expo\"", output);
             Assert.Contains("[screen] BadgeScreen", output);
             Assert.Contains("[popup] WardrobePopupSubview", output);
-            Assert.EndsWith("[screen] AdminScreen\n[end of input]", output.Replace("\r", "").TrimEnd());
-            Assert.Contains("[screen] GameplayScreen", output.Substring(output.LastIndexOf("> wait 13", StringComparison.Ordinal)));
+            var game = output.Substring(output.LastIndexOf("> wait 13", StringComparison.Ordinal));
+            Assert.Contains("[screen] GameplayScreen", game);
+            Assert.Contains("[world] me at", game);
+            Assert.Contains("near: 1 attendees", output.Substring(output.LastIndexOf("> attendee Bob\n", StringComparison.Ordinal)));
+            Assert.Contains("_textName: \"Bob\", _textChannel: \"Global\", _textMessage: \"Hello Ann\"", output.Substring(output.LastIndexOf("> attendee Bob say", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void ASecondStartResumesTheSignedInSession()
+        {
+            var folder = FreshData.NewFolder();
+            Play(folder, SignUp);
+
+            var output = Play(folder, "wait 1", "click SelectLanguageScreen._buttonNext");
+            var next = output.Substring(output.LastIndexOf("> click", StringComparison.Ordinal));
+            Assert.Contains("[screen] EventsScreen", next);
+            Assert.DoesNotContain("WelcomeScreen", output);
         }
     }
 }
