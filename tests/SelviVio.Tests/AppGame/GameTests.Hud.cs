@@ -19,7 +19,6 @@ using SelviVio.App.Screens.Wardrobe.Popups.Wardrobe;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Network.Model.Utils;
-using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Libs.InputLib.Modules.Input;
 using SelviVio.Libs.InputLib.Modules.Input.Model.Enumerations;
 using SelviVio.Libs.SerializationLib.Model.Data;
@@ -116,7 +115,7 @@ namespace SelviVio.Tests.AppGame
             UsersModel.DispatchWantInteractWith(603);
             Assert.Equal("JoinVoiceChat", panel.Get("_textVoiceTip").Get("_id"));
 
-            cy.Publish(new ExitGameData());
+            cy.Exit();
             Assert.False(panel.gameObject.activeInHierarchy);
         }
 

@@ -37,7 +37,7 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal(VoiceChatEventKind.Propose, eve.Chat.Last<VoiceChatEventData>().EventKind);
             Assert.True(Shown<ProposeSentPopupSubview>());
 
-            eve.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.ProposeAccepted });
+            eve.AnswerVoice(true);
             Assert.False(Shown<ProposeSentPopupSubview>());
             Assert.True(Host.FramesUntil(() => VoiceService.IsInVoiceChat, 10));
             var room = VoiceService.CurrentRoomName;
@@ -56,7 +56,7 @@ namespace SelviVio.Tests.AppGame
             gus.Chat.Exchange();
             Assert.Equal(VoiceChatEventKind.Invite, gus.Chat.Last<VoiceChatEventData>().EventKind);
             Assert.True(Shown<InviteSentPopupSubview>());
-            gus.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.InviteAccepted });
+            gus.AnswerVoice(true);
             Assert.False(Shown<InviteSentPopupSubview>());
             command = gus.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
@@ -64,7 +64,7 @@ namespace SelviVio.Tests.AppGame
             // ...and another asks to come in and is given the room.
             var kim = new OtherAttendee(613);
             kim.Ping("Kim Lo");
-            kim.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.RequestInvite });
+            kim.Voice(Me, VoiceChatEventKind.RequestInvite);
             Assert.Equal("Kim Lo", ((TMP_Text)Find<InviteRequestedPopupSubview>().Get("_textName")).text);
             Press(KeyCode.Y);
             kim.Chat.Exchange();
@@ -83,20 +83,20 @@ namespace SelviVio.Tests.AppGame
             fay.Ping("Fay Wu");
             var popup = Find<VoiceProposedPopupSubview>();
 
-            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            fay.Voice(Me, VoiceChatEventKind.Propose);
             Assert.True(popup.gameObject.activeInHierarchy);
             Press(KeyCode.N);
             fay.Chat.Exchange();
             Assert.Equal(VoiceChatEventKind.ProposeRejected, fay.Chat.Last<VoiceChatEventData>().EventKind);
             Assert.False(popup.gameObject.activeInHierarchy);
 
-            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            fay.Voice(Me, VoiceChatEventKind.Propose);
             Press(KeyCode.Y);
             fay.Chat.Exchange();
             Assert.Equal(VoiceChatEventKind.ProposeAccepted, fay.Chat.Last<VoiceChatEventData>().EventKind);
 
             var answers = fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me);
-            fay.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.Propose });
+            fay.Voice(Me, VoiceChatEventKind.Propose);
             Assert.True(Host.FramesUntil(() => !popup.gameObject.activeInHierarchy, 320));
             fay.Chat.Exchange();
             Assert.Equal(answers, fay.Chat.Received.Count(r => r.data is VoiceChatEventData answer && answer.SenderUserId == Me));
@@ -106,7 +106,7 @@ namespace SelviVio.Tests.AppGame
         public void InAVoiceChatTheHudListsMeAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
         {
             var hal = new OtherAttendee(610);
-            hal.Send(Me, new VoiceChatEventData { EventKind = VoiceChatEventKind.JoinRoomCommand, RoomName = "610_1" });
+            hal.Voice(Me, VoiceChatEventKind.JoinRoomCommand, "610_1");
             Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "610_1", 10));
             var hud = Find<VoiceHudSubview>();
             Assert.True(((Button)hud.Get("_buttonExit")).gameObject.activeSelf);

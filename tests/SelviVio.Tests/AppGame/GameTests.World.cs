@@ -23,7 +23,6 @@ using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
-using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Core.Systems.Triggering.Components;
 using SelviVio.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Core.Systems.Triggering.Model.Enumerations;
@@ -68,7 +67,7 @@ namespace SelviVio.Tests.AppGame
             var other = CharacterModule.GetOtherLocalCharacter(601);
             Assert.Equal(601, other.UserId);
 
-            bo.Publish(new ExitGameData());
+            bo.Exit();
             Host.Frame();
             Assert.Null(CharacterModule.GetOtherLocalCharacter(601));
             Assert.True(other == null);
@@ -140,7 +139,7 @@ namespace SelviVio.Tests.AppGame
             Host.Frame();
             Assert.False(view.activeSelf);
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = true;
-            di.Publish(new ExitGameData());
+            di.Exit();
         }
 
         [Fact]
@@ -174,7 +173,7 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal("Ida Bell", ((TMP_Text)Find<OtherUserTopSubview>().Get("_textName")).text);
             Assert.True(Shown<OtherUserTopSubview>());
             Object.Destroy(initiator);
-            ida.Publish(new ExitGameData());
+            ida.Exit();
         }
 
         [Fact]
