@@ -66,8 +66,8 @@ namespace SelviVio.Player
 
         /// <summary>
         /// What the game on this attendee's machine does by itself, once a frame: it pings when the
-        /// event's interval has passed and answers a search that its name or role matches and a
-        /// role command for it.
+        /// event's interval has passed, answers a search that its name or role matches and a role
+        /// command for it, and opens the voice chat that its accepted proposal asks for.
         /// </summary>
         public void KeepUp()
         {
@@ -84,6 +84,9 @@ namespace SelviVio.Player
                         _roles = command.PlayerRolesMask;
                         Send(command.SenderUserId, new PlayerRoleResponseData { PlayerRoleData = Stored(new PlayerRoleData { Mask = _roles }) });
                         Ping(_name);
+                        break;
+                    case VoiceChatEventData { EventKind: ProposeAccepted } accepted when accepted.SenderUserId != Id:
+                        Voice(accepted.SenderUserId, JoinRoomCommand, $"{Id}_{System.DateTime.UtcNow.Ticks}");
                         break;
                 }
             }
@@ -110,7 +113,8 @@ namespace SelviVio.Player
         public void AnswerVoice(bool accept)
         {
             var asked = Chat.Received.Select(r => r.data).OfType<VoiceChatEventData>()
-                .Last(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite));
+                .LastOrDefault(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite))
+                ?? throw new System.InvalidOperationException("no voice proposal or invitation came");
             var answer = asked.EventKind == Propose ? accept ? ProposeAccepted : ProposeRejected : accept ? InviteAccepted : InviteRejected;
             Voice(asked.SenderUserId, answer);
         }
@@ -119,7 +123,9 @@ namespace SelviVio.Player
         public void Card(int userId, params string[] fields) => Send(userId, new BusinessCardData { CardIndex = 0, StringArray = fields });
 
         /// <summary>Answers the last lottery draw's call for candidates.</summary>
-        public void EnterLottery() => Send(Chat.Last<RequestCandidatesData>().SenderUserId, new LotteryCandidateData { Name = _name });
+        public void EnterLottery() =>
+            Send((Chat.Last<RequestCandidatesData>() ?? throw new System.InvalidOperationException("no lottery draw called for candidates")).SenderUserId,
+                new LotteryCandidateData { Name = _name });
 
         public void Send(int userId, VolatileSerializedData data)
         {
