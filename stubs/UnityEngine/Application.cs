@@ -125,12 +125,6 @@ namespace UnityEngine
 
         public static void SetFloat(string key, float value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key) => Values.Remove(key);
-
-        public static void DeleteAll() => Values.Clear();
-
         public static void Save()
         {
             if (_dataFile == null) return;

@@ -137,8 +137,6 @@ namespace Firebase.Firestore
 
         public DateTimeOffset ToDateTimeOffset() => _value;
 
-        public DateTime ToDateTime() => _value.UtcDateTime;
-
         public bool Equals(Timestamp other) => _value == other._value;
 
         public override bool Equals(object obj) => obj is Timestamp other && Equals(other);

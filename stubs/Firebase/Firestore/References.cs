@@ -50,7 +50,7 @@ namespace Firebase.Firestore
                 .Where(d => _filters.All(f => f.Matches(d.Path, d.Fields)))
                 .Select(d => new DocumentSnapshot(new DocumentReference(Firestore, d.Path), d.Fields))
                 .ToList();
-            return Task.FromResult(new QuerySnapshot(this, documents));
+            return Task.FromResult(new QuerySnapshot(documents));
         }
 
         private Query With(Filter filter) => new Query(Firestore, CollectionPath, _filters.Append(filter).ToList());
@@ -92,16 +92,6 @@ namespace Firebase.Firestore
         public string Id => Path.Substring(Path.LastIndexOf('/') + 1);
 
         public string Path => CollectionPath;
-
-        /// <summary>The document this collection sits under; null for a top-level collection.</summary>
-        public DocumentReference Parent
-        {
-            get
-            {
-                var slash = Path.LastIndexOf('/');
-                return slash < 0 ? null : new DocumentReference(Firestore, Path.Substring(0, slash));
-            }
-        }
 
         /// <summary>A new document with a random 20-character id.</summary>
         public DocumentReference Document()

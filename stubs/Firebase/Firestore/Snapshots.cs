@@ -63,13 +63,7 @@ namespace Firebase.Firestore
     {
         private readonly List<DocumentSnapshot> _documents;
 
-        internal QuerySnapshot(Query query, List<DocumentSnapshot> documents)
-        {
-            Query = query;
-            _documents = documents;
-        }
-
-        public Query Query { get; }
+        internal QuerySnapshot(List<DocumentSnapshot> documents) => _documents = documents;
 
         public IEnumerable<DocumentSnapshot> Documents => _documents;
 

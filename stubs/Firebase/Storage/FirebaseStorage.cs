@@ -48,8 +48,6 @@ namespace Firebase.Storage
             }
         }
 
-        public StorageReference GetReference(string path) => RootReference.Child(path);
-
         /// <summary>The host's part: deletes every stored object (the whole Folder).</summary>
         public static void ResetAll()
         {
@@ -74,10 +72,6 @@ namespace Firebase.Storage
         public string Path => "/" + _relative;
 
         public string Name => _relative.Substring(_relative.LastIndexOf('/') + 1);
-
-        public string Bucket => Storage.Url.StartsWith("gs://", StringComparison.Ordinal) ? Storage.Url.Substring(5) : Storage.Url;
-
-        public StorageReference Root => Storage.RootReference;
 
         public StorageReference Parent
         {
@@ -113,13 +107,7 @@ namespace Firebase.Storage
             {
                 FirebaseStorage.ContentTypes[_relative] = customMetadata?.ContentType ?? "application/octet-stream";
             }
-            return Task.FromResult(Metadata(file));
-        }
-
-        public Task<StorageMetadata> GetMetadataAsync()
-        {
-            var file = FilePath;
-            return File.Exists(file) ? Task.FromResult(Metadata(file)) : NotFound<StorageMetadata>();
+            return Task.FromResult(Metadata());
         }
 
         /// <summary>A file:// URI of the stored file; fails with ErrorObjectNotFound when nothing is stored here.</summary>
@@ -127,15 +115,6 @@ namespace Firebase.Storage
         {
             var file = FilePath;
             return File.Exists(file) ? Task.FromResult(new Uri(System.IO.Path.GetFullPath(file))) : NotFound<Uri>();
-        }
-
-        public Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes)
-        {
-            var file = FilePath;
-            if (!File.Exists(file)) return NotFound<byte[]>();
-            if (new FileInfo(file).Length > maxDownloadSizeBytes)
-                return Fail<byte[]>(StorageException.ErrorUnknown, "The object is larger than the maximum allowed download size.");
-            return Task.FromResult(File.ReadAllBytes(file));
         }
 
         public Task DeleteAsync()
@@ -149,23 +128,19 @@ namespace Firebase.Storage
 
         public override string ToString() => Storage.Url + Path;
 
-        private StorageMetadata Metadata(string file)
+        private StorageMetadata Metadata()
         {
             string contentType;
             lock (FirebaseStorage.ContentTypes)
             {
                 FirebaseStorage.ContentTypes.TryGetValue(_relative, out contentType);
             }
-            var info = new FileInfo(file);
             return new StorageMetadata
             {
                 Reference = this,
                 Name = Name,
                 Path = Path,
-                Bucket = Bucket,
-                SizeBytes = info.Length,
                 ContentType = contentType ?? "application/octet-stream",
-                UpdatedTimeMillis = new DateTimeOffset(info.LastWriteTimeUtc).ToUnixTimeMilliseconds(),
             };
         }
 
@@ -184,10 +159,7 @@ namespace Firebase.Storage
         public StorageReference Reference { get; internal set; }
         public string Name { get; internal set; }
         public string Path { get; internal set; }
-        public string Bucket { get; internal set; }
-        public long SizeBytes { get; internal set; }
         public string ContentType { get; internal set; }
-        public long UpdatedTimeMillis { get; internal set; }
     }
 
     public sealed class StorageException : Exception
