@@ -145,10 +145,10 @@ namespace SelviVio.Player
             var state = animator == null ? "" : $", {(CharacterState)animator.GetInteger(AnimationParameters.PlayerStateId)}";
             var reactions = string.Join(" ", me.GetComponentsInChildren<BaseFeature>().Select(f => f._kind));
             return string.Format(CultureInfo.InvariantCulture,
-                "[world] me at ({0:0}, {1:0}, {2:0}) facing {10:0} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees, {9} bots",
+                "[world] me at ({0:0}, {1:0}, {2:0}) facing {10:0} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees, {9} bots{11}",
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
                 reactions.Length > 0 ? ", reacting " + reactions : "", CharacterModule.GetOtherLocalCharacters().Count(),
-                Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y);
+                Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "");
         }
 
         /// <summary>
@@ -182,6 +182,11 @@ namespace SelviVio.Player
                 }
             }
         }
+
+        /// <summary>The texts shown on the other attendees' avatars (their badges), quoted.</summary>
+        private static string Badges() =>
+            string.Join(" ", CharacterModule.GetOtherLocalCharacters().SelectMany(o => o.GetComponentsInChildren<TMP_Text>())
+                .Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => $"\"{t.text}\""));
 
         /// <summary>A plain serializable object of the game's, whose fields the scene sets as a component's.</summary>
         public static bool IsPlain(System.Type type) =>

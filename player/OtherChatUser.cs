@@ -7,7 +7,8 @@ using UnityEngine;
 namespace SelviVio.Player
 {
     /// <summary>
-    /// Another user of the chat, played by the test on its own stand-in client.
+    /// Another user of the chat on its own stand-in client, as the player's other attendees and
+    /// the tests' other users are.
     /// </summary>
     public class OtherChatUser : IChatClientListener
     {

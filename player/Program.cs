@@ -19,6 +19,9 @@ namespace SelviVio.Player
     /// </summary>
     public static class Program
     {
+        /// <summary>The environment variable that names another folder for what the player keeps between runs.</summary>
+        public const string KeptVariable = "SELVIVIO_PLAYER_DATA";
+
         /// <summary>The frames a typed line is given to take effect.</summary>
         private const int FramesPerCommand = 10;
 
@@ -61,9 +64,6 @@ namespace SelviVio.Player
             return 0;
         }
 
-        /// <summary>The environment variable that names another folder for what the player keeps between runs.</summary>
-        public const string KeptVariable = "SELVIVIO_PLAYER_DATA";
-
         /// <summary>
         /// Points the services at the player's data and at what earlier runs kept (preferences,
         /// signed-in users, documents and stored files, in data/kept or the folder that
@@ -94,8 +94,7 @@ namespace SelviVio.Player
         private static void OpenPage(string url)
         {
             Console.WriteLine($"[browser] {url}");
-            var uri = new Uri(url);
-            if (!uri.AbsolutePath.EndsWith("/fbphoto.html", StringComparison.Ordinal)) return;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.AbsolutePath.EndsWith("/fbphoto.html", StringComparison.Ordinal)) return;
             var user = uri.Query.TrimStart('?').Split('&').Select(p => p.Split('=', 2)).First(p => p[0] == "userid")[1];
             FirebaseFirestore.DefaultInstance.Document("fbAvatarUrls/" + user)
                 .SetAsync(new Dictionary<string, object> { ["AvatarUrl"] = "https://cdn.example/fb/photo.png" });
