@@ -90,6 +90,8 @@ namespace SelviVio.Player
             var component = go.AddComponent(concrete);
             // A toggle comes with its label and a scroll view with its viewport and content, as Unity's own do.
             if (component is Toggle) Child("Label", go.transform).gameObject.AddComponent<TextMeshProUGUI>();
+            // A renderer comes with a blank material, as the scene's renderers hold theirs.
+            if (component is Renderer renderer) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (component is ScrollRect scroll)
             {
                 scroll.viewport = Child("Viewport", go.transform).gameObject.AddComponent<RectTransform>();

@@ -280,5 +280,14 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
+
+        /// <summary>Walks up from the target to the first object with an active handler and sends it there.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction))
+                    return t.gameObject;
+            return null;
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace SelviVio.Tests.AppGame
             var other = CharacterModule.GetOtherLocalCharacter(601);
             Assert.Equal(601, other.UserId);
 
-            bo.Publish(new ExitGameData());
+            bo.Exit();
             Host.Frame();
             Assert.Null(CharacterModule.GetOtherLocalCharacter(601));
             Assert.True(other == null);
@@ -147,7 +147,7 @@ namespace SelviVio.Tests.AppGame
             Host.Frame();
             Assert.False(view.activeSelf);
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = true;
-            di.Publish(new ExitGameData());
+            di.Exit();
         }
 
         [Fact]
@@ -168,7 +168,7 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.E);
             Assert.Equal("Ida Bell", ((TMP_Text)Find<OtherUserTopSubview>().Get("_textName")).text);
             Assert.True(Shown<OtherUserTopSubview>());
-            ida.Publish(new ExitGameData());
+            ida.Exit();
         }
 
         [Fact]
