@@ -20,6 +20,7 @@ using SelviVio.Activities.Screens.Subviews.Activities;
 using SelviVio.App.Apps;
 using SelviVio.App.Modules.Character.Components.Common;
 using SelviVio.App.Modules.Character.Components.Common.Features;
+using SelviVio.App.Modules.Character.Components.My;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Modules.World.Components;
@@ -47,6 +48,7 @@ using SelviVio.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Core.Systems.Triggering.Model.Enumerations;
 using SelviVio.Libs.GeometryLib.Model.Data;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.AddressableAssets;
 using UniversalRenderPipelineAsset = UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset;
 using UnityEngine.UI;
@@ -55,7 +57,7 @@ namespace SelviVio.Player
 {
     /// <summary>
     /// The game scene's world: who may open the admin tools, the shared world state, what a user
-    /// acts on, the questions channel and the stage's voice zone, streamed content and the crowd,
+    /// acts on and walks over, the questions channel and the stage's voice zone, streamed content and the crowd,
     /// and the rendering setup. Positions: the hall is room 1 (the spawn square ±10 around the
     /// origin, the garden at (15, 15)); the stage is room 2, north of the hall.
     /// </summary>
@@ -220,6 +222,42 @@ namespace SelviVio.Player
             trigger.AddComponent<InteractionInitiator>().Set("_userIdProvider", new UserIdProviderData { _mode = UserIdProviderData.Mode.UseProviderInParent });
         }
 
+        /// <summary>
+        /// On my character's prefab: a click on a floor walks me to the point clicked (J24). Its
+        /// trigger takes the gaze's hits on the floor layer, whichever floor they meet, and gives
+        /// way to any other trigger that E acts on.
+        /// </summary>
+        private static void FloorWalker(GameObject character, NavMeshAgent agent)
+        {
+            var go = new GameObject(nameof(NavMeshMover));
+            go.transform.SetParent(character.transform, false);
+            go.AddComponent<ConditionsContainer>();
+            var holder = go.AddComponent<TriggerHolder>();
+            holder._data = new TriggerData
+            {
+                _detectMode = TriggerDetectMode.OuterCollidersPhysics, _targetDetectMode = TriggerDetectMode.GazePhysics,
+                _targetLayerMask = Layers.FloorMask, _kind = TriggerKind.UserAction, _hasLowPriority = true,
+                _zone = new ZoneData { _transform = go.transform },
+            };
+            go.AddComponent<TriggerUserActionCondition>().Set("_holder", holder);
+            go.AddComponent<NavMeshMover>().Set("_triggerHolder", holder).Set("_navMeshAgent", agent);
+        }
+
+        /// <summary>The floors, on the floor layer: the hall's, which holds the garden, and the stage's.</summary>
+        private static void Floors()
+        {
+            Floor("HallFloor", Vector3.zero, new Vector3(40, 1, 40));
+            Floor("StageFloor", StageCenter, new Vector3(20, 1, 15));
+        }
+
+        /// <summary>A floor whose top lies at its center's height.</summary>
+        private static void Floor(string name, Vector3 center, Vector3 size)
+        {
+            var floor = new GameObject(name) { layer = Layers.Floor };
+            floor.transform.position = center + Vector3.down * size.y / 2;
+            floor.AddComponent<BoxCollider>().size = size;
+        }
+
         /// <summary>The questions to the speaker: their channel in the hall, and the question button shown while it is there.</summary>
         private static void Questions(GameApp game)
         {
@@ -341,10 +379,13 @@ namespace SelviVio.Player
             applause.AddComponent<CommonApplausePerformer>().Set("_audioSources", new[] { ApplauseSource(applause), ApplauseSource(applause) });
         }
 
-        /// <summary>The culling zones (J79): the hall's north wall that blocks the view, and the garden's pavilion that it can hide.</summary>
+        /// <summary>The culling zones (J79): the hall's north wall that blocks the view and the camera, and the garden's pavilion that it can hide.</summary>
         private static void CullingZones()
         {
-            CullingZone(null, "HallNorthWall", new Vector3(0, 2, 19), new Vector3(40, 4, 1), CullingZoneKind.Blocker);
+            // The hall's north wall, which the camera stays in front of.
+            var wall = CullingZone(null, "HallNorthWall", new Vector3(0, 2, 19), new Vector3(40, 4, 1), CullingZoneKind.Blocker).gameObject;
+            wall.layer = LayerMask.NameToLayer("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(40, 4, 1);
             CullingZone(null, "GardenPavilion", new Vector3(17, 1.5f, 17), new Vector3(3, 3, 3), CullingZoneKind.CanBeBlocked);
         }
 

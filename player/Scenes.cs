@@ -219,6 +219,7 @@ namespace SelviVio.Player
             WorldState();
             Stage();
             HallTriggers();
+            Floors();
             HallCrowd();
             CullingZones();
             Questions(game);
@@ -229,7 +230,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// My character's prefab: its body (rigidbody, a resting agent, the spinner) on the root,
-        /// and its features, the reactions and the selfie, off until used.
+        /// the click that walks it, and its features, the reactions and the selfie, off until used.
         /// </summary>
         private static GameObject MyCharacter()
         {
@@ -238,6 +239,7 @@ namespace SelviVio.Player
             agent.enabled = false;
             var character = go.AddComponent<MyLocalCharacterEntity>().Set("_rigidbody", go.AddComponent<Rigidbody>()).Set("_navMeshAgent", agent);
             go.AddComponent<Spinner>();
+            FloorWalker(go, agent);
             SceneBuilder.Fill(character, 0);
             var features = new List<BaseFeature>();
             foreach (FeatureKind kind in Enum.GetValues(typeof(FeatureKind)))

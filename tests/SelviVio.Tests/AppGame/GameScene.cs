@@ -80,6 +80,8 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Host.FramesUntil(() => Shown<GameplayScreen>(), 600));
             ConnectingSeconds = Time.time - connectingStart;
             StartPosition = CharacterModule.GetMyLocalCharacter().Position;
+            // The pointer rests above the horizon, where E and a click meet no floor to walk to.
+            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height);
             Assert.True(Host.FramesUntil(() => CharacterModule.GetMyLocalCharacter().PhotonView != null, 600));
         }
 

@@ -11,7 +11,6 @@ using SelviVio.App.Modules.Character.Model;
 using SelviVio.App.Modules.Character.Model.Enumerations;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Gameplay;
-using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Reactions;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Tutorial;
@@ -20,8 +19,6 @@ using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Network.Model.Utils;
 using SelviVio.Core.Systems.Communication.Model.Data;
-using SelviVio.Libs.InputLib.Modules.Input;
-using SelviVio.Libs.InputLib.Modules.Input.Model.Enumerations;
 using SelviVio.Libs.SerializationLib.Model.Data;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
 using TMPro;
@@ -30,7 +27,6 @@ using UnityEngine.UI;
 using Xunit;
 using static SelviVio.Player.Commands;
 using static SelviVio.Tests.AppGame.GameScene;
-using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
 {
@@ -65,7 +61,8 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.Tab);
             Assert.Equal(mode, CamerasModule.CurrentMode);
 
-            UsersModel.CurrentPlayerRole.Mask = 1L << 1;
+            // The drone role, as an admin gives it.
+            GiveRoles(1L << 1);
             try
             {
                 Press(KeyCode.Tab);
@@ -78,26 +75,8 @@ namespace SelviVio.Tests.AppGame
             }
             finally
             {
-                UsersModel.CurrentPlayerRole.Mask = 0;
+                GiveRoles(0);
             }
-        }
-
-        [Fact]
-        public void TheEyeViewShowsItsPanelAndEscapeReturnsToTheDefaultView()
-        {
-            // As an eye in the world does when its trigger fires.
-            var eye = new GameObject("Eye");
-            CamerasModule.ChangeExtraAnchor(eye.transform, new Vector2(5, 2));
-            CamerasModule.ChangeCurrentMode(CameraMode.Eye);
-            InputModule.RegisterSpinCharacterBlocker(SpinCharacterBlocker.Eye);
-            Host.Frame();
-            Assert.True(Shown<EyeMiddleSubview>());
-
-            Press(KeyCode.Escape);
-            Assert.False(Shown<EyeMiddleSubview>());
-            Assert.Equal(CamerasModule.DefaultMode, CamerasModule.CurrentMode);
-            Assert.True(InputModule.CanSpinCharacter);
-            Object.Destroy(eye);
         }
 
         [Fact]

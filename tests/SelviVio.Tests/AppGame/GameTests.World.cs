@@ -19,6 +19,7 @@ using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Connecting;
+using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
 using SelviVio.App.Screens.Game.Popups.Game.Map;
 using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
@@ -32,6 +33,7 @@ using SelviVio.Core.Systems.Triggering.Components;
 using SelviVio.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Core.Systems.Triggering.Model.Enumerations;
 using SelviVio.Libs.GeometryLib.Model.Data;
+using SelviVio.Libs.InputLib.Modules.Input;
 using SelviVio.App.Systems.Gameplay.Entities;
 using TMPro;
 using UnityEngine;
@@ -176,43 +178,31 @@ namespace SelviVio.Tests.AppGame
         {
             var me = CharacterModule.GetMyLocalCharacter();
             var target = me.Position + me.transform.forward * 4 + me.transform.right;
-            GameObject floor = null;
-            Host.Build(() =>
-            {
-                floor = new GameObject("Floor") { layer = LayerMask.NameToLayer("Floor") };
-                floor.transform.position = me.Position + Vector3.down * 0.5f;
-                floor.AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
-                var holder = floor.AddComponent<TriggerHolder>();
-                holder._data = new TriggerData { _detectMode = TriggerDetectMode.GazePhysics, _kind = TriggerKind.UserAction, _zone = new ZoneData { _transform = floor.transform } };
-                floor.AddComponent<TriggerUserActionCondition>().Set("_holder", holder);
-                floor.AddComponent<NavMeshMover>().Set("_triggerHolder", holder).Set("_navMeshAgent", me.GetComponent<NavMeshAgent>());
-            });
             // The main camera views from the watcher's place.
             var main = CamerasModule.GetCameraData(CameraKind.Main)._camera;
-            main.transform.SetPositionAndRotation(CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position, me.transform.rotation);
+            var rest = Input.mousePosition;
             Input.mousePosition = main.WorldToScreenPoint(target);
             Host.Frames(5);
             Press(KeyCode.Mouse0);
             // The agent stops within 0.3 m of the point.
             Assert.True(Host.FramesUntil(() => !me.GetComponent<NavMeshAgent>().enabled, 90));
             Assert.InRange((me.Position - target).magnitude, 0.2f, 0.3f);
-            main.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
-            Object.Destroy(floor);
+            Input.mousePosition = rest;
         }
 
         [Fact]
         public void AWallBehindMePullsTheThirdPersonCameraToIt()
         {
+            // I stand a metre in front of the hall's north wall, my back to it.
             var me = CharacterModule.GetMyLocalCharacter().transform;
-            var wall = World.Add<BoxCollider>();
-            wall.gameObject.layer = LayerMask.NameToLayer("Wall");
-            wall.transform.SetPositionAndRotation(me.TransformPoint(0, 1.5f, -1.5f), me.rotation);
-            wall.size = new Vector3(4, 4, 1);
+            var wall = GameObject.Find("HallNorthWall").GetComponent<BoxCollider>();
+            var rotation = me.rotation;
+            me.SetPositionAndRotation(new Vector3(0, 0, wall.transform.position.z - wall.size.z / 2 - 1), Quaternion.LookRotation(Vector3.back));
             Host.Frames(2);
             Assert.Equal(CameraMode.ThirdPerson, CamerasModule.CurrentMode);
             var camera = CamerasModule.GetCameraData(CameraKind.Watcher)._transform.position;
             Assert.True((me.TransformPoint(0, 1.5f, -1f) - camera).magnitude < 0.01f);
-            Object.Destroy(wall.gameObject);
+            me.SetPositionAndRotation(_scene.StartPosition, rotation);
         }
 
         [Fact]
@@ -294,9 +284,19 @@ namespace SelviVio.Tests.AppGame
             Assert.False(VoiceService.IsNotSilentSendGroup);
             Assert.False(question.activeSelf);
             Host.Frames(3);
+            // E takes the eye, not the floor that the pointer is on; its panel shows, and Escape
+            // returns to the default view.
+            var rest = Input.mousePosition;
+            Input.mousePosition = new Vector3(Screen.width / 2f, 0);
+            Host.Frame();
             Press(KeyCode.E);
+            Input.mousePosition = rest;
             Assert.Equal(CameraMode.Eye, CamerasModule.CurrentMode);
+            Assert.True(Shown<EyeMiddleSubview>());
             Press(KeyCode.Escape);
+            Assert.False(Shown<EyeMiddleSubview>());
+            Assert.Equal(CamerasModule.DefaultMode, CamerasModule.CurrentMode);
+            Assert.True(InputModule.CanSpinCharacter);
 
             CharacterModule.TeleportMe(1);
             Assert.True(Host.FramesUntil(() => !VoiceService.IsInRoom && question.activeSelf, 30));
