@@ -36,6 +36,9 @@ using SelviVio.App.Screens.Launching.Start;
 using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Modules.Localization;
 using SelviVio.Core.Modules.Localization.Components.Helpers;
+using SelviVio.Core.Modules.Localization.Components.Localizers;
+using SelviVio.App.Screens.Common.Components;
+using TMPro;
 using PrinoNo.AssFramework.App;
 using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.App.Screens.ScreensManager;
@@ -93,7 +96,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The first scene: the parent app with the inactive launching app (its language screen
-        /// with a language dropdown), the basic popups, the quit panel (Esc and the fullscreen keys
+        /// with a language dropdown, the sign-up screen's policy link), the basic popups, the quit panel (Esc and the fullscreen keys
         /// in every scene) and the localization module with its table.
         /// </summary>
         public static void BuildFirst(string dataFolder)
@@ -112,6 +115,7 @@ namespace SelviVio.Player
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
                 SceneBuilder.Add<LocalizationDropdownHelper>(launchingApp.GetComponentInChildren<SelectLanguageScreen>(true).transform);
                 Under(launchingApp.GetComponentInChildren<EventsScreen>(true), "_toggles", "_toggleEvents", "_toggleDemo");
+                PolicyLink((Toggle)Get(launchingApp.GetComponentInChildren<SignUpEmailPassScreen>(true), "_togglePolicy"));
                 launchingApp.gameObject.SetActive(false);
                 App<ParentApp>(parentApp =>
                 {
@@ -121,6 +125,19 @@ namespace SelviVio.Player
                     debug.Set("_gameObjectsViews", new List<GameObject> { SceneBuilder.Add<FpsHelper>(debug.transform, false).gameObject });
                 });
             });
+        }
+
+        /// <summary>
+        /// The label beside the privacy policy's toggle: its localized text holds the policy's link,
+        /// which a tap on it opens (J5).
+        /// </summary>
+        private static void PolicyLink(Toggle toggle)
+        {
+            var label = toggle.GetComponentInChildren<TextMeshProUGUI>(true);
+            label.fontSize = 20;
+            label.rectTransform.sizeDelta = new Vector2(200, 60);
+            label.gameObject.AddComponent<TextProLocalizer>().Set("_id", "lnch.AcceptPrivacyPolicy");
+            label.gameObject.AddComponent<TextLinkHelper>().Set("_text", label);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using SelviVio.App.Screens.Launching.Profile;
 using SelviVio.App.Screens.Launching.SignUp;
 using SelviVio.Core.Services.Server;
 using ICODES.STUDIO.WWebView;
-using SelviVio.App.Screens.Common.Components;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine;
@@ -194,10 +193,6 @@ namespace SelviVio.Tests.AppLaunch
             Launch.Run("click SelectLanguageScreen._buttonNext", "click WelcomeScreen._buttonSignUp");
             var toggle = (Component)Launch.Shown<SignUpEmailPassScreen>().Get("_togglePolicy");
             var label = toggle.GetComponentInChildren<TextMeshProUGUI>();
-            label.gameObject.AddComponent<TextLinkHelper>().Set("_text", label);
-            label.text = "I accept the <link=https://pages.example/privacy>privacy policy</link>";
-            label.fontSize = 20;
-            label.rectTransform.sizeDelta = new Vector2(200, 60);
             // Ten pixels a character, twenty a line: "policy" starts the second line's second cell.
             var top = label.rectTransform.rect;
             void Tap(float x, float y) => ExecuteEvents.Execute<IPointerClickHandler>(label.gameObject,
