@@ -39,6 +39,7 @@ namespace SelviVio.Activities.Modules.Polls.Components.Items.Table {
 			for (int i = 0; i < takeCount; i++) {
 				var item = _pool.CreateOrActivate();
 				item.Set(list[i]);
+				item.transform.SetAsLastSibling();
 				_items.Add(item);
 			}
 		}
