@@ -186,6 +186,7 @@ namespace SelviVio.Player
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
             SceneBuilder.Add<WardrobePopups>(null);
+            BuildActivities(game);
         }
 
         /// <summary>

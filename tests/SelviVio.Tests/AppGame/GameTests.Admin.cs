@@ -20,7 +20,7 @@ namespace SelviVio.Tests.AppGame
             Assert.True(admin.gameObject.activeInHierarchy);
             var buttons = (GameObject)admin.Get("_gameObjectButtons");
             var panels = admin.GetComponentsInChildren<BaseAdminSubview>(true);
-            Assert.Equal(7, panels.Length);
+            Assert.Equal(9, panels.Length);
             Assert.All(panels, p => Assert.Same(buttons.transform, ((Button)p.Get("_buttonToActivateSubview")).transform.parent));
             Assert.DoesNotContain(panels, p => p.gameObject.activeSelf);
 
