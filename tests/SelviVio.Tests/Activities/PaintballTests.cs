@@ -1,22 +1,18 @@
-using SelviVio.Player;
 using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Modules.Skirmish.Components.Performers;
 using SelviVio.Activities.Modules.Skirmish.Components.Providers;
-using SelviVio.Activities.Modules.Skirmish.Entities;
 using SelviVio.Activities.Modules.Skirmish.Model;
 using SelviVio.Activities.Modules.Skirmish.Model.Data;
-using PrinoNo.CoreLib.Components.Conditions;
 using SelviVio.Core.Model.Users.Enumerations;
-using SelviVio.Libs.InputLib.Modules.Input.Components;
-using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Services.Server;
+using SelviVio.Libs.InputLib.Modules.Input;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
-using SelviVio.Tests.Chat;
+using SelviVio.Player;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -40,34 +36,26 @@ namespace SelviVio.Tests.Activities
         [Fact]
         public void ShotsFlyOnEveryClientAndHitsScoreAndPaintTheHitPlayer()
         {
-            const int id = 17;
+            const int id = Scenes.PaintballId;
             Color32 red = new Color32(255, 0, 0, 255), white = new Color32(255, 255, 255, 255), black = new Color32(0, 0, 0, 255);
-            var avatarPrefab = Prefab<AvatarPrefabHolder>(a => World.Add<SkinnedMeshRenderer>(a.gameObject).sharedMaterial = new Material((Shader)null));
-            var assets = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
-            assets._data._customAvatarPrefabs = new[] { avatarPrefab };
-            assets.HandleLoaded();
+            // My avatar, painted where I am hit.
             AvatarVisualizer avatar = null;
-            Host.Build(() => avatar = World.Add<AvatarVisualizer>());
-            avatar.UpdateView(new AvatarCustomizationData());
-            var bulletPrefab = Prefab<BulletPerformer>(b => b.Set("_activityIdProvider", b.gameObject.AddComponent<PaintballActivityIdProvider>()));
-            Transform sight = null;
-            GamerModeCondition crosshair = null;
             Host.Build(() =>
             {
-                crosshair = World.Add<ConditionsContainer>().gameObject.AddComponent<GamerModeCondition>();
-                Part<PaintingPerformer, PaintballActivityIdProvider>(avatar.gameObject).Set("_userIdProviderMode", UserIdProviderMode.UseCurrentUserId)
-                    .Set("_textureDetail", Texture(red, red)).Set("_texturesDetailMask", new List<Texture2D> { Texture(white, black), Texture(white, white) });
-                sight = Part<BulletsStrikingPerformer, PaintballActivityIdProvider>().transform;
-                sight.position = new Vector3(0, 1, 0);
-                sight.GetComponent<BulletsStrikingPerformer>().Set("_transformRifleSight", sight);
-                Part<BulletsSpawningPerformer, PaintballActivityIdProvider>()
-                    .Set("_bulletPrefab", bulletPrefab).Set("_splashPrefab", Prefab<Transform>().gameObject).Set("_paintingTrace", Prefab<Transform>(t => t.name = "trace").gameObject);
+                var avatarPrefab = World.Add<AvatarPrefabHolder>();
+                World.Add<SkinnedMeshRenderer>(avatarPrefab.gameObject).sharedMaterial = new Material((Shader)null);
+                var assets = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
+                assets._data._customAvatarPrefabs = new[] { Host.MakePrefab(avatarPrefab) };
+                assets.HandleLoaded();
+                avatar = World.Add<AvatarVisualizer>();
             });
-            NavigationModule.StartTracking(sight);
-            Activity<PaintballActivity>(id);
-            SendSettings(id, new PaintballSettingsData { Speed = 10, MaxFlyDuration = 2, FallDelay = 1, FallMultiplier = 1 });
+            avatar.UpdateView(new AvatarCustomizationData());
+            Host.Build(() => Part<PaintingPerformer, PaintballActivityIdProvider>(avatar.gameObject).Set("_userIdProviderMode", UserIdProviderMode.UseCurrentUserId)
+                .Set("_textureDetail", Texture(red, red)).Set("_texturesDetailMask", new List<Texture2D> { Texture(white, black), Texture(white, white) }));
+            MainCamera.position = new Vector3(0, 1, 0);
+            Build(() => Scenes.Paintball(null, null, MainCamera));
             Wake(id);
-            Assert.True(crosshair.IsRespected);
+            Assert.True(InputModule.IsGamerMode);
             var room = ChannelsUtil.GetVolatileActivityChannelName(id);
             var ann = new OtherChatUser(2, room);
 
@@ -91,7 +79,7 @@ namespace SelviVio.Tests.Activities
             Assert.Single(Object.FindObjectsOfType<BulletPerformer>());
             Assert.Equal(2, ann.Last<BulletOtherPlayerVolatileData>().OtherId);
             Assert.Equal(1, ScoreboardModel.GetOwnVisualScore(id));
-            Assert.Equal(Vector3.one, Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("trace")).position);
+            Assert.Equal(Vector3.one, Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("PaintTrace")).position);
 
             var renderer = avatar.GetComponentInChildren<SkinnedMeshRenderer>();
             ann.Publish(room, new BulletOtherPlayerVolatileData { SenderUserId = 2, ActivityId = id, OtherId = Me });
@@ -103,7 +91,7 @@ namespace SelviVio.Tests.Activities
 
             Wake(id, false);
             avatar.GetComponentInChildren<PaintingPerformer>().enabled = false;
-            Assert.False(crosshair.IsRespected);
+            Assert.False(InputModule.IsGamerMode);
             Assert.Null(renderer.sharedMaterial.GetTexture("_SimpleDetailMap"));
         }
     }
