@@ -230,7 +230,6 @@ namespace SelviVio.Player
             SceneBuilder.Add<GamePopups>(null);
             SceneBuilder.Add<VoicePopups>(null);
             AddWardrobePopups();
-            Snowballs(null, game.GetComponentInChildren<GameplayScreen>(true).transform);
 
             WorldNames();
             WorldState();
@@ -239,6 +238,7 @@ namespace SelviVio.Player
             Floors();
             HallCrowd();
             CullingZones();
+            BuildActivities(game);
             Questions(game);
             VideoStreamRows(game);
             AdminRights(game);

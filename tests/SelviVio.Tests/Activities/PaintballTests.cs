@@ -1,22 +1,18 @@
-using SelviVio.Player;
 using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Modules.Skirmish.Components.Performers;
 using SelviVio.Activities.Modules.Skirmish.Components.Providers;
-using SelviVio.Activities.Modules.Skirmish.Entities;
 using SelviVio.Activities.Modules.Skirmish.Model;
 using SelviVio.Activities.Modules.Skirmish.Model.Data;
-using PrinoNo.CoreLib.Components.Conditions;
 using SelviVio.Core.Model.Users.Enumerations;
-using SelviVio.Libs.InputLib.Modules.Input.Components;
-using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Services.Server;
+using SelviVio.Libs.InputLib.Modules.Input;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
-using SelviVio.Tests.Chat;
+using SelviVio.Player;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -40,39 +36,28 @@ namespace SelviVio.Tests.Activities
         [Fact]
         public void ShotsFlyOnEveryClientAndHitsScoreAndPaintTheHitPlayer()
         {
-            const int id = 17;
+            const int id = Scenes.PaintballId;
             Color32 red = new Color32(255, 0, 0, 255), white = new Color32(255, 255, 255, 255), black = new Color32(0, 0, 0, 255);
-            var avatarPrefab = Prefab<AvatarPrefabHolder>(a => World.Add<SkinnedMeshRenderer>(a.gameObject).sharedMaterial = new Material((Shader)null));
-            var assets = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
-            assets._data._customAvatarPrefabs = new[] { avatarPrefab };
-            assets.HandleLoaded();
+            // My avatar, painted where I am hit.
             AvatarVisualizer avatar = null;
-            Host.Build(() => avatar = World.Add<AvatarVisualizer>());
-            avatar.UpdateView(new AvatarCustomizationData());
-            var bulletPrefab = Prefab<BulletPerformer>(b => b.Set("_activityIdProvider", b.gameObject.AddComponent<PaintballActivityIdProvider>()));
-            Transform sight = null;
-            GamerModeCondition crosshair = null;
             Host.Build(() =>
             {
-                crosshair = World.Add<ConditionsContainer>().gameObject.AddComponent<GamerModeCondition>();
-                Part<PaintingPerformer, PaintballActivityIdProvider>(avatar.gameObject).Set("_userIdProviderMode", UserIdProviderMode.UseCurrentUserId)
-                    .Set("_textureDetail", Texture(red, red)).Set("_texturesDetailMask", new List<Texture2D> { Texture(white, black), Texture(white, white) });
-                sight = Part<BulletsStrikingPerformer, PaintballActivityIdProvider>().transform;
-                sight.position = new Vector3(0, 1, 0);
-                sight.GetComponent<BulletsStrikingPerformer>().Set("_transformRifleSight", sight);
-                Part<BulletsSpawningPerformer, PaintballActivityIdProvider>()
-                    .Set("_bulletPrefab", bulletPrefab).Set("_splashPrefab", Prefab<Transform>().gameObject).Set("_paintingTrace", Prefab<Transform>(t => t.name = "trace").gameObject);
-                // A wall of the activity's layer, 8 m ahead, turned and scaled.
-                var wall = World.Add<BoxCollider>();
-                wall.gameObject.layer = LayerMask.NameToLayer("Activities0");
-                wall.transform.SetPositionAndRotation(new Vector3(0, 1, 8.5f), Quaternion.Euler(0, 90, 0));
-                wall.transform.localScale = new Vector3(1, 4, 4);
+                var avatarPrefab = World.Add<AvatarPrefabHolder>();
+                World.Add<SkinnedMeshRenderer>(avatarPrefab.gameObject).sharedMaterial = new Material((Shader)null);
+                var assets = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
+                assets._data._customAvatarPrefabs = new[] { Host.MakePrefab(avatarPrefab) };
+                assets.HandleLoaded();
+                avatar = World.Add<AvatarVisualizer>();
             });
-            NavigationModule.StartTracking(sight);
-            Activity<PaintballActivity>(id);
-            SendSettings(id, new PaintballSettingsData { Speed = 10, MaxFlyDuration = 2, FallDelay = 1, FallMultiplier = 1 });
+            avatar.UpdateView(new AvatarCustomizationData());
+            Host.Build(() => Part<PaintingPerformer, PaintballActivityIdProvider>(avatar.gameObject).Set("_userIdProviderMode", UserIdProviderMode.UseCurrentUserId)
+                .Set("_textureDetail", Texture(red, red)).Set("_texturesDetailMask", new List<Texture2D> { Texture(white, black), Texture(white, white) }));
+            Build(() => Scenes.Paintball(null, null, MainCamera));
+            // The sight 8.5 m before the scene's barricade, which stands across its way.
+            var barricade = Object.FindObjectsOfType<BoxCollider>().Single(c => c.name == "Barricade").transform.position;
+            MainCamera.position = barricade + new Vector3(0, 0, -8.5f);
             Wake(id);
-            Assert.True(crosshair.IsRespected);
+            Assert.True(InputModule.IsGamerMode);
             var room = ChannelsUtil.GetVolatileActivityChannelName(id);
             var ann = new OtherChatUser(2, room);
 
@@ -82,13 +67,13 @@ namespace SelviVio.Tests.Activities
             var strike = ann.Last<BulletStrikeVolatileData>();
             Assert.Equal(new Vector3(0, 0, 10), (Vector3)strike.StartSpeed);
             var bullet = Assert.Single(Object.FindObjectsOfType<BulletPerformer>());
-            Assert.InRange(bullet.transform.position.z, 4.5f, 5.5f);
-            Assert.Equal(1f, bullet.transform.position.y, 3);
+            Assert.InRange(bullet.transform.position.z - MainCamera.position.z, 4.5f, 5.5f);
+            Assert.Equal(MainCamera.position.y, bullet.transform.position.y, 3);
             Host.Frames(60);
             Assert.Empty(Object.FindObjectsOfType<BulletPerformer>());
             ann.Exchange();
-            var trace = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("trace"));
-            Assert.True((trace.position - new Vector3(0, 1, 8)).magnitude < 0.01f);
+            var trace = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("PaintTrace"));
+            Assert.True((trace.position - (barricade + new Vector3(0, 0, -0.5f))).magnitude < 0.01f);
             Assert.True(Vector3.Angle(Vector3.back, trace.forward) < 0.1f);
             Assert.Equal(trace.position, ((Pose)ann.Last<BulletObstacleVolatileData>().Pose).position);
 
@@ -111,7 +96,7 @@ namespace SelviVio.Tests.Activities
 
             Wake(id, false);
             avatar.GetComponentInChildren<PaintingPerformer>().enabled = false;
-            Assert.False(crosshair.IsRespected);
+            Assert.False(InputModule.IsGamerMode);
             Assert.Null(renderer.sharedMaterial.GetTexture("_SimpleDetailMap"));
         }
     }

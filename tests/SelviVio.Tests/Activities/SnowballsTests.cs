@@ -1,11 +1,7 @@
 using SelviVio.Player;
-using PrinoNo.EnumLib.Model.Data;
-using System.Collections.Generic;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Data;
 using SelviVio.Activities.Model.Data.Activities;
-using SelviVio.Activities.Model.EnumAttributes;
-using SelviVio.Activities.Modules;
 using SelviVio.Activities.Modules.Snowballs;
 using SelviVio.Activities.Modules.Snowballs.Components.Performers;
 using SelviVio.Activities.Modules.Snowballs.Model.Data;
@@ -13,7 +9,6 @@ using SelviVio.App.Modules.Character;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Services.Server;
 using SelviVio.Core.Systems.Communication;
-using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Tests.AppGame;
 using UnityEngine;
 using Xunit;
@@ -33,9 +28,9 @@ namespace SelviVio.Tests.Activities
         {
             var activities = SharedModel.GetOrInitServer<ActivitiesData>(5);
             if (wake)
-                activities.NonSleepingActivities.Add(new ActivityData { ActivityId = Scenes.SnowballsActivityId, StartServerTime = ServerService.GetServerTime() });
+                activities.NonSleepingActivities.Add(new ActivityData { ActivityId = Scenes.SnowballsId, StartServerTime = ServerService.GetServerTime() });
             else
-                activities.NonSleepingActivities.Remove(activities.FindNonSleepingActivity(Scenes.SnowballsActivityId));
+                activities.NonSleepingActivities.Remove(activities.FindNonSleepingActivity(Scenes.SnowballsId));
             CommunicationSystem.SendServerShared(activities);
             Host.Frames(6);
         }
@@ -43,16 +38,7 @@ namespace SelviVio.Tests.Activities
         [Fact]
         public void ASnowballThatHitsAnotherAttendeeScoresAndTheNextThrowWaitsForTheRecharge()
         {
-            const int id = Scenes.SnowballsActivityId;
-            // The activities' framework, until the game scene holds it.
-            GameObject framework = null;
-            if (Object.FindObjectOfType<CoreActivitiesModule>(true) == null)
-                Host.Build(() =>
-                {
-                    framework = new GameObject("Activities");
-                    framework.AddComponent<ActivityEnumContainer>()._items.Add(new EnumItem { _name = "Activity", _count = 60 });
-                    framework.AddComponent<CoreActivitiesModule>().Set("_slotsItems", new List<SlotsData>());
-                });
+            const int id = Scenes.SnowballsId;
             CommunicationSystem.SendServerActivity(new SnowballsSettingsData { ActivityId = id, DataId = 1 });
             Wake(true);
             var bo = new OtherAttendee(621);
@@ -88,9 +74,7 @@ namespace SelviVio.Tests.Activities
             Assert.True(Host.FramesUntil(() => ScoreboardModel.GetOwnVisualScore(id) == 2, 90));
 
             Wake(false);
-            bo.Publish(new ExitGameData());
-            if (framework != null)
-                Object.Destroy(framework);
+            bo.Exit();
         }
     }
 }
