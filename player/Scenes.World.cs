@@ -34,6 +34,7 @@ using SelviVio.App.Systems.Gameplay.Entities;
 using SelviVio.Core.Components.Conditions;
 using SelviVio.Core.Constants;
 using SelviVio.Core.Model.Users.Data;
+using SelviVio.Core.Model.Users.EnumAttributes;
 using SelviVio.Core.Modules.Navigation.Components;
 using SelviVio.Core.Modules.Navigation.Model.DataHolders;
 using SelviVio.Core.Modules.Navigation.Model.EnumAttributes;
@@ -71,10 +72,13 @@ namespace SelviVio.Player
         private const string StageMesh = "World/Stage/Mesh";
         private const string StageMaterial = "World/Stage/Material";
 
-        /// <summary>The names of the scene's rooms, video streams, special objects, world parts and voice zones.</summary>
+        /// <summary>The names of the scene's rooms, video streams, special objects, world parts, voice zones and the event's own roles.</summary>
         private static void WorldNames()
         {
             var names = new GameObject("Enums");
+            // The event's own roles follow the game's, from id 20 on (Scenes.Activities.cs); the ids between are unused.
+            Names<PlayerRoleEnumContainer, PlayerRoleEnumAttribute>(names, "Captain", "RedTeam", "BlueTeam", "GreenTeam", "LotteryPlayer", "LotteryWinner")
+                ._items.Insert(0, new EnumItem { _name = "Unused", _count = CaptainRole - PlayerRoleIds.Ask - 1 });
             Names<RoomEnumContainer, RoomEnumAttribute>(names, "Hall", "Stage");
             Names<VideoStreamEnumContainer, VideoStreamEnumAttribute>(names, "HallScreen");
             Names<SpecialObjectServerEnumContainer, SpecialObjectServerEnumAttribute>(names, "Banner", "Fountain");
@@ -82,9 +86,13 @@ namespace SelviVio.Player
             Names<VoiceZoneEnumContainer, VoiceZoneEnumAttribute>(names, "StageVoice");
         }
 
-        private static void Names<T, TAttribute>(GameObject holder, params string[] names)
-            where T : BaseEnumContainer<TAttribute> where TAttribute : BaseEnumAttribute, new() =>
-            holder.AddComponent<T>()._items = names.Select(n => new EnumItem { _name = n }).ToList();
+        private static T Names<T, TAttribute>(GameObject holder, params string[] names)
+            where T : BaseEnumContainer<TAttribute> where TAttribute : BaseEnumAttribute, new()
+        {
+            var container = holder.AddComponent<T>();
+            container._items = names.Select(n => new EnumItem { _name = n }).ToList();
+            return container;
+        }
 
         /// <summary>
         /// The world state that the server's shared data switches (J31): the banner and the

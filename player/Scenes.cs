@@ -194,6 +194,13 @@ namespace SelviVio.Player
             AddUnder<TutorialPopupSubview>(game, typeof(TutorialPageItem), typeof(TutorialPageItem));
             AddUnder<AdminParentSubview>(game, typeof(DebugSubview), typeof(EventSettingsSubview), typeof(PlayerRolesSubview),
                 typeof(SanctionsSubview), typeof(SpecialObjectsSubview), typeof(VideoStreamsSubview), typeof(WeatherSubview));
+            // The selected user's part waits in its container, with the role toggle that the panel copies beside itself for
+            // each role, naming each copy on its label; the toggle stays shown, as a hidden copy's label would not be found.
+            var selected = game.GetComponentInChildren<PlayerRolesSubview>(true).Get("_selectedPlayerUi");
+            Under(selected, "_container", "_buttonApply", "_buttonCopy", "_buttonHide", "_loadingHelper", "_textInfo", "_textMask", "_textName");
+            var roleToggle = SceneBuilder.Add<Toggle>(((GameObject)selected.Get("_container")).transform, true, "RoleToggle");
+            SceneBuilder.Add<TextMeshProUGUI>(roleToggle.transform, true, "Label");
+            selected.Set("_togglePrefab", roleToggle);
 
             var network = new GameObject(nameof(NetworkService)).AddComponent<NetworkService>();
             var pairType = typeof(NetworkService).GetNestedType("PrefabIdPair", BindingFlags.NonPublic);
@@ -395,11 +402,12 @@ namespace SelviVio.Player
         }
 
         /// <summary>Places the objects that the named fields hold under the given object, or the one that a field names.</summary>
-        private static void Under(Component owner, object parent, params string[] fields)
+        private static void Under(object owner, object parent, params string[] fields)
         {
-            var target = parent is string name ? Get(owner, name) : parent;
+            Transform Place(object o) => o is GameObject go ? go.transform : ((Component)o).transform;
+            var target = Place(parent is string name ? Get(owner, name) : parent);
             foreach (var field in fields)
-                ((Component)Get(owner, field)).transform.SetParent(target is GameObject go ? go.transform : ((Component)target).transform, false);
+                Place(Get(owner, field)).SetParent(target, false);
         }
 
         private static T Set<T>(this T target, string field, object value)

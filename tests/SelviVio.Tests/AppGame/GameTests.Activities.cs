@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using SelviVio.Activities.Model;
+using SelviVio.Activities.Model.Data.Activities;
+using SelviVio.Activities.Model.Enumerations;
+using SelviVio.Activities.Model.Utils;
+using SelviVio.Activities.Modules.Lottery.Components;
+using SelviVio.Activities.Modules.Lottery.Model.Data;
+using SelviVio.App.Modules.Character;
+using SelviVio.App.Screens.Common.Popups;
+using SelviVio.App.Screens.Game.Admin.Components;
+using SelviVio.App.Screens.Game.Admin.Subviews;
+using SelviVio.Core.Constants;
+using SelviVio.Core.Model.Shared;
+using SelviVio.Core.Model.Users;
+using SelviVio.Core.Services.Chat.Model.Utils;
+using SelviVio.Core.Services.Server;
+using SelviVio.Core.Systems.Communication;
+using SelviVio.Libs.SerializationLib.Model.Data.Common;
+using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
+using SelviVio.Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SelviVio.Player.Commands;
+using static SelviVio.Tests.AppGame.GameScene;
+using Object = UnityEngine.Object;
+
+namespace SelviVio.Tests.AppGame
+{
+    public partial class GameTests
+    {
+        [Fact]
+        public void TheRolesPanelFindsAUserAndGivesThemTheEventsOwnRolesTicked()
+        {
+            var eve = new OtherAttendee(621);
+            eve.Ping("Eve Stone");
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Press(KeyCode.O);
+            Run("click PlayerRolesSubview._buttonToActivateSubview");
+            var toggles = (List<Toggle>)Find<PlayerRolesSubview>().Get("_toggles");
+            // A toggle per role name, the event's own roles last; they wait with the selected user's part.
+            Assert.Equal(Scenes.LotteryWinnerRole + 1, toggles.Count);
+            Assert.DoesNotContain(toggles, t => t.gameObject.activeInHierarchy);
+
+            Run("type PlayerRolesSubview._searchPerformer._inputFieldSearch Eve");
+            Assert.True(Host.FramesUntil(() => { eve.KeepUp(); return Object.FindObjectOfType<RolesUserItem>() != null; }, 90));
+            Run("click RolesUserItem#1._button");
+            Run("on PlayerRolesSubview._toggles[Captain]");
+            Run("click PlayerRolesSubview._selectedPlayerUi._buttonApply");
+            Assert.True(Host.FramesUntil(() => { eve.KeepUp(); return UsersModel.HasPlayerRole(621, Scenes.CaptainRole); }, 30));
+            GiveRoles(0);
+            eve.Exit();
+        }
+    }
+}
