@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using SelviVio.Core.Modules.Loadings.Components;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -98,6 +99,9 @@ namespace SelviVio.Player
                 scroll.content = Child("Content", scroll.viewport).gameObject.AddComponent<RectTransform>();
             }
             Fill(component, depth + 1);
+            // A loading helper's photo sits in the photo object, which it shows once a photo is loaded and hides while there is none.
+            if (component is LoadingHelperUi && typeof(LoadingHelperUi).GetField("_rawImageFitterPhoto", Flags).GetValue(component) is Component photo)
+                photo.transform.SetParent(((GameObject)typeof(LoadingHelperUi).GetField("_gameObjectPhoto", Flags).GetValue(component)).transform, false);
             if (isPrefab) Host.MakePrefab(go);
             else if (StartsHidden(concrete)) go.SetActive(false);
             return component;

@@ -301,7 +301,10 @@ namespace SelviVio.Player
             badge.transform.SetParent(character.transform, false);
             badge.Set("_characterEntity", character);
             SceneBuilder.Fill(badge, 1);
-            ((GameObject)badge.GetType().GetField("_gameObjectBadge", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(badge)).SetActive(false);
+            // The badge's texts, photo and category sit in the badge, which shows them near and hides them afar.
+            Under(badge, "_gameObjectBadge", "_gameObjectCategory", "_loadingHelper", "_textInfo", "_textName");
+            Under(badge, "_gameObjectCategory", "_rendererCategory", "_textCategory");
+            ((GameObject)badge.Get("_gameObjectBadge")).SetActive(false);
             InteractionTrigger(character);
             return Host.MakePrefab(WiredToRoot(character.gameObject));
         }

@@ -143,6 +143,7 @@ namespace SelviVio.Tests.AppGame
             camera.position = view.transform.position + Vector3.back * 11;
             Host.Frame();
             Assert.False(view.activeSelf);
+            Assert.False(((TMP_Text)badge.Get("_textName")).gameObject.activeInHierarchy);
 
             camera.position = view.transform.position;
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = false;

@@ -157,9 +157,12 @@ namespace SelviVio.Tests.AppLaunch
             Launch.Start();
             var id = Launch.Register("fay@example.com", "secret1", "Fay");
             Firebase.Firestore.FirebaseFirestore.LoadDocuments(
-                $"{{\"accounts/{id}\": {{\"Name\": \"Fay\", \"CustomPhotoUrl\": \"https://photos.example/fay.png\"}}}}");
+                $"{{\"accounts/{id}\": {{\"Name\": \"Fay\", \"CustomPhotoUrl\": \"https://cdn.example/fb/photo.png\"}}}}");
             Launch.Auth.SignInWithEmailAndPasswordAsync("fay@example.com", "secret1").Wait();
-            Launch.Run("click SelectLanguageScreen._buttonNext", "click EventsScreen._buttonBack", "click ProfilePhotoScreen._buttonDeletePhoto");
+            Launch.Run("click SelectLanguageScreen._buttonNext", "click EventsScreen._buttonBack");
+            var photo = ((Component)Launch.Shown<ProfilePhotoScreen>().Get("_loadingHelper").Get("_rawImageFitterPhoto")).gameObject;
+            Assert.True(photo.activeInHierarchy);
+            Launch.Run("click ProfilePhotoScreen._buttonDeletePhoto");
 
             Assert.Equal("Delete your photo?", Launch.Confirm);
 
@@ -169,6 +172,7 @@ namespace SelviVio.Tests.AppLaunch
             Assert.Equal("", Launch.Document("accounts/" + id)["CustomPhotoUrl"]);
             Assert.True(((Component)profile.Get("_buttonAddPhoto")).gameObject.activeSelf);
             Assert.False(((Component)profile.Get("_buttonDeletePhoto")).gameObject.activeSelf);
+            Assert.False(photo.activeInHierarchy);
 
             Launch.Run("click ProfilePhotoScreen._buttonDeleteAccount", "click ConfirmPopupSubview._buttonYes");
 
