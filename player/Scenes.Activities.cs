@@ -440,6 +440,24 @@ namespace SelviVio.Player
             return activity;
         }
 
+        /// <summary>
+        /// On a character's avatar, while paintball runs: the paint that shows where its user was hit
+        /// this run, half of it after the first hit and all of it from the second.
+        /// </summary>
+        private static void Painting(Component character)
+        {
+            Texture2D Paint(Color32 left, Color32 right)
+            {
+                var texture = new Texture2D(2, 1);
+                texture.SetPixels32(new[] { left, right });
+                return texture;
+            }
+            var avatar = ((Component)character.Get("_avatarVisualizer")).transform;
+            var painting = Part<PaintingPerformer, PaintballActivityIdProvider>(avatar, p => p.Set("_textureDetail", Paint(Color.red, Color.red))
+                .Set("_texturesDetailMask", new List<Texture2D> { Paint(Color.white, Color.black), Paint(Color.white, Color.white) }));
+            ShownWhile(avatar, painting.gameObject, go => go.AddComponent<PaintballActivityStateCondition>());
+        }
+
         /// <summary>The timer in the hall, with its countdown on the hall's screen while it runs.</summary>
         public static TimerActivity Timer(Transform world)
         {

@@ -417,15 +417,21 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// An avatar's levels of detail (J79): its body near the camera, a simpler body beyond 15 m.
+        /// An avatar's levels of detail (J79): its skinned body near the camera, a simpler body
+        /// beyond 15 m, each with its own blank material.
         /// </summary>
         private static DistanceLodGroup AvatarLods(Component avatar)
         {
+            SkinnedMeshRenderer Body(string name)
+            {
+                var body = new GameObject(name).AddComponent<SkinnedMeshRenderer>();
+                body.transform.SetParent(avatar.transform, false);
+                body.sharedMaterial = new Material(Shader.Find("Standard"));
+                return body;
+            }
             var group = avatar.gameObject.AddComponent<DistanceLodGroup>();
-            var near = new GameObject("Body").AddComponent<MeshRenderer>();
-            var far = new GameObject("BodyFar").AddComponent<MeshRenderer>();
-            near.transform.SetParent(avatar.transform, false);
-            far.transform.SetParent(avatar.transform, false);
+            var near = Body("Body");
+            var far = Body("BodyFar");
             var data = new DistanceLodData { _distances = new[] { 15f } };
             data._subgroups.Add(new DistanceLodData.Subgroup
             {

@@ -254,7 +254,8 @@ namespace SelviVio.Player
 
         /// <summary>
         /// My character's prefab: its body (rigidbody, a resting agent, the spinner) on the root,
-        /// the click that walks it, and its features, the reactions and the selfie, off until used.
+        /// the click that walks it, its features, the reactions and the selfie, off until used, and the
+        /// paintball paint on its avatar.
         /// </summary>
         private static GameObject MyCharacter()
         {
@@ -290,10 +291,14 @@ namespace SelviVio.Player
                 features.Add(feature);
             }
             character.Set("_features", features);
+            Painting(character);
             return Host.MakePrefab(WiredToRoot(go));
         }
 
-        /// <summary>Another user's character prefab, with the badge above its head, hidden until near, and the trigger that E acts on.</summary>
+        /// <summary>
+        /// Another user's character prefab, with the badge above its head, hidden until near, the trigger
+        /// that E acts on, and the paintball paint on its avatar.
+        /// </summary>
         private static GameObject OtherCharacter()
         {
             var character = SceneBuilder.Add<OtherLocalCharacterEntity>(null);
@@ -306,6 +311,7 @@ namespace SelviVio.Player
             Under(badge, "_gameObjectCategory", "_rendererCategory", "_textCategory");
             ((GameObject)badge.Get("_gameObjectBadge")).SetActive(false);
             InteractionTrigger(character);
+            Painting(character);
             return Host.MakePrefab(WiredToRoot(character.gameObject));
         }
 

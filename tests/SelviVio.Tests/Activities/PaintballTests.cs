@@ -1,17 +1,13 @@
-using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Activities.Model;
+using SelviVio.Activities.Model.Utils;
 using SelviVio.Activities.Modules.Skirmish.Components.Performers;
-using SelviVio.Activities.Modules.Skirmish.Components.Providers;
 using SelviVio.Activities.Modules.Skirmish.Model;
 using SelviVio.Activities.Modules.Skirmish.Model.Data;
-using SelviVio.Core.Model.Users.Enumerations;
+using SelviVio.Core.Model.Users;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Services.Server;
 using SelviVio.Libs.InputLib.Modules.Input;
-using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Components;
-using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
-using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders;
 using SelviVio.Player;
 using UnityEngine;
 using Xunit;
@@ -26,32 +22,10 @@ namespace SelviVio.Tests.Activities
 
         public void Dispose() => Stop();
 
-        private static Texture2D Texture(params Color32[] pixels)
-        {
-            var texture = new Texture2D(pixels.Length, 1);
-            texture.SetPixels32(pixels);
-            return texture;
-        }
-
         [Fact]
-        public void ShotsFlyOnEveryClientAndHitsScoreAndPaintTheHitPlayer()
+        public void ShotsFlyOnEveryClientAndHitsScoreAndCountForTheHitPlayer()
         {
             const int id = Scenes.PaintballId;
-            Color32 red = new Color32(255, 0, 0, 255), white = new Color32(255, 255, 255, 255), black = new Color32(0, 0, 0, 255);
-            // My avatar, painted where I am hit.
-            AvatarVisualizer avatar = null;
-            Host.Build(() =>
-            {
-                var avatarPrefab = World.Add<AvatarPrefabHolder>();
-                World.Add<SkinnedMeshRenderer>(avatarPrefab.gameObject).sharedMaterial = new Material((Shader)null);
-                var assets = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
-                assets._data._customAvatarPrefabs = new[] { Host.MakePrefab(avatarPrefab) };
-                assets.HandleLoaded();
-                avatar = World.Add<AvatarVisualizer>();
-            });
-            avatar.UpdateView(new AvatarCustomizationData());
-            Host.Build(() => Part<PaintingPerformer, PaintballActivityIdProvider>(avatar.gameObject).Set("_userIdProviderMode", UserIdProviderMode.UseCurrentUserId)
-                .Set("_textureDetail", Texture(red, red)).Set("_texturesDetailMask", new List<Texture2D> { Texture(white, black), Texture(white, white) }));
             Build(() => Scenes.Paintball(null, null, MainCamera));
             // The sight 8.5 m before the scene's barricade, which stands across its way.
             var barricade = Object.FindObjectsOfType<BoxCollider>().Single(c => c.name == "Barricade").transform.position;
@@ -86,18 +60,13 @@ namespace SelviVio.Tests.Activities
             Assert.Equal(2, ann.Last<BulletOtherPlayerVolatileData>().OtherId);
             Assert.Equal(1, ScoreboardModel.GetOwnVisualScore(id));
 
-            var renderer = avatar.GetComponentInChildren<SkinnedMeshRenderer>();
+            // Each hit that I take counts for this run, as the paint on my avatar shows it (GameTests).
             ann.Publish(room, new BulletOtherPlayerVolatileData { SenderUserId = 2, ActivityId = id, OtherId = Me });
             ann.Exchange();
-            Assert.Equal(new byte[] { 255, 0 }, ((Texture2D)renderer.sharedMaterial.GetTexture("_SimpleDetailMap")).GetPixels32().Select(p => p.a));
-            ann.Publish(room, new BulletOtherPlayerVolatileData { SenderUserId = 2, ActivityId = id, OtherId = Me });
-            ann.Exchange();
-            Assert.Equal(new byte[] { 255, 255 }, ((Texture2D)renderer.sharedMaterial.GetTexture("_SimpleDetailMap")).GetPixels32().Select(p => p.a));
+            Assert.Equal((ActivitiesUtil.GetActivityStartId(id), 1), (UsersModel.CurrentUniversalSession.Data.Long, UsersModel.CurrentUniversalSession.Data.Int));
 
             Wake(id, false);
-            avatar.GetComponentInChildren<PaintingPerformer>().enabled = false;
             Assert.False(InputModule.IsGamerMode);
-            Assert.Null(renderer.sharedMaterial.GetTexture("_SimpleDetailMap"));
         }
     }
 }

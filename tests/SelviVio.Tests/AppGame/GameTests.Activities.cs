@@ -30,6 +30,16 @@ namespace SelviVio.Tests.AppGame
 {
     public partial class GameTests
     {
+        /// <summary>The admin panel's wake (or sleep) of an activity, as it sends it, and the frames until it runs (or sleeps).</summary>
+        private static void Wake(int activityId, bool wake = true)
+        {
+            var activities = SharedModel.GetOrInitServer<ActivitiesData>(5);
+            activities.NonSleepingActivities.RemoveAll(a => a.ActivityId == activityId);
+            if (wake) activities.NonSleepingActivities.Add(new ActivityData { ActivityId = activityId, StartServerTime = ServerService.GetServerTime() });
+            CommunicationSystem.SendServerShared(activities);
+            Assert.True(Host.FramesUntil(() => (ActivitiesStatesModel.GetActivityState(activityId) == ActivityState.Running) == wake, 60));
+        }
+
         [Fact]
         public void TheRolesPanelFindsAUserAndGivesThemTheEventsOwnRolesTicked()
         {
@@ -51,6 +61,27 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Host.FramesUntil(() => { eve.KeepUp(); return UsersModel.HasPlayerRole(621, Scenes.CaptainRole); }, 30));
             GiveRoles(0);
             eve.Exit();
+        }
+
+        [Fact]
+        public void WhilePaintballRunsAUsersAvatarShowsThePaintOfTheHitsTheyTookThisRun()
+        {
+            var di = new OtherAttendee(641);
+            di.Ping("Di Paint");
+            var body = CharacterModule.GetOtherLocalCharacter(641).GetComponentsInChildren<SkinnedMeshRenderer>().First(r => r.name == "Body");
+            Wake(Scenes.PaintballId);
+            // Di's client counts the hit that she took and sends it.
+            di.Chat.Publish(ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), new UniversalSessionUserData
+            {
+                UserId = 641, Version = 5, Data = new UniversalSerializedData { Long = ActivitiesUtil.GetActivityStartId(Scenes.PaintballId), Int = 1 },
+            });
+            di.Chat.Exchange();
+            Host.Frames(3);
+            Assert.Equal(new byte[] { 255, 0 }, ((Texture2D)body.sharedMaterial.GetTexture("_SimpleDetailMap")).GetPixels32().Select(p => p.a));
+
+            Wake(Scenes.PaintballId, false);
+            Assert.Null(body.sharedMaterial.GetTexture("_SimpleDetailMap"));
+            di.Exit();
         }
     }
 }

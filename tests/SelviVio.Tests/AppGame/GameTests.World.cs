@@ -224,7 +224,7 @@ namespace SelviVio.Tests.AppGame
             Assert.Contains(bots, b => !starts.Contains(b.transform.position));
             Assert.All(bots, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 3 && Mathf.Abs(b.transform.position.z + 6) <= 3));
             // Each avatar shows the one body of its distance from the main camera.
-            Assert.All(bots, b => Assert.Single(b.GetComponentsInChildren<MeshRenderer>(), r => r.name.StartsWith("Body") && !r.forceRenderingOff));
+            Assert.All(bots, b => Assert.Single(b.GetComponentsInChildren<SkinnedMeshRenderer>(), r => r.name.StartsWith("Body") && !r.forceRenderingOff));
         }
 
         [Fact]
