@@ -54,6 +54,7 @@ using SelviVio.Activities.Modules.Timer.Components;
 using SelviVio.Activities.Modules.Timer.Entities;
 using SelviVio.Activities.Screens.Subviews.Activities;
 using SelviVio.Activities.Screens.Subviews.Activities.Items;
+using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
@@ -97,6 +98,9 @@ namespace SelviVio.Player
 
         /// <summary>The event's own roles that the activities name, after the game's built-in ones.</summary>
         public const int CaptainRole = 20, RedTeamRole = 21, BlueTeamRole = 22, GreenTeamRole = 23, LotteryPlayerRole = 24, LotteryWinnerRole = 25;
+
+        /// <summary>The lottery's special object, whose name follows the banner's and the fountain's.</summary>
+        public const int LotteryObjectId = 3;
 
         /// <summary>The place where the gathering's items appear: the garden's ground, not shown on the map.</summary>
         public const int GatheringPlaceId = 4;
@@ -401,7 +405,10 @@ namespace SelviVio.Player
             return activity;
         }
 
-        /// <summary>The lottery in the hall: its draw is held by the activities admin, and its board shows the winner.</summary>
+        /// <summary>
+        /// The lottery in the hall: a special object that the admin switches on for everyone (J50),
+        /// which then starts a draw that the SuperAdmin holds; its board shows the winner.
+        /// </summary>
         public static LotteryEntity Lottery(Transform world)
         {
             var board = Put<LotteryVisualizer>(world, v =>
@@ -411,8 +418,11 @@ namespace SelviVio.Player
                 crown.SetActive(false);
                 v.Set("_gameObjectsToShowWhenFinish", new List<GameObject> { crown });
             }, "LotteryBoard");
-            return Put<LotteryEntity>(world, l => l.Set("_lotteryPlayerRoleId", LotteryPlayerRole).Set("_lotteryWinnerRoleId", LotteryWinnerRole)
-                .Set("_lotteryAdminRoleId", PlayerRoleIds.ActivitiesAdmin).Set("_lotteryVisualizers", new List<LotteryVisualizer> { board }));
+            var draw = SpecialObject("Lottery", Vector3.zero, LotteryObjectId, 0, SpecialObjectData.ActivationMode.Server, world);
+            var lottery = Put<LotteryEntity>(draw.transform, l => l.Set("_lotteryPlayerRoleId", LotteryPlayerRole).Set("_lotteryWinnerRoleId", LotteryWinnerRole)
+                .Set("_lotteryAdminRoleId", PlayerRoleIds.SuperAdmin).Set("_lotteryVisualizers", new List<LotteryVisualizer> { board }));
+            draw.SetActive(false);
+            return lottery;
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace SelviVio.Player
                 ._items.Insert(0, new EnumItem { _name = "Unused", _count = CaptainRole - PlayerRoleIds.Ask - 1 });
             Names<RoomEnumContainer, RoomEnumAttribute>(names, "Hall", "Stage");
             Names<VideoStreamEnumContainer, VideoStreamEnumAttribute>(names, "HallScreen");
-            Names<SpecialObjectServerEnumContainer, SpecialObjectServerEnumAttribute>(names, "Banner", "Fountain");
+            Names<SpecialObjectServerEnumContainer, SpecialObjectServerEnumAttribute>(names, "Banner", "Fountain", "Lottery");
             Names<WorldPartEnumContainer, WorldPartEnumAttribute>(names, "HallDecor", "StageSet");
             Names<VoiceZoneEnumContainer, VoiceZoneEnumAttribute>(names, "StageVoice");
         }
@@ -122,15 +122,17 @@ namespace SelviVio.Player
             group.AddComponent<WorldPartsGroupHolder>()._data = new WorldPartsGroupData { _conditions = conditions, _worldParts = { id } };
         }
 
-        private static void SpecialObject(string name, Vector3 position, int serverId, int localId, SpecialObjectData.ActivationMode mode)
+        private static GameObject SpecialObject(string name, Vector3 position, int serverId, int localId, SpecialObjectData.ActivationMode mode, Transform parent = null)
         {
             var go = new GameObject(name);
-            go.transform.position = position;
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position;
             go.AddComponent<MeshRenderer>();
             go.AddComponent<SpecialObjectHolder>()._data = new SpecialObjectData
             {
                 _gameObject = go, _specialObjectServerId = serverId, _specialObjectLocalId = localId, _activationMode = mode,
             };
+            return go;
         }
 
         /// <summary>

@@ -64,6 +64,37 @@ namespace SelviVio.Tests.AppGame
         }
 
         [Fact]
+        public void TheLotterySwitchedOnRunsTheAdminsDrawAndAWinningCandidateSwapsTheirRole()
+        {
+            var bob = new OtherAttendee(631);
+            bob.Ping("Bob Lot");
+            var board = Find<LotteryVisualizer>();
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Press(KeyCode.O);
+            Run("click SpecialObjectsSubview._buttonToActivateSubview");
+            Run("on SpecialObjectItem#3._toggle");
+            Assert.True(Host.FramesUntil(() => { bob.Chat.Exchange(); return bob.Chat.Last<RequestCandidatesData>() != null; }, 30 * 13));
+            bob.EnterLottery();
+            Assert.True(Host.FramesUntil(() => { bob.Chat.Exchange(); return bob.Chat.Last<LotteryWinnerData>() != null; }, 30 * 3));
+            Host.Frames(30 * 6);
+            Assert.Equal("Bob Lot", board.GetComponentInChildren<Text>().text);
+
+            // Bob holds a draw in which I take part and win.
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin | 1L << Scenes.LotteryPlayerRole);
+            bob.Chat.Publish(ChannelsUtil.GetVolatileSharedChannelName(), new RequestCandidatesData { SenderUserId = 631, RandomRange = 1 });
+            Assert.True(Host.FramesUntil(() => { bob.Chat.Exchange(); return bob.Chat.Last<LotteryCandidateData>() != null; }, 10));
+            bob.Chat.Publish(ChannelsUtil.GetVolatileSharedChannelName(), new LotteryWinnerData { SenderUserId = 631, WinnerUserId = Me, WinnerName = "Ann Lee" });
+            Assert.True(Host.FramesUntil(() => UsersModel.HasCurrentPlayerRole(Scenes.LotteryWinnerRole), 30 * 7));
+            Assert.False(UsersModel.HasCurrentPlayerRole(Scenes.LotteryPlayerRole));
+            Assert.True(BasicPopups.Message.gameObject.activeSelf);
+
+            Run("off SpecialObjectItem#3._toggle");
+            Assert.True(Host.FramesUntil(() => !board.gameObject.activeSelf, 10));
+            GiveRoles(0);
+            bob.Exit();
+        }
+
+        [Fact]
         public void WhilePaintballRunsAUsersAvatarShowsThePaintOfTheHitsTheyTookThisRun()
         {
             var di = new OtherAttendee(641);
