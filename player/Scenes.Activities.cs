@@ -90,11 +90,12 @@ namespace SelviVio.Player
         {
             "None", "BusinessCards", "GreetingCards", "PicturesPoll", "MatrixPoll", "DiagramPoll", "TablePoll", "FigureColorPoll",
             "FinalTest", "Theme", "Presentation", "Contest", "Flipchart", "Gathering", "Paintball", "Snowballs", "Timer", "SponsorStand",
+            "TeamDiagramPoll", "TeamTablePoll",
         };
 
         public const int BusinessCardsId = 1, GreetingCardsId = 2, PicturesPollId = 3, MatrixPollId = 4, DiagramPollId = 5, TablePollId = 6,
             FigureColorPollId = 7, FinalTestId = 8, ThemeId = 9, PresentationId = 10, ContestId = 11, FlipchartId = 12, GatheringId = 13,
-            PaintballId = 14, SnowballsId = 15, TimerId = 16, SponsorStandId = 17;
+            PaintballId = 14, SnowballsId = 15, TimerId = 16, SponsorStandId = 17, TeamDiagramPollId = 18, TeamTablePollId = 19;
 
         /// <summary>The event's own roles that the activities name, after the game's built-in ones.</summary>
         public const int CaptainRole = 20, RedTeamRole = 21, BlueTeamRole = 22, GreenTeamRole = 23, LotteryPlayerRole = 24, LotteryWinnerRole = 25;
@@ -224,8 +225,11 @@ namespace SelviVio.Player
                     .Set("_results", new List<string> { "Planner", "Explorer" });
             });
             var diagram = Activity<DiagramPollActivity>(world, DiagramPollId, a => a.Set("_prefabSettings", SettingsPrefab<DiagramPollSettingsItem>()));
-            var table = Activity<TablePollActivity>(world, TablePollId, a => a.Set("_prefabSettings", SettingsPrefab<TablePollSettingsItem>())
-                .Set("_gameObjectQuestionsContainer", Questions(a.transform, ("How many halls has the expo?", 2f, new[] { 0 }), ("Which day is the keynote?", 3f, new[] { 1 }))));
+            var table = TablePoll(world, TablePollId, false);
+            // Their team variants: the captain answers for the team.
+            var teamDiagram = Activity<DiagramPollActivity>(world, TeamDiagramPollId, a => a.Set("_prefabSettings", SettingsPrefab<DiagramPollSettingsItem>())
+                .Set("_isForTeam", true).Set("_playerRoleCaptain", CaptainRole));
+            var teamTable = TablePoll(world, TeamTablePollId, true);
             var sprites = new List<Sprite> { Blank(), Blank() };
             var colors = new List<Color> { Color.red, Color.blue };
             var figureColor = Activity<FigureColorPollActivity>(world, FigureColorPollId, a => a.Set("_prefabSettings", SettingsPrefab<FigureColorPollSettingsItem>())
@@ -240,14 +244,27 @@ namespace SelviVio.Player
             Activity<ThemeActivity>(world, ThemeId, a => a.Set("_prefabSettings", SettingsPrefab<ThemeSettingsItem>())
                 .Set("_groups", new List<int> { RedTeamRole, BlueTeamRole, GreenTeamRole }));
 
-            var team = Put<TeamFigureColorPollActivator>(figureColor.transform);
-            ShownWhile(figureColor.transform, team.gameObject, Running(FigureColorPollId));
+            var teams = new List<int> { RedTeamRole, BlueTeamRole, GreenTeamRole };
+            TeamActivator<TeamDiagramPollActivator>(teamDiagram.transform, TeamDiagramPollId, teams);
+            TeamActivator<TeamTablePollActivator>(teamTable.transform, TeamTablePollId, teams);
+            TeamActivator<TeamFigureColorPollActivator>(figureColor.transform, FigureColorPollId, teams);
             PollResults<DiagramVisualizerItem>(diagram.transform, DiagramPollId);
             PollResults<TableVisualizerItem>(table.transform, TablePollId);
+            PollResults<DiagramVisualizerItem>(teamDiagram.transform, TeamDiagramPollId, v => v.Set("_teams", teams));
+            PollResults<TableVisualizerItem>(teamTable.transform, TeamTablePollId, v => v.Set("_teams", teams));
             PollResults<FigureColorVisualizerItem>(figureColor.transform, FigureColorPollId,
                 v => v.Set("_groups", new List<int> { RedTeamRole, BlueTeamRole }).Set("_sprites", sprites).Set("_colors", colors));
             return Put<PollsHudSubview>(hud);
         }
+
+        private static TablePollActivity TablePoll(Transform world, int id, bool isForTeam) =>
+            Activity<TablePollActivity>(world, id, a => a.Set("_prefabSettings", SettingsPrefab<TablePollSettingsItem>())
+                .Set("_isForTeam", isForTeam).Set("_playerRoleCaptain", isForTeam ? CaptainRole : 0)
+                .Set("_gameObjectQuestionsContainer", Questions(a.transform, ("How many halls has the expo?", 2f, new[] { 0 }), ("Which day is the keynote?", 3f, new[] { 1 }))));
+
+        /// <summary>A team poll's activator, on for the teams' members while the poll runs: it starts the poll for them.</summary>
+        private static void TeamActivator<T>(Transform activity, int id, List<int> teams) where T : Component =>
+            ShownWhile(activity, Put<T>(activity).gameObject, Running(id), go => go.AddComponent<AnyPlayerRoleCondition>().Set("_ids", teams));
 
         /// <summary>A poll's results screen, shown while the poll runs.</summary>
         private static void PollResults<T>(Transform activity, int id, Action<T> set = null) where T : Component

@@ -100,6 +100,23 @@ namespace SelviVio.Tests.Activities
         }
 
         [Fact]
+        public void TeamDiagramAndTablePollsOpenForTheTeamsWhoseCaptainAnswersForThem()
+        {
+            Wake(Scenes.TeamDiagramPollId);
+            Assert.False(_hud.Field<Component>("_diagramPollPopupSubview").gameObject.activeSelf);
+            Wake(Scenes.TeamDiagramPollId, false);
+
+            ChangeMyRoles(BitMaskUtil.Add(BitMaskUtil.Add(0, Scenes.CaptainRole), Scenes.GreenTeamRole));
+            Wake(Scenes.TeamDiagramPollId);
+            Answer(Shown<DiagramPollPopupSubview>("_diagramPollPopupSubview"), 0);
+            _ann.Exchange();
+            Assert.NotNull(_ann.Last<FinishAnswersVolatileData>());
+            Wake(Scenes.TeamDiagramPollId, false);
+            Wake(Scenes.TeamTablePollId);
+            Shown<TablePollPopupSubview>("_tablePollPopupSubview");
+        }
+
+        [Fact]
         public void TeamCaptainPicksFigureAndColourForTheTeamAndEachTeamGetsItsCard()
         {
             const int id = Scenes.FigureColorPollId, captain = Scenes.CaptainRole, red = Scenes.RedTeamRole, blue = Scenes.BlueTeamRole;
