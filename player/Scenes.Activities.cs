@@ -380,7 +380,10 @@ namespace SelviVio.Player
                         Put<Button>(side, b => b.gameObject.AddComponent<FlipchartCard>(), card);
                     return side;
                 }
-                a.Set("_prefabSettings", SettingsPrefab<FlipchartCustomViewSettings>(s => Options(s, "_dropdownInitialPosition", "Left", "Right")))
+                var settings = SettingsPrefab<FlipchartCustomViewSettings>(s => Options(s, "_dropdownInitialPosition", "Left", "Right"));
+                // The selected card's editors sit in the part that the panel shows once a card is selected.
+                Under(settings.GetComponent<FlipchartCustomViewSettings>(), "_selectedCardEditingElements", "_textSelectedCardContent", "_colorSelectorItem", "_dropdownInitialPosition");
+                a.Set("_prefabSettings", settings)
                     .Set("_question", "Sort them").Set("_leftCards", Side("LeftCards", "Late delivery", "New supplier")).Set("_rightCards", Side("RightCards", "Price rise"))
                     .Set("_spritesBackgrounds", new[] { Blank() });
             });

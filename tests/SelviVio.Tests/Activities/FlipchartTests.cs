@@ -80,9 +80,12 @@ namespace SelviVio.Tests.Activities
             Host.Frame();
             var sent = 0;
             item.OnSendingSuccess += () => sent++;
+            var cardText = item.Field<TMP_InputField>("_textSelectedCardContent");
+            Assert.False(cardText.gameObject.activeInHierarchy);
 
             item.Field<TMP_InputField>("_textOptionalQuestion").text = "Sort the risks";
             item.Click("_buttonAddNewCard");
+            Assert.True(cardText.gameObject.activeInHierarchy);
             item.Field<TMP_InputField>("_textSelectedCardContent").text = "Late delivery";
             item.Field<TMP_Dropdown>("_dropdownInitialPosition").value = 1;
             item.Click("_buttonSend");
