@@ -98,7 +98,7 @@ namespace SelviVio.Player
             PaintballId = 14, SnowballsId = 15, TimerId = 16, SponsorStandId = 17, TeamDiagramPollId = 18, TeamTablePollId = 19;
 
         /// <summary>The event's own roles that the activities name, after the game's built-in ones.</summary>
-        public const int CaptainRole = 20, RedTeamRole = 21, BlueTeamRole = 22, GreenTeamRole = 23, LotteryPlayerRole = 24, LotteryWinnerRole = 25;
+        public const int CaptainRole = 12, RedTeamRole = 13, BlueTeamRole = 14, GreenTeamRole = 15, LotteryPlayerRole = 16, LotteryWinnerRole = 17;
 
         /// <summary>The lottery's special object, whose name follows the banner's and the fountain's.</summary>
         public const int LotteryObjectId = 3;

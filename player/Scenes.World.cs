@@ -76,9 +76,8 @@ namespace SelviVio.Player
         private static void WorldNames()
         {
             var names = new GameObject("Enums");
-            // The event's own roles follow the game's, from id 20 on (Scenes.Activities.cs); the ids between are unused.
-            Names<PlayerRoleEnumContainer, PlayerRoleEnumAttribute>(names, "Captain", "RedTeam", "BlueTeam", "GreenTeam", "LotteryPlayer", "LotteryWinner")
-                ._items.Insert(0, new EnumItem { _name = "Unused", _count = CaptainRole - PlayerRoleIds.Ask - 1 });
+            // The event's own roles follow the game's (Scenes.Activities.cs).
+            Names<PlayerRoleEnumContainer, PlayerRoleEnumAttribute>(names, "Captain", "RedTeam", "BlueTeam", "GreenTeam", "LotteryPlayer", "LotteryWinner");
             Names<RoomEnumContainer, RoomEnumAttribute>(names, "Hall", "Stage");
             Names<VideoStreamEnumContainer, VideoStreamEnumAttribute>(names, "HallScreen");
             Names<SpecialObjectServerEnumContainer, SpecialObjectServerEnumAttribute>(names, "Banner", "Fountain", "Lottery");
