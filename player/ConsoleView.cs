@@ -145,10 +145,11 @@ namespace SelviVio.Player
             var state = animator == null ? "" : $", {(CharacterState)animator.GetInteger(AnimationParameters.PlayerStateId)}";
             var reactions = string.Join(" ", me.GetComponentsInChildren<BaseFeature>().Select(f => f._kind));
             return string.Format(CultureInfo.InvariantCulture,
-                "[world] me at ({0:0}, {1:0}, {2:0}) facing {10:0} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees, {9} bots{11}",
+                "[world] me at ({0:0.0}, {1:0.0}, {2:0.0}) facing {10:0} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees{12}, {9} bots{11}",
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
                 reactions.Length > 0 ? ", reacting " + reactions : "", CharacterModule.GetOtherLocalCharacters().Count(),
-                Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "");
+                Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "",
+                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", o.Position.x, o.Position.y, o.Position.z))));
         }
 
         /// <summary>

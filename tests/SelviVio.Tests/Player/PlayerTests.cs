@@ -81,16 +81,22 @@ namespace SelviVio.Tests.Player
             Assert.Contains("_textName: \"Bob\", _textChannel: \"Global\", _textMessage: \"Hello Ann\"", output.Substring(output.LastIndexOf("> attendee Bob say", StringComparison.Ordinal)));
         }
 
+        /// <summary>The README's second example: a second start resumes ann's session, and on the private event she wakes a poll and answers it.</summary>
         [Fact]
-        public void ASecondStartResumesTheSignedInSession()
+        public void ASecondStartResumesTheSessionAndTheAdminWakesAPollThatSheAnswers()
         {
             var folder = FreshData.NewFolder();
             Play(folder, SignUp);
 
-            var output = Play(folder, "wait 1", "click SelectLanguageScreen._buttonNext");
-            var next = output.Substring(output.LastIndexOf("> click", StringComparison.Ordinal));
-            Assert.Contains("[screen] EventsScreen", next);
+            var output = Play(folder,
+                "wait 1", "click SelectLanguageScreen._buttonNext", "wait 1", "on EventsScreen._toggleEvents", "click EventItem#1._buttonGo", "wait 2",
+                "on BadgeScreen._togglePolicy", "click BadgeScreen._buttonNext", "choose BadgeScreen._dropdownCategory 1", "click BadgeScreen._buttonNext", "wait 2",
+                "click WardrobePopupSubview._buttonNext", "wait 13",
+                "key O", "click ActivitiesAdminSubview#1._buttonToActivateSubview", "click ActivityItem#3._buttonWakeUp", "click PictureAnswerItem#2._button");
             Assert.DoesNotContain("WelcomeScreen", output);
+            Assert.Contains("_textName: \"Partners Meetup\"", output);
+            Assert.Contains("[popup] PicturesPollPopupSubview", output.Substring(output.LastIndexOf("> click ActivityItem#3", StringComparison.Ordinal)));
+            Assert.Contains("_textResult: \"Bold\"", output.Substring(output.LastIndexOf("> click PictureAnswerItem#2", StringComparison.Ordinal)));
         }
     }
 }
