@@ -11,6 +11,7 @@ using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Components.Common;
 using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Modules.Character.Model.Enumerations;
+using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.App.Screens.Common;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Core.Modules.Navigation;
@@ -149,7 +150,19 @@ namespace SelviVio.Player
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
                 reactions.Length > 0 ? ", reacting " + reactions : "", CharacterModule.GetOtherLocalCharacters().Count(),
                 Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "",
-                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", o.Position.x, o.Position.y, o.Position.z))));
+                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", o.Position.x, o.Position.y, o.Position.z))))
+                + Scenery();
+        }
+
+        /// <summary>The special objects and world parts shown, and the sky's colour.</summary>
+        private static string Scenery()
+        {
+            var shown = Object.FindObjectsOfType<SpecialObjectHolder>(true).Select(h => h._data._gameObject)
+                .Concat(Object.FindObjectsOfType<WorldPartHolder>(true).Select(h => h._data._gameObject))
+                .Where(go => go != null && go.activeInHierarchy).Select(go => go.name);
+            var sky = RenderSettings.skybox == null ? "" : string.Format(CultureInfo.InvariantCulture, "; sky ({0:0.00}, {1:0.00}, {2:0.00})",
+                RenderSettings.skybox.color.r, RenderSettings.skybox.color.g, RenderSettings.skybox.color.b);
+            return "; shown: " + string.Join(", ", shown) + sky;
         }
 
         /// <summary>
@@ -186,8 +199,10 @@ namespace SelviVio.Player
 
         /// <summary>The texts shown on the other attendees' avatars (their badges), quoted.</summary>
         private static string Badges() =>
-            string.Join(" ", CharacterModule.GetOtherLocalCharacters().SelectMany(o => o.GetComponentsInChildren<TMP_Text>())
-                .Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => $"\"{t.text}\""));
+            string.Join(" ", CharacterModule.GetOtherLocalCharacters()
+                .SelectMany(o => o.GetComponentsInChildren<TMP_Text>().Where(t => t.enabled).Select(t => t.text)
+                    .Concat(o.GetComponentsInChildren<Text>().Where(t => t.enabled).Select(t => t.text)))
+                .Where(t => !string.IsNullOrEmpty(t)).Select(t => $"\"{t}\""));
 
         /// <summary>A plain serializable object of the game's, whose fields the scene sets as a component's.</summary>
         public static bool IsPlain(System.Type type) =>

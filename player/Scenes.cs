@@ -229,7 +229,7 @@ namespace SelviVio.Player
             // The main camera renders what the watcher sees, so it stands at the watcher's pose.
             var watcher = GameCamera(null, CameraKind.Watcher).transform;
             foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
-                if (kind != CameraKind.Watcher) GameCamera(kind == CameraKind.Main ? watcher : null, kind);
+                if (kind != CameraKind.Watcher && kind != CameraKind.My) GameCamera(kind == CameraKind.Main ? watcher : null, kind);
             foreach (var module in new[] { typeof(InputModule), typeof(NavigationModule), typeof(CamerasModule), typeof(TriggeringSystem) })
                 SceneBuilder.Add(module, null);
             SceneBuilder.Add<CullingModule>(null).Set("_shaderOcclusion", Shader.Find("Hidden/PrinoNo/Occlusion"));
@@ -265,6 +265,11 @@ namespace SelviVio.Player
             var character = go.AddComponent<MyLocalCharacterEntity>().Set("_rigidbody", go.AddComponent<Rigidbody>()).Set("_navMeshAgent", agent);
             go.AddComponent<Spinner>();
             FloorWalker(go, agent);
+            // My own camera, held at arm's length and turned to me: the selfie's, and the one that
+            // others' badges measure their distance from.
+            var mine = GameCamera(go.transform, CameraKind.My).transform;
+            mine.localPosition = new Vector3(0.3f, 1.5f, 0.8f);
+            mine.localRotation = Quaternion.Euler(0, 180, 0);
             SceneBuilder.Fill(character, 0);
             var features = new List<BaseFeature>();
             foreach (FeatureKind kind in Enum.GetValues(typeof(FeatureKind)))

@@ -108,15 +108,16 @@ namespace UnityEngine
     /// <summary>Partial so that the rendering stand-in can add renderPipeline (a RenderPipelineAsset).</summary>
     public static partial class QualitySettings
     {
-        private static int _level = 5;
+        /// <summary>The standalone player keeps the chosen level in its prefs, so it stays from run to run.</summary>
+        private const string LevelKey = "UnityGraphicsQuality";
 
         /// <summary>Unity's six default levels; the last (Ultra) is the default for a desktop player.</summary>
         public static string[] names { get; set; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 
-        public static int GetQualityLevel() => _level;
+        public static int GetQualityLevel() => PlayerPrefs.GetInt(LevelKey, names.Length - 1);
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) =>
-            _level = Mathf.Clamp(index, 0, names.Length - 1);
+            PlayerPrefs.SetInt(LevelKey, Mathf.Clamp(index, 0, names.Length - 1));
 
         public static int antiAliasing { get; set; }
         public static ColorSpace activeColorSpace => ColorSpace.Linear;

@@ -127,29 +127,32 @@ namespace SelviVio.Tests.AppGame
         }
 
         [Fact]
-        public void ABadgeShowsAboveAUserWithinTenMetresOfMyCameraWhileBadgesAreOn()
+        public void ABadgeShowsAboveAUserWithinTenMetresOfMeWhileBadgesAreOn()
         {
             var di = new OtherAttendee(604);
             di.Ping("Di Ross");
             var badge = CharacterModule.GetOtherLocalCharacter(604).GetComponentInChildren<BadgePerformer>();
             var view = (GameObject)badge.Get("_gameObjectBadge");
-            var camera = CamerasModule.GetCameraData(CameraKind.My)._transform;
+            // My own camera, which badges measure from, is the one I hold.
+            var me = CharacterModule.GetMyLocalCharacter().transform;
+            var start = me.position;
 
-            camera.position = view.transform.position + Vector3.back * 9;
+            me.position = view.transform.position + Vector3.back * 8;
             Host.Frame();
             Assert.True(view.activeSelf);
             Assert.Equal("Di Ross", ((TMP_Text)badge.Get("_textName")).text);
 
-            camera.position = view.transform.position + Vector3.back * 11;
+            me.position = view.transform.position + Vector3.back * 12;
             Host.Frame();
             Assert.False(view.activeSelf);
             Assert.False(((TMP_Text)badge.Get("_textName")).gameObject.activeInHierarchy);
 
-            camera.position = view.transform.position;
+            me.position = view.transform.position;
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = false;
             Host.Frame();
             Assert.False(view.activeSelf);
             LocalModel.GetOrInit<GameSettingsData>().AreBadgesEnabled = true;
+            me.position = start;
             di.Exit();
         }
 
