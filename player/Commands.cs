@@ -157,6 +157,8 @@ namespace SelviVio.Player
                 value = field.GetValue(value);
                 if (step.Contains('[')) value = Element((IList)value, step.Substring(step.IndexOf('[') + 1).TrimEnd(']'));
             }
+            // An item that is clicked is clicked through the button on its object.
+            if (!(value is T) && value is Component item && item.GetComponent<T>() is T own) value = own;
             if (!(value is T control)) throw new ArgumentException($"{name} is not a {typeof(T).Name}");
             if (!ConsoleView.Shows(control)) throw new ArgumentException($"{name} is not shown");
             if (toSet && control is Selectable selectable && !selectable.IsInteractable()) throw new ArgumentException($"{name} is disabled");

@@ -9,6 +9,7 @@ using PrinoNo.AssFramework.App.Screens;
 using SelviVio.App.Constants;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Components.Common;
+using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Modules.Character.Components.Common.Features;
 using SelviVio.App.Modules.Character.Model.Enumerations;
 using SelviVio.App.Modules.World.Model.DataHolders;
@@ -36,6 +37,7 @@ namespace SelviVio.Player
         private static readonly Dictionary<System.Type, List<FieldInfo>> FieldsByType = new Dictionary<System.Type, List<FieldInfo>>();
         private static string _last = string.Empty;
         private static string _lastWorld = string.Empty;
+        private static string _lastBoards = string.Empty;
 
         public static void PrintIfChanged(bool force = false)
         {
@@ -43,6 +45,8 @@ namespace SelviVio.Player
             if (force || view != _last) System.Console.WriteLine(_last = view);
             var world = World();
             if (world != null && (force || world != _lastWorld)) System.Console.WriteLine(_lastWorld = world);
+            var boards = Boards();
+            if (boards != null && (force || boards != _lastBoards)) System.Console.WriteLine(_lastBoards = boards);
         }
 
         /// <summary>The shown screens and subviews.</summary>
@@ -58,15 +62,18 @@ namespace SelviVio.Player
         public static List<(string name, MonoBehaviour view)> Named()
         {
             var views = new List<(MonoBehaviour view, List<MonoBehaviour> items)>();
+            var world = new List<MonoBehaviour>();
             foreach (var root in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null))
-                Walk(root, null, null, views);
+                Walk(root, null, null, views, world);
+            // What the scene shows in the world itself (boards, screens), listed after the views.
+            if (world.Count > 0) views.Add((null, world));
             var named = new List<(string, MonoBehaviour)>();
             var counts = new Dictionary<System.Type, int>();
             foreach (var (view, items) in views)
             {
-                var type = view.GetType();
-                var same = views.Count(v => v.view.GetType() == type);
-                named.Add((same > 1 ? $"{type.Name}#{Count(counts, type)}" : type.Name, view));
+                var type = view?.GetType();
+                var same = views.Count(v => v.view?.GetType() == type);
+                if (view != null) named.Add((same > 1 ? $"{type.Name}#{Count(counts, type)}" : type.Name, view));
                 foreach (var item in items)
                     named.Add(($"{item.GetType().Name}#{Count(counts, item.GetType())}", item));
             }
@@ -76,7 +83,7 @@ namespace SelviVio.Player
         private static int Count(Dictionary<System.Type, int> counts, System.Type type) =>
             counts[type] = counts.TryGetValue(type, out var n) ? n + 1 : 1;
 
-        private static void Walk(Transform transform, List<MonoBehaviour> items, HashSet<object> held, List<(MonoBehaviour, List<MonoBehaviour>)> views)
+        private static void Walk(Transform transform, List<MonoBehaviour> items, HashSet<object> held, List<(MonoBehaviour, List<MonoBehaviour>)> views, List<MonoBehaviour> world)
         {
             var shown = transform.gameObject.activeInHierarchy;
             foreach (var component in transform.GetComponents<MonoBehaviour>())
@@ -94,9 +101,15 @@ namespace SelviVio.Player
                 {
                     items.Add(component);
                 }
+                else if (shown && items == null && IsItem(component) && held?.Contains(component) != true && Controls(component).Any() &&
+                         component.GetComponentInParent<BaseLocalCharacterEntity>() == null)
+                {
+                    world.Add(component);
+                    held = Held(component, held ?? new HashSet<object>(), 0);
+                }
             }
             foreach (Transform child in transform)
-                Walk(child, items, held, views);
+                Walk(child, items, held, views, world);
         }
 
         /// <summary>The game's components that a view's fields hold, directly or through a helper's, which are listed as its controls.</summary>
@@ -120,7 +133,7 @@ namespace SelviVio.Player
         private static string Describe()
         {
             var text = new StringBuilder();
-            foreach (var (name, view) in Named())
+            foreach (var (name, view) in Named().Where(n => !InTheWorld(n.view)))
             {
                 if (IsView(view))
                 {
@@ -135,6 +148,16 @@ namespace SelviVio.Player
             }
             return text.Length == 0 ? "[nothing shown]" : text.ToString().TrimEnd();
         }
+
+        /// <summary>What the scene shows in the world itself (boards, screens), printed apart as it changes on its own.</summary>
+        private static string Boards()
+        {
+            var boards = Named().Where(n => InTheWorld(n.view)).Select(n => $"    {n.name}: {string.Join(", ", Controls(n.view))}").ToList();
+            return boards.Count == 0 ? null : "[in the world]\n" + string.Join("\n", boards);
+        }
+
+        private static bool InTheWorld(MonoBehaviour item) =>
+            !IsView(item) && item.GetComponentInParent<BaseScreen>(true) == null && item.GetComponentInParent<BaseSubview>(true) == null;
 
         /// <summary>My avatar: where it is, the camera, its state and reactions, and who is near; null before the game scene.</summary>
         private static string World()
@@ -233,6 +256,7 @@ namespace SelviVio.Player
                 case BaseTextLocalizer localizer: return Quoted(Label(localizer))?.Trim();
                 case Transform _: return null;
                 default:
+                    if (control.GetComponent<Button>() is Button own) return Value(own);
                     var raw = control.GetComponentsInChildren<RawImage>().FirstOrDefault(i => i.enabled && i.texture != null);
                     return raw == null ? null : Value(raw);
             }
