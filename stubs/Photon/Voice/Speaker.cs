@@ -1,6 +1,6 @@
 // Stand-in for Photon Voice's Speaker, which plays the voice of one remote player (Actor), and
-// WebRtcAudioDsp, the audio processing settings of the recorder. No audio is processed: with no
-// remote client a Speaker stays unlinked (Actor null, not playing).
+// WebRtcAudioDsp, the audio processing settings of the recorder. No audio is processed: a Speaker
+// plays while VoiceConnection keeps it linked to another user's Actor.
 using System;
 using Photon.Realtime;
 using UnityEngine;
