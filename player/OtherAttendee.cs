@@ -1,4 +1,5 @@
 using System.Linq;
+using Photon.Voice.Unity;
 using SelviVio.Activities.Modules.Contacts.Model.Data;
 using SelviVio.Activities.Modules.Lottery.Model.Data;
 using SelviVio.Core.Model.Shared;
@@ -19,6 +20,7 @@ namespace SelviVio.Player
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
     /// (pings of its session data, private data to a user, messages, cards, voice events, a
     /// lottery answer) and receives room 1's data, the shared data and its private data.
+    /// It joins the voice chats that it is told to, as another user of the voice server.
     /// </summary>
     public sealed class OtherAttendee
     {
@@ -35,6 +37,9 @@ namespace SelviVio.Player
         private long _roles;
         private float _nextPing;
         private int _answered;
+        /// <summary>The voice chat that it is in, or null; and when its game leaves it while no one else is in it.</summary>
+        private string _voiceRoom;
+        private float _leaveEmptyVoiceAt;
 
         public OtherAttendee(int id)
         {
@@ -43,8 +48,8 @@ namespace SelviVio.Player
                 ChannelsUtil.GetVolatileSharedChannelName());
         }
 
-        /// <summary>The ping that CommunicationSystem sends every interval, with newer versions each time.</summary>
-        public void Ping(string name, string voiceChatName = "", int roomId = 1)
+        /// <summary>The ping that CommunicationSystem sends every interval, with newer versions each time; its voice chat's name unless another is given.</summary>
+        public void Ping(string name, string voiceChatName = null, int roomId = 1)
         {
             _version++;
             _name = name;
@@ -58,7 +63,7 @@ namespace SelviVio.Player
                 Avatar = Stored(new AvatarUserData()),
                 Sit = Stored(new SitData()),
                 RoomArea = Stored(new RoomAreaData { RoomId = roomId, AreaIndex = AreaIndex }),
-                VoiceChat = Stored(new VoiceChatData { VoiceChatName = voiceChatName }),
+                VoiceChat = Stored(new VoiceChatData { VoiceChatName = voiceChatName ?? _voiceRoom ?? string.Empty }),
             };
             Chat.Publish(ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ping);
             Chat.Exchange();
@@ -67,7 +72,9 @@ namespace SelviVio.Player
         /// <summary>
         /// What the game on this attendee's machine does by itself, once a frame: it pings when the
         /// event's interval has passed, answers a search that its name or role matches and a role
-        /// command for it, and opens the voice chat that its accepted proposal asks for.
+        /// command for it, opens the voice chat that its accepted proposal asks for, joins the one
+        /// that it is told to join or is given, and leaves an empty one after VoiceService's four
+        /// seconds.
         /// </summary>
         public void KeepUp()
         {
@@ -86,14 +93,41 @@ namespace SelviVio.Player
                         Ping(_name);
                         break;
                     case VoiceChatEventData { EventKind: ProposeAccepted } accepted when accepted.SenderUserId != Id:
-                        Voice(accepted.SenderUserId, JoinRoomCommand, $"{Id}_{System.DateTime.UtcNow.Ticks}");
+                        JoinVoice($"{Id}_{System.DateTime.UtcNow.Ticks}");
+                        Voice(accepted.SenderUserId, JoinRoomCommand, _voiceRoom);
+                        break;
+                    case VoiceChatEventData { EventKind: JoinRoomCommand or RequestInviteAccepted } given when given.SenderUserId != Id:
+                        JoinVoice(given.RoomName);
                         break;
                 }
             }
+            if (_voiceRoom == null) return;
+            if (VoiceConnection.UsersIn(_voiceRoom).Count > 1) _leaveEmptyVoiceAt = Time.time + 4f;
+            else if (Time.time > _leaveEmptyVoiceAt) LeaveVoice();
         }
 
-        /// <summary>Says goodbye, as quitting does; others drop its avatar.</summary>
-        public void Exit() => Publish(new ExitGameData());
+        /// <summary>Says goodbye, as quitting does, leaving its voice chat; others drop its avatar.</summary>
+        public void Exit()
+        {
+            if (_voiceRoom != null) VoiceConnection.RemoteLeaves(_voiceRoom, Id.ToString());
+            Publish(new ExitGameData());
+        }
+
+        /// <summary>Joins a voice chat (leaving the one it was in) and pings with its name.</summary>
+        private void JoinVoice(string roomName)
+        {
+            _voiceRoom = roomName;
+            _leaveEmptyVoiceAt = Time.time + 4f;
+            VoiceConnection.RemoteJoins(roomName, Id.ToString());
+            Ping(_name);
+        }
+
+        private void LeaveVoice()
+        {
+            VoiceConnection.RemoteLeaves(_voiceRoom, Id.ToString());
+            _voiceRoom = null;
+            Ping(_name);
+        }
 
         /// <summary>A message on the event's Global channel.</summary>
         public void Say(string text)

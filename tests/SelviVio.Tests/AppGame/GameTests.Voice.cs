@@ -47,6 +47,9 @@ namespace SelviVio.Tests.AppGame
             eve.Chat.Exchange();
             var command = eve.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
+            // Her game joins it, and her voice comes in: the HUD lists her, and the chat stays.
+            eve.KeepUp();
+            Assert.True(Host.FramesUntil(() => Listed().SequenceEqual(new[] { Me, 606 }), 5));
 
             // While I am in it, I invite one who is told to join once they accept...
             var gus = new OtherAttendee(607);
@@ -61,6 +64,7 @@ namespace SelviVio.Tests.AppGame
             Assert.False(Shown<InviteSentPopupSubview>());
             command = gus.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.JoinRoomCommand, room), (command.EventKind, command.RoomName));
+            gus.KeepUp();
 
             // ...and another asks to come in and is given the room.
             var kim = new OtherAttendee(613);
@@ -71,8 +75,15 @@ namespace SelviVio.Tests.AppGame
             kim.Chat.Exchange();
             var answer = kim.Chat.Last<VoiceChatEventData>();
             Assert.Equal((VoiceChatEventKind.RequestInviteAccepted, room), (answer.EventKind, answer.RoomName));
+            kim.KeepUp();
+            Assert.True(Host.FramesUntil(() => Listed().SequenceEqual(new[] { Me, 606, 607, 613 }), 5));
+            Assert.True(VoiceService.IsInVoiceChat);
 
-            // No one else's voice comes, so the empty chat is left after four seconds.
+            // Once all have gone, the empty chat is left after four seconds.
+            eve.Exit();
+            gus.Exit();
+            kim.Exit();
+            Assert.Equal(new[] { Me }, Listed());
             Assert.True(Host.FramesUntil(() => UsersModel.CurrentVoiceChatData.VoiceChatName == string.Empty, 130));
             Assert.False(VoiceService.IsInVoiceChat);
         }
@@ -136,15 +147,24 @@ namespace SelviVio.Tests.AppGame
         [System.Runtime.InteropServices.DllImport("libc")]
         private static extern int unsetenv(string name);
 
+        /// <summary>The users whom the voice HUD lists, in its order.</summary>
+        private static IEnumerable<int> Listed() => Find<VoiceHudSubview>().GetComponentsInChildren<VoiceUserItem>().Select(i => (int)i.Get("_userId")).ToList();
+
         [Fact]
-        public void InAVoiceChatTheHudListsMeAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
+        public void InAVoiceChatTheHudListsUsAndItsKeysMuteTalkAndRejoinAndItsButtonLeaves()
         {
+            // Hal proposes, I accept, and his game opens the chat and tells me to join.
             var hal = new OtherAttendee(610);
-            hal.Voice(Me, VoiceChatEventKind.JoinRoomCommand, "610_1");
-            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "610_1", 10));
+            hal.Ping("Hal Dunn");
+            hal.Voice(Me, VoiceChatEventKind.Propose);
+            Press(KeyCode.Y);
+            hal.Chat.Exchange();
+            hal.KeepUp();
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName?.StartsWith("610_") == true, 10));
+            var room = VoiceService.CurrentRoomName;
             var hud = Find<VoiceHudSubview>();
             Assert.True(((Button)hud.Get("_buttonExit")).gameObject.activeSelf);
-            Assert.Equal(Me, hud.GetComponentsInChildren<VoiceUserItem>().Single().Get("_userId"));
+            Assert.True(Host.FramesUntil(() => Listed().SequenceEqual(new[] { Me, 610 }), 5));
 
             Assert.True(VoiceService.WantTransmit);
             Press(KeyCode.M);
@@ -168,12 +188,13 @@ namespace SelviVio.Tests.AppGame
 
             Press(KeyCode.U);
             Assert.False(VoiceService.IsInRoom);
-            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "610_1", 10));
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == room && Listed().SequenceEqual(new[] { Me, 610 }), 10));
 
             Run("click VoiceHudSubview._buttonExit");
             Run("click ConfirmPopupSubview._buttonYes");
             Assert.True(Host.FramesUntil(() => !((Button)hud.Get("_buttonExit")).gameObject.activeSelf, 5));
             Assert.False(VoiceService.IsInRoom);
+            hal.Exit();
         }
 
         [Fact]
