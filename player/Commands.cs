@@ -24,7 +24,7 @@ namespace SelviVio.Player
         public const string Help =
             "click|on|off View.control | type View.control text | choose View.control index | slide View.control value | " +
             "tap View.control x y | key Key[+Key] [seconds] | axis Name value [seconds] | wait seconds | " +
-            "attendee Name [ping|say text|pm text|voice propose|accept|decline|ask|card|lottery|leave] | file path | focus | show | quit";
+            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|lottery|leave] | file path | focus | show | quit";
 
         /// <summary>The attendees brought in, by name.</summary>
         private static readonly Dictionary<string, OtherAttendee> Attendees = new Dictionary<string, OtherAttendee>();
@@ -123,6 +123,7 @@ namespace SelviVio.Player
                 case "ping": attendee.Ping(name); break;
                 case "say": attendee.Say(text); break;
                 case "pm": attendee.Message(me, text); break;
+                case "location": attendee.ShareLocation(); break;
                 case "voice" when text == "propose": attendee.Voice(me, VoiceChatEventKind.Propose); break;
                 case "voice" when text == "ask": attendee.Voice(me, VoiceChatEventKind.RequestInvite); break;
                 case "voice" when text == "accept" || text == "decline": attendee.AnswerVoice(text == "accept"); break;
@@ -132,7 +133,7 @@ namespace SelviVio.Player
                     attendee.Exit();
                     Attendees.Remove(name);
                     break;
-                default: throw new ArgumentException("attendee Name [ping|say text|pm text|voice propose|accept|decline|ask|card [text]|lottery|leave]");
+                default: throw new ArgumentException("attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card [text]|lottery|leave]");
             }
         }
 

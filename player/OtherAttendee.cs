@@ -18,8 +18,8 @@ namespace SelviVio.Player
 {
     /// <summary>
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
-    /// (pings of its session data, private data to a user, messages, cards, voice events, a
-    /// lottery answer) and receives room 1's data, the shared data and its private data.
+    /// (pings of its session data, private data to a user, messages, its location, cards, voice
+    /// events, a lottery answer) and receives room 1's data, the shared data and its private data.
     /// It joins the voice chats that it is told to, as another user of the voice server.
     /// </summary>
     public sealed class OtherAttendee
@@ -37,6 +37,8 @@ namespace SelviVio.Player
         private long _roles;
         private float _nextPing;
         private int _answered;
+        /// <summary>The room that its last ping gave.</summary>
+        private int _roomId = 1;
         /// <summary>The voice chat that it is in, or null; and when its game leaves it while no one else is in it.</summary>
         private string _voiceRoom;
         private float _leaveEmptyVoiceAt;
@@ -53,6 +55,7 @@ namespace SelviVio.Player
         {
             _version++;
             _name = name;
+            _roomId = roomId;
             _nextPing = Time.time + SharedModel.EventSettings.UserPingDataInterval;
             var ping = new UserPingData
             {
@@ -71,10 +74,10 @@ namespace SelviVio.Player
 
         /// <summary>
         /// What the game on this attendee's machine does by itself, once a frame: it pings when the
-        /// event's interval has passed, answers a search that its name or role matches and a role
-        /// command for it, opens the voice chat that its accepted proposal asks for, joins the one
-        /// that it is told to join or is given, and leaves an empty one after VoiceService's four
-        /// seconds.
+        /// event's interval has passed, answers a search that its name or role matches, a role
+        /// command for it and a request for its location, opens the voice chat that its accepted
+        /// proposal asks for, joins the one that it is told to join or is given, and leaves an
+        /// empty one after VoiceService's four seconds.
         /// </summary>
         public void KeepUp()
         {
@@ -91,6 +94,9 @@ namespace SelviVio.Player
                         _roles = command.PlayerRolesMask;
                         Send(command.SenderUserId, new PlayerRoleResponseData { PlayerRoleData = Stored(new PlayerRoleData { Mask = _roles }) });
                         Ping(_name);
+                        break;
+                    case LocationRequestData request when request.SenderUserId != Id:
+                        Send(request.SenderUserId, new LocationResponseData { CurrentRoomId = _roomId, CurrentAreaIndex = AreaIndex });
                         break;
                     case VoiceChatEventData { EventKind: ProposeAccepted } accepted when accepted.SenderUserId != Id:
                         JoinVoice($"{Id}_{System.DateTime.UtcNow.Ticks}");
@@ -133,6 +139,13 @@ namespace SelviVio.Player
         public void Say(string text)
         {
             Chat.Publish(Global, new TextVisibleData { SenderUserId = Id, Text = text });
+            Chat.Exchange();
+        }
+
+        /// <summary>Its place shared on the Global channel, as the chat's location button shares it.</summary>
+        public void ShareLocation()
+        {
+            Chat.Publish(Global, new LocationVisibleData { SenderUserId = Id, DefaultRoomId = _roomId, DefaultAreaIndex = AreaIndex });
             Chat.Exchange();
         }
 

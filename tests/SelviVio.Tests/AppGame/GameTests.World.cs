@@ -18,6 +18,7 @@ using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Chat;
+using SelviVio.App.Screens.Game.Chat.Components;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
@@ -26,6 +27,7 @@ using SelviVio.App.Screens.Game.Popups.Game.Map.Items;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
 using SelviVio.Core.Constants;
+using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Services.Chat;
 using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Systems.Communication.Model.Data;
@@ -124,6 +126,29 @@ namespace SelviVio.Tests.AppGame
             var position = CharacterModule.GetMyLocalCharacter().Position;
             Assert.InRange(position.x, 12f, 18f);
             Assert.InRange(position.z, 12f, 18f);
+        }
+
+        [Fact]
+        public void ALocationSharedInChatTakesMeWhereItsSenderSaysItStandsWhenAsked()
+        {
+            CharacterModule.TeleportMe(1, 1);
+            var jo = new OtherAttendee(614) { AreaIndex = 2 };
+            jo.Ping("Jo Park");
+            jo.ShareLocation();
+            // Jo walks on before I ask: the answer, not the message, gives the place.
+            jo.AreaIndex = 4;
+            Press(KeyCode.C);
+            var item = Object.FindObjectsOfType<MessageItem>().Last(i => (int)i.Get("_userId") == 614);
+            ((Button)item.Get("_buttonLocation")).onClick.Invoke();
+            // The chat echoes my request to me, and my own game answers it with my place; Jo's
+            // answer comes after that one, as it does in the player.
+            Host.Frames(3);
+            Assert.True(Shown<LoadingPopupSubview>());
+            Assert.True(Host.FramesUntil(() => { jo.KeepUp(); return !Shown<LoadingPopupSubview>(); }, 80));
+            Host.Frame();
+            Assert.Equal((1, 4), (NavigationModule.RoomId, NavigationModule.AreaIndex));
+            Press(KeyCode.C);
+            jo.Exit();
         }
 
         [Fact]
