@@ -214,7 +214,7 @@ namespace SelviVio.Player
                 {
                     var elements = list.OfType<Component>().ToList();
                     for (var i = 0; i < elements.Count; i++)
-                        if (Shows(elements[i]) && !(elements[i] is MonoBehaviour m && (IsView(m) || IsItem(m))) && Value(elements[i]) is string shown)
+                        if (Shows(elements[i]) && !(elements[i] is MonoBehaviour m && (IsView(m) || IsItem(m) && Controls(m).Any())) && Value(elements[i]) is string shown)
                             yield return $"{name}[{Label(elements[i]) ?? (i + 1).ToString()}]: {shown}";
                 }
             }

@@ -377,7 +377,11 @@ namespace SelviVio.Player
                     var side = new GameObject(name).transform;
                     side.SetParent(a.transform, false);
                     foreach (var card in cards)
-                        Put<Button>(side, b => b.gameObject.AddComponent<FlipchartCard>(), card);
+                        Put<Button>(side, b =>
+                        {
+                            b.gameObject.AddComponent<FlipchartCard>();
+                            Put<TextMeshProUGUI>(b.transform, t => t.text = card);
+                        }, card);
                     return side;
                 }
                 var settings = SettingsPrefab<FlipchartCustomViewSettings>(s => Options(s, "_dropdownInitialPosition", "Left", "Right"));
