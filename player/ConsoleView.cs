@@ -46,7 +46,8 @@ namespace SelviVio.Player
             var world = World();
             if (world != null && (force || world != _lastWorld)) System.Console.WriteLine(_lastWorld = world);
             var boards = Boards();
-            if (boards != null && (force || boards != _lastBoards)) System.Console.WriteLine(_lastBoards = boards);
+            if (boards == null && _lastBoards.Length > 0) System.Console.WriteLine("[in the world] nothing" + (_lastBoards = string.Empty));
+            else if (boards != null && (force || boards != _lastBoards)) System.Console.WriteLine(_lastBoards = boards);
         }
 
         /// <summary>The shown screens and subviews.</summary>
