@@ -255,6 +255,7 @@ namespace SelviVio.Player
                 case Image image: return image.sprite == null ? null : $"<image {image.sprite.rect.width:0}x{image.sprite.rect.height:0}>";
                 case RawImage image: return image.texture == null ? null : $"<image {image.texture.width}x{image.texture.height}>";
                 case BaseTextLocalizer localizer: return Quoted(Label(localizer))?.Trim();
+                case ICODES.STUDIO.WWebView.WWebView page: return string.IsNullOrEmpty(page.Url) ? null : $"<page {page.Url}>";
                 case Transform _: return null;
                 default:
                     if (control.GetComponent<Button>() is Button own) return Value(own);
