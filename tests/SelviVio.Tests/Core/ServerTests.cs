@@ -161,6 +161,22 @@ namespace SelviVio.Tests.Core
             Assert.Equal(ServerFailKind.UserNotFound, LogIn("gus@mail.example"));
         }
 
+        [Fact]
+        public void ASignedOutOrDeletedAccountLeavesNoProfileToTheNextUser()
+        {
+            SignUp("jo@mail.example");
+            ServerService.Account.Name = "Jo Fox";
+            ServerService.SignOut();
+            Assert.Equal(string.Empty, ServerService.CreateStartEventData(new EventData())._userName);
+
+            SignUp("kim@mail.example");
+            ServerService.Account.CustomPhotoUrl = "https://photos.example/kim.png";
+            Assert.Null(Outcome((ok, any, fail) => ServerService.DeleteAccount(ok, any, fail)));
+            SignUp("lu@mail.example");
+            Assert.Null(Outcome((ok, any, fail) => ServerService.UpdateAccount(ok, any, fail)));
+            Assert.Equal(string.Empty, Read($"accounts/{ServerService.AuthUserId}")["CustomPhotoUrl"]);
+        }
+
         private static int[] AvailableEventIds()
         {
             int[] ids = null;
@@ -195,10 +211,10 @@ namespace SelviVio.Tests.Core
             Assert.Equal("hal@mail.example", start._userEmail);
             Assert.Equal("steps-2", start._contentStepsAddress);
 
-            // A guest sees the public events only, with the profile's own values.
+            // A guest sees the public events only, with no profile's values.
             ServerService.SignOut();
             Assert.Equal(new[] { 1 }, AvailableEventIds());
-            Assert.Equal("Hal", ServerService.CreateStartEventData(new EventData { EventId = 2 })._userName);
+            Assert.Equal(string.Empty, ServerService.CreateStartEventData(new EventData { EventId = 2 })._userName);
         }
 
         private static int RequestUserId()

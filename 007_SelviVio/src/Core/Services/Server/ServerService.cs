@@ -88,6 +88,7 @@ namespace SelviVio.Core.Services.Server
     public static void SignOut()
     {
       _firebaseAuth.SignOut();
+      Account = new AccountData();
     }
 
     public static void ResetPassword(string email, Action onSuccess, Action onAnyFail = null, Action<ServerFailKind> onFail = null)
@@ -252,6 +253,7 @@ namespace SelviVio.Core.Services.Server
     {
       await AccountDocument.DeleteAsync();
       await DeleteAuthAccount();
+      Account = new AccountData();
     }
 
     private static void RequestAccountEvents(System.Action<IEnumerable<AccountEventData>> onSuccess, System.Action onAnyFail = null, System.Action<ServerFailKind> onFail = null)
