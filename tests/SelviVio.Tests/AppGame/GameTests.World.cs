@@ -140,8 +140,7 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.C);
             var item = Object.FindObjectsOfType<MessageItem>().Last(i => (int)i.Get("_userId") == 614);
             ((Button)item.Get("_buttonLocation")).onClick.Invoke();
-            // The chat echoes my request to me, and my own game answers it with my place; Jo's
-            // answer comes after that one, as it does in the player.
+            // The chat echoes my request to me too; only Jo answers it.
             Host.Frames(3);
             Assert.True(Shown<LoadingPopupSubview>());
             Assert.True(Host.FramesUntil(() => { jo.KeepUp(); return !Shown<LoadingPopupSubview>(); }, 80));
@@ -296,6 +295,23 @@ namespace SelviVio.Tests.AppGame
             Run("type VideoStreamItem#1._inputFieldUrl https://video.example/hall.m3u8");
             Run("type VideoStreamItem#1._inputFieldUrlTranslated https://video.example/hall-low.m3u8");
             Run("click VideoStreamsSubview._buttonSend");
+            GiveRoles(0);
+        }
+
+        [Fact]
+        public void AnHourSetPastADawnFadeShowsTheFullDaySky()
+        {
+            GiveRoles(1L << PlayerRoleIds.WeatherAdmin);
+            Press(KeyCode.O);
+            ((Button)Find<WeatherSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+            Run("type WeatherSubview._inputFieldSpeed 0");
+            Run("type WeatherSubview._inputFieldStartHour 8.5");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => RenderSettings.skybox.color.b < 0.9f, 10));
+            Run("type WeatherSubview._inputFieldStartHour 12");
+            Run("click WeatherSubview._buttonSend");
+            Assert.True(Host.FramesUntil(() => RenderSettings.skybox.color == new Color(0.5f, 0.7f, 1f), 10));
+            Run("click WeatherSubview._buttonBackground");
             GiveRoles(0);
         }
 

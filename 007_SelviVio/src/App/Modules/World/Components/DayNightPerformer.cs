@@ -147,11 +147,11 @@ namespace SelviVio.App.Modules.World.Components
 
         private void ApplyHour(bool forceDayNightChange = false)
         {
-            // Stored before applying so the throttle measures from this application.
-            _lastHour = _hour;
-
-            ChangeNightTimeStateIfNeed(forceDayNightChange);
+            // An hour that leaves a fade window snaps to full day or night even without a flip.
+            ChangeNightTimeStateIfNeed(forceDayNightChange || IsTransitionTime(_lastHour));
             ApplyTransitionIfNeed();
+            // Stored with this application so the throttle measures from it.
+            _lastHour = _hour;
         }
 
         private void ChangeAngles()
