@@ -211,5 +211,22 @@ namespace SelviVio.Tests.Core
             var response = other.Last<LocationResponseData>();
             Assert.Equal((402, 7), (response.CurrentRoomId, response.CurrentAreaIndex));
         }
+
+        [Fact]
+        public void MyOwnLocationRequestHandedBackToMeIsNotAnswered()
+        {
+            Connect();
+            var other = new OtherChatUser(4);
+            var answers = 0;
+            System.Action<LocationResponseData> handler = _ => answers++;
+            ChatService.DataEvents.AddHandler(handler);
+
+            ChatService.SendHiddenPrivate(4, LocationRequestData.Instance);
+            other.Exchange();
+            ChatService.DataEvents.RemoveHandler(handler);
+
+            Assert.NotNull(other.Last<LocationRequestData>());
+            Assert.Equal(0, answers);
+        }
     }
 }

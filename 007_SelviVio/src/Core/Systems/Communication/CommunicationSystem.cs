@@ -429,6 +429,9 @@ namespace SelviVio.Core.Systems.Communication
 
         private static void LocationRequestHandler(LocationRequestData data)
         {
+            if (UsersModel.IsSenderCurrentUser(data))
+                return;
+            
             LocationResponseData.Instance.CurrentRoomId = UsersModel.CurrentRoomArea.RoomId;
             LocationResponseData.Instance.CurrentAreaIndex = UsersModel.CurrentRoomArea.AreaIndex;
             ChatService.SendHiddenPrivate(data.SenderUserId, LocationResponseData.Instance);
