@@ -101,7 +101,7 @@ namespace SelviVio.Tests.AppLaunch
                 "type LogInScreen._inputFieldPass secret2",
                 "click LogInScreen._buttonNext");
 
-            Assert.Equal("This email is not registered. Sign up?", Launch.Confirm);
+            Assert.Equal("dana@example.com is not registered. Sign up?", Launch.Confirm);
 
             Launch.Run("click ConfirmPopupSubview._buttonYes");
 
@@ -114,7 +114,7 @@ namespace SelviVio.Tests.AppLaunch
                 "on SignUpEmailPassScreen._togglePolicy",
                 "click SignUpEmailPassScreen._buttonNext");
 
-            Assert.Equal("This email is already registered. Log in?", Launch.Confirm);
+            Assert.Equal("dan@example.com is already registered. Log in?", Launch.Confirm);
 
             Launch.Run("click ConfirmPopupSubview._buttonYes", "click LogInScreen._buttonNext");
 
