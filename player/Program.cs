@@ -83,7 +83,7 @@ namespace SelviVio.Player
             FirebaseStorage.Folder = Path.Combine(kept, "storage");
 
             Scenes.BuildFirst(data);
-            Scenes.RegisterLater();
+            Scenes.RegisterLater(data);
         }
 
         /// <summary>

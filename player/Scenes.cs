@@ -37,6 +37,7 @@ using SelviVio.App.Screens.Launching.Welcome;
 using SelviVio.Core.Modules.Localization;
 using SelviVio.Core.Modules.Localization.Components.Helpers;
 using SelviVio.Core.Modules.Localization.Components.Localizers;
+using SelviVio.Core.Modules.Localization.Model.Data;
 using SelviVio.App.Screens.Common.Components;
 using TMPro;
 using PrinoNo.AssFramework.App;
@@ -83,6 +84,7 @@ namespace SelviVio.Player
         /// <summary>The address that the events' documents name for their content steps.</summary>
         private const string ContentSteps = "Content/Steps";
         private const string WardrobeAssets = "Content/Wardrobe";
+        private const string EventLocalization = "Content/Localization";
         private const string PreparingScene = "Scenes/Preparing";
         private const string WardrobeScene = "Scenes/Wardrobe";
         private const string GameScene = "Scenes/Game";
@@ -142,9 +144,10 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The later scenes, which ContentService loads through Addressables in the order of the
-        /// event's content steps: badge, the wardrobe catalogue, wardrobe, game.
+        /// event's content steps: badge, the wardrobe catalogue, wardrobe, the event's own localization
+        /// (the game scene's rows), game.
         /// </summary>
-        public static void RegisterLater()
+        public static void RegisterLater(string dataFolder)
         {
             Addressables.RegisterScene(PreparingScene, () =>
             {
@@ -169,11 +172,15 @@ namespace SelviVio.Player
             var wardrobe = ScriptableObject.CreateInstance<WardrobeAssetsObject>();
             wardrobe._data._customAvatarPrefabs = new[] { Avatar("Avatar A"), Avatar("Avatar B") };
             Addressables.RegisterAsset(WardrobeAssets, wardrobe);
+            var localization = ScriptableObject.CreateInstance<LocalizationObject>();
+            localization.Set("_textAsset", TextAsset.FromBytes("localization-event", File.ReadAllBytes(Path.Combine(dataFolder, "localization-event.tsv"))));
+            Addressables.RegisterAsset(EventLocalization, localization);
 
             var steps = ScriptableObject.CreateInstance<ContentStepsObject>();
             steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(PreparingScene) });
             steps._steps.Add(new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>(WardrobeAssets) });
             steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(WardrobeScene) });
+            steps._steps.Add(new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>(EventLocalization) });
             steps._steps.Add(new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(GameScene) });
             Addressables.RegisterAsset(ContentSteps, steps);
         }

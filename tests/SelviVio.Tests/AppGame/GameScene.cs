@@ -15,6 +15,7 @@ using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
+using SelviVio.Core.Modules.Localization.Model.Data;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Player;
 using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
@@ -67,7 +68,7 @@ namespace SelviVio.Tests.AppGame
             FirebaseFirestore.ResetAll();
             Assert.True(Host.FramesUntil(() => Shown<SelectLanguageScreen>(), 300));
 
-            // What the launch, badge and wardrobe scenes leave behind for the game scene.
+            // What the launch, badge and wardrobe scenes and their content steps leave behind for the game scene.
             UsersModel.ResetData();
             SharedModel.ResetData();
             UsersModel.PrepareCurrent(Me, 0);
@@ -76,6 +77,9 @@ namespace SelviVio.Tests.AppGame
             var wardrobe = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<WardrobeAssetsObject>("Content/Wardrobe");
             Assert.True(Host.FramesUntil(() => wardrobe.IsDone, 5));
             wardrobe.Result.HandleLoaded();
+            var localization = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<LocalizationObject>("Content/Localization");
+            Assert.True(Host.FramesUntil(() => localization.IsDone, 5));
+            localization.Result.HandleLoaded();
             Object.Destroy(Object.FindObjectOfType<LaunchingApp>(true).gameObject);
 
             UnityEngine.AddressableAssets.Addressables.LoadSceneAsync("Scenes/Game", LoadSceneMode.Additive);

@@ -15,6 +15,7 @@ using SelviVio.Core.Services.Content.Model.Enumerations;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
+using SelviVio.Tests.AppLaunch;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -128,6 +129,25 @@ namespace SelviVio.Tests.Core
 
             Assert.Equal(clears + 1, Caching.ClearCount);
             Assert.Equal(Values.AppVersion, values.LastContentVersion);
+        }
+
+        [Fact]
+        public void ThePlayersEventStepsAddTheGameScenesRowsThatTheFirstTableLacks()
+        {
+            // A new run starts with an empty table; the runs before it in this process have added to it.
+            ((System.Collections.IDictionary)typeof(LocalizationModule).GetField("LocalizationTable", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null).Get("_localizationRowById")).Clear();
+            Launch.Start();
+            try
+            {
+                Assert.Equal("cmn.Searching...", LocalizationModule.GetLocalizationFor("cmn.Searching..."));
+                SharedModel.PrepareEventWith(new StartEventData { _contentStepsAddress = "Content/Steps" });
+                ContentService.ResumeLoading();
+                Assert.True(Host.FramesUntil(() => LocalizationModule.GetLocalizationFor("cmn.Searching...") != "cmn.Searching...", 20));
+            }
+            finally
+            {
+                Launch.Stop();
+            }
         }
     }
 }

@@ -28,10 +28,10 @@ namespace SelviVio.Tests.Libs
         {
             // The player's wardrobe catalogue, found as ContentService finds it: through the
             // event's content steps.
-            Scenes.RegisterLater();
+            Scenes.RegisterLater(System.IO.Path.Combine(AppContext.BaseDirectory, "data"));
             var steps = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<ContentStepsObject>("Content/Steps");
             Host.Frame();
-            var step = steps.Result._steps.Single(s => s._stepKind == StepKind.ContentObject);
+            var step = steps.Result._steps.First(s => s._stepKind == StepKind.ContentObject);
             var loaded = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<WardrobeAssetsObject>(step._contentReference.RuntimeKey);
             Host.Frame();
             var asset = loaded.Result;
