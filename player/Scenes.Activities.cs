@@ -366,7 +366,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The flipchart in the hall with its cards and backgrounds; the red team's board opens in
-        /// the HUD for its members while the flipchart runs.
+        /// the HUD for its members in the hall while the flipchart runs.
         /// </summary>
         public static FlipchartActivity Flipchart(Transform world, Transform hud)
         {
@@ -393,9 +393,9 @@ namespace SelviVio.Player
             });
             var editing = new GameObject("Editing");
             editing.transform.SetParent(activity.transform, false);
-            var show = ShownWhile(activity.transform, editing, Role(RedTeamRole), Running(FlipchartId));
+            var show = ShownWhile(activity.transform, editing, Role(RedTeamRole), Running(FlipchartId), go => go.AddComponent<RoomCondition>().Set("_roomId", 1));
             editing.AddComponent<FlipchartEditingActivator>().Set("_playerRoleCondition", show.GetComponent<PlayerRoleCondition>())
-                .Set("_roomCondition", editing.AddComponent<RoomCondition>().Set("_roomId", 1));
+                .Set("_roomCondition", show.GetComponent<RoomCondition>());
             Put<FlipchartEditingHudSubview>(hud);
             return activity;
         }
