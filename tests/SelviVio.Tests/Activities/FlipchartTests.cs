@@ -5,7 +5,10 @@ using SelviVio.Activities.Modules.Flipchart.Components;
 using SelviVio.Activities.Modules.Flipchart.Model;
 using SelviVio.Activities.Modules.Flipchart.Model.Data;
 using SelviVio.Core.Services.Server;
+using SelviVio.Core.Modules.Navigation;
 using SelviVio.Player;
+using SelviVio.Tests.AppGame;
+using SelviVio.Tests.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,6 +27,9 @@ namespace SelviVio.Tests.Activities
 
         public void Dispose() => Stop();
 
+        /// <summary>A place in room 1, the hall, where the flipchart stands.</summary>
+        private static readonly Vector3 Hall = new Vector3(-15, 0, 0);
+
         private static FlipchartResultsData SavedResults()
         {
             FlipchartResultsData saved = null;
@@ -37,6 +43,7 @@ namespace SelviVio.Tests.Activities
         {
             Build(() => Scenes.Flipchart(null, null));
             var popup = Object.FindObjectOfType<FlipchartEditingPopupSubview>(true);
+            NavigationTests.BuildRoomsAndCharacter(1, Hall);
             Wake(Id);
 
             ChangeMyRoles(BitMaskUtil.Add(0, Team));
@@ -99,6 +106,44 @@ namespace SelviVio.Tests.Activities
             Assert.Equal(new[] { "Late delivery" }, stored.CardsLocalizationIds);
             Assert.Equal(new[] { FlipchartCard.Position.Right }, stored.InitialPositions);
             Assert.Equal(new[] { Color.white }, stored.CardsColorsParsed);
+        }
+
+        [Fact]
+        public void ARedTeamMemberWhoArrivesWhileItRunsSeesTheBoardOnceTheHudWakes()
+        {
+            // The gameplay screen, with the HUD under it, waits hidden behind the connecting screen.
+            var gameplay = Build(() => new GameObject("GameplayScreen"));
+            gameplay.SetActive(false);
+            Build(() => Scenes.Flipchart(null, gameplay.transform));
+            NavigationTests.BuildRoomsAndCharacter(1, new Vector3(100, 0, 0));
+            Wake(Id);
+            ChangeMyRoles(BitMaskUtil.Add(0, Team));
+
+            // As the connecting screen hands over: the start room is tracked, then the gameplay screen shows.
+            Assert.Empty(GameScene.Errors(() =>
+            {
+                NavigationModule.TrackPositionOnce(Hall);
+                gameplay.SetActive(true);
+                Host.Frames(6);
+            }));
+            Assert.Equal("Sort them", Object.FindObjectOfType<FlipchartEditingPopupSubview>().Field<TMP_Text>("_textQuestion").text);
+        }
+
+        [Fact]
+        public void TheSettingsPanelShowsTheSentQuestionAfterARun()
+        {
+            Build(() => Scenes.Flipchart(null, null));
+            var item = Build(() => Object.Instantiate(ActivitiesSettingsModel.GetSettingsPrefab(Id)).GetComponent<FlipchartCustomViewSettings>());
+            item.Init(Id);
+            Host.Frame();
+            item.Field<TMP_InputField>("_textOptionalQuestion").text = "Sort the risks";
+            item.Click("_buttonSend");
+            Host.Frames(3);
+            Wake(Id);
+            Wake(Id, false);
+
+            item.Init(Id);
+            Assert.Equal("Sort the risks", item.Field<TMP_InputField>("_textOptionalQuestion").text);
         }
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
 
 namespace SelviVio.Activities.Modules.Flipchart.Entities {
-    public class FlipchartActivity : ActivityWithSettings<FlipchartBaseSettingsData> {
+    public class FlipchartActivity : ActivityWithSettings<FlipchartCustomViewSettingsData> {
         [SerializeField] private string _question;
         [SerializeField] private Transform _leftCards;
         [SerializeField] private Transform _rightCards;
