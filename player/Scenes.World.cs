@@ -419,7 +419,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// An avatar's levels of detail (J79): its skinned body near the camera, a simpler body
-        /// beyond 15 m, each with its own blank material.
+        /// beyond 15 m, each with its own blank material; the group follows its moving avatar.
         /// </summary>
         private static DistanceLodGroup AvatarLods(Component avatar)
         {
@@ -433,7 +433,7 @@ namespace SelviVio.Player
             var group = avatar.gameObject.AddComponent<DistanceLodGroup>();
             var near = Body("Body");
             var far = Body("BodyFar");
-            var data = new DistanceLodData { _distances = new[] { 15f } };
+            var data = new DistanceLodData { _distances = new[] { 15f }, _isStatic = false };
             data._subgroups.Add(new DistanceLodData.Subgroup
             {
                 _id = "body", _radius = 1f, _localPosition = Vector3.up,

@@ -333,6 +333,17 @@ namespace SelviVio.Tests.AppGame
             Assert.Null(set.sharedMesh);
         }
 
+        [Fact]
+        public void MyAvatarShowsItsNearBodyWhereverItGoes()
+        {
+            var body = CharacterModule.GetMyLocalCharacter().GetComponentsInChildren<SkinnedMeshRenderer>().First(r => r.name == "Body");
+            CharacterModule.TeleportMe(2);
+            Host.Frames(3);
+            Assert.False(body.forceRenderingOff);
+            CharacterModule.TeleportMe(1);
+            Host.Frames(3);
+        }
+
         private static void Hold(KeyCode key, int frames)
         {
             Input.PressKey(key);

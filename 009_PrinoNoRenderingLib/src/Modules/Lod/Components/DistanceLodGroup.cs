@@ -136,7 +136,8 @@ namespace PrinoNo.RenderingLib.Modules.Lod.Components
 
 		private void UpdatePositions()
 		{
-			var count = _data._subgroups.Count;
+			// The spheres made at Start: a group enabled during a frame joins its late update before its Start.
+			var count = _boundingSpheres.Length;
 			for (var i = 0; i < count; i++)
 			{
 				// Converts the subgroup's local offset to world space each late update for moving
