@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using PrinoNo.AssFramework.App.Modules.Cameras;
 using PrinoNo.AssFramework.App.Screens;
+using SelviVio.Activities.Modules.Gathering.Entities;
 using SelviVio.App.Constants;
 using SelviVio.App.Modules.Character;
 using SelviVio.App.Modules.Character.Components.Common;
@@ -160,7 +161,7 @@ namespace SelviVio.Player
         private static bool InTheWorld(MonoBehaviour item) =>
             !IsView(item) && item.GetComponentInParent<BaseScreen>(true) == null && item.GetComponentInParent<BaseSubview>(true) == null;
 
-        /// <summary>My avatar: where it is, the camera, its state and reactions, and who is near; null before the game scene.</summary>
+        /// <summary>My avatar: where it is, the body it shows, the camera, its state and reactions, and who and which gathering items are near; null before the game scene.</summary>
         private static string World()
         {
             var me = CharacterModule.GetMyLocalCharacter();
@@ -169,14 +170,20 @@ namespace SelviVio.Player
             var animator = me.GetComponentInChildren<AvatarPrefabHolder>()?._data._animator;
             var state = animator == null ? "" : $", {(CharacterState)animator.GetInteger(AnimationParameters.PlayerStateId)}";
             var reactions = string.Join(" ", me.GetComponentsInChildren<BaseFeature>().Select(f => f._kind));
+            var items = Object.FindObjectsOfType<GatheringEntity>();
             return string.Format(CultureInfo.InvariantCulture,
-                "[world] me at ({0:0.0}, {1:0.0}, {2:0.0}) facing {10:0} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees{12}, {9} bots{11}",
+                "[world] me at ({0:0.0}, {1:0.0}, {2:0.0}) facing {10:0} showing {13} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees{12}, {9} bots{14}{11}",
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
                 reactions.Length > 0 ? ", reacting " + reactions : "", CharacterModule.GetOtherLocalCharacters().Count(),
                 Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "",
-                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", o.Position.x, o.Position.y, o.Position.z))))
+                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => At(o.Position))),
+                string.Join(" ", me.GetComponentsInChildren<SkinnedMeshRenderer>().Where(r => !r.forceRenderingOff).Select(r => r.name)),
+                items.Length > 0 ? $", {items.Length} gathering items{string.Concat(items.Select(i => At(i.transform.position)))}" : "")
                 + Scenery();
         }
+
+        private static string At(Vector3 position) =>
+            string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", position.x, position.y, position.z);
 
         /// <summary>The special objects and world parts shown, and the sky's colour.</summary>
         private static string Scenery()
