@@ -107,9 +107,12 @@ namespace SelviVio.Player
                 var table = TextAsset.FromBytes("localization", File.ReadAllBytes(Path.Combine(dataFolder, "localization.tsv")));
                 localization.Set("_textAssetsLocalizations", new System.Collections.Generic.List<TextAsset> { table });
 
-                // The loading popup's texts sit in its container, which its minimal mode hides.
-                var loading = SceneBuilder.Add<BasicPopups>(null).GetComponentInChildren<LoadingPopupSubview>(true);
+                // The loading popup's texts sit in its container, which its minimal mode hides; the
+                // in-app browser's buttons in its bottom bar, which its variant without buttons hides.
+                var popups = SceneBuilder.Add<BasicPopups>(null);
+                var loading = popups.GetComponentInChildren<LoadingPopupSubview>(true);
                 Under(loading, "_container", "_textContent", "_textProgress", "_progressHelper");
+                Under(popups.GetComponentInChildren<App.Screens.Common.Popups.NativeBrowsing.NativeBrowsingPopupSubview>(true), "_gameObjectBottom", "_buttonGo", "_buttonHide");
                 SceneBuilder.Add<QuitHudSubview>(null);
 
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);

@@ -11,6 +11,7 @@ using SelviVio.App.Modules.World;
 using SelviVio.App.Modules.World.Components;
 using SelviVio.App.Modules.World.Model;
 using SelviVio.App.Modules.World.Model.Data;
+using SelviVio.App.Screens.Common.Popups;
 using SelviVio.App.Screens.Common.Popups.Message;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Selfie;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.VideoSettings;
@@ -127,6 +128,16 @@ namespace SelviVio.Tests.AppGame
             Run("click MessagePopupSubview._buttonOk");
             Press(KeyCode.V);
             Press(KeyCode.Escape);
+        }
+
+        [Fact]
+        public void TheAppBrowserWithoutItsBottomBarShowsNoButtons()
+        {
+            BasicPopups.NativeBrowsing.Show("https://sponsor.example/offer");
+            Host.Frames(2);
+            Assert.False(((Button)BasicPopups.NativeBrowsing.Get("_buttonGo")).gameObject.activeInHierarchy);
+            Assert.False(((Button)BasicPopups.NativeBrowsing.Get("_buttonHide")).gameObject.activeInHierarchy);
+            BasicPopups.NativeBrowsing.gameObject.SetActive(false);
         }
     }
 }
