@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Crosstales.FB;
+using SelviVio.Activities.Modules.Contacts.Model.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Systems.Communication.Model.Enumerations;
@@ -24,7 +25,7 @@ namespace SelviVio.Player
         public const string Help =
             "click|on|off View.control | type View.control text | choose View.control index | slide View.control value | " +
             "tap View.control x y | key Key[+Key] [seconds] | axis Name value [seconds] | wait seconds | " +
-            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|lottery|leave] | file path | focus | show | quit";
+            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|greeting|lottery|leave] | file path | focus | show | quit";
 
         /// <summary>The attendees brought in, by name.</summary>
         private static readonly Dictionary<string, OtherAttendee> Attendees = new Dictionary<string, OtherAttendee>();
@@ -127,13 +128,14 @@ namespace SelviVio.Player
                 case "voice" when text == "propose": attendee.Voice(me, VoiceChatEventKind.Propose); break;
                 case "voice" when text == "ask": attendee.Voice(me, VoiceChatEventKind.RequestInvite); break;
                 case "voice" when text == "accept" || text == "decline": attendee.AnswerVoice(text == "accept"); break;
-                case "card": attendee.Card(me, text); break;
+                case "card": attendee.Card<BusinessCardData>(me, text); break;
+                case "greeting": attendee.Card<GreetingCardData>(me, text); break;
                 case "lottery": attendee.EnterLottery(); break;
                 case "leave":
                     attendee.Exit();
                     Attendees.Remove(name);
                     break;
-                default: throw new ArgumentException("attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card [text]|lottery|leave]");
+                default: throw new ArgumentException("attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card [text]|greeting [text]|lottery|leave]");
             }
         }
 

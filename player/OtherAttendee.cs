@@ -166,8 +166,8 @@ namespace SelviVio.Player
             Voice(asked.SenderUserId, answer);
         }
 
-        /// <summary>A business card of the first design, with its fields.</summary>
-        public void Card(int userId, params string[] fields) => Send(userId, new BusinessCardData { CardIndex = 0, StringArray = fields });
+        /// <summary>A card of the first design, business or greeting, with its fields.</summary>
+        public void Card<T>(int userId, params string[] fields) where T : BaseCardData, new() => Send(userId, new T { CardIndex = 0, StringArray = fields });
 
         /// <summary>Answers the last lottery draw's call for candidates.</summary>
         public void EnterLottery() =>

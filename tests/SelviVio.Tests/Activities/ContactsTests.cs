@@ -63,5 +63,28 @@ namespace SelviVio.Tests.Activities
             File.Delete(PhotoRecordingModule.LastSavedPath);
             Assert.Equal(cards.Field<List<CardItem>>("_cardItemPrefabs")[1].GetTextureSizeForRecord().x, image.width);
         }
+
+        [Fact]
+        public void AGreetingCardFromAnotherAttendeeIsOfferedAndSavedInItsDesign()
+        {
+            Build(() =>
+            {
+                var camera = World.Add<CameraHolder>();
+                camera._data = new CameraData { _cameraKind = CameraKind.BlackWhite, _camera = camera.gameObject.AddComponent<Camera>() };
+                return Scenes.Cards(null, null);
+            });
+            Wake(Scenes.GreetingCardsId);
+            var bo = new OtherAttendee(3);
+            bo.Ping("Bo Park");
+
+            bo.Card<GreetingCardData>(Me, "Happy day");
+            Assert.True(Host.FramesUntil(() => BasicPopups.Confirm.gameObject.activeSelf, 90));
+            BasicPopups.Confirm.Click("_buttonYes");
+            Assert.True(Host.FramesUntil(() => BasicPopups.Message.gameObject.activeSelf, 90));
+            var image = new Texture2D(1, 1);
+            Assert.True(image.LoadImage(File.ReadAllBytes(PhotoRecordingModule.LastSavedPath)));
+            File.Delete(PhotoRecordingModule.LastSavedPath);
+            Assert.Equal(300, image.width);
+        }
     }
 }
