@@ -156,12 +156,21 @@ namespace SelviVio.Player
         public void Voice(int userId, VoiceChatEventKind kind, string roomName = "") =>
             Send(userId, new VoiceChatEventData { EventKind = kind, RoomName = roomName });
 
-        /// <summary>Accepts or declines the last voice proposal or invitation that it was sent.</summary>
+        /// <summary>
+        /// Accepts or declines the last voice proposal, invitation or request to join its voice chat
+        /// that it was sent; as CommunicationSystem, it gives a request its room, and nothing when it is in none.
+        /// </summary>
         public void AnswerVoice(bool accept)
         {
             var asked = Chat.Received.Select(r => r.data).OfType<VoiceChatEventData>()
-                .LastOrDefault(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite))
-                ?? throw new System.InvalidOperationException("no voice proposal or invitation came");
+                .LastOrDefault(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite || d.EventKind == RequestInvite))
+                ?? throw new System.InvalidOperationException("no voice proposal, invitation or request came");
+            if (asked.EventKind == RequestInvite)
+            {
+                if (!accept) Voice(asked.SenderUserId, RequestInviteRejected);
+                else if (_voiceRoom != null) Voice(asked.SenderUserId, RequestInviteAccepted, _voiceRoom);
+                return;
+            }
             var answer = asked.EventKind == Propose ? accept ? ProposeAccepted : ProposeRejected : accept ? InviteAccepted : InviteRejected;
             Voice(asked.SenderUserId, answer);
         }

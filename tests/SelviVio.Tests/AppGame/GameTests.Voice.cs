@@ -115,6 +115,37 @@ namespace SelviVio.Tests.AppGame
         }
 
         [Fact]
+        public void MyRequestToJoinAnothersChatIsRefusedOrAnsweredWithItsRoom()
+        {
+            // Ida proposes to Jay, and his acceptance opens her chat, which he joins.
+            var ida = new OtherAttendee(615);
+            ida.Ping("Ida Park");
+            var jay = new OtherAttendee(616);
+            jay.Ping("Jay Cole");
+            ida.Voice(616, VoiceChatEventKind.Propose);
+            jay.Chat.Exchange();
+            jay.AnswerVoice(true);
+            ida.KeepUp();
+            jay.KeepUp();
+
+            UsersModel.DispatchWantInteractWith(616);
+            Run("click OtherUserTopSubview._buttonVoiceChat");
+            jay.Chat.Exchange();
+            jay.AnswerVoice(false);
+            Assert.False(Shown<RequestInviteSentPopupSubview>());
+            UsersModel.DispatchWantInteractWith(616);
+            Run("click OtherUserTopSubview._buttonVoiceChat");
+            jay.Chat.Exchange();
+            jay.AnswerVoice(true);
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName?.StartsWith("615_") == true, 10));
+
+            Run("click VoiceHudSubview._buttonExit");
+            Run("click ConfirmPopupSubview._buttonYes");
+            ida.Exit();
+            jay.Exit();
+        }
+
+        [Fact]
         public void WithTheMicrophoneDeniedAnAcceptedProposalIsRejectedAndTheSettingsAreOffered()
         {
             var gil = new OtherAttendee(613);
