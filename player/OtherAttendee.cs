@@ -20,7 +20,8 @@ namespace SelviVio.Player
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
     /// (pings of its session data, private data to a user, messages, its location, cards, voice
     /// events, a lottery answer) and receives room 1's data, the shared data and its private data.
-    /// It joins the voice chats that it is told to, as another user of the voice server.
+    /// It joins the voice chats that it is told to, as another user of the voice server, and prints
+    /// the private messages and channel invitations that reach it.
     /// </summary>
     public sealed class OtherAttendee
     {
@@ -77,7 +78,8 @@ namespace SelviVio.Player
         /// event's interval has passed, answers a search that its name or role matches, a role
         /// command for it and a request for its location, opens the voice chat that its accepted
         /// proposal asks for, joins the one that it is told to join or is given, and leaves an
-        /// empty one after VoiceService's four seconds.
+        /// empty one after VoiceService's four seconds. What its chat shows, a private message or
+        /// an invitation to a channel, is printed.
         /// </summary>
         public void KeepUp()
         {
@@ -104,6 +106,12 @@ namespace SelviVio.Player
                         break;
                     case VoiceChatEventData { EventKind: JoinRoomCommand or RequestInviteAccepted } given when given.SenderUserId != Id:
                         JoinVoice(given.RoomName);
+                        break;
+                    case TextVisibleData text when text.SenderUserId != Id:
+                        System.Console.WriteLine($"[{_name} receives] a private message from {text.BadgeData?.Name}: {text.Text}");
+                        break;
+                    case InviteToChannelData invite:
+                        System.Console.WriteLine($"[{_name} receives] an invitation to the channel {ChannelsUtil.GetShownName(invite.ChannelName)}");
                         break;
                 }
             }

@@ -67,7 +67,12 @@ namespace SelviVio.Tests.Player
         [Fact]
         public void APersonSignsUpJoinsAnEventReachesTheGameSceneAndAnotherAttendeeTalks()
         {
-            var output = Play(FreshData.NewFolder(), SignUp.Concat(ToTheGame).ToArray());
+            // My private reply reaches Bob, who shows it.
+            var output = Play(FreshData.NewFolder(), SignUp.Concat(ToTheGame).Concat(new[]
+            {
+                "attendee Bob pm Hi Ann", "click NotificationItem#1._buttonNotification", "click MessagesSubview._buttonMessage",
+                "type SendMessageSubview._inputMessage Hi Bob", "click SendMessageSubview._buttonSend",
+            }).ToArray());
 
             Assert.Contains("[screen] SelectLanguageScreen", output);
             Assert.Contains("[screen] ProfilePhotoScreen", output);
@@ -79,6 +84,7 @@ namespace SelviVio.Tests.Player
             Assert.Contains("[world] me at", game);
             Assert.Contains("near: 1 attendees", output.Substring(output.LastIndexOf("> attendee Bob\n", StringComparison.Ordinal)));
             Assert.Contains("_textName: \"Bob\", _textChannel: \"Global\", _textMessage: \"Hello Ann\"", output.Substring(output.LastIndexOf("> attendee Bob say", StringComparison.Ordinal)));
+            Assert.Contains("[Bob receives] a private message from Ann Lee: Hi Bob", output);
         }
 
         /// <summary>The README's second example: a second start resumes ann's session, and on the private event she wakes a poll and answers it.</summary>
