@@ -20,7 +20,8 @@ namespace SelviVio.Player
     /// Another attendee in room 1, played on its own chat client: it sends what the game sends
     /// (pings of its session data, private data to a user, messages, its location, cards, voice
     /// events, a lottery answer) and receives room 1's data, the shared data and its private data.
-    /// It joins the voice chats that it is told to, as another user of the voice server.
+    /// It joins the voice chats that it is told to, as another user of the voice server, and prints
+    /// the private messages and channel invitations that reach it.
     /// </summary>
     public sealed class OtherAttendee
     {
@@ -77,7 +78,8 @@ namespace SelviVio.Player
         /// event's interval has passed, answers a search that its name or role matches, a role
         /// command for it and a request for its location, opens the voice chat that its accepted
         /// proposal asks for, joins the one that it is told to join or is given, and leaves an
-        /// empty one after VoiceService's four seconds.
+        /// empty one after VoiceService's four seconds. What its chat shows, a private message or
+        /// an invitation to a channel, is printed.
         /// </summary>
         public void KeepUp()
         {
@@ -104,6 +106,12 @@ namespace SelviVio.Player
                         break;
                     case VoiceChatEventData { EventKind: JoinRoomCommand or RequestInviteAccepted } given when given.SenderUserId != Id:
                         JoinVoice(given.RoomName);
+                        break;
+                    case TextVisibleData text when text.SenderUserId != Id:
+                        System.Console.WriteLine($"[{_name} receives] a private message from {text.BadgeData?.Name}: {text.Text}");
+                        break;
+                    case InviteToChannelData invite:
+                        System.Console.WriteLine($"[{_name} receives] an invitation to the channel {ChannelsUtil.GetShownName(invite.ChannelName)}");
                         break;
                 }
             }
@@ -156,18 +164,27 @@ namespace SelviVio.Player
         public void Voice(int userId, VoiceChatEventKind kind, string roomName = "") =>
             Send(userId, new VoiceChatEventData { EventKind = kind, RoomName = roomName });
 
-        /// <summary>Accepts or declines the last voice proposal or invitation that it was sent.</summary>
+        /// <summary>
+        /// Accepts or declines the last voice proposal, invitation or request to join its voice chat
+        /// that it was sent; as CommunicationSystem, it gives a request its room, and nothing when it is in none.
+        /// </summary>
         public void AnswerVoice(bool accept)
         {
             var asked = Chat.Received.Select(r => r.data).OfType<VoiceChatEventData>()
-                .LastOrDefault(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite))
-                ?? throw new System.InvalidOperationException("no voice proposal or invitation came");
+                .LastOrDefault(d => d.SenderUserId != Id && (d.EventKind == Propose || d.EventKind == Invite || d.EventKind == RequestInvite))
+                ?? throw new System.InvalidOperationException("no voice proposal, invitation or request came");
+            if (asked.EventKind == RequestInvite)
+            {
+                if (!accept) Voice(asked.SenderUserId, RequestInviteRejected);
+                else if (_voiceRoom != null) Voice(asked.SenderUserId, RequestInviteAccepted, _voiceRoom);
+                return;
+            }
             var answer = asked.EventKind == Propose ? accept ? ProposeAccepted : ProposeRejected : accept ? InviteAccepted : InviteRejected;
             Voice(asked.SenderUserId, answer);
         }
 
-        /// <summary>A business card of the first design, with its fields.</summary>
-        public void Card(int userId, params string[] fields) => Send(userId, new BusinessCardData { CardIndex = 0, StringArray = fields });
+        /// <summary>A card of the first design, business or greeting, with its fields.</summary>
+        public void Card<T>(int userId, params string[] fields) where T : BaseCardData, new() => Send(userId, new T { CardIndex = 0, StringArray = fields });
 
         /// <summary>Answers the last lottery draw's call for candidates.</summary>
         public void EnterLottery() =>
