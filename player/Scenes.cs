@@ -119,7 +119,12 @@ namespace SelviVio.Player
 
                 var launchingApp = App<LaunchingApp>(null, LaunchingScreens);
                 SceneBuilder.Add<LocalizationDropdownHelper>(launchingApp.GetComponentInChildren<SelectLanguageScreen>(true).transform);
-                Under(launchingApp.GetComponentInChildren<EventsScreen>(true), "_toggles", "_toggleEvents", "_toggleDemo");
+                var events = launchingApp.GetComponentInChildren<EventsScreen>(true);
+                Under(events, "_toggles", "_toggleEvents", "_toggleDemo");
+                // The list's two tabs, private events or public ones, one of them on.
+                var tabs = ((GameObject)Get(events, "_toggles")).AddComponent<ToggleGroup>();
+                ((Toggle)Get(events, "_toggleEvents")).Set("m_Group", tabs);
+                ((Toggle)Get(events, "_toggleDemo")).Set("m_Group", tabs).isOn = true;
                 PolicyLink((Toggle)Get(launchingApp.GetComponentInChildren<SignUpEmailPassScreen>(true), "_togglePolicy"));
                 launchingApp.gameObject.SetActive(false);
                 App<ParentApp>(parentApp =>

@@ -66,7 +66,7 @@ namespace SelviVio.Tests.AppLaunch
             Assert.True(((Toggle)screen.Get("_toggleEvents")).gameObject.activeInHierarchy);
             Assert.Equal(new[] { 1002 }, ShownIds);
 
-            Launch.Run("off EventsScreen._toggleEvents");
+            Launch.Run("on EventsScreen._toggleDemo");
             Assert.Equal(new[] { 1001 }, ShownIds);
 
             ((Button)Items.Single(i => i.gameObject.activeSelf).Get("_buttonAbout")).onClick.Invoke();
