@@ -125,6 +125,9 @@ namespace SelviVio.Tests.AppGame
             Press(KeyCode.Alpha7);
             var animator = me.GetComponentInChildren<AvatarPrefabHolder>()._data._animator;
             Assert.Equal((int)CharacterState.CustomStateA + 1, animator.GetInteger(AnimationParameters.PlayerStateId));
+            // The reaction states come before the bots' dances.
+            Press(KeyCode.H);
+            Assert.True(animator.GetInteger(AnimationParameters.PlayerStateId) < (int)CharacterState.DancingMike);
         }
 
         [Fact]

@@ -22,9 +22,9 @@ namespace SelviVio.App.Modules.Character.Model.Enumerations
 		/// </summary>
 		CustomStateA = 12,
 		/// <summary>
-		/// The first of the dances numbered up to Dancing10.
+		/// The first of the dances numbered up to Dancing10, after the six reaction states.
 		/// </summary>
-		DancingMike = 13,
+		DancingMike = CustomStateA + 6,
 		Dancing10 = DancingMike + 10,
 	}
 }
