@@ -19,6 +19,7 @@ using SelviVio.App.Screens.Game.Admin.Subviews;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Chat;
 using SelviVio.App.Screens.Game.Chat.Components;
+using SelviVio.App.Screens.Game.Chat.Subviews;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.OtherUser;
@@ -146,6 +147,30 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Host.FramesUntil(() => { jo.KeepUp(); return !Shown<LoadingPopupSubview>(); }, 80));
             Host.Frame();
             Assert.Equal((1, 4), (NavigationModule.RoomId, NavigationModule.AreaIndex));
+            Press(KeyCode.C);
+            jo.Exit();
+        }
+
+        [Fact]
+        public void TheChannelsListShowsWhatCameOnAChannelWhileTheListWasHidden()
+        {
+            var jo = new OtherAttendee(615);
+            jo.Ping("Jo Park");
+            Press(KeyCode.C);
+            var messages = Find<MessagesSubview>();
+            ((Button)messages.Get("_buttonChannels")).onClick.Invoke();
+            Host.Frames(3);
+            var items = Object.FindObjectsOfType<ChannelItem>();
+            ((Button)items.First(i => i.VisibleChannel.ShownName != "Global").Get("_buttonItem")).onClick.Invoke();
+            Host.Frames(3);
+            jo.Say("Unread one");
+            Host.Frames(3);
+            ((Button)messages.Get("_buttonChannels")).onClick.Invoke();
+            Host.Frames(3);
+            var global = Object.FindObjectsOfType<ChannelItem>().Single(i => i.VisibleChannel.ShownName == "Global");
+            Assert.Equal("1", ((TMPro.TMP_Text)global.Get("_textNotificationsValue")).text);
+            ((Button)global.Get("_buttonItem")).onClick.Invoke();
+            Host.Frames(3);
             Press(KeyCode.C);
             jo.Exit();
         }

@@ -50,6 +50,8 @@ namespace SelviVio.App.Screens.Game.Chat.Components {
 		
 		private void OnEnable() {
 			ChatService.OnNotificationsDirty += UpdateNotificationsView;
+			// What came while the list was hidden.
+			UpdateNotificationsView();
 		}
 
 		private void OnDisable() {
