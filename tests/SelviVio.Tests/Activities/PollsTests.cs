@@ -80,8 +80,9 @@ namespace SelviVio.Tests.Activities
             Host.Frames(10);
             var legend = Object.FindObjectOfType<DiagramVisualizerItem>();
             Assert.False(_hud.Field<Component>("_diagramPollPopupSubview").gameObject.activeSelf);
-            Assert.Equal(new[] { "Demo 0.0%", "Keynote 33.3%", "Panel 66.7%" }, legend.GetComponentsInChildren<DiagramLegendItem>()
-                .Select(l => l.Field<BaseTextLocalizer>("_textLegend").Shown() + " " + l.Field<TMP_Text>("_textPercent").text).OrderBy(l => l));
+            // The legend keeps the answers' order.
+            Assert.Equal(new[] { "Keynote 33.3%", "Panel 66.7%", "Demo 0.0%" }, legend.GetComponentsInChildren<DiagramLegendItem>()
+                .Select(l => l.Field<BaseTextLocalizer>("_textLegend").Shown() + " " + l.Field<TMP_Text>("_textPercent").text));
             Wake(diagram, false);
 
             Wake(table);

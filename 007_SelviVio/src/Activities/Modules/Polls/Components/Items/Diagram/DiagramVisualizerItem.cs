@@ -40,6 +40,7 @@ namespace SelviVio.Activities.Modules.Polls.Components.Items.Diagram {
 			for (int i = 0; i < percents.Count; i++) {
 				var item = _pool.CreateOrActivate();
 				item.Set(answers[i], i, percents[i]);
+				item.transform.SetAsLastSibling();
 				_items.Add(item);
 			}
 			_textQuestion.ChangeId(Settings.Question);
