@@ -170,7 +170,9 @@ namespace SelviVio.Player
             var animator = me.GetComponentInChildren<AvatarPrefabHolder>()?._data._animator;
             var state = animator == null ? "" : $", {(CharacterState)animator.GetInteger(AnimationParameters.PlayerStateId)}";
             var reactions = string.Join(" ", me.GetComponentsInChildren<BaseFeature>().Select(f => f._kind));
-            var items = Object.FindObjectsOfType<GatheringEntity>();
+            // An item is gone once its destroyer for a gathering or for the game's end is switched on.
+            var items = Object.FindObjectsOfType<GatheringEntity>().Where(i => new[] { "_gameObjectDestroyerByTrigger", "_gameObjectDestroyerByGameFinished" }
+                .All(f => !((GameObject)typeof(GatheringEntity).GetField(f, Instance).GetValue(i)).activeSelf)).ToArray();
             return string.Format(CultureInfo.InvariantCulture,
                 "[world] me at ({0:0.0}, {1:0.0}, {2:0.0}) facing {10:0} showing {13} in room {3} area {4}, camera {5}{6}{7}; near: {8} attendees{12}, {9} bots{14}{11}",
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
