@@ -45,6 +45,7 @@ using PrinoNo.AssFramework.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.App.Screens.ScreensManager;
 using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Chat;
+using SelviVio.App.Screens.Game.Chat.Subviews;
 using SelviVio.App.Screens.Game.Connecting;
 using SelviVio.App.Screens.Game.Gameplay;
 using SelviVio.App.Screens.Game.Gameplay.Subviews.Eye;
@@ -206,6 +207,9 @@ namespace SelviVio.Player
                 typeof(ReactionsHudSubview), typeof(VideoSettingsHudSubview), typeof(VoiceHudSubview));
             var reactions = game.GetComponentInChildren<ReactionsHudSubview>(true);
             reactions.Set("_buttonsFeatures", Buttons(reactions, "Feature", 5)).Set("_buttonsAnimatedReactions", Buttons(reactions, "Reaction", 6));
+            // The chat's emoji panel holds a row of emoji, each adding <sprite=n> by its place in the row.
+            var send = game.GetComponentInChildren<SendMessageSubview>(true);
+            send.Set("_buttonsEmoji", Buttons(((GameObject)send.Get("_gameObjectEmojiPanel")).transform, "Emoji", 8));
             AddUnder<TutorialPopupSubview>(game, typeof(TutorialPageItem), typeof(TutorialPageItem));
             AddUnder<AdminParentSubview>(game, typeof(DebugSubview), typeof(EventSettingsSubview), typeof(PlayerRolesSubview),
                 typeof(SanctionsSubview), typeof(SpecialObjectsSubview), typeof(VideoStreamsSubview), typeof(WeatherSubview));

@@ -1,6 +1,10 @@
 using SelviVio.App.Screens.Common;
+using SelviVio.App.Screens.Game.Chat.Subviews;
+using TMPro;
 using UnityEngine;
 using Xunit;
+using static SelviVio.Player.Commands;
+using static SelviVio.Tests.AppGame.GameScene;
 using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
@@ -23,6 +27,20 @@ namespace SelviVio.Tests.AppGame
                 if (view is BasePopupSubview || view is BaseTopSubview || view is BaseMiddleSubview)
                     view.gameObject.SetActive(false);
             Host.Frame();
+        }
+
+        [Fact]
+        public void AnEmojiOfTheChatsEmojiPanelGoesIntoTheMessageByItsPlace()
+        {
+            Press(KeyCode.C);
+            Run("click MessagesSubview._buttonMessage");
+            Host.Frame();
+            Run("type SendMessageSubview._inputMessage Hi");
+            Run("click SendMessageSubview._buttonEmoji");
+            Run("click SendMessageSubview._buttonsEmoji[2]");
+            Assert.Equal("Hi<sprite=1>", ((TMP_InputField)Find<SendMessageSubview>().Get("_inputMessage")).text);
+            Run("type SendMessageSubview._inputMessage");
+            Press(KeyCode.C);
         }
     }
 }
