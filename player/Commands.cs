@@ -69,8 +69,17 @@ namespace SelviVio.Player
         {
             var text = parts.Length > 2 ? parts[2] : string.Empty;
             var control = Control<Selectable>(parts[1]);
-            if (control is TMP_InputField tmp) tmp.text = text;
-            else ((InputField)control).text = text;
+            // Typing leaves the caret at the end of the text.
+            if (control is TMP_InputField tmp)
+            {
+                tmp.text = text;
+                tmp.MoveTextEnd(false);
+            }
+            else
+            {
+                ((InputField)control).text = text;
+                ((InputField)control).MoveTextEnd(false);
+            }
         }
 
         private static void Choose(string[] parts)

@@ -42,5 +42,20 @@ namespace SelviVio.Tests.AppGame
             Run("type SendMessageSubview._inputMessage");
             Press(KeyCode.C);
         }
+
+        [Fact]
+        public void CtrlEnterAfterTypingPutsTheNewLineAtTheEnd()
+        {
+            Press(KeyCode.C);
+            Run("click MessagesSubview._buttonMessage");
+            Host.Frame();
+            Run("type SendMessageSubview._inputMessage Line one");
+            Input.PressKey(KeyCode.LeftControl);
+            Press(KeyCode.Return);
+            Input.ReleaseKey(KeyCode.LeftControl);
+            Assert.Equal("Line one\n", ((TMP_InputField)Find<SendMessageSubview>().Get("_inputMessage")).text);
+            Run("type SendMessageSubview._inputMessage");
+            Press(KeyCode.C);
+        }
     }
 }
