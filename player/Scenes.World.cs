@@ -331,6 +331,10 @@ namespace SelviVio.Player
                 button.gameObject.AddComponent<Image>();
                 SceneBuilder.Add<Text>(button.transform, true, "Text");
             }
+            // The chromakey's distance factor leaves 0..1: its defaults are the offset -0.76 and the scale 15.
+            var chromakey = row.Get("_chromakeySettingsItem");
+            ((Slider)chromakey.Get("_sliderOffset")).minValue = -1;
+            ((Slider)chromakey.Get("_sliderScale")).maxValue = 20;
         }
 
         /// <summary>The role that a panel is for besides SuperAdmin; the debug and event settings panels have none.</summary>

@@ -1,7 +1,10 @@
 using SelviVio.App.Screens.Common;
+using SelviVio.App.Screens.Game.Admin.Components;
 using SelviVio.App.Screens.Game.Chat.Subviews;
+using SelviVio.Core.Constants;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static SelviVio.Player.Commands;
 using static SelviVio.Tests.AppGame.GameScene;
@@ -56,6 +59,19 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal("Line one\n", ((TMP_InputField)Find<SendMessageSubview>().Get("_inputMessage")).text);
             Run("type SendMessageSubview._inputMessage");
             Press(KeyCode.C);
+        }
+
+        [Fact]
+        public void TheChromakeySlidersReachTheDistanceFactorsDefaultOffsetAndScale()
+        {
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Press(KeyCode.O);
+            Run("click VideoStreamsSubview._buttonToActivateSubview");
+            Run("slide ChromakeySettingsItem#1._sliderOffset -0.76");
+            Run("slide ChromakeySettingsItem#1._sliderScale 15");
+            var chromakey = Find<ChromakeySettingsItem>();
+            Assert.Equal(("Offset\n(-0.76):", "Scale\n(15.00):"), (((Text)chromakey.Get("_textOffset")).text, ((Text)chromakey.Get("_textScale")).text));
+            GiveRoles(0);
         }
     }
 }
