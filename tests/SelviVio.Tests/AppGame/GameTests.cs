@@ -1,6 +1,13 @@
 using SelviVio.App.Screens.Common;
+using SelviVio.App.Screens.Game.Admin.Components;
+using SelviVio.App.Screens.Game.Chat.Subviews;
+using SelviVio.Core.Constants;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static SelviVio.Player.Commands;
+using static SelviVio.Tests.AppGame.GameScene;
 using Object = UnityEngine.Object;
 
 namespace SelviVio.Tests.AppGame
@@ -23,6 +30,48 @@ namespace SelviVio.Tests.AppGame
                 if (view is BasePopupSubview || view is BaseTopSubview || view is BaseMiddleSubview)
                     view.gameObject.SetActive(false);
             Host.Frame();
+        }
+
+        [Fact]
+        public void AnEmojiOfTheChatsEmojiPanelGoesIntoTheMessageByItsPlace()
+        {
+            Press(KeyCode.C);
+            Run("click MessagesSubview._buttonMessage");
+            Host.Frame();
+            Run("type SendMessageSubview._inputMessage Hi");
+            Run("click SendMessageSubview._buttonEmoji");
+            Run("click SendMessageSubview._buttonsEmoji[2]");
+            Assert.Equal("Hi<sprite=1>", ((TMP_InputField)Find<SendMessageSubview>().Get("_inputMessage")).text);
+            Run("type SendMessageSubview._inputMessage");
+            Press(KeyCode.C);
+        }
+
+        [Fact]
+        public void CtrlEnterAfterTypingPutsTheNewLineAtTheEnd()
+        {
+            Press(KeyCode.C);
+            Run("click MessagesSubview._buttonMessage");
+            Host.Frame();
+            Run("type SendMessageSubview._inputMessage Line one");
+            Input.PressKey(KeyCode.LeftControl);
+            Press(KeyCode.Return);
+            Input.ReleaseKey(KeyCode.LeftControl);
+            Assert.Equal("Line one\n", ((TMP_InputField)Find<SendMessageSubview>().Get("_inputMessage")).text);
+            Run("type SendMessageSubview._inputMessage");
+            Press(KeyCode.C);
+        }
+
+        [Fact]
+        public void TheChromakeySlidersReachTheDistanceFactorsDefaultOffsetAndScale()
+        {
+            GiveRoles(1L << PlayerRoleIds.SuperAdmin);
+            Press(KeyCode.O);
+            Run("click VideoStreamsSubview._buttonToActivateSubview");
+            Run("slide ChromakeySettingsItem#1._sliderOffset -0.76");
+            Run("slide ChromakeySettingsItem#1._sliderScale 15");
+            var chromakey = Find<ChromakeySettingsItem>();
+            Assert.Equal(("Offset\n(-0.76):", "Scale\n(15.00):"), (((Text)chromakey.Get("_textOffset")).text, ((Text)chromakey.Get("_textScale")).text));
+            GiveRoles(0);
         }
     }
 }
