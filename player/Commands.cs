@@ -25,7 +25,7 @@ namespace SelviVio.Player
         public const string Help =
             "click|on|off View.control | type View.control text | choose View.control index | slide View.control value | " +
             "tap View.control x y | key Key[+Key] [seconds] | axis Name value [seconds] | wait seconds | " +
-            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|greeting|lottery|leave] | file path | focus | show | quit";
+            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|greeting|lottery|leave] | file path | focus | offline | online | show | quit";
 
         /// <summary>The attendees brought in, by name.</summary>
         private static readonly Dictionary<string, OtherAttendee> Attendees = new Dictionary<string, OtherAttendee>();
@@ -51,6 +51,8 @@ namespace SelviVio.Player
                 case "attendee": Attendee(line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries)); break;
                 case "file": FileBrowser.Answer(line.Trim().Substring(5).Trim()); break;
                 case "focus": Host.SendApplicationFocus(true); break;
+                case "offline": Host.Offline = true; break;
+                case "online": Host.Offline = false; break;
                 case "show": ConsoleView.PrintIfChanged(true); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine("? " + Help); break;

@@ -2,7 +2,8 @@
 // test) registers in memory. Every operation finishes on the next frame, as a real load does:
 // an asset load hands out the registered asset, a scene load creates a new scene and builds its
 // root objects into it, an instantiation clones a registered prefab. An unknown key fails the
-// operation (logged as an error). Each successful load holds its key until it is released.
+// operation (logged as an error), as does every load while the host is offline. Each successful
+// load holds its key until it is released.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -173,6 +174,8 @@ namespace UnityEngine.AddressableAssets
             object result;
             try
             {
+                if (Host.Offline && !op.DebugName.StartsWith("Unload"))
+                    throw new OperationException("Unable to download: the network is unreachable");
                 result = work(op);
             }
             catch (Exception e)

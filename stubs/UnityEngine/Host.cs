@@ -18,6 +18,9 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the player stops running frames.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>While set, this machine is off the network: web requests to hosts and Addressables loads fail.</summary>
+        public static bool Offline { get; set; }
+
         /// <summary>Each URL that Application.OpenURL was asked to open, for the host to show.</summary>
         public static event Action<string> UrlOpened = _ => { };
 

@@ -2,7 +2,8 @@
 // finishes on the next frame (through the main-thread pump). A file:// URL reads that file; an
 // http(s) URL is served from the local folder that the host maps its host name to (see MapHost):
 // https://cdn.example/Settings/X reads <folder>/Settings/X. A missing file gives ProtocolError 404,
-// an unmapped host ConnectionError "Cannot resolve destination host".
+// an unmapped host, or any host while the host program is offline, ConnectionError "Cannot resolve
+// destination host".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,7 +126,7 @@ namespace UnityEngine.Networking
 
             if (u.Scheme != Uri.UriSchemeHttp && u.Scheme != Uri.UriSchemeHttps)
                 return (Result.ConnectionError, "Unsupported Protocol", null);
-            if (!FolderByHost.TryGetValue(u.Host, out var folder))
+            if (Host.Offline || !FolderByHost.TryGetValue(u.Host, out var folder))
                 return (Result.ConnectionError, "Cannot resolve destination host", null);
             if (method != kHttpVerbGET && method != kHttpVerbHEAD)
                 return (Result.ProtocolError, "HTTP/1.1 405 Method Not Allowed", null);
