@@ -36,11 +36,13 @@ namespace SelviVio.Player
         {
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return;
+            // A control to click or set is the rest of the line, so a list's label may hold spaces.
+            var name = line.Trim().Substring(parts[0].Length).Trim();
             switch (parts[0])
             {
-                case "click": Control<Button>(parts[1]).onClick.Invoke(); break;
-                case "on": Control<Toggle>(parts[1]).isOn = true; break;
-                case "off": Control<Toggle>(parts[1]).isOn = false; break;
+                case "click": Control<Button>(name).onClick.Invoke(); break;
+                case "on": Control<Toggle>(name).isOn = true; break;
+                case "off": Control<Toggle>(name).isOn = false; break;
                 case "type": Type(parts); break;
                 case "choose": Choose(parts); break;
                 case "slide": Control<Slider>(parts[1]).value = Number(parts[2]); break;
