@@ -211,6 +211,8 @@ namespace SelviVio.Player
             var send = game.GetComponentInChildren<SendMessageSubview>(true);
             send.Set("_buttonsEmoji", Buttons(((GameObject)send.Get("_gameObjectEmojiPanel")).transform, "Emoji", 8));
             AddUnder<TutorialPopupSubview>(game, typeof(TutorialPageItem), typeof(TutorialPageItem));
+            // The settings panel's language choice, whose change the panel follows while it is open.
+            SceneBuilder.Add<LocalizationDropdownHelper>(game.GetComponentInChildren<GameSettingsTopSubview>(true).transform);
             AddUnder<AdminParentSubview>(game, typeof(DebugSubview), typeof(EventSettingsSubview), typeof(PlayerRolesSubview),
                 typeof(SanctionsSubview), typeof(SpecialObjectsSubview), typeof(VideoStreamsSubview), typeof(WeatherSubview));
             // The selected user's part waits in its container, with the role toggle that the panel copies beside itself for

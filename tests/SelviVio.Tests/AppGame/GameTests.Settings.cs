@@ -46,6 +46,11 @@ namespace SelviVio.Tests.AppGame
             Assert.Equal(new[] { 1, 2 }, settings.SpecialObjectLocalIds);
             Assert.NotEqual(stored, PlayerPrefs.GetString(settings.Key));
 
+            // The panel's language choice names the levels anew while the panel is open.
+            Run("choose LocalizationDropdownHelper._dropdown 1");
+            Assert.Equal("Рівень 1", ((TMPro.TMP_Dropdown)Find<GameSettingsTopSubview>().Get("_dropdownVegetationLevel")).options[0].text);
+            Run("choose LocalizationDropdownHelper._dropdown 0");
+
             GiveRoles(1L << PlayerRoleIds.SuperAdmin);
             Run("click GameSettingsTopSubview._buttonAdmin");
             Assert.False(Shown<GameSettingsTopSubview>());
