@@ -21,7 +21,7 @@ namespace SelviVio.Player
     /// (pings of its session data, private data to a user, messages, its location, cards, voice
     /// events, a lottery answer) and receives room 1's data, the shared data and its private data.
     /// It joins the voice chats that it is told to, as another user of the voice server, and prints
-    /// the private messages and channel invitations that reach it.
+    /// the private messages, cards and channel invitations that reach it.
     /// </summary>
     public sealed class OtherAttendee
     {
@@ -43,6 +43,8 @@ namespace SelviVio.Player
         /// <summary>The voice chat that it is in, or null; and when its game leaves it while no one else is in it.</summary>
         private string _voiceRoom;
         private float _leaveEmptyVoiceAt;
+        /// <summary>When its game takes the lottery winner's role, as the draw's board has shown it the winner.</summary>
+        private float _winAt = float.PositiveInfinity;
 
         public OtherAttendee(int id)
         {
@@ -78,13 +80,20 @@ namespace SelviVio.Player
         /// event's interval has passed, answers a search that its name or role matches, a role
         /// command for it and a request for its location, opens the voice chat that its accepted
         /// proposal asks for, joins the one that it is told to join or is given, and leaves an
-        /// empty one after VoiceService's four seconds. What its chat shows, a private message or
-        /// an invitation to a channel, is printed.
+        /// empty one after VoiceService's four seconds, and takes the winner's role five seconds after
+        /// the lottery named it, as LotteryEntity does. What its chat shows, a private message, a card
+        /// or an invitation to a channel, is printed.
         /// </summary>
         public void KeepUp()
         {
             Chat.Client.Service();
             if (Time.time >= _nextPing) Ping(_name);
+            if (Time.time >= _winAt)
+            {
+                _winAt = float.PositiveInfinity;
+                _roles = _roles & ~(1L << Scenes.LotteryPlayerRole) | 1L << Scenes.LotteryWinnerRole;
+                Ping(_name);
+            }
             for (; _answered < Chat.Received.Count; _answered++)
             {
                 switch (Chat.Received[_answered].data)
@@ -109,6 +118,12 @@ namespace SelviVio.Player
                         break;
                     case TextVisibleData text when text.SenderUserId != Id:
                         System.Console.WriteLine($"[{_name} receives] a private message from {text.BadgeData?.Name}: {text.Text}");
+                        break;
+                    case BaseCardData card when card.SenderUserId != Id:
+                        System.Console.WriteLine($"[{_name} receives] a {(card is GreetingCardData ? "greeting" : "business")} card from {card.BadgeData?.Name}: {string.Join(" / ", card.StringArray)}");
+                        break;
+                    case LotteryWinnerData won when won.WinnerUserId == Id:
+                        _winAt = Time.time + 5f;
                         break;
                     case InviteToChannelData invite:
                         System.Console.WriteLine($"[{_name} receives] an invitation to the channel {ChannelsUtil.GetShownName(invite.ChannelName)}");
