@@ -1,3 +1,5 @@
+using SelviVio.Core.Model.Shared.Data;
+using SelviVio.Core.Model.Shared;
 using SelviVio.Player;
 using System.Linq;
 using Photon.Pun;
@@ -148,6 +150,19 @@ namespace SelviVio.Tests.AppGame
             Host.Frame();
             Assert.Equal((1, 4), (NavigationModule.RoomId, NavigationModule.AreaIndex));
             Press(KeyCode.C);
+            jo.Exit();
+        }
+
+        [Fact]
+        public void ASanctionedUsersMessageShowsNoToast()
+        {
+            var jo = new OtherAttendee(616);
+            jo.Ping("Jo Park");
+            SharedModel.Handle(new SanctionsData { UserIds = new[] { 616 }, Version = 5000 });
+            jo.Say("spam");
+            Host.Frames(3);
+            Assert.DoesNotContain(Object.FindObjectsOfType<NotificationItem>(), i => i.gameObject.activeInHierarchy);
+            SharedModel.Handle(new SanctionsData { UserIds = new int[0], Version = 5001 });
             jo.Exit();
         }
 

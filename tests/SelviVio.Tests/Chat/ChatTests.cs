@@ -295,7 +295,8 @@ namespace SelviVio.Tests.Chat
             other.Exchange();
 
             Assert.True(SharedModel.IsUnderSanctions(8));
-            Assert.False(ChatService.IsNotUnderSanctions(ChatService.GetLastMessage(Global)));
+            Assert.False(ChatService.IsNotUnderSanctions(ChatService.GetMessages(Global).Last()));
+            Assert.NotEqual("spam", (ChatService.GetLastMessage(Global) as TextVisibleData)?.Text);
             Assert.Equal(unreadBefore, ChatService.GetNumNonReadMessages(Global));
             Assert.True(ChatService.IsNotUnderSanctions(new TextVisibleData { SenderUserId = 2 }));
         }

@@ -236,7 +236,10 @@ namespace SelviVio.Core.Services.Chat
         public static List<VisibleMessageData> GetMessages(VisibleChannel channel)
             => MessagesByChannel.TryGetValue(channel.ChannelName, out var messages) ? messages : new List<VisibleMessageData>();
 
-        public static VisibleMessageData GetLastMessage(VisibleChannel channel) => GetMessages(channel).LastOrDefault();
+        /// <summary>
+        /// The last message shown: those of sanctioned senders are not.
+        /// </summary>
+        public static VisibleMessageData GetLastMessage(VisibleChannel channel) => GetMessages(channel).LastOrDefault(IsNotUnderSanctions);
 
         public static int GetNumMessages(VisibleChannel channel) => GetMessages(channel).Count;
 

@@ -82,7 +82,8 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews {
 		}
 		
 		private void HandleMessageAdded(VisibleChannel channel, VisibleMessageData data) {
-			if (GameSettings.ShowChatNotifications && InputModule.IsHudUiMode) {
+			// Messages of sanctioned senders are not shown.
+			if (GameSettings.ShowChatNotifications && InputModule.IsHudUiMode && ChatService.IsNotUnderSanctions(data)) {
 				DeactivateAll();
 				AddItem(channel, data);
 			}
