@@ -25,7 +25,7 @@ namespace SelviVio.Player
         public const string Help =
             "click|on|off View.control | type View.control text | choose View.control index | slide View.control value | " +
             "tap View.control x y | key Key[+Key] [seconds] | axis Name value [seconds] | wait seconds | " +
-            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card|greeting|lottery|leave] | file path | focus | offline | online | show | quit";
+            "attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|invite|card|greeting|lottery|leave] | file path | focus | offline | online | show | quit";
 
         /// <summary>The attendees brought in, by name.</summary>
         private static readonly Dictionary<string, OtherAttendee> Attendees = new Dictionary<string, OtherAttendee>();
@@ -140,6 +140,7 @@ namespace SelviVio.Player
                 case "location": attendee.ShareLocation(); break;
                 case "voice" when text == "propose": attendee.Voice(me, VoiceChatEventKind.Propose); break;
                 case "voice" when text == "ask": attendee.Voice(me, VoiceChatEventKind.RequestInvite); break;
+                case "voice" when text == "invite": attendee.Voice(me, VoiceChatEventKind.Invite); break;
                 case "voice" when text == "accept" || text == "decline": attendee.AnswerVoice(text == "accept"); break;
                 case "card": attendee.Card<BusinessCardData>(me, text); break;
                 case "greeting": attendee.Card<GreetingCardData>(me, text); break;
@@ -148,7 +149,7 @@ namespace SelviVio.Player
                     attendee.Exit();
                     Attendees.Remove(name);
                     break;
-                default: throw new ArgumentException("attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|card [text]|greeting [text]|lottery|leave]");
+                default: throw new ArgumentException("attendee Name [ping|say text|pm text|location|voice propose|accept|decline|ask|invite|card [text]|greeting [text]|lottery|leave]");
             }
         }
 

@@ -79,10 +79,10 @@ namespace SelviVio.Player
         /// What the game on this attendee's machine does by itself, once a frame: it pings when the
         /// event's interval has passed, answers a search that its name or role matches, a role
         /// command for it and a request for its location, opens the voice chat that its accepted
-        /// proposal asks for, joins the one that it is told to join or is given, and leaves an
-        /// empty one after VoiceService's four seconds, and takes the winner's role five seconds after
-        /// the lottery named it, as LotteryEntity does. What its chat shows, a private message, a card
-        /// or an invitation to a channel, is printed.
+        /// proposal asks for, gives its own to whom accepts its invitation, joins the one that it is
+        /// told to join or is given, leaves an empty one after VoiceService's four seconds, and takes
+        /// the winner's role five seconds after the lottery named it, as LotteryEntity does. What its
+        /// chat shows, a private message, a card or an invitation to a channel, is printed.
         /// </summary>
         public void KeepUp()
         {
@@ -111,6 +111,9 @@ namespace SelviVio.Player
                         break;
                     case VoiceChatEventData { EventKind: ProposeAccepted } accepted when accepted.SenderUserId != Id:
                         JoinVoice($"{Id}_{System.DateTime.UtcNow.Ticks}");
+                        Voice(accepted.SenderUserId, JoinRoomCommand, _voiceRoom);
+                        break;
+                    case VoiceChatEventData { EventKind: InviteAccepted } accepted when accepted.SenderUserId != Id && _voiceRoom != null:
                         Voice(accepted.SenderUserId, JoinRoomCommand, _voiceRoom);
                         break;
                     case VoiceChatEventData { EventKind: JoinRoomCommand or RequestInviteAccepted } given when given.SenderUserId != Id:
