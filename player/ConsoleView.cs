@@ -223,9 +223,12 @@ namespace SelviVio.Player
                 else if (value is IList list && !(value is System.Array array && array.GetType().GetElementType().IsPrimitive))
                 {
                     var elements = list.OfType<Component>().ToList();
+                    // An element placed in one of its owner's places (a flipchart's sides) tells which.
+                    var places = Fields(owner.GetType()).Where(f => typeof(Transform).IsAssignableFrom(f.FieldType)).ToDictionary(f => f.Name, f => (Transform)f.GetValue(owner));
                     for (var i = 0; i < elements.Count; i++)
                         if (Shows(elements[i]) && !(elements[i] is MonoBehaviour m && (IsView(m) || IsItem(m) && Controls(m).Any())) && Value(elements[i]) is string shown)
-                            yield return $"{name}[{Label(elements[i]) ?? (i + 1).ToString()}]: {shown}";
+                            yield return $"{name}[{Label(elements[i]) ?? (i + 1).ToString()}]: {shown}"
+                                + (places.Count > 1 && places.FirstOrDefault(p => p.Value == elements[i].transform.parent).Key is string place ? " in " + place : "");
                 }
             }
         }
