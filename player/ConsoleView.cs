@@ -178,7 +178,8 @@ namespace SelviVio.Player
                 p.x, p.y, p.z, NavigationModule.RoomId, NavigationModule.AreaIndex, CamerasModule.CurrentMode, state,
                 reactions.Length > 0 ? ", reacting " + reactions : "", CharacterModule.GetOtherLocalCharacters().Count(),
                 Object.FindObjectsOfType<BotPerformer>().Length, me.transform.eulerAngles.y, Badges() is { Length: > 0 } badges ? "; badges " + badges : "",
-                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => At(o.Position))),
+                string.Concat(CharacterModule.GetOtherLocalCharacters().Select(o => At(o.Position)
+                    + (o.GetComponentsInChildren<SkinnedMeshRenderer>().Any(r => r.sharedMaterial != null && r.sharedMaterial.GetTexture("_SimpleDetailMap") != null) ? " painted" : ""))),
                 string.Join(" ", me.GetComponentsInChildren<SkinnedMeshRenderer>().Where(r => !r.forceRenderingOff).Select(r => r.name)),
                 items.Length > 0 ? $", {items.Length} gathering items{string.Concat(items.Select(i => At(i.transform.position)))}" : "")
                 + Scenery();

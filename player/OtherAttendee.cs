@@ -1,7 +1,9 @@
 using System.Linq;
 using Photon.Voice.Unity;
 using SelviVio.Activities.Modules.Contacts.Model.Data;
+using SelviVio.Activities.Model.Utils;
 using SelviVio.Activities.Modules.Lottery.Model.Data;
+using SelviVio.Activities.Modules.Skirmish.Model.Data;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat.Model.Data;
@@ -9,6 +11,7 @@ using SelviVio.Core.Services.Chat.Model.Data.Messages;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Core.Systems.Communication.Model.Enumerations;
+using SelviVio.Libs.SerializationLib.Model.Data.Common;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
 using SelviVio.Libs.SerializationLib.Model.Data.Volatile;
 using UnityEngine;
@@ -45,12 +48,15 @@ namespace SelviVio.Player
         private float _leaveEmptyVoiceAt;
         /// <summary>When its game takes the lottery winner's role, as the draw's board has shown it the winner.</summary>
         private float _winAt = float.PositiveInfinity;
+        /// <summary>Its session data: the paintball hits that it took in the current run.</summary>
+        private readonly UniversalSessionUserData _session = new UniversalSessionUserData();
 
         public OtherAttendee(int id)
         {
             Id = id;
-            Chat = new OtherChatUser(id, ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ChannelsUtil.GetVolatileRoomChannelName(1),
-                ChannelsUtil.GetVolatileSharedChannelName());
+            // Its game hears the activities' volatile data too, as ChatService subscribes their channels.
+            Chat = new OtherChatUser(id, new[] { ChannelsUtil.GetVolatileNearbyRoomsChannelName(1), ChannelsUtil.GetVolatileRoomChannelName(1),
+                ChannelsUtil.GetVolatileSharedChannelName() }.Concat(Enumerable.Range(1, Scenes.ActivityNames.Length - 1).Select(ChannelsUtil.GetVolatileActivityChannelName)).ToArray());
         }
 
         /// <summary>The ping that CommunicationSystem sends every interval, with newer versions each time; its voice chat's name unless another is given.</summary>
@@ -63,10 +69,11 @@ namespace SelviVio.Player
             var ping = new UserPingData
             {
                 SenderUserId = Id,
-                UniversalSession = Stored(new UniversalSessionUserData()),
+                UniversalSession = Stored(_session),
                 Badge = Stored(new BadgeData { Name = name, Company = "South Studio" }),
                 PlayerRole = Stored(new PlayerRoleData { Mask = _roles }),
-                Avatar = Stored(new AvatarUserData()),
+                // Its look never changes, so its version stays, as its game sends a record anew only when it changes.
+                Avatar = new AvatarUserData { UserId = Id, Version = 1 },
                 Sit = Stored(new SitData()),
                 RoomArea = Stored(new RoomAreaData { RoomId = roomId, AreaIndex = AreaIndex }),
                 VoiceChat = Stored(new VoiceChatData { VoiceChatName = voiceChatName ?? _voiceRoom ?? string.Empty }),
@@ -124,6 +131,15 @@ namespace SelviVio.Player
                         break;
                     case BaseCardData card when card.SenderUserId != Id:
                         System.Console.WriteLine($"[{_name} receives] a {(card is GreetingCardData ? "greeting" : "business")} card from {card.BadgeData?.Name}: {string.Join(" / ", card.StringArray)}");
+                        break;
+                    case BulletOtherPlayerVolatileData hit when hit.OtherId == Id:
+                        // As PaintballActivity counts a hit on its own user: per run, sent with the session.
+                        var start = ActivitiesUtil.GetActivityStartId(hit.ActivityId);
+                        if (_session.Data.Long != start) _session.Data = new UniversalSerializedData { Long = start };
+                        _session.Data.Int++;
+                        _version++;
+                        Chat.Publish(ChannelsUtil.GetVolatileActivityChannelName(hit.ActivityId), Stored(_session));
+                        Chat.Exchange();
                         break;
                     case LotteryWinnerData won when won.WinnerUserId == Id:
                         _winAt = Time.time + 5f;

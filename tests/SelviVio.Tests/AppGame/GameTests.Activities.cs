@@ -109,6 +109,9 @@ namespace SelviVio.Tests.AppGame
             di.Chat.Exchange();
             Host.Frames(3);
             Assert.Equal(new byte[] { 255, 0 }, ((Texture2D)body.sharedMaterial.GetTexture("_SimpleDetailMap")).GetPixels32().Select(p => p.a));
+            // Her next ping keeps her look, and so the paint.
+            di.Ping("Di Paint");
+            Assert.NotNull(body.sharedMaterial.GetTexture("_SimpleDetailMap"));
 
             Wake(Scenes.PaintballId, false);
             Assert.Null(body.sharedMaterial.GetTexture("_SimpleDetailMap"));
