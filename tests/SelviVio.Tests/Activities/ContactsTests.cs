@@ -55,13 +55,7 @@ namespace SelviVio.Tests.Activities
 
             BasicPopups.Message.Click("_buttonOk");
             ann.SendTo(Me, new BusinessCardData { SenderUserId = 2, CardIndex = 1, StringArray = new[] { "Hi" }, BadgeData = new BadgeData { UserId = 2, Version = 1, Name = "Ann Lee" } });
-            Assert.True(Host.FramesUntil(() => BasicPopups.Confirm.gameObject.activeSelf, 90));
-            BasicPopups.Confirm.Click("_buttonYes");
-            Assert.True(Host.FramesUntil(() => BasicPopups.Message.gameObject.activeSelf, 90));
-            var image = new Texture2D(1, 1);
-            Assert.True(image.LoadImage(File.ReadAllBytes(PhotoRecordingModule.LastSavedPath)));
-            File.Delete(PhotoRecordingModule.LastSavedPath);
-            Assert.Equal(cards.Field<List<CardItem>>("_cardItemPrefabs")[1].GetTextureSizeForRecord().x, image.width);
+            Assert.Equal(cards.Field<List<CardItem>>("_cardItemPrefabs")[1].GetTextureSizeForRecord().x, SavedCardWidth());
         }
 
         [Fact]
@@ -78,13 +72,19 @@ namespace SelviVio.Tests.Activities
             bo.Ping("Bo Park");
 
             bo.Card<GreetingCardData>(Me, "Happy day");
+            Assert.Equal(300, SavedCardWidth());
+        }
+
+        /// <summary>Yes to the received card's question, then the width of the picture saved of it.</summary>
+        private static int SavedCardWidth()
+        {
             Assert.True(Host.FramesUntil(() => BasicPopups.Confirm.gameObject.activeSelf, 90));
             BasicPopups.Confirm.Click("_buttonYes");
             Assert.True(Host.FramesUntil(() => BasicPopups.Message.gameObject.activeSelf, 90));
             var image = new Texture2D(1, 1);
             Assert.True(image.LoadImage(File.ReadAllBytes(PhotoRecordingModule.LastSavedPath)));
             File.Delete(PhotoRecordingModule.LastSavedPath);
-            Assert.Equal(300, image.width);
+            return image.width;
         }
     }
 }

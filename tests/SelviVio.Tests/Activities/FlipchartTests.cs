@@ -106,6 +106,12 @@ namespace SelviVio.Tests.Activities
             Assert.Equal(new[] { "Late delivery" }, stored.CardsLocalizationIds);
             Assert.Equal(new[] { FlipchartCard.Position.Right }, stored.InitialPositions);
             Assert.Equal(new[] { Color.white }, stored.CardsColorsParsed);
+
+            // After a run the panel shows what was sent.
+            Wake(Id);
+            Wake(Id, false);
+            item.Init(Id);
+            Assert.Equal("Sort the risks", item.Field<TMP_InputField>("_textOptionalQuestion").text);
         }
 
         [Fact]
@@ -127,23 +133,6 @@ namespace SelviVio.Tests.Activities
                 Host.Frames(6);
             }));
             Assert.Equal("Sort them", Object.FindObjectOfType<FlipchartEditingPopupSubview>().Field<TMP_Text>("_textQuestion").text);
-        }
-
-        [Fact]
-        public void TheSettingsPanelShowsTheSentQuestionAfterARun()
-        {
-            Build(() => Scenes.Flipchart(null, null));
-            var item = Build(() => Object.Instantiate(ActivitiesSettingsModel.GetSettingsPrefab(Id)).GetComponent<FlipchartCustomViewSettings>());
-            item.Init(Id);
-            Host.Frame();
-            item.Field<TMP_InputField>("_textOptionalQuestion").text = "Sort the risks";
-            item.Click("_buttonSend");
-            Host.Frames(3);
-            Wake(Id);
-            Wake(Id, false);
-
-            item.Init(Id);
-            Assert.Equal("Sort the risks", item.Field<TMP_InputField>("_textOptionalQuestion").text);
         }
     }
 }
