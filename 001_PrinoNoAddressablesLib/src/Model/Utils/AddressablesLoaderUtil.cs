@@ -13,10 +13,11 @@ namespace PrinoNo.AddressablesLib.Model.Utils
         public static void ApplyMaterials<T>(IReadOnlyList<T> rs, IReadOnlyList<int> indices,
             AddressablesLoaderData data) where T : Renderer
         {
-            // Indices must be as long as rs and point into _materialsData. Materials use no
-            // negative-skip check.
+            // Indices must be as long as rs and point into _materialsData. A negative index
+            // leaves that renderer as it is.
             for (int i = 0; i < rs.Count; i++)
-                rs[i].sharedMaterials = data._materialsData[indices[i]]._materials;
+                if (indices[i] >= 0)
+                    rs[i].sharedMaterials = data._materialsData[indices[i]]._materials;
         }
 
         public static void ApplyMeshes<T>(IReadOnlyList<T> cs, IReadOnlyList<int> indices,
