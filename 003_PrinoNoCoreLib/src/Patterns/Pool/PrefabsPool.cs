@@ -15,7 +15,11 @@ namespace PrinoNo.CoreLib.Patterns.Pool
             var pool = CollectionsUtil.GetOrAddNew(prefab, Dictionary);
             
             // New instances have no parent.
-            var gObj = pool.Count > 0 ? pool.Pop() : Object.Instantiate(prefab);
+            GameObject gObj = null;
+            while (gObj == null && pool.Count > 0)
+                gObj = pool.Pop();
+            if (gObj == null)
+                gObj = Object.Instantiate(prefab);
             
             gObj.SetActive(true);
             
