@@ -33,6 +33,7 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             var directories = Directory.GetDirectories(sourcePath, "*", SearchOption.AllDirectories);
             var files = Directory.GetFiles(sourcePath, "*", SearchOption.AllDirectories);
          
+            CreateDirectoryIfNotExist(destinationPath);
             // Paths are remapped by plain text replace, so every occurrence of sourcePath in a
             // path is swapped, not only the prefix.
             Array.ForEach(directories, d => { CreateDirectoryIfNotExist(d.Replace(sourcePath, destinationPath)); });
