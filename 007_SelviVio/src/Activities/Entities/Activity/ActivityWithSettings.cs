@@ -65,8 +65,8 @@ namespace SelviVio.Activities.Entities.Activity
         {
             if (_settingsDataHandlerAdded)
             {
-                // The handler is removed on sleep only, so a running activity keeps it until it
-                // sleeps.
+                // The handler is removed on sleep or once the settings have arrived and the run
+                // starts.
                 ActivitiesSettingsModel.RemoveHandler<T>(DataSettingsHandler);
                 _settingsDataHandlerAdded = false;
             }
@@ -85,6 +85,7 @@ namespace SelviVio.Activities.Entities.Activity
         {
             if (ActivitiesSettingsModel.HasReceivedSettings(ActivityId))
             {
+                RemoveSettingsDataHandlerIfNeed();
                 StartActivityRunning();
             }
         }
