@@ -59,7 +59,10 @@ namespace SelviVio.Activities.Entities.Activity
         {
             // Links the ConditionsContainer in the editor, taking the one on this object or adding
             // one when none exists.
-            _conditionsToRun ??= TryGetComponent(out _conditionsToRun) ? _conditionsToRun : gameObject.AddComponent<ConditionsContainer>();
+            if (_conditionsToRun == null)
+            {
+                _conditionsToRun = TryGetComponent(out ConditionsContainer found) ? found : gameObject.AddComponent<ConditionsContainer>();
+            }
         }
 
         #endregion
