@@ -65,6 +65,10 @@ namespace SelviVio.Activities.Modules.Flipchart.Components {
             }
             
             _selectedCardEditingElements.SetActive(false);
+            if (_cards.Count > 0) {
+                _dropdownListOfCards.SetValueWithoutNotify(0);
+                SelectCard(0);
+            }
         }
         
         protected override void Send(Action onSuccess) {
