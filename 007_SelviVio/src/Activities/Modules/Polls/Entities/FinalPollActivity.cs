@@ -59,10 +59,10 @@ namespace SelviVio.Activities.Modules.Polls.Entities
         {
             _questions = new List<QuestionData>();
             var questionsData = DataHolderUtil.GetAllFrom<QuestionData>(_gameObjectQuestionsContainer, false);
-            // Random.Range(int, int) excludes its maximum, so an item is never appended at the
-            // end. The first item goes to index 0, and the order is shuffled once per component
+            // Random.Range(int, int) excludes its maximum, so Count + 1 lets an item be appended
+            // at the end. The first item goes to index 0, and the order is shuffled once per component
             // instance.
-            questionsData.ForEach(i => _questions.Insert(Random.Range(0, _questions.Count), i));
+            questionsData.ForEach(i => _questions.Insert(Random.Range(0, _questions.Count + 1), i));
         }
 
         private void StartPollIfNeed()
