@@ -54,10 +54,10 @@ namespace SelviVio.App.Model.Tutorial {
         }
         
         public static void UnregisterPage(ITutorialPage page) {
-            // Unregistering does not refresh AvailablePages, so a removed page can stay listed
-            // until the next condition change or registration.
+            // Unregistering drops the page from AvailablePages too, without moving to another page.
             Pages.Remove(page);
             page.Conditions.OnStateChanged -= UpdateAvailablePages;
+            AvailablePages.Remove(page);
         }
 
         public static void GoNextPage() {
