@@ -71,7 +71,7 @@ namespace SelviVio.App.Modules.World.Components
             if (_lastVideoStream != videoStream)
             {
                 var needPrepareAndPlay = true;
-                if (_lastVideoStream != null &&
+                if (_lastVideoStream != null && videoStream != null &&
                     GetDirectUrl(_lastVideoStream) == GetDirectUrl(videoStream) &&
                     _lastVideoStream.IsLoop == videoStream.IsLoop &&
                     _lastVideoStream.StartServerTime == videoStream.StartServerTime)
@@ -234,7 +234,8 @@ namespace SelviVio.App.Modules.World.Components
         {
             // Unlike the NoVideo case, resuming also requires the current room to be in the rooms
             // group.
-            if (RoomsGroupUtil.Contains(_roomsGroup, NavigationModule.RoomId) &&
+            if (_lastVideoStream != null &&
+                RoomsGroupUtil.Contains(_roomsGroup, NavigationModule.RoomId) &&
                 TransformUtil.GetNearestDistance(_transformPoints, NavigationModule.TransformCharacter) < _maxDistance)
             {
                 PrepareAndStartVideo();
@@ -364,7 +365,7 @@ namespace SelviVio.App.Modules.World.Components
         private void AlternativeModeChangedHandler()
         {
             // Only a stream that has an alternative URL needs restarting when the mode flips.
-            if (_state == State.Playing && _lastVideoStream.HasAlternative)
+            if (_state == State.Playing && _lastVideoStream != null && _lastVideoStream.HasAlternative)
             {
                 PrepareAndStartVideo();
             }
