@@ -13,6 +13,7 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
         private RenderHeads.Media.AVProVideo.MediaPlayer _avProPlayerInstance;
         private readonly string _loggerName;
         private bool isLoop;
+        private int _stopVersion;
 
 
         public event Action OnVideoStarted;
@@ -27,13 +28,9 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
             _materialUnlitShared = materialUnlitShared;
             _materialChromakeyShared = materialChromakeyShared;
 
-            // Registered once per instance; touching the property here also creates the underlying
-            // player object.
-            AvProPlayer.Events.AddListener(AvProEventHandler);
-
-            AvProPlayer.PlatformOptionsIOS.audioMode = MediaPlayer.OptionsApple.AudioMode.Unity;
-            AvProPlayer.PlatformOptionsIOS.textureFormat = MediaPlayer.OptionsApple.TextureFormat.BGRA;
-            AvProPlayer.PlatformOptionsWindows.videoApi = RenderHeads.Media.AVProVideo.Windows.VideoApi.WinRT;
+            // Touching the property here creates the underlying player object, which registers the
+            // event handler and platform options once per player object.
+            _ = AvProPlayer;
         }
 
         private void AvProEventHandler
@@ -74,6 +71,7 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
         public void Play(string url, bool loop)
         {
             isLoop = loop;
+            _stopVersion++;
 
             AvProPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, url, true);
             AvProPlayer.Play();
@@ -97,9 +95,16 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
             AvProPlayer.AudioMuted = true;
             AvProPlayer.Stop();
 
-            // Media is closed after a one-second delay rather than at once, with the player itself
-            // hosting the delayed call.
-            CoroutinesUtil.CallAfter(1f, AvProPlayer, AvProPlayer.CloseMedia);
+            // Media is closed after a one-second delay rather than at once, unless Play is called
+            // first, with the player itself hosting the delayed call.
+            var stopVersion = ++_stopVersion;
+            CoroutinesUtil.CallAfter(1f, AvProPlayer, () =>
+            {
+                if (stopVersion == _stopVersion)
+                {
+                    AvProPlayer.CloseMedia();
+                }
+            });
         }
 
         public void ApplyToMaterial(Material material)
@@ -127,6 +132,12 @@ namespace SelviVio.App.Modules.World.Model.VideoPlayer
 
                     _avProPlayerInstance.AutoOpen = false;
                     _avProPlayerInstance.AutoStart = false;
+
+                    _avProPlayerInstance.Events.AddListener(AvProEventHandler);
+
+                    _avProPlayerInstance.PlatformOptionsIOS.audioMode = MediaPlayer.OptionsApple.AudioMode.Unity;
+                    _avProPlayerInstance.PlatformOptionsIOS.textureFormat = MediaPlayer.OptionsApple.TextureFormat.BGRA;
+                    _avProPlayerInstance.PlatformOptionsWindows.videoApi = RenderHeads.Media.AVProVideo.Windows.VideoApi.WinRT;
                 }
 
                 return _avProPlayerInstance;
