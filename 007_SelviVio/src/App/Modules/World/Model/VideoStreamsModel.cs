@@ -69,7 +69,7 @@ namespace SelviVio.App.Modules.World.Model
         {
             // Re-evaluated over all performers, so one performer stopping leaves the flag set if
             // another alternative stream still plays.
-            var hasAlternativeStream = PerformerAndVideoStreams.Exists(p => p.VideoStream.HasAlternative);
+            var hasAlternativeStream = PerformerAndVideoStreams.Exists(p => p.VideoStream is not null && p.VideoStream.HasAlternative);
 
             if (HasAlternativeStream == hasAlternativeStream)
             {
