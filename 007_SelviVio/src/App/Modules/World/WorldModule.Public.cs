@@ -83,16 +83,9 @@ namespace SelviVio.App.Modules.World
 
             VideoStreamPerformer.ForEach(v => TryCatchUtil.TryInvoke(() => v.Handle(VideoStreams)));
 
-            try
-            {
-                OnVideoStreamsUpdated.Invoke();
-            }
-            catch
-            {
-                // A throwing subscriber causes all subscribers to be dropped, not just the failing
-                // one.
-                OnVideoStreamsUpdated = () => { };
-            }
+            // A throwing subscriber is logged and skipped; the rest still receive the update.
+            foreach (Action handler in OnVideoStreamsUpdated.GetInvocationList())
+                TryCatchUtil.TryInvoke(handler);
         }
 
         private static WorldConfig Config => ConfigModule.GetConfig<WorldConfig>();
