@@ -251,11 +251,11 @@ namespace SelviVio.App.Screens.Game.Admin.Components
             _toggleUseChromakey.isOn = data.UseChromakey;
             _colorSelectorItem.Color = new Color(data.ColorRed, data.ColorGreen, data.ColorBlue, data.ColorAlpha);
 
-            // Written with the current culture, while GetData parses invariantly; under a
-            // comma-decimal culture, -5.3 becomes "-5,3" and reads back as 0.
-            _inputFieldOffsetX.text = data.OffsetX.ToString();
-            _inputFieldOffsetY.text = data.OffsetY.ToString();
-            _inputFieldOffsetZ.text = data.OffsetZ.ToString();
+            // Written with the invariant culture, matching the invariant parse in GetData, so
+            // -5.3 stays "-5.3" under every locale.
+            _inputFieldOffsetX.text = data.OffsetX.ToString(CultureInfo.InvariantCulture);
+            _inputFieldOffsetY.text = data.OffsetY.ToString(CultureInfo.InvariantCulture);
+            _inputFieldOffsetZ.text = data.OffsetZ.ToString(CultureInfo.InvariantCulture);
 
             _sliderHue.value = data.MaxDeviationHue;
             _sliderSaturation.value = data.MaxDeviationSaturation;
