@@ -100,8 +100,8 @@ namespace SelviVio.App.Screens.Game.Admin.Components
                     DirectUrl = _inputFieldUrl.text,
                     DirectUrlAlternative = _inputFieldUrlTranslated.text,
                     Height = RequestedHeight,
-                    Volume = float.Parse(_inputFieldVolumeMultiplier.text),
-                    Time = float.Parse(_inputFieldTime.text),
+                    Volume = float.Parse(_inputFieldVolumeMultiplier.text, NumberStyles.Float, NumberFormatInfo.InvariantInfo),
+                    Time = float.Parse(_inputFieldTime.text, NumberStyles.Float, NumberFormatInfo.InvariantInfo),
                     IsLoop = _toggleLooping.isOn,
                     ChromakeyShaderData = _chromakeySettingsItem.GetData(),
                     StartServerTime = _toggleServerTimeSync.isOn ? ServerService.GetServerTime() : 0.0
