@@ -73,10 +73,9 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
 
         private void AddHandlers()
         {
-            // The listener is the Invoke of the delegate held now; RemoveListener must see that
-            // same delegate, so subscribers added to this event later are not reached by the
-            // button.
-            _buttonCreateChannel.onClick.AddListener(OnWantCreateChannelSubview.Invoke);
+            // The listener is a method that raises the event on each click, so subscribers added
+            // to this event later are reached by the button too.
+            _buttonCreateChannel.onClick.AddListener(CreateChannelClickHandler);
             _buttonHideSearch.onClick.AddListener(_searchPerformer.ResetSearch);
             _searchPerformer.OnSearchValueChanged += SearchValueChangedHandler;
             _searchPerformer.OnSearchSuccess += SearchSuccessHandler;
@@ -87,7 +86,7 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
 
         private void RemoveHandlers()
         {
-            _buttonCreateChannel.onClick.RemoveListener(OnWantCreateChannelSubview.Invoke);
+            _buttonCreateChannel.onClick.RemoveListener(CreateChannelClickHandler);
             _buttonHideSearch.onClick.RemoveListener(_searchPerformer.ResetSearch);
             _searchPerformer.OnSearchValueChanged -= SearchValueChangedHandler;
             _searchPerformer.OnSearchSuccess -= SearchSuccessHandler;
@@ -119,6 +118,8 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
             AddItemToSearchListIfNeed(userId);
             UpdateSelectStates();
         }
+
+        private void CreateChannelClickHandler() => OnWantCreateChannelSubview.Invoke();
 
         private void ShowSearch() => ShowHideSearch(true);
         private void HideSearch() => ShowHideSearch(false);
