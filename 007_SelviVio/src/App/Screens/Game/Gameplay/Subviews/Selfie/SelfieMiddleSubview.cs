@@ -78,6 +78,11 @@ namespace SelviVio.App.Screens.Game.Gameplay.Subviews.Selfie
 			
 			base.OnDisable();
 			
+			if (_isVideoRecordingNow)
+			{
+				StopVideoRecording();
+			}
+			
 			VideoRecordingModule.OnRecorded        -= VideoRecordedHandler;
 			_selfieManager.OnRenderTextureChanged  -= UpdateCameraRenderView;
 			
