@@ -120,6 +120,7 @@ namespace SelviVio.App.Screens.Game.Gameplay.Subviews.VoiceHud
             // Events may have fired while disabled, so the list and mic mode are rebuilt on every
             // enable.
             HandleVoiceChanged();
+            LastUsePushToTalk = GameSettings.UsePushToTalk;
             // This also resets transmission: push-to-talk forces it off, toggle mode forces it on.
             HandlePushToTalk();
         }
