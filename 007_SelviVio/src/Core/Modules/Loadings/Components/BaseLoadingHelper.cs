@@ -30,6 +30,9 @@ namespace SelviVio.Core.Modules.Loadings.Components
 
         public void Set(string idToLoad, string urlToLoad)
         {
+            if (IsPhotoActive && _idToLoad != idToLoad)
+                HidePhoto();
+            
             _idToLoad = idToLoad;
             _urlToLoad = urlToLoad;
             ApplyTextureIfNeed();
