@@ -144,8 +144,12 @@ namespace SelviVio.Core.Modules.Loadings
             {
                 if (t != null)
                 {
-                    TextureById[id] = t;
-                    OnLoadedOrClean();
+                    // An id cleaned while its load was in flight does not get its texture back.
+                    if (UrlById.ContainsKey(id))
+                    {
+                        TextureById[id] = t;
+                        OnLoadedOrClean();
+                    }
                     onSuccess();
                 }
                 else
@@ -157,6 +161,10 @@ namespace SelviVio.Core.Modules.Loadings
         {
             _lastFailTime = Time.time;
             _isLoadingNow = false;
+            
+            // An id cleaned while its load was in flight is not queued again.
+            if (!UrlById.ContainsKey(id))
+                return;
             
             var numTrying = CollectionsUtil.GetOrAddDefault(id, NumTryingById);
             // With MaxNumTrying 3 an id is retried twice after its first failure, then its counter
