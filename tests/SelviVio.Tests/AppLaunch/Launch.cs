@@ -48,8 +48,8 @@ namespace SelviVio.Tests.AppLaunch
         /// <summary>
         /// Ends the run: clears the world, the services with the player's data settings, a quit
         /// request, and the statics that the game sets up once a run and the next run would add to
-        /// (ParentApp's handler of the launching app's end, the screen resolutions, ContentService's
-        /// walk through the steps).
+        /// (ParentApp's handlers of the launching app's end and of a content failure, the screen
+        /// resolutions, ContentService's walk through the steps).
         /// </summary>
         public static void Stop()
         {
@@ -63,6 +63,7 @@ namespace SelviVio.Tests.AppLaunch
 
             const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
             typeof(LaunchingApp).GetField(nameof(LaunchingApp.OnFinished), statics).SetValue(null, (Action)(() => { }));
+            typeof(ContentService).GetField(nameof(ContentService.OnLoadingFail), statics).SetValue(null, (Action)(() => { }));
             ((IList)typeof(ResolutionsModule).GetField("Resolutions", statics).GetValue(null)).Clear();
             ((IList)typeof(ContentService).GetProperty("Steps", statics).GetValue(null)).Clear();
             foreach (var (property, value) in new (string, object)[]

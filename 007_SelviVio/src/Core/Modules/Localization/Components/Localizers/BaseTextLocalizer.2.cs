@@ -21,9 +21,9 @@ namespace SelviVio.Core.Modules.Localization.Components.Localizers
 
         private void InitTextIfNeed()
         {
-            // The C# null check skips Unity's overloaded equality, so a destroyed component
-            // reference is not replaced.
-            if (_text is null)
+            // Unity's overloaded equality treats a destroyed or unassigned component
+            // reference as null, so it is replaced.
+            if (_text == null)
                 _text = GetComponent<T>();
         }
     }
