@@ -163,8 +163,9 @@ namespace SelviVio.Core.Modules.Navigation.Model.Utils {
         }
 
         /// <summary>
-        /// Collects the 3x3x3 neighbours of index i by linear offset, keeping only those in
-        /// start..end; at a row edge this wraps to the other side rather than skipping.
+        /// Collects the 3x3x3 neighbours of index i by linear offset, not stepping along x or y where
+        /// its count is 1, keeping only those in start..end; at a row edge this wraps to the other
+        /// side rather than skipping.
         /// </summary>
         private static void GetNearby(Vector3Int num, int start, int i, ICollection<int> result) {
             var numAreaRoomX = num.x;
@@ -175,7 +176,15 @@ namespace SelviVio.Core.Modules.Navigation.Model.Utils {
             result.Clear();
                 
             for (var x = -1; x <= 1; x++) {
+                if (numAreaRoomX == 1 && x != 0) {
+                    continue;
+                }
+
                 for (var y = -1; y <= 1; y++) {
+                    if (numAreaRoomY == 1 && y != 0) {
+                        continue;
+                    }
+
                     for (var z = -1; z <= 1; z++) {
                         var indexOffset = GetIndexOffset(num, x, y, z);
                         var areaIndex = indexOffset + i;
