@@ -92,6 +92,8 @@ namespace SelviVio.Core.Modules.PhotoRecording
             {
                 CoroutinesUtil.CallNextFrame(Instance, () =>
                 {
+                    if (RecordedPhoto != null)
+                        UnityEngine.Object.Destroy(RecordedPhoto);
                     RecordedPhoto = TexturesUtil.Copy(cameraToRecord.targetTexture, TextureFormat.RGBA32, false);
                     onRecorded();
                 });
