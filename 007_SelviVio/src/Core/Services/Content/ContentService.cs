@@ -57,6 +57,7 @@ namespace SelviVio.Core.Services.Content
 		private static bool NeedSceneCoroutine { get; set; }
 		private static int TargetSceneStep { get; set; }
 		private static int NumFails { get; set; }
+		private static bool IsNonSceneChainRunning { get; set; }
 		
 		
 		public static void Init()
@@ -171,6 +172,11 @@ namespace SelviVio.Core.Services.Content
 		
 		private static void ResumeNonSceneSteps()
 		{
+			if (IsNonSceneChainRunning)
+			{
+				return;
+			}
+			IsNonSceneChainRunning = true;
 			if (Steps.Count > 0)
 			{
 				LoadCurrentNonScene();
@@ -203,6 +209,10 @@ namespace SelviVio.Core.Services.Content
 					Debug.Log($"LoadCurrentNonScene :: <color=green>{CurrentNonSceneStep}</color> {DateTime.Now.ToLongTimeString()} {Time.frameCount}");
 				}
 #pragma warning restore CS0162
+			}
+			else
+			{
+				IsNonSceneChainRunning = false;
 			}
 		}
 		
@@ -262,6 +272,7 @@ namespace SelviVio.Core.Services.Content
 			else
 			{
 				await Task.Delay(FailDelayMs);
+				IsNonSceneChainRunning = false;
 				onFail();
 			}
 		}
