@@ -653,8 +653,8 @@ namespace SelviVio.Core.Services.Voice
         {
             if (data.UserId == UsersModel.CurrentUserId && IsInRoom && IsInVoiceZone)
             {
-                // Recomputes the send group after a role change, reusing the groups already set.
-                SetGroupsForVoiceZone(_currentVoiceZone, _lastSendGroup, _lastInterestGroups);
+                // Recomputes the send group after a role change, reusing the interest groups already set.
+                SetGroupsForVoiceZone(_currentVoiceZone, (byte)_lastAreaIndex, _lastInterestGroups);
             }
         }
         
@@ -692,6 +692,7 @@ namespace SelviVio.Core.Services.Voice
             if (!_wasMicrophoneSelected)
             {
                 SelectCurrentMicIfCan();
+                UpdateVoiceDetection();
             }
         }
 
