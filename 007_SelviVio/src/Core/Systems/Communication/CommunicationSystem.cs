@@ -49,6 +49,7 @@ namespace SelviVio.Core.Systems.Communication
         private const float RequestServerTimeInterval = 2.5f;
         
         private static Coroutine _coroutineSwitchRoom;
+        private static bool _wereDuplicateUsersDetected;
         
         public static event Action OnConnectingStateChanged = () => { };
         public static event Action OnDuplicateUsersDetected = () => { };
@@ -439,9 +440,11 @@ namespace SelviVio.Core.Systems.Communication
 
         private static void DuplicateUsersHandler(DuplicateUsersData data)
         {
-            if (data.RandomValue != DuplicateUsersData.Instance.RandomValue && 
+            if (!_wereDuplicateUsersDetected &&
+                data.RandomValue != DuplicateUsersData.Instance.RandomValue && 
                 ServerService.GetDeltaFromServerTime(data.ServerTime) < MaxDuplicateUsersDelay)
             {
+                _wereDuplicateUsersDetected = true;
                 SendDuplicateUsers();
                 DispatchDuplicateUsers();
             }
