@@ -40,6 +40,9 @@ namespace SelviVio.Core.Systems.Triggering
 
         private static readonly List<TriggerData> CurrentManyAtOnce = new List<TriggerData>();
 
+        private static readonly IComparer<RaycastHit> HitDistanceComparer =
+            Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance));
+
         private static DetectingValues Values { get; } = new DetectingValues();
 
         private static List<TriggerData> ResultManyBuffer { get; } = new List<TriggerData>();
@@ -159,6 +162,7 @@ namespace SelviVio.Core.Systems.Triggering
             ICollection<TriggerData> many
         )
         {
+            Array.Sort(PhysicsUtil.Results, 0, num, HitDistanceComparer);
             for (int i = 0; i < num; ++i)
             {
                 RaycastHit hit = PhysicsUtil.Results[i];
