@@ -807,6 +807,7 @@ namespace SelviVio.Libs.InputLib.Modules.Input
                 FirstFingerId = firstTouch.fingerId;
                 SecondFingerId = secondTouch.fingerId;
                 LastTwoTouchesDistance = GetDistance(firstTouch, secondTouch);
+                ResetDeltaSpinRaw();
                 ChangeFingers(Fingers.TwoFingers);
             }
 
