@@ -16,9 +16,9 @@ namespace SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.DataHolders
 		{
 			// Takes the first match in this object or its children; with several animators or LOD
 			// groups, hierarchy order decides.
-			if (_data._animator is null) _data._animator = GetComponentInChildren<Animator>();
-			if (_data._distanceLodGroup is null) _data._distanceLodGroup = GetComponentInChildren<DistanceLodGroup>();
-			if (_data._transform is null) _data._transform = transform;
+			if (_data._animator == null) _data._animator = GetComponentInChildren<Animator>();
+			if (_data._distanceLodGroup == null) _data._distanceLodGroup = GetComponentInChildren<DistanceLodGroup>();
+			if (_data._transform == null) _data._transform = transform;
 		}
 
 		#endregion
