@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using PrinoNo.CoreLib.Components.Helpers;
 
@@ -15,6 +16,9 @@ namespace PrinoNo.PermissionsLib
         [System.Runtime.InteropServices.DllImport(DllNameOsx, EntryPoint = "requestMicAuthorization")]
         private static extern void requestMicAuthorization(RequestMicHandler handler);
         private delegate void RequestMicHandler(bool granted);
+
+        // Holds the handlers passed to the plugin so they stay alive until the native callbacks run.
+        private static readonly List<RequestMicHandler> RequestMicHandlers = new List<RequestMicHandler>();
         
         private static void RequestMicrophoneOsx(System.Action onSuccess, System.Action onFail)
         {
@@ -26,7 +30,7 @@ namespace PrinoNo.PermissionsLib
                 {
                     // The native callback may arrive on a thread other than the main thread, so
                     // callers must not touch Unity objects inside these actions directly.
-                    requestMicAuthorization((granted) =>
+                    RequestMicHandler handler = (granted) =>
                     {
                         if (granted)
                         {
@@ -35,7 +39,9 @@ namespace PrinoNo.PermissionsLib
                         }
 
                         onFail?.Invoke();
-                    });
+                    };
+                    RequestMicHandlers.Add(handler);
+                    requestMicAuthorization(handler);
                     break;
                 }
                 case 1:
