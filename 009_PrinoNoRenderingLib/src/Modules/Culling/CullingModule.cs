@@ -137,6 +137,14 @@ namespace PrinoNo.RenderingLib.Modules.Culling
       {
          RenderingLayerSwitchers.Remove(data._transform);
          VisibilitySwitchers.Remove(data._transform);
+
+         foreach (var zone in Zones)
+         {
+            if (zone != data && zone._transform == data._transform)
+            {
+               AddSwitcherIfNeed(zone);
+            }
+         }
       }
 
       /// <summary>
@@ -330,14 +338,16 @@ namespace PrinoNo.RenderingLib.Modules.Culling
          if (_gpuBuffersExist && Zones.Count > 0 && ZonesStatesNumBytes > 0)
          {
             // Zone edits, FOV changes and teleports all make the previous visibility useless, so
-            // they force a fresh request and a wait for the result.
+            // they force a wait for the result of a fresh request, when no readback is in flight.
             bool fovChanged = _zonesChanged
                               || CamerasModule.WasFovChanged(camera)
                               || CamerasModule.WasTeleported(camera);
             bool noSmallChanges = !fovChanged && CamerasModule.WasPoseChanged(camera);
-            // A new readback is issued only when none is in flight, unless a forced change
-            // occurred.
-            bool toRequestGpu = !_wasGpuRequested || fovChanged;
+            // A new readback is issued only when none is in flight.
+            bool toRequestGpu = !_wasGpuRequested;
+
+            UpdateMaterialOcclusion(noSmallChanges, toRequestGpu);
+            HandleZonesChangedIfNeed();
 
             // Clearing and then binding the states buffer as a random-write target lets the shader
             // passes write visibility during DrawOcclusion. It is cleared again afterwards so
@@ -345,8 +355,6 @@ namespace PrinoNo.RenderingLib.Modules.Culling
             cmd.ClearRandomWriteTargets();
             cmd.SetRandomWriteTarget(UavIndex, _statesGpuBuffer);
 
-            UpdateMaterialOcclusion(noSmallChanges, toRequestGpu);
-            HandleZonesChangedIfNeed();
             DrawOcclusion(cmd);
             RequestGpuIfNeed(cmd, toRequestGpu, fovChanged);
 
