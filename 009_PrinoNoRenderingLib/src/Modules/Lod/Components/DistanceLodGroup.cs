@@ -164,7 +164,7 @@ namespace PrinoNo.RenderingLib.Modules.Lod.Components
 		{
 			for (var i = 0; i < _data._subgroups.Count; i++)
 			{
-				ApplyActiveLod(_data._subgroups[i], _activeLod[i]);
+				ApplyActiveLod(_data._subgroups[i], i < _activeLod.Length ? _activeLod[i] : 0);
 			}
 		}
 
