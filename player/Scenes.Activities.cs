@@ -430,7 +430,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The lottery in the hall: a special object that the admin switches on for everyone (J50),
+        /// The lottery in the hall: a special object that the admin switches on for everyone,
         /// which then starts a draw that the SuperAdmin holds; its board shows the winner.
         /// </summary>
         public static LotteryEntity Lottery(Transform world)

@@ -94,7 +94,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The world state that the server's shared data switches (J31): the banner and the
+        /// The world state that the server's shared data switches: the banner and the
         /// fountain by their server ids, the bushes by the vegetation level, the hall's decor while
         /// in the hall, and the day and night lights and skies.
         /// </summary>
@@ -136,9 +136,9 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The stage north of the hall: its room, its place on the map, its voice zone where only
-        /// speakers are heard (J41), the eye that looks from it at the hall screen (J27), and its
+        /// speakers are heard, the eye that looks from it at the hall screen, and its
         /// set, a part of the world shown while the user is on the stage, whose mesh and material
-        /// stream in while it is shown (J16).
+        /// stream in while it is shown.
         /// </summary>
         private static void Stage()
         {
@@ -176,7 +176,7 @@ namespace SelviVio.Player
             WorldPart(set, 2, StageRoom);
         }
 
-        /// <summary>A voice zone, joined while its room is the user's (J41).</summary>
+        /// <summary>A voice zone, joined while its room is the user's.</summary>
         public static VoiceZone VoiceZone(Transform parent, int id, VoiceZoneMode mode, int roomId)
         {
             var go = new GameObject("VoiceZone" + id);
@@ -188,7 +188,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// What a user acts on in the hall and the garden (J25): a gate in the hall's south-west
+        /// What a user acts on in the hall and the garden: a gate in the hall's south-west
         /// corner that sends whoever steps on it to the garden, and the garden's sign that shows its
         /// message on E.
         /// </summary>
@@ -222,7 +222,7 @@ namespace SelviVio.Player
             return go;
         }
 
-        /// <summary>On the other character's prefab: E within a step of them opens their panel (J28).</summary>
+        /// <summary>On the other character's prefab: E within a step of them opens their panel.</summary>
         private static void InteractionTrigger(Component character)
         {
             var trigger = Trigger(character.transform, nameof(InteractionInitiator), Vector3.zero, TriggerKind.UserAction, new Vector3(3, 2, 3));
@@ -232,7 +232,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// On my character's prefab: a click on a floor walks me to the point clicked (J24). Its
+        /// On my character's prefab: a click on a floor walks me to the point clicked. Its
         /// trigger takes the gaze's hits on the floor layer, whichever floor they meet, and gives
         /// way to any other trigger that E acts on.
         /// </summary>
@@ -277,7 +277,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The special "Questions" channel, subscribed while the user is in the hall, whose speaker
-        /// takes the audience's questions (J40).
+        /// takes the audience's questions.
         /// </summary>
         public static ConditionChatChannel QuestionsChannel(Transform parent)
         {
@@ -298,7 +298,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// Admin rights as the scene gates them (J46–J49): the admin menu, in a holder under the
+        /// Admin rights as the scene gates them: the admin menu, in a holder under the
         /// admin screen, and the settings' admin button shown to holders of SuperAdmin or an admin
         /// role; each admin panel's button to SuperAdmin or the panel's own role.
         /// </summary>
@@ -365,8 +365,8 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The hall's crowd (J33) that walks the square south of the screen, and the shared
-        /// applause that plays when avatars clap (J29).
+        /// The hall's crowd that walks the square south of the screen, and the shared
+        /// applause that plays when avatars clap.
         /// </summary>
         private static void HallCrowd()
         {
@@ -392,7 +392,7 @@ namespace SelviVio.Player
             applause.AddComponent<CommonApplausePerformer>().Set("_audioSources", new[] { ApplauseSource(applause), ApplauseSource(applause) });
         }
 
-        /// <summary>The culling zones (J79): the hall's north wall that blocks the view and the camera, and the garden's pavilion that it can hide.</summary>
+        /// <summary>The culling zones: the hall's north wall that blocks the view and the camera, and the garden's pavilion that it can hide.</summary>
         private static void CullingZones()
         {
             // The hall's north wall, which the camera stays in front of.
@@ -422,7 +422,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// An avatar's levels of detail (J79): its skinned body near the camera, a simpler body
+        /// An avatar's levels of detail: its skinned body near the camera, a simpler body
         /// beyond 15 m, each with its own blank material; the group follows its moving avatar.
         /// </summary>
         private static DistanceLodGroup AvatarLods(Component avatar)
@@ -462,7 +462,7 @@ namespace SelviVio.Player
         }
 
         /// <summary>
-        /// The project's quality settings (J79): the render pipeline asset of the quality levels,
+        /// The project's quality settings: the render pipeline asset of the quality levels,
         /// whose renderer is PrinoNoRenderer, with its blit and blur shaders.
         /// </summary>
         public static UniversalRenderPipelineAsset RenderPipeline()

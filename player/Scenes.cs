@@ -140,7 +140,7 @@ namespace SelviVio.Player
 
         /// <summary>
         /// The label beside the privacy policy's toggle: its localized text holds the policy's link,
-        /// which a tap on it opens (J5).
+        /// which a tap on it opens.
         /// </summary>
         private static void PolicyLink(Toggle toggle)
         {

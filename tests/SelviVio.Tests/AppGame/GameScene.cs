@@ -95,7 +95,7 @@ namespace SelviVio.Tests.AppGame
 
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
 
-        /// <summary>The roles that an admin among the other attendees gives me, with a player role command (J49).</summary>
+        /// <summary>The roles that an admin among the other attendees gives me, with a player role command.</summary>
         public static void GiveRoles(long mask) =>
             new OtherAttendee(690).Send(Me, new PlayerRoleCommandData { UserId = Me, PlayerRolesMask = mask });
 

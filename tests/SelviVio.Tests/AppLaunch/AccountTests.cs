@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SelviVio.Tests.AppLaunch
 {
-    /// <summary>J4–J6, J8 and J11: the cached session, sign-up, log-in, the profile and its end.</summary>
+    /// <summary>The cached session, sign-up, log-in, the profile and its end.</summary>
     public class AccountTests : IDisposable
     {
         public AccountTests() => World.Clear();

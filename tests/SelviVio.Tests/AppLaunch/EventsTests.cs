@@ -12,7 +12,7 @@ using Xunit;
 
 namespace SelviVio.Tests.AppLaunch
 {
-    /// <summary>J7, J12 and J17: the events list for a guest and for a signed-in user.</summary>
+    /// <summary>The events list for a guest and for a signed-in user.</summary>
     public class EventsTests : IDisposable
     {
         public EventsTests() => World.Clear();
@@ -41,7 +41,7 @@ namespace SelviVio.Tests.AppLaunch
             Assert.False(((Toggle)screen.Get("_toggleEvents")).gameObject.activeInHierarchy);
             Assert.Equal("Back", Launch.Text(screen, "_textBack"));
 
-            // J17: the event's picture, named by its PictureUrl, is loaded from the CDN and shown.
+            // The event's picture, named by its PictureUrl, is loaded from the CDN and shown.
             var picture = (RawImage)Items[0].Get("_loadingHelper").Get("_rawImageFitterPhoto").Get("_rawImage");
             Assert.True(Host.FramesUntil(() => picture.texture != null, 100));
             Assert.Equal((16, 8), (picture.texture.width, picture.texture.height));

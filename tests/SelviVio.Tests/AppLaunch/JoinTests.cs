@@ -21,7 +21,7 @@ using Xunit;
 namespace SelviVio.Tests.AppLaunch
 {
     /// <summary>
-    /// J13, J18 and J19 in one run: ContentService keeps its steps for the whole process, as the
+    /// The join, the badge and the avatar in one run: ContentService keeps its steps for the whole process, as the
     /// game does, so the scenes that follow a join are walked once.
     /// </summary>
     public class JoinTests : IDisposable
@@ -43,14 +43,14 @@ namespace SelviVio.Tests.AppLaunch
             ((Button)items.Single(i => i.gameObject.activeSelf).Get("_buttonGo")).onClick.Invoke();
             Host.Frame();
 
-            // J13: the event's data and the user's id and roles prepared, the launching app gone.
+            // The event's data and the user's id and roles prepared, the launching app gone.
             Assert.Equal("LoadingPopupSubview", Launch.Shown());
             var id = (int)(long)Launch.Document("ids/user/map/" + uid)["Id"];
             Assert.Equal((1002, id, "Max Speaker"), (SharedModel.EventId, UsersModel.CurrentUserId, SharedModel.StartEventData._userName));
             Assert.Equal(6, UsersModel.CurrentPlayerRoleMask);
             Assert.Null(Object.FindObjectOfType<LaunchingApp>(true));
 
-            // J18: the badge needs a name and the policy, then, on its second page, one of the
+            // The badge needs a name and the policy, then, on its second page, one of the
             // scene's company categories; the last one, "other", takes a text.
             Assert.True(Host.FramesUntil(() => Launch.Shown<BadgeScreen>() != null, 300));
             var badge = Launch.Shown<BadgeScreen>();
@@ -73,7 +73,7 @@ namespace SelviVio.Tests.AppLaunch
             var card = UsersModel.CurrentBadge;
             Assert.Equal(("Max S", 3, "Indie"), (card.Name, card.CompanyCategory, card.SpecialCategory));
 
-            // J19: one avatar tile is on at a time, so Left after Right selects the left avatar
+            // One avatar tile is on at a time, so Left after Right selects the left avatar
             // again; the avatar chosen is kept and the next scene follows. The game scene is the
             // game's part: an empty one stands for it, so no GameApp outlives this.
             Assert.True(Host.FramesUntil(() => Launch.Shown<WardrobePopupSubview>() != null, 300));

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SelviVio.Tests.AppLaunch
 {
-    /// <summary>J9–J10: the profile photo from the webcam, a file or Facebook.</summary>
+    /// <summary>The profile photo from the webcam, a file or Facebook.</summary>
     public class PhotoTests : IDisposable
     {
         public PhotoTests() => World.Clear();

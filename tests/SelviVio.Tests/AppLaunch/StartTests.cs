@@ -17,7 +17,7 @@ using Xunit;
 
 namespace SelviVio.Tests.AppLaunch
 {
-    /// <summary>J1–J3 and J54: boot, the launch settings with their version gate, the language and the debug views.</summary>
+    /// <summary>Boot, the launch settings with their version gate, the language and the debug views.</summary>
     public class StartTests : IDisposable
     {
         /// <summary>The player's settings file with other versions, languages and options.</summary>
