@@ -75,8 +75,8 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
         
         private void AddHandlers()
         {
-            _buttonMessage.onClick.AddListener(OnWantSendSubview.Invoke);
-            _buttonChannels.onClick.AddListener(OnWantChannelsSubview.Invoke);
+            _buttonMessage.onClick.AddListener(MessageClickHandler);
+            _buttonChannels.onClick.AddListener(ChannelsClickHandler);
 
             ChatService.OnSelectedChannelChanged += HandleSelectedChannel;
             ChatService.OnMessagesRemoved += MessagesRemovedHandler;
@@ -86,8 +86,8 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
 
         private void RemoveHandlers()
         {
-            _buttonMessage.onClick.RemoveListener(OnWantSendSubview.Invoke);
-            _buttonChannels.onClick.RemoveListener(OnWantChannelsSubview.Invoke);
+            _buttonMessage.onClick.RemoveListener(MessageClickHandler);
+            _buttonChannels.onClick.RemoveListener(ChannelsClickHandler);
             
             ChatService.OnSelectedChannelChanged -= HandleSelectedChannel;
             ChatService.OnMessagesRemoved -= MessagesRemovedHandler;
@@ -95,6 +95,10 @@ namespace SelviVio.App.Screens.Game.Chat.Subviews
             SharedModel.DataEvents.RemoveHandler<SanctionsData>(SanctionsHandler);
         }
         
+        private void MessageClickHandler() => OnWantSendSubview.Invoke();
+
+        private void ChannelsClickHandler() => OnWantChannelsSubview.Invoke();
+
         private void MessageAddedHandler(VisibleChannel channel, VisibleMessageData message)
         {
             if (SelectedChannel == channel)
