@@ -134,7 +134,7 @@ namespace SelviVio.App.Modules.Character.Entities
 
         private void CreateRandomAreaBots(Transform randomArea)
         {
-            var canAnimateWalking = _type == Type.Stand;
+            var hasStablePose = _type == Type.Stand;
 
             // Each area gets its own count; the upper bound is inclusive, so 2 and 4 give 2 to 4
             // bots.
@@ -142,7 +142,7 @@ namespace SelviVio.App.Modules.Character.Entities
 
             for (var i = 0; i < totalCount; i++)
             {
-                CreateBot().StartWith(this, randomArea, _randomNearFront, canAnimateWalking);
+                CreateBot().StartWith(this, randomArea, _randomNearFront, hasStablePose);
             }
         }
 
