@@ -476,18 +476,18 @@ namespace SelviVio.Core.Systems.Communication
 
         private static void HandleAreaChanged()
         {
-            UpgradeCurrentUser(NavigationModule.RoomId, NavigationModule.AreaIndex);
+            UpdateCurrentRoomArea(NavigationModule.RoomId, NavigationModule.AreaIndex);
             NetworkService.HandleAreaChanged(NavigationModule.NearbyAreas);
             VoiceService.HandleAreaChanged(NavigationModule.AreaIndex, NavigationModule.NearbyAreas);
         }
 
         private static void HandleRoomChanged()
         {
-            UpgradeCurrentUser(NavigationModule.RoomId, NavigationModule.AreaIndex);
+            UpdateCurrentRoomArea(NavigationModule.RoomId, NavigationModule.AreaIndex);
             StartSwitchRoomAndChannels(NavigationModule.RoomId, NavigationModule.RoomsToObserve, NavigationModule.NearbyAreas);
         }
 
-        private static void UpgradeCurrentUser(int roomId, int areaIndex)
+        private static void UpdateCurrentRoomArea(int roomId, int areaIndex)
         {
             UsersModel.CurrentRoomArea.RoomId = roomId;
             UsersModel.CurrentRoomArea.AreaIndex = areaIndex;
