@@ -205,7 +205,7 @@ namespace SelviVio.App.Modules.Character.Entities
         {
             DisableAgentIfEnabled();
 
-            UpdateAnimationImmediateOfAfterJump(InputModule.IsRunningMoveSpeed
+            UpdateAnimationNowOrAfterJump(InputModule.IsRunningMoveSpeed
                 ? CharacterState.Running
                 : CharacterState.Walking);
         }
@@ -215,7 +215,7 @@ namespace SelviVio.App.Modules.Character.Entities
             if (CurrentState != CharacterState.SittingA &&
                 CurrentState != CharacterState.SittingB)
             {
-                UpdateAnimationImmediateOfAfterJump(CharacterState.Idle);
+                UpdateAnimationNowOrAfterJump(CharacterState.Idle);
             }
         }
 
@@ -284,7 +284,7 @@ namespace SelviVio.App.Modules.Character.Entities
             CoroutinesUtil.CallAfter(1.1f, this, () => UpdateAnimation(_characterStateAfterJump, CurrentActionState));
         }
 
-        private void UpdateAnimationImmediateOfAfterJump(CharacterState state)
+        private void UpdateAnimationNowOrAfterJump(CharacterState state)
         {
             if (CurrentState != CharacterState.Jumping)
             {
