@@ -180,9 +180,9 @@ namespace SelviVio.Activities.Model
         {
             long startActivityId = ActivitiesUtil.GetActivityStartId(activityId);
             IActivityEntityWithScoreboard entityWithScoreboard = GetEntityOrNull(activityId);
-            // Only entities flagged ToResetStoryboard are cleared, and only when the activity has
+            // Only entities flagged ToResetScoreboard are cleared, and only when the activity has
             // restarted, i.e. its start id changed.
-            if (entityWithScoreboard is {ToResetStoryboard: true} && startActivityId != data.ActivityStartId)
+            if (entityWithScoreboard is {ToResetScoreboard: true} && startActivityId != data.ActivityStartId)
             {
                 data.Rows.Clear();
                 // Dropping the cached own row makes the next read build a fresh zeroed row.

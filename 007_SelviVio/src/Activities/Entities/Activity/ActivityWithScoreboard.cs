@@ -45,7 +45,7 @@ namespace SelviVio.Activities.Entities.Activity
         public IList<int> Visual2ScoreMultipliers => _visual2ScoreMultipliers;
         public IEnumerable<int> TeamsPlayerRoles => _teamsPlayerRoles;
 
-        public bool ToResetStoryboard => _toResetStoryboard;
+        public bool ToResetScoreboard => _toResetStoryboard;
 
         protected override object[] FinishForFormat => GetFinishForFormat();
 

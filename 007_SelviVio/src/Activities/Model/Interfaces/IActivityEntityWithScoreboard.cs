@@ -14,6 +14,6 @@ namespace SelviVio.Activities.Model.Interfaces
 		IList<ScoreKind>			ScoreKinds { get; } // Must be same size as numColumns.
 		IList<int>					Visual2ScoreMultipliers { get; } // Must be same size as numColumns.
 		IEnumerable<int>			TeamsPlayerRoles { get; }
-		bool						ToResetStoryboard { get; }
+		bool						ToResetScoreboard { get; }
 	}
 }
