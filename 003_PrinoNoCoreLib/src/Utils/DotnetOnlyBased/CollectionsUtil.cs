@@ -14,8 +14,8 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             // empty source gives an empty result.
             var result = new Dictionary<TValue, List<TKey>>();
             
-            foreach (var kWp in dict)
-                AddValueElement(result, kWp.Value, kWp.Key);
+            foreach (var pair in dict)
+                AddValueElement(result, pair.Value, pair.Key);
 
             return result;
         }
@@ -28,9 +28,9 @@ namespace PrinoNo.CoreLib.Utils.DotnetOnlyBased
             var result = new Dictionary<T, List<TKey>>();
             
             // A key whose sequence repeats an element is listed twice under that element.
-            foreach (var kWp in dict)
-                foreach (var value in kWp.Value)
-                    AddValueElement(result, value, kWp.Key);
+            foreach (var pair in dict)
+                foreach (var value in pair.Value)
+                    AddValueElement(result, value, pair.Key);
 
             return result;
         }

@@ -48,12 +48,12 @@ namespace SelviVio.Activities.Components
         {
             List<GameObject> prefabs = SlotsModel.GetItemsPrefabs(_slotsId);
             // Computed before removal, since the removals change _prefabs.
-            List<GameObject> addedPrefaps = prefabs.Except(_prefabs).ToList();
+            List<GameObject> addedPrefabs = prefabs.Except(_prefabs).ToList();
 
             // A copy is made with ToList because RemovePrefab changes _prefabs while it is
             // enumerated.
             _prefabs.Except(prefabs).ToList().ForEach(RemovePrefab);
-            addedPrefaps.ForEach(AddPrefab);
+            addedPrefabs.ForEach(AddPrefab);
         }
 
         private void AddHandlers()

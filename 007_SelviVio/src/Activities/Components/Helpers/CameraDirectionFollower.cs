@@ -23,13 +23,13 @@ namespace SelviVio.Activities.Components.Helpers
         {
             var direction  = _transformTarget.position - TransformCamera.position;
             // Either the camera-to-target line or the camera's own forward.
-            var directionM = _usePositionsDirection ? direction : TransformCamera.forward;
+            var followDirection = _usePositionsDirection ? direction : TransformCamera.forward;
             var distanceSqr = direction.sqrMagnitude;
             // Compares squared lengths to avoid a square root; a range of 30 compares with 900.
             var canFollow = distanceSqr <= _maxDistance * _maxDistance;
             
             if (canFollow)
-                PoseUtil.SetDirection(_transformTarget, directionM, _useReverse, _multiplierY);
+                PoseUtil.SetDirection(_transformTarget, followDirection, _useReverse, _multiplierY);
         }
 
         private Transform TransformCamera { get; set; }

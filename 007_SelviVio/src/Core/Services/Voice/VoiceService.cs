@@ -501,12 +501,12 @@ namespace SelviVio.Core.Services.Voice
 
         private static void SetGroupsForVoiceZone(VoiceZoneData zone, int areaIndex, List<int> nearbyAreas)
         {
-            bool areNearbyAreasMod = zone._mode == VoiceZoneMode.SpeakersAndNearby;
+            bool areNearbyAreasMode = zone._mode == VoiceZoneMode.SpeakersAndNearby;
             // The area index is truncated to a byte. For example, area 260 becomes group 4.
             byte sendGroup = (byte)areaIndex;
             // Group 0 is always heard, so global speakers reach everyone.
             var interestGroups = new List<byte>() { 0 };
-            if (areNearbyAreasMod)
+            if (areNearbyAreasMode)
             {
                 interestGroups.AddRange(nearbyAreas.ConvertAll(a => (byte) a));
             }
@@ -518,9 +518,9 @@ namespace SelviVio.Core.Services.Voice
             VoiceZoneMode mode = zone._mode;
             // Global voice roles and All mode send on group 0. SpeakersAndNearby sends on the area
             // group. Any other mode sends to the silent group 255.
-            bool isGlobalMod = UsersModel.HasCurrentGlobalVoiceRole || mode == VoiceZoneMode.All;
-            bool areNearbyAreasMod = mode == VoiceZoneMode.SpeakersAndNearby;
-            SetSendingGroup(isGlobalMod ? (byte)0 : areNearbyAreasMod ? sendGroup : (byte)255);
+            bool isGlobalMode = UsersModel.HasCurrentGlobalVoiceRole || mode == VoiceZoneMode.All;
+            bool areNearbyAreasMode = mode == VoiceZoneMode.SpeakersAndNearby;
+            SetSendingGroup(isGlobalMode ? (byte)0 : areNearbyAreasMode ? sendGroup : (byte)255);
             SetInterestGroups(interestGroups);
         }
         

@@ -134,7 +134,7 @@ namespace SelviVio.Activities.Modules.Lottery.Entities
         randomRange = Mathf.Clamp(randomRange - 1, 1, _startRandomRange);
       }
       
-      DeterminateAndSendWinner(_candidates);
+      DetermineAndSendWinner(_candidates);
     }
 
     private static void SendRequestCandidates(int randomRange) => ChatService.SendHiddenPublic(new RequestCandidatesData{RandomRange = randomRange});
@@ -145,7 +145,7 @@ namespace SelviVio.Activities.Modules.Lottery.Entities
       ChatService.SendHiddenPrivate(requesterUserId, new LotteryCandidateData{Name = name});
     }
     
-    private static void DeterminateAndSendWinner(IList<LotteryCandidateData> candidates)
+    private static void DetermineAndSendWinner(IList<LotteryCandidateData> candidates)
     {
       var candidate = candidates.GetRandomFrom();
       ChatService.SendHiddenPublic(new LotteryWinnerData{WinnerUserId = candidate.SenderUserId, WinnerName = candidate.Name});
