@@ -339,14 +339,14 @@ namespace PrinoNo.RenderingLib.Modules.Culling
          {
             // Zone edits, FOV changes and teleports all make the previous visibility useless, so
             // they force a wait for the result of a fresh request, when no readback is in flight.
-            bool fovChanged = _zonesChanged
+            bool forcedChange = _zonesChanged
                               || CamerasModule.WasFovChanged(camera)
                               || CamerasModule.WasTeleported(camera);
-            bool noSmallChanges = !fovChanged && CamerasModule.WasPoseChanged(camera);
+            bool onlyPoseChanged = !forcedChange && CamerasModule.WasPoseChanged(camera);
             // A new readback is issued only when none is in flight.
             bool toRequestGpu = !_wasGpuRequested;
 
-            UpdateMaterialOcclusion(noSmallChanges, toRequestGpu);
+            UpdateMaterialOcclusion(onlyPoseChanged, toRequestGpu);
             HandleZonesChangedIfNeed();
 
             // Clearing and then binding the states buffer as a random-write target lets the shader
@@ -356,7 +356,7 @@ namespace PrinoNo.RenderingLib.Modules.Culling
             cmd.SetRandomWriteTarget(UavIndex, _statesGpuBuffer);
 
             DrawOcclusion(cmd);
-            RequestGpuIfNeed(cmd, toRequestGpu, fovChanged);
+            RequestGpuIfNeed(cmd, toRequestGpu, forcedChange);
 
             cmd.ClearRandomWriteTargets();
 
