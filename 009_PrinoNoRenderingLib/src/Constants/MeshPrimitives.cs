@@ -84,9 +84,9 @@ namespace PrinoNo.RenderingLib.Constants
                 float angle = 2 * Mathf.PI * (float) i / NumDiskSectors;
                 // Scaling by 0.5 gives a radius of 0.5, so the disk spans one unit like the cube.
                 float x = Mathf.Cos(angle) * 0.5f;
-                float y = Mathf.Sin(angle) * 0.5f;
+                float z = Mathf.Sin(angle) * 0.5f;
                 // The disk lies in the XZ plane with its normal along the Y axis.
-                vertices.Add(new Vector3(x, 0, y));
+                vertices.Add(new Vector3(x, 0, z));
 
                 indices.Add(0);
                 // The last sector wraps back to rim vertex 1, which closes the fan with no

@@ -92,11 +92,11 @@ namespace SelviVio.Core.Services.Content
 		
 		public static float GetProgress()
 		{
-			var s = CalculateStepsProgress();
-			var t = Mathf.Clamp01((Time.time - LoadingStartTime) / ReferenceLoadTime);
+			var stepsProgress = CalculateStepsProgress();
+			var timeProgress = Mathf.Clamp01((Time.time - LoadingStartTime) / ReferenceLoadTime);
 			// Half of the value is real step progress and half is elapsed time against 600 s, so
 			// after 300 s with no steps done it reads 0.25.
-			return (s + t) * 0.5f;
+			return (stepsProgress + timeProgress) * 0.5f;
 		}
 		
 		private static void ClearCacheIfNewVersion()

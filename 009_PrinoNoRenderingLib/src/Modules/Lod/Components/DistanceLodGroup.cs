@@ -146,10 +146,10 @@ namespace PrinoNo.RenderingLib.Modules.Lod.Components
 			}
 		}
 
-		private void CullingGroupHandler(UnityEngine.CullingGroupEvent sphere)
+		private void CullingGroupHandler(UnityEngine.CullingGroupEvent evt)
 		{
 			// currentDistance is the distance band index, not a metric distance.
-			ChangeActiveLod(sphere.index, sphere.currentDistance);
+			ChangeActiveLod(evt.index, evt.currentDistance);
 		}
 
 		private void ChangeActiveLod(int groupIndex, int lod)

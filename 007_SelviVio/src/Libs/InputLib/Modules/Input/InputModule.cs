@@ -345,10 +345,10 @@ namespace SelviVio.Libs.InputLib.Modules.Input
             var angleSpeedFactor = sensitivity * SpinAngleSpeed * PlatformValues.DraggingFactor / Screen.height;
             // Pointer Y drives the x component and pointer X drives the y component, so x is pitch
             // and y is yaw. Y is negated so that dragging up gives a negative x angle.
-            var spinAngleY = -angleSpeedFactor * pointerDeltaY;
-            var spinAngleX = angleSpeedFactor * pointerDeltaX;
+            var pitch = -angleSpeedFactor * pointerDeltaY;
+            var yaw = angleSpeedFactor * pointerDeltaX;
 
-            _deltaSpinRaw = new Vector2(spinAngleY, spinAngleX);
+            _deltaSpinRaw = new Vector2(pitch, yaw);
         }
 
         private static void SetMovingForwardFactor(float value)

@@ -35,13 +35,13 @@ namespace PrinoNo.RenderingLib.Modules.Pipeline.Model.Utils {
             var qualityLevel = QualitySettings.GetQualityLevel();
             var maxQualityLevel = QualitySettings.names.Length - 1;
             var isNotAndroid = !ApplicationUtil.IsAndroidCompilationPlatform;
-            var isMobile = ApplicationUtil.IsMobileCompilationPlatform.GetInt();
+            var maxLowQualityLevel = ApplicationUtil.IsMobileCompilationPlatform.GetInt();
 
             // Ultra is chosen only for the top quality level, when playing and not on Android.
             // Levels up to 0 on desktop, or up to 1 on mobile, map to Low.
             return (qualityLevel == maxQualityLevel & isNotAndroid & Application.isPlaying)
                 ? ShadersQualityKind.Ultra
-                : qualityLevel <= isMobile
+                : qualityLevel <= maxLowQualityLevel
                     ? ShadersQualityKind.Low
                     : ShadersQualityKind.Medium;
         }
