@@ -84,7 +84,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Instantiate((Object)original, parent, worldPositionStays);

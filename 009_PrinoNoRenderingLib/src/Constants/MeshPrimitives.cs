@@ -81,7 +81,7 @@ namespace PrinoNo.RenderingLib.Constants
             for (int i = 0; i < NumDiskSectors; i++)
             {
                 // Example: with 32 sectors, sector 8 gives an angle of 2π·8/32 = π/2.
-                float angle = 2 * Mathf.PI * (float) i / NumDiskSectors;
+                float angle = 2 * Mathf.PI * i / NumDiskSectors;
                 // Scaling by 0.5 gives a radius of 0.5, so the disk spans one unit like the cube.
                 float x = Mathf.Cos(angle) * 0.5f;
                 float z = Mathf.Sin(angle) * 0.5f;

@@ -50,8 +50,7 @@ namespace SelviVio.Core.Modules.VideoPlaying
             os = os.Replace("\t", string.Empty);
             os = os.ToLower();
             
-            bool isLegacy = LegacyWindowsMarkers.Any(os.Contains);
-            return isLegacy;
+            return LegacyWindowsMarkers.Any(os.Contains);
         }
 
         private void Awake() 

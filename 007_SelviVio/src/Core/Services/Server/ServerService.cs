@@ -791,8 +791,7 @@ namespace SelviVio.Core.Services.Server
         return default;
       }
 
-      var result = snapshot.ConvertTo<TResult>();
-      return result;
+      return snapshot.ConvertTo<TResult>();
     }
     
     /// <summary>

@@ -9,8 +9,7 @@ namespace SelviVio.Core.Model.Users.Utils
 		public static string GetInfo(string position, string company)
 		{
 			string separator = position.Length > 0 && company.Length > 0 ? ", " : string.Empty;
-			string text = position + separator + company;
-			return text;
+			return position + separator + company;
 		}
 	}
 }

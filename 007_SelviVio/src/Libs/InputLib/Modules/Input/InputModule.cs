@@ -51,7 +51,7 @@ namespace SelviVio.Libs.InputLib.Modules.Input
         /// mouse.
         /// </summary>
         private static readonly IPlatformInput PlatformInput =
-            Application.isMobilePlatform ? new MobilePlatformInput() as IPlatformInput : new DesktopPlatformInput();
+            Application.isMobilePlatform ? new MobilePlatformInput() : new DesktopPlatformInput();
 
         private static float _angleSpeedRaw;
 

@@ -89,8 +89,7 @@ namespace SelviVio.App.Modules.World.Model.Data
         {
             // Position is always reset from the start position, so turning the offset off returns
             // the screen to where it was saved.
-            bool usePosition = UsePositionChromakeyOffset;
-            if (usePosition)
+            if (UsePositionChromakeyOffset)
             {
                 // Example: OffsetX 0.5 with the others zero moves the screen half a unit along its
                 // right axis.

@@ -10,7 +10,7 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
     /// </summary>
     public static class ChannelsUtil
     {
-        private static readonly char Underscore = "_"[0];
+        private const char Underscore = '_';
 
         public static string GetShownName(string channelName)
         {
@@ -21,9 +21,7 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
             // If ".shn:" is absent, IndexOf gives -1, so start becomes 4 and the name's tail from
             // index 4 is returned instead of an empty string.
             var start = channelName.IndexOf(".shn:", StringComparison.Ordinal) + ".shn:".Length;
-            var length = channelName.Length - start;
-            var shown = channelName.Substring(start, length);
-            return shown;
+            return channelName.Substring(start);
         }
         
         public static string GetAvatarAddress(string channelName)
@@ -33,15 +31,14 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
 
             // Takes the second underscore-separated part, e.g. ".vsb_abc_.shn:Global" gives "abc";
             // an underscore inside the prefix or the address would shift this.
-            var avatarAddress = channelName.Split(Underscore)[1];
-            return avatarAddress;
+            return channelName.Split(Underscore)[1];
         }
 
         public static string GetNameForPrivate(string currentUserId, string photonChannelName)
         {
             // Private names split on colon; with no colon the channel is treated as the current
             // user's own.
-            var parts = photonChannelName.Split(":"[0]);
+            var parts = photonChannelName.Split(':');
             if (parts.Length <= 1)
                 return currentUserId;
 
@@ -55,7 +52,7 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
         /// The user id is appended to the prefix, e.g. user 7 gives ".vsb.u7".
         /// </summary>
         public static string GetUsersChannelName(int userId, string avatarAddress, string visibleName)
-            => GetVisibleChannelName($"{".vsb.u"}{userId}", avatarAddress, visibleName);
+            => GetVisibleChannelName($".vsb.u{userId}", avatarAddress, visibleName);
 
         public static string GetPermanentChannelName(MetaVisibleChannel channel)
             => GetVisibleChannelName(".vsb.p", channel.AvatarAddress, channel._visibleName);
@@ -124,8 +121,7 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
         private static string GetVisibleChannelName(string prefix, string avatarAddress, string visibleName)
         {
             var suffix = GetNameSuffix(visibleName);
-            var channelName = GetChannelName(prefix, avatarAddress, suffix);
-            return channelName;
+            return GetChannelName(prefix, avatarAddress, suffix);
         }
 
         /// <summary>

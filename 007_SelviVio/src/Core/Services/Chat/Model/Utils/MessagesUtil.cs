@@ -22,9 +22,7 @@ namespace SelviVio.Core.Services.Chat.Model.Utils
             if (data is IVolatileNeedSetBadgeData needBadgeData)
                 needBadgeData.SetBadgeData(UsersModel.CurrentBadge);
             
-            var packed = SerializedData.Serialize(data);
-
-            return packed;
+            return SerializedData.Serialize(data);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace SelviVio.Core.Services.Content.Model.Utils
 			// Splits on newline only; Trim drops carriage returns and blank lines are skipped, so
 			// the keys come one per line.
 			return textAsset.text
-				.Split("\n"[0])
+				.Split('\n')
 				.Select(l => l.Trim())
 				.Where(l => !string.IsNullOrEmpty(l))
 				.ToList();
