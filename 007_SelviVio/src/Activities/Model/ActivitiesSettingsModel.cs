@@ -3,6 +3,7 @@ using SelviVio.Activities.Model.Data;
 using SelviVio.Activities.Model.Interfaces;
 using SelviVio.Core.Model.Activities;
 using UnityEngine;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Model {
     /// <summary>
@@ -41,11 +42,11 @@ namespace SelviVio.Activities.Model {
         
         public static bool HasReceivedSettings(int activityId) {
             // Settings are stored under server data slot 1 of the activity.
-            return ActivitiesModel.HasServerData(activityId, 1);
+            return ActivitiesModel.HasServerData(activityId, DataIds.ActivitySettings);
         }
 
         public static T GetSettings<T>(int activityId) where T : BaseSettingsData, new() {
-            return ActivitiesModel.GetOrInitServer<T>(activityId, 1);
+            return ActivitiesModel.GetOrInitServer<T>(activityId, DataIds.ActivitySettings);
         }
 
         public static void AddHandler<T>(System.Action<T> handler) where T : BaseSettingsData, new() {

@@ -10,6 +10,7 @@ using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.EnumAttributes;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
 using PrinoNo.EnumLib.Model;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Model
 {
@@ -83,7 +84,7 @@ namespace SelviVio.Activities.Model
         public static ScoreboardData GetScoreboard(int activityId, bool resetIfNeed = true)
         {
             // Reading the scoreboard may clear it as a side effect when resetIfNeed is true.
-            ScoreboardData data = ActivitiesModel.GetOrInitServer<ScoreboardData>(activityId, 2);
+            ScoreboardData data = ActivitiesModel.GetOrInitServer<ScoreboardData>(activityId, DataIds.ActivityScoreboard);
             if (resetIfNeed)
             {
                 ResetScoreboardIfNeed(data, activityId);

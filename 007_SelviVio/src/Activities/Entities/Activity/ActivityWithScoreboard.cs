@@ -7,6 +7,7 @@ using SelviVio.Core.Systems.Communication;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Entities.Activity
 {
@@ -90,7 +91,7 @@ namespace SelviVio.Activities.Entities.Activity
             base.RequestActivityDataFromServer();
             // Scoreboard data uses server data id 2 and is retried every 5 seconds until it
             // succeeds.
-            CommunicationSystem.RequestActivityUntilSuccess<ScoreboardData>(ActivityId, 2, 5f);
+            CommunicationSystem.RequestActivityUntilSuccess<ScoreboardData>(ActivityId, DataIds.ActivityScoreboard, 5f);
         }
 
         #endregion

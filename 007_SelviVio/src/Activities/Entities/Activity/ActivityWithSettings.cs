@@ -3,6 +3,7 @@ using SelviVio.Activities.Model.Data;
 using SelviVio.Activities.Model.Interfaces;
 using SelviVio.Core.Systems.Communication;
 using UnityEngine;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Entities.Activity
 {
@@ -54,7 +55,7 @@ namespace SelviVio.Activities.Entities.Activity
         {
             base.RequestActivityDataFromServer();
             // Settings use server data id 1 and are retried every 5 seconds.
-            CommunicationSystem.RequestActivityUntilSuccess<T>(ActivityId, 1, 5f);
+            CommunicationSystem.RequestActivityUntilSuccess<T>(ActivityId, DataIds.ActivitySettings, 5f);
         }
 
         #endregion

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using PrinoNo.CoreLib.Components.Conditions;
 using PrinoNo.EnumLib.Model.Interfaces;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Entities.Activity
 {
@@ -110,7 +111,7 @@ namespace SelviVio.Activities.Entities.Activity
 
         protected virtual void RequestActivityDataFromServer()
         {
-            CommunicationSystem.RequestActivityUntilSuccess<UniversalServerActivityData>(ActivityId, 0, 5f);
+            CommunicationSystem.RequestActivityUntilSuccess<UniversalServerActivityData>(ActivityId, DataIds.Universal, 5f);
         }
 
         private void ResetActivityData()

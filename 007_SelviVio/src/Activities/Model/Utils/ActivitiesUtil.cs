@@ -3,12 +3,13 @@ using SelviVio.Activities.Model.Enumerations;
 using SelviVio.Activities.Model.Interfaces;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Services.Server;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Model.Utils
 {
     public static class ActivitiesUtil
     {
-        private static ActivitiesData Activities => SharedModel.GetOrInitServer<ActivitiesData>(5);
+        private static ActivitiesData Activities => SharedModel.GetOrInitServer<ActivitiesData>(DataIds.Activities);
 
         public static long GetActivityStartId(int activityId)
         {

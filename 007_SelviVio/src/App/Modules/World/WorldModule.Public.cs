@@ -11,6 +11,7 @@ using SelviVio.App.Modules.World.Model.Data;
 using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
+using SelviVio.Core.Constants;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Core.Systems.Communication;
 using SelviVio.Core.Systems.Communication.Model.Enumerations;
@@ -91,7 +92,7 @@ namespace SelviVio.App.Modules.World
         private static WorldConfig Config => ConfigModule.GetConfig<WorldConfig>();
 
         private static int[] SpecialObjectServerIds => SharedModel.GetOrInitServer<SpecialObjectsData>((int)SharedSubModel.SpecialObjects).ActiveIds;
-        private static int[] SpecialObjectLocalIds => LocalModel.GetOrInit<GameSettingsData>(1).SpecialObjectLocalIds;
+        private static int[] SpecialObjectLocalIds => LocalModel.GetOrInit<GameSettingsData>(DataIds.GameSettings).SpecialObjectLocalIds;
 
         /// <summary>
         /// Order matters: data lists must be filled before handlers subscribe to group conditions,

@@ -1,6 +1,7 @@
 using SelviVio.Core.Model.Local;
 using SelviVio.Core.Model.Local.Data;
 using PrinoNo.CoreLib.Components.Conditions;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Core.Components.Conditions
 {
@@ -12,7 +13,7 @@ namespace SelviVio.Core.Components.Conditions
         /// <summary>
         /// Settings are read from key 1 and created there on first access.
         /// </summary>
-        private static GameSettingsData GameSettings => LocalModel.GetOrInit<GameSettingsData>(1);
+        private static GameSettingsData GameSettings => LocalModel.GetOrInit<GameSettingsData>(DataIds.GameSettings);
 
         protected override void AddHandlersImpl() 
         {

@@ -3,6 +3,7 @@ using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.Shared;
 using PrinoNo.CoreLib.Patterns.EventBus;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Core.Model.Shared
 {
@@ -17,7 +18,7 @@ namespace SelviVio.Core.Model.Shared
 		/// <summary>
 		/// Creates default settings under id 1 if the server has not sent any.
 		/// </summary>
-		public static EventSettingsData EventSettings => GetOrInitServer<EventSettingsData>(1);
+		public static EventSettingsData EventSettings => GetOrInitServer<EventSettingsData>(DataIds.EventSettings);
 
 		public static StartEventData StartEventData { get; private set; }
 		
@@ -55,7 +56,7 @@ namespace SelviVio.Core.Model.Shared
 		/// <summary>
 		/// Reads the sanctions list under id 6; an empty list sanctions no one.
 		/// </summary>
-		public static bool IsUnderSanctions(int userId) => GetOrInitServer<SanctionsData>(6).UserIds.Contains(userId);
+		public static bool IsUnderSanctions(int userId) => GetOrInitServer<SanctionsData>(DataIds.Sanctions).UserIds.Contains(userId);
 		
 		#endregion Public Static Methods
 

@@ -169,21 +169,21 @@ namespace SelviVio.Core.Model.Users
 		#region Public: Getters
 		////////////////////////////////// PUBLIC: GETTERS ////////////////////////////////////
 		
-		public static UniversalSessionUserData GetUniversalSession(int userId) => GetOrInitSession<UniversalSessionUserData>(userId, 0);
+		public static UniversalSessionUserData GetUniversalSession(int userId) => GetOrInitSession<UniversalSessionUserData>(userId, DataIds.Universal);
 
 		/// <summary>
 		/// Data ids here must match the DataId each data class sets in its constructor, e.g.
 		/// BadgeData uses 1.
 		/// </summary>
-		public static BadgeData GetBadge(int userId) => GetOrInitSession<BadgeData>(userId, 1);
+		public static BadgeData GetBadge(int userId) => GetOrInitSession<BadgeData>(userId, DataIds.Badge);
 
-		public static bool ContainsBadge(int userId) => HasSessionData(userId, 1);
+		public static bool ContainsBadge(int userId) => HasSessionData(userId, DataIds.Badge);
 
-		public static AvatarUserData GetAvatar(int userId) => GetOrInitSession<AvatarUserData>(userId, 3);
+		public static AvatarUserData GetAvatar(int userId) => GetOrInitSession<AvatarUserData>(userId, DataIds.AvatarUser);
 
-		public static SitData GetSit(int userId) => GetOrInitSession<SitData>(userId, 4);
+		public static SitData GetSit(int userId) => GetOrInitSession<SitData>(userId, DataIds.Sit);
 
-		public static RoomAreaData GetRoomAreaData(int userId) => GetOrInitSession<RoomAreaData>(userId, 5);
+		public static RoomAreaData GetRoomAreaData(int userId) => GetOrInitSession<RoomAreaData>(userId, DataIds.RoomArea);
 
 		/// <summary>
 		/// Forces the owner id onto stored data, and gives the current user's fresh data (Version
@@ -241,7 +241,7 @@ namespace SelviVio.Core.Model.Users
 
 		private static PlayerRolesConfig Config => ConfigModule.GetConfig<PlayerRolesConfig>();
 
-		private static PlayerRoleData GetPlayerRole(int userId) => GetOrInitSession<PlayerRoleData>(userId, 2);
+		private static PlayerRoleData GetPlayerRole(int userId) => GetOrInitSession<PlayerRoleData>(userId, DataIds.PlayerRole);
 
 		private static bool HasGlobalVoiceRole(int userId) => HasAnyPlayerRole(userId, Config._globalVoiceRoleIds);
 
@@ -318,7 +318,7 @@ namespace SelviVio.Core.Model.Users
 		public static bool IsNotInVoiceChat(int userId) => GetVoiceChatData(userId).IsNotInVoiceChat; 
 		public static bool IsInVoiceChat(int userId) => GetVoiceChatData(userId).IsInVoiceChat;
 
-		public static VoiceChatData GetVoiceChatData(int userId) => GetOrInitSession<VoiceChatData>(userId, 6);
+		public static VoiceChatData GetVoiceChatData(int userId) => GetOrInitSession<VoiceChatData>(userId, DataIds.VoiceChat);
 
 		#endregion VoiceChat
 	}

@@ -8,6 +8,7 @@ using UnityEngine;
 using PrinoNo.AssFramework.Core.Modules;
 using PrinoNo.CoreLib.Patterns.Singleton;
 using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
+using SelviVio.Core.Constants;
 
 
 namespace SelviVio.Core.Modules.Localization
@@ -37,7 +38,7 @@ namespace SelviVio.Core.Modules.Localization
         /// Settings are read through the local model on every access, so changes made here go to
         /// the same object that is saved later.
         /// </summary>
-        private static GameSettingsData GameSettings => LocalModel.GetOrInit<GameSettingsData>(1);
+        private static GameSettingsData GameSettings => LocalModel.GetOrInit<GameSettingsData>(DataIds.GameSettings);
 
         //--//
         

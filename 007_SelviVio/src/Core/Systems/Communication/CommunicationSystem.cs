@@ -59,13 +59,13 @@ namespace SelviVio.Core.Systems.Communication
         
         public static void Connect()
         {
-            RequestSharedUntilSuccess<UniversalServerSharedData>(0);
-            RequestSharedUntilSuccess<EventSettingsData>(1);
-            RequestSharedUntilSuccess<SanctionsData>(6);
+            RequestSharedUntilSuccess<UniversalServerSharedData>(DataIds.Universal);
+            RequestSharedUntilSuccess<EventSettingsData>(DataIds.EventSettings);
+            RequestSharedUntilSuccess<SanctionsData>(DataIds.Sanctions);
             
-            RequestSharedPermanently<UniversalServerSharedData>(0, RequestPermanentlyKind.Every19ThInterval);
-            RequestSharedPermanently<EventSettingsData>(1, RequestPermanentlyKind.Every19ThInterval);
-            RequestSharedPermanently<SanctionsData>(6, RequestPermanentlyKind.Every19ThInterval);
+            RequestSharedPermanently<UniversalServerSharedData>(DataIds.Universal, RequestPermanentlyKind.Every19ThInterval);
+            RequestSharedPermanently<EventSettingsData>(DataIds.EventSettings, RequestPermanentlyKind.Every19ThInterval);
+            RequestSharedPermanently<SanctionsData>(DataIds.Sanctions, RequestPermanentlyKind.Every19ThInterval);
             
             UpdatePhotonAppVersion();
             StartRoutines();

@@ -19,6 +19,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PrinoNo.CoreLib.Patterns.Pool;
 using PrinoNo.CoreLib.Utils.UnityBased;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Modules.Presentations.Subviews
 {
@@ -77,7 +78,7 @@ namespace SelviVio.Activities.Modules.Presentations.Subviews
       _transformPointer.gameObject.SetActive(false);
       _presentationActivityId = activityId;
       _slides = PresentationsModule.GetSlidesOrNull(activityId);
-      _data = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(activityId, 0);
+      _data = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(activityId, DataIds.Universal);
       // Stored data from another activity or an earlier run is reset to slide 0, no caption and no
       // auto-play, so old state is not shown again.
       if (_data.ActivityId != activityId || _data.Data.Long != _activityStartId)
@@ -232,7 +233,7 @@ namespace SelviVio.Activities.Modules.Presentations.Subviews
       PoolUtil.InitIfNotYet(_pool, _askItemPrefab, _itemsContainer);
       PoolUtil.DeactivateAndClear(_items, _pool);
       foreach (var id in PlayersModel.GetAllObservedPlayers().
-        Where(id => UsersModel.HasPlayerRole(id, 10)))
+        Where(id => UsersModel.HasPlayerRole(id, PlayerRoleIds.WantsAsk)))
       {
         var item = _pool.CreateOrActivate();
         item.Set(id);

@@ -5,6 +5,7 @@ using SelviVio.Core.Modules.Loadings.Components;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Modules.Presentations.Components.Items
 {
@@ -26,7 +27,7 @@ namespace SelviVio.Activities.Modules.Presentations.Components.Items
             BadgeUtil.Reset(_textName, loadingHelpers: _loadingHelper);
             BadgeUtil.Set(userId, _textName, loadingHelpers: _loadingHelper);
             // The toggle mirrors whether this user holds role 11.
-            _toggle.isOn = UsersModel.HasPlayerRole(userId, 11);
+            _toggle.isOn = UsersModel.HasPlayerRole(userId, PlayerRoleIds.Ask);
         }
     }
 }

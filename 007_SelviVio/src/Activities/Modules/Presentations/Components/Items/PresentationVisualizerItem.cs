@@ -7,6 +7,7 @@ using SelviVio.Libs.SerializationLib.Model.Data.Stored.Activity;
 using UnityEngine;
 using UnityEngine.Serialization;
 using PrinoNo.EnumLib.Model.Interfaces;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.Activities.Modules.Presentations.Components.Items
 {
@@ -35,7 +36,7 @@ namespace SelviVio.Activities.Modules.Presentations.Components.Items
             // Server data from an earlier run of this activity, with a start id that differs from
             // the current one, is replaced with slide index 0 and empty slide text. This keeps an
             // old slide from showing at start.
-            var modelData = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId, 0);
+            var modelData = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId, DataIds.Universal);
             if (modelData.Data.Long != ActivitiesUtil.GetActivityStartId(_activityId))
             {
                 modelData.Data.IntArray = new int[1];

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PrinoNo.CoreLib.Patterns.Pool;
 using PrinoNo.CoreLib.Utils.UnityBased;
+using SelviVio.Core.Constants;
 
 namespace SelviVio.App.Screens.Wardrobe.Popups.Wardrobe
 {
@@ -40,7 +41,7 @@ namespace SelviVio.App.Screens.Wardrobe.Popups.Wardrobe
         /// Local avatar data lives under slot 3 of the local model; the same slot is read on open
         /// and written in Finish.
         /// </summary>
-        private static AvatarLocalData AvatarLocal => LocalModel.GetOrInit<AvatarLocalData>(3);
+        private static AvatarLocalData AvatarLocal => LocalModel.GetOrInit<AvatarLocalData>(DataIds.AvatarLocal);
 
         private readonly Pool<AvatarItem> _avatarItemsPool = new Pool<AvatarItem>();
         private readonly List<AvatarItem> _avatarItems = new List<AvatarItem>();
