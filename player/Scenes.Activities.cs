@@ -115,7 +115,7 @@ namespace SelviVio.Player
             var hud = game.GetComponentInChildren<GameplayScreen>(true).transform;
             var locations = Object.FindObjectsOfType<LocationHolder>(true);
             var hall = locations.First(l => l._data._locationId == 1).transform;
-            var garden = locations.First(l => l._data._locationId == 2).transform;
+            var garden = locations.First(l => l._data._locationId == GardenLocation).transform;
             var mainCamera = Object.FindObjectsOfType<CameraHolder>(true).First(c => c._data._cameraKind == CameraKind.Main).transform;
 
             ActivitiesCore(game.GetComponentInChildren<OtherUserTopSubview>(true).transform);

@@ -244,9 +244,9 @@ namespace SelviVio.Player
             rooms._data._numAreas = new Vector3Int(2, 1, 2);
             rooms.gameObject.SetActive(true);
             Location("Hall", 1, Vector3.zero, 20);
-            Location("Garden", 2, new Vector3(15, 0, 15), 6);
+            Location("Garden", GardenLocation, new Vector3(15, 0, 15), 6);
             var screen = SceneBuilder.Add<VideoStreamPerformer>(null, true, "HallScreen");
-            screen.Set("_transformPoints", new List<Transform> { screen.transform }).Set("_roomsGroup", new RoomsGroup { _rooms = { 1 } });
+            screen.Set("_transformPoints", new List<Transform> { screen.transform }).Set("_roomsGroup", new RoomsGroup { _rooms = { HallRoom } });
             // The main camera renders what the watcher sees, so it stands at the watcher's pose.
             var watcher = GameCamera(null, CameraKind.Watcher).transform;
             foreach (CameraKind kind in Enum.GetValues(typeof(CameraKind)))
