@@ -60,11 +60,16 @@ namespace SelviVio.Tests.Addressables
             AddressablesLoader loader = null;
             MeshFilter filter = null;
             MeshRenderer meshRenderer = null;
+            // A second renderer whose index is negative keeps its own material.
+            MeshRenderer ownRenderer = null;
+            var own = new Material(Shader.Find("addr-loader-own"));
             Host.Build(() =>
             {
                 var go = new GameObject("loaded");
                 filter = go.AddComponent<MeshFilter>();
                 meshRenderer = go.AddComponent<MeshRenderer>();
+                ownRenderer = new GameObject("own").AddComponent<MeshRenderer>();
+                ownRenderer.sharedMaterials = new[] { own };
                 loader = go.AddComponent<AddressablesLoader>();
                 loader._data = new AddressablesLoaderData
                 {
@@ -72,8 +77,8 @@ namespace SelviVio.Tests.Addressables
                     _materialKeys = new[] { "addr-loader-material" },
                     _meshFilters = new[] { filter },
                     _filtersMeshIndices = new[] { 0 },
-                    _meshRenderers = new[] { meshRenderer },
-                    _renderersMaterialsIndices = new[] { 0 },
+                    _meshRenderers = new[] { meshRenderer, ownRenderer },
+                    _renderersMaterialsIndices = new[] { 0, -1 },
                     _materialsData = new[]
                     {
                         new AddressablesLoaderData.MaterialsData { _keysIndices = new[] { 0 }, _materials = new Material[1] },
@@ -88,10 +93,12 @@ namespace SelviVio.Tests.Addressables
                 Assert.Equal(new[] { true, false }, states);
                 Assert.Same(mesh, filter.sharedMesh);
                 Assert.Same(material, meshRenderer.sharedMaterials[0]);
+                Assert.Same(own, ownRenderer.sharedMaterials[0]);
 
                 loader.enabled = false;
                 Assert.Null(filter.sharedMesh);
                 Assert.Null(meshRenderer.sharedMaterials[0]);
+                Assert.Same(own, ownRenderer.sharedMaterials[0]);
                 Assert.False(IsLoaded("addr-loader-mesh"));
                 Assert.False(IsLoaded("addr-loader-material"));
             }
