@@ -115,6 +115,26 @@ namespace SelviVio.Tests.Activities
         }
 
         [Fact]
+        public void ReopenedSettingsPanelSelectsItsOnlyCardForEditingAndDeleting()
+        {
+            Build(() => Scenes.Flipchart(null, null));
+            var item = Build(() => Object.Instantiate(ActivitiesSettingsModel.GetSettingsPrefab(Id)).GetComponent<FlipchartCustomViewSettings>());
+            item.Init(Id);
+            Host.Frame();
+            item.Click("_buttonAddNewCard");
+            item.Field<TMP_InputField>("_textSelectedCardContent").text = "Only";
+            item.Click("_buttonSend");
+            Host.Frames(3);
+
+            // Reopening the panel initialises it again with the one saved card.
+            item.Init(Id);
+            Assert.True(item.Field<GameObject>("_selectedCardEditingElements").activeSelf);
+            Assert.Equal("Only", item.Field<TMP_InputField>("_textSelectedCardContent").text);
+            item.Click("_buttonDeleteSelectedCard");
+            Assert.Empty(item.Field<TMP_Dropdown>("_dropdownListOfCards").options);
+        }
+
+        [Fact]
         public void ARedTeamMemberWhoArrivesWhileItRunsSeesTheBoardOnceTheHudWakes()
         {
             // The gameplay screen, with the HUD under it, waits hidden behind the connecting screen.
