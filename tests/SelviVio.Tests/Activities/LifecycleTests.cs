@@ -3,6 +3,7 @@ using PrinoNo.CoreLib.Utils.DotnetOnlyBased;
 using SelviVio.Activities.Model;
 using SelviVio.Activities.Model.Enumerations;
 using SelviVio.Activities.Modules.Timer.Components;
+using SelviVio.Activities.Modules.Timer.Model.Data;
 using SelviVio.Activities.Screens.Subviews.Activities;
 using SelviVio.Activities.Screens.Subviews.Activities.Items;
 using SelviVio.App.Screens.Common.Popups;
@@ -73,6 +74,20 @@ namespace SelviVio.Tests.Activities
             item.Click("_buttonSleep");
             Host.Frames(6);
             Assert.Equal(ActivityState.Sleeping, ActivitiesStatesModel.GetActivityState(Id));
+        }
+
+        [Fact]
+        public void SettingsSentAgainWhileATimerRunsDoNotStartItAgain()
+        {
+            Build(() => Scenes.Timer(null));
+            // The timer wakes before its settings arrive, and runs once they do.
+            Wake(Id);
+            Assert.Equal(ActivityState.Running, ActivitiesStatesModel.GetActivityState(Id));
+            Assert.Equal("The countdown has started", MessageShown);
+
+            SendSettings(Id, new TimerSettingsData { ActiveDurationInSeconds = 90, OptionalStartCaption = "Again!" });
+            Assert.Equal(ActivityState.Running, ActivitiesStatesModel.GetActivityState(Id));
+            Assert.Equal("The countdown has started", MessageShown);
         }
 
         [Fact]
