@@ -69,6 +69,48 @@ namespace SelviVio.Tests.AppGame
         }
 
         [Fact]
+        public void AStreamTakenAwayWhileItsScreenIsPausedPreparingOrJustStoppedPlaysAgainOncePublished()
+        {
+            CharacterModule.TeleportMe(1);
+            var admin = new OtherChatUser(605);
+            var channel = ChannelsUtil.GetServerSharedChannelName(2);
+            var version = 50;
+            VideoStreamsData Streams(params string[] urls) => new VideoStreamsData
+            {
+                Version = ++version,
+                VideoStreams = urls.Select(u => new VideoStreamData { VideoId = 1, DirectUrl = u, ChromakeyShaderData = new ChromakeyShaderData() }).ToList(),
+            };
+            var player = Find<VideoStreamPerformer>().GetComponentInChildren<MediaPlayer>();
+            admin.Publish(channel, Streams("https://video.example/a.m3u8"));
+            admin.Exchange();
+            Assert.True(Host.FramesUntil(() => VideoStreamsModel.IsAnyStream, 30));
+
+            // On the stage, out of the screen's room, the screen pauses; the stream goes meanwhile.
+            CharacterModule.TeleportMe(3);
+            Assert.True(Host.FramesUntil(() => !VideoStreamsModel.IsAnyStream, 30));
+            admin.Publish(channel, Streams());
+            admin.Exchange();
+            // Back in the hall the screen waits for a stream, which then plays.
+            CharacterModule.TeleportMe(1);
+            Host.Frames(3);
+            admin.Publish(channel, Streams("https://video.example/b.m3u8"));
+            admin.Exchange();
+            Assert.True(Host.FramesUntil(() => VideoStreamsModel.IsAnyStream, 30));
+
+            // A new stream comes while it plays and goes before its first frame; the screen stops,
+            // and the next stream comes within the second after which the stopped video is closed.
+            admin.Publish(channel, Streams("https://video.example/c.m3u8"));
+            admin.Publish(channel, Streams());
+            admin.Exchange();
+            admin.Publish(channel, Streams("https://video.example/d.m3u8"));
+            admin.Exchange();
+            Assert.True(Host.FramesUntil(() => VideoStreamsModel.IsAnyStream, 30));
+            Host.Frames(45);
+            Assert.Equal("https://video.example/d.m3u8", player.MediaPath.Path);
+            Assert.True(player.Control.IsPlaying());
+        }
+
+        [Fact]
         public void ThePhotoKeyOpensTheSelfieCameraWhoseShotIsPreviewedThenSavedAsAPng()
         {
             Press(KeyCode.P);
