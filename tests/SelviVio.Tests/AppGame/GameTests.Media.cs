@@ -173,6 +173,25 @@ namespace SelviVio.Tests.AppGame
         }
 
         [Fact]
+        public void ASelfieVideoBeingRecordedWhenTheWardrobeHidesThePanelIsStoppedAndSaved()
+        {
+            Press(KeyCode.P);
+            Press(KeyCode.V);
+            Press(KeyCode.Return);
+            Host.Frames(30);
+            Run("click GameplayScreen._buttonAvatar");
+            Assert.False(Shown<SelfieMiddleSubview>());
+            Assert.True(Host.FramesUntil(() => File.Exists(VideoRecordingModule.LastSavedPath), 10));
+            File.Delete(VideoRecordingModule.LastSavedPath);
+
+            // Back at the HUD, the panel's photo mode is put back.
+            Run("click WardrobePopupSubview._buttonNext");
+            Press(KeyCode.P);
+            Press(KeyCode.V);
+            Press(KeyCode.Escape);
+        }
+
+        [Fact]
         public void TheAppBrowserWithoutItsBottomBarShowsNoButtons()
         {
             BasicPopups.NativeBrowsing.Show("https://sponsor.example/offer");
