@@ -1,6 +1,8 @@
 using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Shared;
 using SelviVio.Player;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Photon.Pun;
 using RenderHeads.Media.AVProVideo;
@@ -14,7 +16,9 @@ using SelviVio.App.Modules.Character.Components.My;
 using SelviVio.App.Modules.Character.Components.Other;
 using SelviVio.App.Modules.Character.Entities;
 using SelviVio.App.Screens.Common.Popups.Loading;
+using SelviVio.App.Modules.World;
 using SelviVio.App.Modules.World.Components;
+using SelviVio.App.Modules.World.Model.Data;
 using SelviVio.App.Modules.World.Model.DataHolders;
 using SelviVio.App.Screens.Game.Admin;
 using SelviVio.App.Screens.Game.Admin.Subviews;
@@ -32,6 +36,7 @@ using SelviVio.Core.Model.Local.Data;
 using SelviVio.Core.Constants;
 using SelviVio.Core.Modules.Navigation;
 using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Systems.Communication.Model.Data;
 using SelviVio.Core.Systems.Triggering.Components;
@@ -353,6 +358,44 @@ namespace SelviVio.Tests.AppGame
             Assert.True(Host.FramesUntil(() => RenderSettings.skybox.color == new Color(0.5f, 0.7f, 1f), 10));
             Run("click WeatherSubview._buttonBackground");
             GiveRoles(0);
+        }
+
+        [Fact]
+        public void UnderACommaDecimalCultureTheVideoStreamsPanelSendsTheStoredVolumeAndOffsetsUnchanged()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var channel = ChannelsUtil.GetServerSharedChannelName(2);
+                var admin = new OtherChatUser(605, channel);
+                admin.Publish(channel, new VideoStreamsData
+                {
+                    Version = WorldModule.VideoStreams.Version + 1,
+                    VideoStreams = new List<VideoStreamData>
+                    {
+                        new VideoStreamData
+                        {
+                            VideoId = 1, DirectUrl = "https://video.example/hall.m3u8", Volume = 0.5f,
+                            ChromakeyShaderData = new ChromakeyShaderData { OffsetY = -5.3f },
+                        },
+                    },
+                });
+                admin.Exchange();
+                GiveRoles(1L << PlayerRoleIds.VideoStreamsAdmin);
+                Press(KeyCode.O);
+                ((Button)Find<VideoStreamsSubview>().Get("_buttonToActivateSubview")).onClick.Invoke();
+                Run("click VideoStreamsSubview._buttonSend");
+                admin.Exchange();
+                var sent = admin.Last<VideoStreamsData>().VideoStreams.Single();
+                Assert.Equal((0.5f, -5.3f), (sent.Volume, sent.ChromakeyShaderData.OffsetY));
+                Run("click VideoStreamsSubview._buttonBackground");
+                GiveRoles(0);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
