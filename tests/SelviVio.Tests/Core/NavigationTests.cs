@@ -73,6 +73,30 @@ namespace SelviVio.Tests.Core
         }
 
         [Fact]
+        public void NearbyAreasAndRoomsAreTheAdjacentCellsOnlyOnceWhereAnAxisHasOneCell()
+        {
+            // The default area grid (10, 1, 4) in three rooms along z; the character stands in
+            // area 12 (x 1, z 1) of the middle room.
+            Transform character = null;
+            Host.Build(() =>
+            {
+                World.Add<NavigationModule>();
+                var rooms = World.Add<RoomsHolder>();
+                rooms._data = new RoomsData { _transformRooms = rooms.transform, _numRooms = new Vector3Int(1, 1, 3) };
+                character = new GameObject("Character").transform;
+                character.position = new Vector3(-50, 0, -2.5f);
+            });
+            NavigationModule.StartTracking(character);
+
+            Host.Frame();
+
+            Assert.Equal(2, NavigationModule.RoomId);
+            Assert.Equal(12, NavigationModule.AreaIndex);
+            Assert.Equal(new[] { 1, 2, 3, 11, 12, 13, 21, 22, 23 }, NavigationModule.NearbyAreas.OrderBy(i => i));
+            Assert.Equal(new[] { 1, 2, 3 }, NavigationModule.RoomsToObserve.OrderBy(i => i));
+        }
+
+        [Fact]
         public void TheTrackedLocationIsTheFirstTrackedZoneByOrderThatHoldsTheCharacter()
         {
             var character = BuildRoomsAndCharacter(420, new Vector3(-15, 0, 0));
