@@ -92,6 +92,24 @@ namespace SelviVio.Tests.Core
         }
 
         [Fact]
+        public void InASpeakersAndNearbyZoneLosingAGlobalVoiceRoleSendsToTheAreaAgain()
+        {
+            BuildZone(7470, VoiceZoneMode.SpeakersAndNearby, 470);
+            var character = NavigationTests.BuildRoomsAndCharacter(470, new Vector3(-15, 0, 0));
+            Assert.True(Host.FramesUntil(() => VoiceService.CurrentRoomName == "7470", 10));
+            character.position = new Vector3(-5, 0, 0);
+            Host.Frame();
+            var areaGroup = _recorder.InterestGroup;
+            Assert.NotEqual(0, areaGroup);
+
+            UsersModel.Handle(new PlayerRoleData { UserId = Me, Mask = 1L << 9, Version = int.MaxValue - 1 });
+            Assert.Equal(0, _recorder.InterestGroup);
+
+            UsersModel.Handle(new PlayerRoleData { UserId = Me, Mask = 0, Version = int.MaxValue });
+            Assert.Equal(areaGroup, _recorder.InterestGroup);
+        }
+
+        [Fact]
         public void SanctionsMuteTheRecorderUntilTheyAreLifted()
         {
             VoiceService.ChangeTransmitState(true);
