@@ -11,6 +11,7 @@ using SelviVio.Core.Model.Shared.Data;
 using SelviVio.Core.Model.Users;
 using SelviVio.Core.Model.Users.Data;
 using SelviVio.Core.Services.Chat;
+using SelviVio.Core.Services.Server;
 using SelviVio.Core.Services.Voice;
 using SelviVio.Core.Services.Chat.Model.Utils;
 using SelviVio.Core.Systems.Communication;
@@ -210,6 +211,25 @@ namespace SelviVio.Tests.Core
 
             var response = other.Last<LocationResponseData>();
             Assert.Equal((402, 7), (response.CurrentRoomId, response.CurrentAreaIndex));
+        }
+
+        [Fact]
+        public void AnotherSessionOfMyUserIsAnsweredOnlyOnce()
+        {
+            Connect();
+            var twin = new OtherChatUser(Me);
+            // The twin gets a copy of what it sends itself; the replies carry other values.
+            IEnumerable<DuplicateUsersData> Replies() => twin.Received.Select(r => r.data).OfType<DuplicateUsersData>()
+                .Where(d => d.RandomValue != 5 && d.RandomValue != 6);
+
+            twin.SendTo(Me, new DuplicateUsersData { RandomValue = 5, ServerTime = ServerService.GetServerTime() });
+            twin.Exchange();
+            Assert.Single(Replies());
+
+            twin.SendTo(Me, new DuplicateUsersData { RandomValue = 6, ServerTime = ServerService.GetServerTime() });
+            twin.Exchange();
+
+            Assert.Single(Replies());
         }
 
         [Fact]
