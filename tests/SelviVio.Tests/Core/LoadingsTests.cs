@@ -90,6 +90,20 @@ namespace SelviVio.Tests.Core
         }
 
         [Fact]
+        public void AnIdCleanedWhileItsLoadIsInFlightDoesNotGetItsTextureBack()
+        {
+            WriteImage("three.png");
+            BuildPhoto(out var photo, out _).Set("u-loadings-3", "https://img.example/three.png");
+            Host.Frame();
+
+            LoadingsModule.Clean("u-loadings-3");
+            Host.Frames(10);
+
+            Assert.Null(LoadingsModule.GetBy("u-loadings-3"));
+            Assert.False(photo.activeSelf);
+        }
+
+        [Fact]
         public void AFileIsFetchedWithItsProgressOrFails()
         {
             Directory.CreateDirectory(Path.Combine(_folder, "Settings"));
