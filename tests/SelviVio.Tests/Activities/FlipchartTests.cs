@@ -112,24 +112,9 @@ namespace SelviVio.Tests.Activities
             Wake(Id, false);
             item.Init(Id);
             Assert.Equal("Sort the risks", item.Field<TMP_InputField>("_textOptionalQuestion").text);
-        }
-
-        [Fact]
-        public void ReopenedSettingsPanelSelectsItsOnlyCardForEditingAndDeleting()
-        {
-            Build(() => Scenes.Flipchart(null, null));
-            var item = Build(() => Object.Instantiate(ActivitiesSettingsModel.GetSettingsPrefab(Id)).GetComponent<FlipchartCustomViewSettings>());
-            item.Init(Id);
-            Host.Frame();
-            item.Click("_buttonAddNewCard");
-            item.Field<TMP_InputField>("_textSelectedCardContent").text = "Only";
-            item.Click("_buttonSend");
-            Host.Frames(3);
-
-            // Reopening the panel initialises it again with the one saved card.
-            item.Init(Id);
+            // Its one card is selected for editing and deleting.
             Assert.True(item.Field<GameObject>("_selectedCardEditingElements").activeSelf);
-            Assert.Equal("Only", item.Field<TMP_InputField>("_textSelectedCardContent").text);
+            Assert.Equal("Late delivery", cardText.text);
             item.Click("_buttonDeleteSelectedCard");
             Assert.Empty(item.Field<TMP_Dropdown>("_dropdownListOfCards").options);
         }
