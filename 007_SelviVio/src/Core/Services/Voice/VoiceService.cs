@@ -653,7 +653,8 @@ namespace SelviVio.Core.Services.Voice
         {
             if (data.UserId == UsersModel.CurrentUserId && IsInRoom && IsInVoiceZone)
             {
-                // Recomputes the send group after a role change, reusing the interest groups already set.
+                // Recomputes the send group after a role change, reusing the interest groups
+                // already set.
                 SetGroupsForVoiceZone(_currentVoiceZone, (byte)_lastAreaIndex, _lastInterestGroups);
             }
         }
