@@ -1,9 +1,12 @@
 using Firebase.Firestore;
+using SelviVio.Core.Model.Common.Data;
+using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using SelviVio.Libs.SerializationLib.Model.Data;
 using SelviVio.Libs.SerializationLib.Model.Data.Local;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.Shared;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
+using UnityEngine;
 using Xunit;
 
 namespace SelviVio.Tests.Serialization
@@ -50,6 +53,20 @@ namespace SelviVio.Tests.Serialization
             var partial = new Settings();
             partial.DeserializeBytes(System.Text.Encoding.UTF8.GetBytes("{\"AA\":2}"));
             Assert.Equal("default", partial.Name);
+        }
+
+        [Fact]
+        public void AvatarColoursGoIntoFreshBytesAndBackIntoFreshColours()
+        {
+            var stored = new AvatarSerializedData();
+            stored.ConvertFrom(new AvatarCustomizationData { CustomColors = new Color[] { Color.red }, SpecialColors = new Color[] { Color.green, Color.blue } });
+            Assert.Equal(new byte[] { 255, 0, 0, 255 }, stored.CustomColors);
+            Assert.Equal(8, stored.SpecialColors.Length);
+
+            var view = new AvatarCustomizationData();
+            stored.ConvertTo(view);
+            Assert.Equal(new Color[] { Color.red }, view.CustomColors);
+            Assert.Equal(new Color[] { Color.green, Color.blue }, view.SpecialColors);
         }
 
         [Fact]

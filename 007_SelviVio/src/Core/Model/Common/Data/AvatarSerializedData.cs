@@ -31,8 +31,8 @@ namespace SelviVio.Core.Model.Common.Data
             PrefabIndex = data.PrefabIndex;
             PartsIndices = data.PartsIndices;
             BlendShapes = data.BlendShapes;
-            Convert(data.CustomColors, CustomColors);
-            Convert(data.SpecialColors, SpecialColors);
+            CustomColors = Convert(data.CustomColors, CustomColors);
+            SpecialColors = Convert(data.SpecialColors, SpecialColors);
         }
 
         /// <summary>
@@ -44,8 +44,8 @@ namespace SelviVio.Core.Model.Common.Data
             data.PrefabIndex = PrefabIndex;
             data.PartsIndices = PartsIndices;
             data.BlendShapes = BlendShapes;
-            Convert(CustomColors, data.CustomColors);
-            Convert(SpecialColors, data.SpecialColors);
+            data.CustomColors = Convert(CustomColors, data.CustomColors);
+            data.SpecialColors = Convert(SpecialColors, data.SpecialColors);
         }
     }
 }

@@ -3,11 +3,12 @@ using UnityEngine;
 namespace SelviVio.Libs.SerializationLib.Model.Utils
 {
     /// <summary>
-    /// Colours are packed as 4 bytes each in r, g, b, a order.
+    /// Colours are packed as 4 bytes each in r, g, b, a order. The two array conversions return the
+    /// target, resized to fit.
     /// </summary>
     public static class SerializationUtil
     {
-        public static void Convert(Color[] from, byte[] to)
+        public static byte[] Convert(Color[] from, byte[] to)
         {
             System.Array.Resize(ref to, from.Length * 4);
             
@@ -15,9 +16,11 @@ namespace SelviVio.Libs.SerializationLib.Model.Utils
             {
                 Convert((Color32) from[i], to, i * 4);
             }
+
+            return to;
         }
 
-        public static void Convert(byte[] from, Color[] to)
+        public static Color[] Convert(byte[] from, Color[] to)
         {
             System.Array.Resize(ref to, from.Length / 4);
 
@@ -25,6 +28,8 @@ namespace SelviVio.Libs.SerializationLib.Model.Utils
             {
                 to[i] = Convert(from, i * 4);
             }
+
+            return to;
         }
 
         /// <summary>
