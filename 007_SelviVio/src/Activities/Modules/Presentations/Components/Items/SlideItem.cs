@@ -168,18 +168,15 @@ namespace SelviVio.Activities.Modules.Presentations.Components.Items
 
         private void StartVideoSlide(string url)
         {
-            // ToPlayVideo blocks a reopen while one video slide follows another, so the first
-            // video keeps playing.
-            if (!ToPlayVideo)
+            // Runs only when the chosen slide changes, so a video slide that follows another opens
+            // its own video.
+            ToPlayVideo = true;
+            
+            _loadingHelper.ResetUrlToLoad();
+            if (_mediaPlayer != null && GetMediaPlayerForActivityId() == _mediaPlayer)
             {
-                ToPlayVideo = true;
-                
-                _loadingHelper.ResetUrlToLoad();
-                if (_mediaPlayer != null && GetMediaPlayerForActivityId() == _mediaPlayer)
-                {
-                    _mediaPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, url, true);
-                    _mediaPlayer.Play();
-                }
+                _mediaPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, url, true);
+                _mediaPlayer.Play();
             }
         }
         
