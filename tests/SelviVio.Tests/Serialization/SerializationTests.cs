@@ -1,11 +1,11 @@
 using Firebase.Firestore;
 using SelviVio.Core.Model.Common.Data;
-using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using SelviVio.Libs.SerializationLib.Model.Data;
 using SelviVio.Libs.SerializationLib.Model.Data.Local;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.Shared;
 using SelviVio.Libs.SerializationLib.Model.Data.Stored.User;
+using SelviVio.Libs.WardrobeLib.Modules.Wardrobe.Model.Data;
 using UnityEngine;
 using Xunit;
 
